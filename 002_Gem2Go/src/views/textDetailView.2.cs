@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using FFImageLoading.Forms;
+using gem2go.data.json;
+using gem2go.data.sql;
+using Syncfusion.SfImageEditor.XForms;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Gem2Go.views
+{
+    public partial class textDetailView : MasterDetailView
+    {
+        /// <summary>
+        /// Builds the page for a stored item.
+        /// </summary>
+        private void addContent(textItem textItem)
+        {
+            this.LoadStartElements(null, textItem.Title, null, false, false, true, false, null);
+            // The body view is added only when there is text, so an item with a title and no body
+            // shows just the title.
+            if (!string.IsNullOrEmpty(textItem.Text))
+            {
+                WebViewRender labelText = new WebViewRender(false, false, true)
+                {
+                    HtmlBodyContent = textItem.Text
+                };
+                this.addContainer(ContainerType.FullWidth, labelText, null, null, null);
+            }
+        }
+
+        private void addJsonContent(List<jsonTextListItem> text, string gnr)
+        {
+            textItem item = new textItem();
+            // Only the first list entry is read; an empty list throws here before anything is
+            // loaded, and a null list throws as well.
+            item.loadFromJson(gnr, false, text[0]);
+            this.LoadStartElements(null, item.Title, null, false, false, true, false, null);
+            if (!string.IsNullOrEmpty(item.Text))
+            {
+                WebViewRender labelText = new WebViewRender(false, false, true)
+                {
+                    HtmlBodyContent = item.Text
+                };
+                this.addContainer(ContainerType.FullWidth, labelText, null, null, null);
+            }
+        }
+    }
+}

@@ -3,7 +3,7 @@ using Gem2Go.views;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using gem2go.data.sql.userSetting;
+using static gem2go.data.sql.userSetting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -263,7 +263,7 @@ namespace Gem2Go
                                         Logger.Log("NEW DISTANCE: " + newBeacon.Value.Distance.ToString() + " - " + torreviaBeacon.Distance.ToString());
 		                                found = true;
 		                                foundBeacons.Add(newBeacon.Key, newBeacon.Value);
-		                                await BeaconView.SetBeaconFoundAsync(newBeacon.Value.Id, newBeacon.Value.Voltage);
+		                                await BeaconView.SetBeaconFoundAsync(newBeacon.Value.Id, newBeacon.Value.Voltage, false);
 		                                string DetailUrl = ((itemBase)torreviaBeacon).getObjektlinkUrl();
 		                                if (!string.IsNullOrEmpty(DetailUrl))
 		                                {
@@ -729,6 +729,11 @@ namespace Gem2Go
             public bool IsListCampain { get; set; }
             public int Worlds { get; set; }
 
+            public static bool IsSet(AppStartParameter param)
+            {
+                return param != null;
+            }
+
             protected override string getTitle()
             {
                 return Header;
@@ -770,21 +775,31 @@ namespace Gem2Go
             Facebook = 32,
             Download = 64,
             Open = 128,
-            CancelNo = 256
+            CancelNo = 256,
+            Save = 512,
+            OK = Ok,
+            Oeffnen = Open,
+            Nein = No,
+            YesNo = Yes | No
         }
 
         public enum Gem2GoLaunchMode
         {
             MobileApp,
             Kiosk,
-            SampleCommunity
+            SampleCommunity,
+            LegacyFallback = MobileApp,
+            Static51ClickRunOnly = Kiosk,
+            ExpandMode = SampleCommunity
         }
 
         public enum Language
         {
             German = 1,
             English = 2,
-            Italian = 3
+            Italian = 3,
+            Deutsch = German,
+            Italienisch = Italian
         }
 
         public enum GpsAccurracy
@@ -793,7 +808,8 @@ namespace Gem2Go
             Average,
             Poor,
             None,
-            Passive
+            Passive,
+            gpsSchlecht = Poor, gpsUnbestimmt = None, gpsDurchschnitt = Average, gpsGut = Good, gpsSehrGut = Good
         }
 
         public enum AppPermission
@@ -805,7 +821,8 @@ namespace Gem2Go
             Contact,
             ContactRead,
             Calender,
-            CalenderRead
+            CalenderRead,
+            WriteStorage = Media, ReadStorage = MediaRead, Contacts = Contact, Calendar = Calender, ReadCalendar = CalenderRead
         }
 
         public enum AppRunAs
@@ -820,7 +837,9 @@ namespace Gem2Go
             Company,
             IxraLio,
             Valvolio,
-            Kommunalmesse
+            Kommunalmesse,
+            TVBRalsaZa, Talberex, Torrotra, Bestgemeindeapp, Normal, WellatroLand, CarAppTemplateTest,
+            Android = FensaRen
         }
 
         public class FotoData
@@ -847,7 +866,7 @@ namespace Gem2Go
         public delegate void Keyboard();
         public delegate void LocationBackground(bool Enable);
         public delegate void MessageBoxButtonCallback(object sender, MessageBoxResult e);
-        public delegate void MessageBoxDialog(string Title, string Text, MessageBoxButtons buttons, MessageBoxButtonCallback callback);
+        public delegate void MessageBoxDialog(string Title, string Text, MessageBoxButtons buttons, MessageBoxButtonCallback callback = null);
         public delegate bool PermissionCheck(AppPermission[] permissions, bool enableToast = true, PermissionCheckCallback pc = null);
         public delegate void PermissionCheckCallback(bool hasPermisssion);
         public delegate void PhoneDialer(string phoneNumber, string callToName);
@@ -875,6 +894,8 @@ namespace Gem2Go
         public static Language CurrentLanguage = Language.German;
 
         public static int KioskGnr = 0;
+        public enum Browsers { Other, GoogleChrome }
+        public static Browsers browser = Browsers.Other;
 
         public static int ScannerGnr = 0;
         public static int SchnitzeljagdOnr = 0;

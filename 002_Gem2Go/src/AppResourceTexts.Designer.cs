@@ -5344,5 +5344,329 @@ namespace Gem2Go {
             }
         }
 
+        public static string AntragKontaktperson {
+            get {
+                return ResourceManager.GetString("AntragKontaktperson", resourceCulture);
+            }
+        }
+        
+        public static string AntragKontaktpersonPlatzhalter {
+            get {
+                return ResourceManager.GetString("AntragKontaktpersonPlatzhalter", resourceCulture);
+            }
+        }
+        
+        public static string UserDataViewTitle {
+            get {
+                return ResourceManager.GetString("UserDataViewTitle", resourceCulture);
+            }
+        }
+        
+        public static string UserlogViewTitle {
+            get {
+                return ResourceManager.GetString("UserlogViewTitle", resourceCulture);
+            }
+        }
+        
+        public static string btnAnrede_2 {
+            get {
+                return ResourceManager.GetString("btnAnrede_2", resourceCulture);
+            }
+        }
+        
+        public static string btnAnrede_3 {
+            get {
+                return ResourceManager.GetString("btnAnrede_3", resourceCulture);
+            }
+        }
+        
+        public static string btnOpenBonusData {
+            get {
+                return ResourceManager.GetString("btnOpenBonusData", resourceCulture);
+            }
+        }
+        
+        public static string contactActionDialogMessage {
+            get {
+                return ResourceManager.GetString("contactActionDialogMessage", resourceCulture);
+            }
+        }
+        
+        public static string fileActionDialogMessage {
+            get {
+                return ResourceManager.GetString("fileActionDialogMessage", resourceCulture);
+            }
+        }
+        
+        public static string frmAlreadyRegisteredUserDataTitle {
+            get {
+                return ResourceManager.GetString("frmAlreadyRegisteredUserDataTitle", resourceCulture);
+            }
+        }
+        
+        public static string frmBonusAcceptAndParticipate {
+            get {
+                return ResourceManager.GetString("frmBonusAcceptAndParticipate", resourceCulture);
+            }
+        }
+        
+        public static string frmBonusJoinBonusWorld {
+            get {
+                return ResourceManager.GetString("frmBonusJoinBonusWorld", resourceCulture);
+            }
+        }
+        
+        public static string frmChangePwd {
+            get {
+                return ResourceManager.GetString("frmChangePwd", resourceCulture);
+            }
+        }
+        
+        public static string frmEnterPassword {
+            get {
+                return ResourceManager.GetString("frmEnterPassword", resourceCulture);
+            }
+        }
+        
+        public static string frmEnterUserName {
+            get {
+                return ResourceManager.GetString("frmEnterUserName", resourceCulture);
+            }
+        }
+        
+        public static string frmPasswordConfirm {
+            get {
+                return ResourceManager.GetString("frmPasswordConfirm", resourceCulture);
+            }
+        }
+        
+        public static string frmSave {
+            get {
+                return ResourceManager.GetString("frmSave", resourceCulture);
+            }
+        }
+        
+        public static string lblBonusDownloadWebbrowser {
+            get {
+                return ResourceManager.GetString("lblBonusDownloadWebbrowser", resourceCulture);
+            }
+        }
+        
+        public static string lblBonusDownloadWebbrowserLink {
+            get {
+                return ResourceManager.GetString("lblBonusDownloadWebbrowserLink", resourceCulture);
+            }
+        }
+        
+        public static string lblBuchungstornierungBestätigung {
+            get {
+                return ResourceManager.GetString("lblBuchungstornierungBestätigung", resourceCulture);
+            }
+        }
+        
+        public static string lblBuchungstornierungFehler {
+            get {
+                return ResourceManager.GetString("lblBuchungstornierungFehler", resourceCulture);
+            }
+        }
+        
+        public static string lblBuchungstornierungNo {
+            get {
+                return ResourceManager.GetString("lblBuchungstornierungNo", resourceCulture);
+            }
+        }
+        
+        public static string lblBuchungstornierungYes {
+            get {
+                return ResourceManager.GetString("lblBuchungstornierungYes", resourceCulture);
+            }
+        }
+        
+        public static string lblClear {
+            get {
+                return ResourceManager.GetString("lblClear", resourceCulture);
+            }
+        }
+        
+        public static string lblErrorNoNetworkText {
+            get {
+                return ResourceManager.GetString("lblErrorNoNetworkText", resourceCulture);
+            }
+        }
+        
+        public static string lblErrorNoNetworkTitle {
+            get {
+                return ResourceManager.GetString("lblErrorNoNetworkTitle", resourceCulture);
+            }
+        }
+        
+        public static string lblFax {
+            get {
+                return ResourceManager.GetString("lblFax", resourceCulture);
+            }
+        }
+        
+        public static string lblHnr {
+            get {
+                return ResourceManager.GetString("lblHnr", resourceCulture);
+            }
+        }
+        
+        public static string lblHtitel {
+            get {
+                return ResourceManager.GetString("lblHtitel", resourceCulture);
+            }
+        }
+        
+        public static string lblMobil {
+            get {
+                return ResourceManager.GetString("lblMobil", resourceCulture);
+            }
+        }
+        
+        public static string lblNFCDeaktiviert {
+            get {
+                return ResourceManager.GetString("lblNFCDeaktiviert", resourceCulture);
+            }
+        }
+        
+        public static string lblNname {
+            get {
+                return ResourceManager.GetString("lblNname", resourceCulture);
+            }
+        }
+        
+        public static string lblOk {
+            get {
+                return ResourceManager.GetString("lblOk", resourceCulture);
+            }
+        }
+        
+        public static string lblPassword {
+            get {
+                return ResourceManager.GetString("lblPassword", resourceCulture);
+            }
+        }
+        
+        public static string lblPlz {
+            get {
+                return ResourceManager.GetString("lblPlz", resourceCulture);
+            }
+        }
+        
+        public static string lblPromotionCode {
+            get {
+                return ResourceManager.GetString("lblPromotionCode", resourceCulture);
+            }
+        }
+        
+        public static string lblReferralCode {
+            get {
+                return ResourceManager.GetString("lblReferralCode", resourceCulture);
+            }
+        }
+        
+        public static string lblServerConnectionError {
+            get {
+                return ResourceManager.GetString("lblServerConnectionError", resourceCulture);
+            }
+        }
+        
+        public static string lblTel {
+            get {
+                return ResourceManager.GetString("lblTel", resourceCulture);
+            }
+        }
+        
+        public static string lblUserDataClickHint {
+            get {
+                return ResourceManager.GetString("lblUserDataClickHint", resourceCulture);
+            }
+        }
+        
+        public static string lblUserName {
+            get {
+                return ResourceManager.GetString("lblUserName", resourceCulture);
+            }
+        }
+        
+        public static string lblVname {
+            get {
+                return ResourceManager.GetString("lblVname", resourceCulture);
+            }
+        }
+        
+        public static string lblVtitel {
+            get {
+                return ResourceManager.GetString("lblVtitel", resourceCulture);
+            }
+        }
+        
+        public static string lblWeb {
+            get {
+                return ResourceManager.GetString("lblWeb", resourceCulture);
+            }
+        }
+        
+        public static string msgNFCDeaktiviert {
+            get {
+                return ResourceManager.GetString("msgNFCDeaktiviert", resourceCulture);
+            }
+        }
+        
+        public static string shareAttachmentHeader {
+            get {
+                return ResourceManager.GetString("shareAttachmentHeader", resourceCulture);
+            }
+        }
+        
+        public static string shareContactHeader {
+            get {
+                return ResourceManager.GetString("shareContactHeader", resourceCulture);
+            }
+        }
+        
+        public static string shareLinkButton {
+            get {
+                return ResourceManager.GetString("shareLinkButton", resourceCulture);
+            }
+        }
+        
+        public static string shareLinkSubject {
+            get {
+                return ResourceManager.GetString("shareLinkSubject", resourceCulture);
+            }
+        }
+        
+        public static string shareRealEstateHeader {
+            get {
+                return ResourceManager.GetString("shareRealEstateHeader", resourceCulture);
+            }
+        }
+        
+        public static string shareVehicleHeader {
+            get {
+                return ResourceManager.GetString("shareVehicleHeader", resourceCulture);
+            }
+        }
+        
+        public static string txtAblageDownload {
+            get {
+                return ResourceManager.GetString("txtAblageDownload", resourceCulture);
+            }
+        }
+        
+        public static string txtmorescreen {
+            get {
+                return ResourceManager.GetString("txtmorescreen", resourceCulture);
+            }
+        }
+        
+        public static string urlActionDialogMessage {
+            get {
+                return ResourceManager.GetString("urlActionDialogMessage", resourceCulture);
+            }
+        }
+        
     }
 }

@@ -8,9 +8,9 @@ using System.Net.Http;
 using System.IO;
 using System.Net;
 
-using gem2go.data.Logger;
+using static gem2go.data.Logger;
 using Gem2Go.views;
-using gem2go.data.FileInfo;
+using static gem2go.data.FileInfo;
 using Plugin.NFC;
 
 namespace Gem2Go
@@ -302,7 +302,7 @@ namespace Gem2Go
                                 // cannot win through an ancestor further up the tree.
                                 if (prio1Position < 0 && parent is MainPageViewContainer)
                                 {
-                                    if (((MainPageViewContainer)parent).ParkPosition != LaneType.None) break;
+                                    if (((MainPageViewContainer)parent).ParkPosition != MainPageViewContainer.ViewParking.Visible) break;
 
                                     prio1Position = y;
                                     break;

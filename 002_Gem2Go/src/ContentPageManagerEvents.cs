@@ -49,7 +49,9 @@ namespace Gem2Go
             BlueCodeCardView,
             BarriereFreiheitsView,
             BarriereFreiheitsDokument,
-            ReloadStatusBar
+            ReloadStatusBar,
+            DoNothing, Back, Busy, LogIn, More, Bonus, Unternehmen, DefaultSettings, ClearAll, Welcome, QRActionSheet,
+            Menu = MenuView
         }
 
         /// <summary>
@@ -108,5 +110,8 @@ namespace Gem2Go
         public int ProviderId { get; set; }
         public string PCardId { get; set; }
         public itemBase SenderItem { get; set; }
+        public string Value { get; set; }
+        public int Id { get; set; }
+        public bool ForceLoadNextTime { get; set; }
     }
 }

@@ -15,6 +15,11 @@ namespace Gem2Go
     /// </summary>
     public class FontAwesome
     {
+        /// <summary>
+        /// Font family of the solid icons, named as TextLabel.FontStyle names that face.
+        /// </summary>
+        public static string FASolid => nameof(TextLabel.FontStyle.FontAwesomeSolid);
+
         #region Regular
 
         #region FAAbacus - Js

@@ -4,7 +4,6 @@ using System.Linq;
 using gem2go.data.sql;
 using Gem2Go.Contracts.Models;
 using Gem2Go.Contracts.Views;
-using SkiaSharp;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -11,7 +11,7 @@ using PancakeView = Xamarin.Forms.PancakeView.PancakeView;
 using Border = Xamarin.Forms.PancakeView.Border;
 using FFImageLoading.Svg.Forms;
 using gem2go.data;
-using gem2go.data.sql.userSetting;
+using static gem2go.data.sql.userSetting;
 
 namespace Gem2Go
 {
@@ -39,8 +39,8 @@ namespace Gem2Go
 
         bool IsBottomSheetAvailable;
 
-        public event SwitchContentDelegate SwitchContent;
-        public event TabBarDelegate TapBarClicked;
+        public event INavBarController.SwitchContentDelegate SwitchContent;
+        public event INavBarController.TabBarDelegate TapBarClicked;
 
         public Gem2GoTopBarController(bool IsBottomSheetAvailable)
         {

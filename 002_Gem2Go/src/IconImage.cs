@@ -25,12 +25,12 @@ namespace Gem2Go
             UserLogin
         };
 
-        public IconImage(string FontAweSomeText, IconTextLabelLayout TextLayout, object Tag)
+        public IconImage(string FontAweSomeText, IconTextLabelLayout TextLayout, object type)
         {
             fIcon = LayoutSettings.getFontAwesomeIconsLabel(TextLayout);
             fIcon.Text = FontAweSomeText;
             Content = fIcon;
-            this.Tag = Tag;
+            this.Tag = type;
         }
 
         public object Tag { get; set; }

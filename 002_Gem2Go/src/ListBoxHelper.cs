@@ -196,8 +196,8 @@ namespace Gem2Go
             // either opens the list.
             tap.Tapped += (sender, e) =>
             {
-                ((e.Parameter as myListView)).IsVisible = true;
-                if (Device.RuntimePlatform == Device.iOS && (e.Parameter as myListView).ItemsSource != null)
+                ((((TappedEventArgs)e).Parameter as myListView)).IsVisible = true;
+                if (Device.RuntimePlatform == Device.iOS && (((TappedEventArgs)e).Parameter as myListView).ItemsSource != null)
                 {
                     AbsoluteLayout.SetLayoutBounds(lvList, new Rectangle(0, 0, 1, 1));
                     AbsoluteLayout.SetLayoutFlags(lvList, AbsoluteLayoutFlags.All);

@@ -2,7 +2,7 @@ using System;
 using Gem2Go.views;
 using gem2go.data;
 using gem2go.data.json;
-using gem2go.data.sql.userSetting;
+using static gem2go.data.sql.userSetting;
 using Xamarin.Forms;
 using gem2go.data.sql;
 using static gem2go.data.sql.itemBase;
@@ -470,7 +470,7 @@ namespace Gem2Go
                         progress = 1f;
                         // popupShown keeps the message box to one showing per run, even though
                         // this branch repeats on every loop pass.
-                        if (popupShown == false & showPopup) Device.BeginInvokeOnMainThread(() => { App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.lblDownloadFinished, App.MessageBoxButtons.Ok); });
+                        if (popupShown == false & showPopup) Device.BeginInvokeOnMainThread(() => { App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.lblDownloadFinished, App.MessageBoxButtons.Ok, null); });
                         popupShown = true;
                         // Without the popup, this path also runs UpdateProgress directly, so
                         // completion is recorded without the 500 ms interval. It runs again on
@@ -1150,5 +1150,46 @@ namespace Gem2Go
             return (180.0 / Math.PI) * radians;
         }
 
+    }
+
+    /// <summary>
+    /// Slippy-map tiles (OSM scheme) that cover a box, for the offline base map.
+    /// </summary>
+    public class BaseMapTileProvider
+    {
+        public class Tile
+        {
+            public int x;
+            public int y;
+            public int z;
+        }
+
+        /// <summary>
+        /// box holds two rows { longitude, latitude }: the south-west corner, then the north-east corner.
+        /// </summary>
+        public List<Tile> GetTiles(double[,] box, int minZoom, int maxZoom)
+        {
+            List<Tile> tiles = new List<Tile>();
+            for (int z = minZoom; z <= maxZoom; z++)
+            {
+                int xMin = TileX(box[0, 0], z), xMax = TileX(box[1, 0], z);
+                int yMin = TileY(box[1, 1], z), yMax = TileY(box[0, 1], z);
+                for (int x = xMin; x <= xMax; x++)
+                    for (int y = yMin; y <= yMax; y++)
+                        tiles.Add(new Tile { x = x, y = y, z = z });
+            }
+            return tiles;
+        }
+
+        private static int TileX(double lng, int z)
+        {
+            return (int)Math.Floor((lng + 180.0) / 360.0 * (1 << z));
+        }
+
+        private static int TileY(double lat, int z)
+        {
+            double rad = lat * Math.PI / 180.0;
+            return (int)Math.Floor((1 - Math.Log(Math.Tan(rad) + 1 / Math.Cos(rad)) / Math.PI) / 2 * (1 << z));
+        }
     }
 }

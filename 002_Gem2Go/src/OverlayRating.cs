@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Gem2Go.TerminFilter;
+using static Gem2Go.TerminFilter;
 using Syncfusion.SfRating.XForms;
 using Xamarin.Forms;
 
@@ -126,7 +126,7 @@ namespace Gem2Go
             // The test template shows a full-width rating picture cropped to fill half the
             // container height; every other app shows its centred icon with a little top padding
             // instead.
-            if (App.ApplicationRunAs == AppRunAs.CarAppTemplateTest)
+            if (App.ApplicationRunAs == App.AppRunAs.CarAppTemplateTest)
             {
                 // The three paths are for Android, iOS and the remaining platform, matching the
                 // OnPlatform argument order.
@@ -172,7 +172,7 @@ namespace Gem2Go
 
             contentGrid.Children.Add(headerStack, 0, 1);
 
-            FilterButton yesBtn = new FilterButton(AppResourceTexts.lblRatingBewerten)
+            FilterButton yesBtn = new FilterButton(AppResourceTexts.lblRatingBewerten, null)
             {
                 CornerRadius = 15,
                 BorderColor = Color.Gray,

@@ -163,6 +163,23 @@ namespace Gem2Go
 
         public bool AutoSizeLengthDependent { get; set; }
 
+        /// <summary>
+        /// The box the text is laid out in, as the caller sizes it.
+        /// </summary>
+        public double TextWidth { get; set; }
+        public double TextHeight { get; set; }
+
+        private string textColorPropertyName;
+
+        /// <summary>
+        /// Name of the ThemeColor property the text colour is bound to.
+        /// </summary>
+        public string TextColorPropertyName
+        {
+            get { return textColorPropertyName; }
+            set { textColorPropertyName = value; SetBinding(TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(value)); }
+        }
+
         public double TorreviaFontSize
         {
             get { return (double)GetValue(TextLabel.TorreviaFontSizeProperty); }
@@ -227,7 +244,7 @@ namespace Gem2Go
                 {
                     // Converts the base size into CustomFontSize using platform scaling and the
                     // global font factor.
-                    CustomFontSize = LayoutSettings.getFontScaling(includeTransformatonSkale: false) * TorreviaFontSize * LayoutSettings.fontSkaleFaktor;
+                    CustomFontSize = LayoutSettings.getFontScaling(false) * TorreviaFontSize * LayoutSettings.fontSkaleFaktor;
                 }
 
                 base.OnPropertyChanged(propertyName);

@@ -1,6 +1,8 @@
 using gem2go.data;
+using Syncfusion.XForms.Shimmer;
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
@@ -21,6 +23,48 @@ namespace Gem2Go
         /// </summary>
         public ThemeMode eThemeMode;
 
+        private Color _colorWhite;
+        private Color _colorBlack;
+        private Color _colorBackgroundEven;
+        private Color _colorBackgroundOdd;
+        private Color _colorSubTitle;
+        private Color _white;
+        private Color _black;
+        private Color _colorListArrow;
+        private Color _colorNavBarInaktiv;
+        private Color _colorAction;
+        private Color _colorHighlightFilterAction;
+        private Color _colorHighlightFilterInaktiv;
+        private Color _colorDeactivated;
+        private Color _colorDetailText;
+        private Color _colorDetailTextHeader;
+        private Color _colorMainMenuHeader;
+        private Color _colorTextAction;
+        private Color _colorActionBar;
+        private Color _colorActionBarText;
+        private Color _colorDetailBackgroundTitle;
+        private Color _colorRed;
+        private Color _colorGreen;
+        private Color _colorBonusWeltMainColor;
+        private Color _colorBonusWeltMainActionColor;
+        private Color _colorBonusWeltMainDetailTextColor;
+        private Color _colorBonusWeltActionBarColor;
+        private Color _colorBonusWeltActionBarTextColor;
+        private Color _colorBonusWeltCouponEinloesbar;
+        private Color _colorBonusWeltCouponInaktiv;
+        private Color _colorBonusWeltCouponAktiv;
+        private Color _colorBonusWeltCouponEingeloest;
+        private Color _colorBonusActionGreen;
+        private Color _colorBonusActionRed;
+        private Color _colorHeaderTitle;
+        private Color _colorBackgroundOddBonus;
+        private Color _colorTalberexWeltMainActionColor;
+        private Color _colorTalberexWeltMainDetailTextColor;
+        private Color _colorTalberexWeltActionBarColor;
+        private Color _colorTalberexWeltActionBarTextColor;
+        private Color _mapSearchFilterHighlightBackgroundColor;
+        private Color _mapSearchFilterBackgroundColor;
+
         public static ThemeColor Instance { get; } = new ThemeColor();
 
         /// <summary>
@@ -36,6 +80,8 @@ namespace Gem2Go
 
             _colorBackgroundEven = Color.FromHex("f6f6f6"); // bei der hellen Variante sind background Even und Odd eigentlich immer gleich -> f6f6f6 und ededed
             _colorBackgroundOdd = Color.FromHex("ededed");
+            _mapSearchFilterHighlightBackgroundColor = _colorBackgroundOdd;
+            _mapSearchFilterBackgroundColor = _colorBackgroundEven;
 
             _colorSubTitle = LayoutSettings.getLayoutColor(LayoutSettings.LayoutColor.ColorSubTitle);
 
@@ -219,6 +265,19 @@ namespace Gem2Go
                 SetProperty(ref _colorBackgroundOdd, value);
                 UpdateXamlThemePalette(_colorBackgroundOdd);
             }
+        }
+        /// <summary>
+        /// Background of a selected list row and of an unselected one; they follow the row greys of the mode.
+        /// </summary>
+        public Color MapSearchFilterHighlightBackgroundColor
+        {
+            get { return _mapSearchFilterHighlightBackgroundColor; }
+            set { SetProperty(ref _mapSearchFilterHighlightBackgroundColor, value); }
+        }
+        public Color MapSearchFilterBackgroundColor
+        {
+            get { return _mapSearchFilterBackgroundColor; }
+            set { SetProperty(ref _mapSearchFilterBackgroundColor, value); }
         }
         public Color ColorSubTitle
         {
@@ -473,6 +532,11 @@ namespace Gem2Go
         /// The type argument is not used, and the source is always the shared Instance, whatever
         /// object this is called on.
         /// </summary>
+        public Binding GetBinding(string item)
+        {
+            return GetBinding<ThemeColor>(item);
+        }
+
         public Binding GetBinding<T>(string item) where T : ThemeColor
         {
             return new Binding { Path = item, Source = Instance };
@@ -520,6 +584,8 @@ namespace Gem2Go
 
                     ColorBackgroundEven = Xamarin.Forms.Color.FromHex("202020");
                     ColorBackgroundOdd = Xamarin.Forms.Color.FromHex("2a2a2a");
+                    MapSearchFilterHighlightBackgroundColor = ColorBackgroundOdd;
+                    MapSearchFilterBackgroundColor = ColorBackgroundEven;
                     ColorSubTitle = Xamarin.Forms.Color.FromHex("FFFFFF");
                     ColorDetailText = Xamarin.Forms.Color.FromHex("FFFFFF");
                     ColorDetailTextHeader = Xamarin.Forms.Color.FromHex("FFFFFF");
@@ -583,6 +649,8 @@ namespace Gem2Go
                     // gives the same colours as a fresh start.
                     ColorBackgroundEven = Color.FromHex("f6f6f6");
                     ColorBackgroundOdd = Color.FromHex("ededed");
+                    MapSearchFilterHighlightBackgroundColor = ColorBackgroundOdd;
+                    MapSearchFilterBackgroundColor = ColorBackgroundEven;
                     ColorSubTitle = LayoutSettings.getLayoutColor(LayoutSettings.LayoutColor.ColorSubTitle);
                     ColorDetailText = LayoutSettings.getLayoutColor(LayoutSettings.LayoutColor.ColorDetailText);
                     ColorDetailTextHeader = LayoutSettings.getLayoutColor(LayoutSettings.LayoutColor.ColorDetailTextHeader);
@@ -621,6 +689,51 @@ namespace Gem2Go
             {
                 App.ChangeStatusBarTheme?.Invoke();
             }
+        }
+    }
+
+    /// <summary>
+    /// Chained bindings for views built in code: to a property of the item in the BindingContext, or to a colour of
+    /// ThemeColor.Instance.
+    /// </summary>
+    public static class BindExtensions
+    {
+        public static TView bind<TView>(this TView view, string property, string path, IValueConverter converter = null) where TView : BindableObject
+        {
+            view.SetBinding(findProperty(view, property), new Binding(path, converter: converter));
+            return view;
+        }
+
+        public static TView bind<TView, TSource>(this TView view, BindableProperty property, string path) where TView : BindableObject where TSource : ThemeColor
+        {
+            view.SetBinding(property, ThemeColor.Instance.GetBinding<TSource>(path));
+            return view;
+        }
+
+        public static TView bindBackground<TView, TSource>(this TView view, string path) where TView : VisualElement where TSource : ThemeColor
+        {
+            return view.bind<TView, TSource>(VisualElement.BackgroundColorProperty, path);
+        }
+
+        public static TView bindColor<TView, TSource>(this TView view, string path) where TView : SfShimmer where TSource : ThemeColor
+        {
+            return view.bind<TView, TSource>(SfShimmer.ColorProperty, path);
+        }
+
+        public static TView bindWaveColor<TView, TSource>(this TView view, string path) where TView : SfShimmer where TSource : ThemeColor
+        {
+            return view.bind<TView, TSource>(SfShimmer.WaveColorProperty, path);
+        }
+
+        /// <summary>
+        /// The BindableProperty is the static field "{name}Property", or the field of that name itself (e.g.
+        /// CachedImageFF.CacheUrlSource).
+        /// </summary>
+        private static BindableProperty findProperty(BindableObject view, string name)
+        {
+            BindingFlags flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
+            FieldInfo field = view.GetType().GetField(name + "Property", flags) ?? view.GetType().GetField(name, flags);
+            return field?.GetValue(null) as BindableProperty;
         }
     }
 }

@@ -1,8 +1,7 @@
 using FFImageLoading;
 using gem2go.data;
 using gem2go.data.json;
-using gem2go.data.Logger;
-using gem2go.data.Notifications;
+using static gem2go.data.Logger;
 using gem2go.data.sql;
 using Gem2Go.views;
 using System;
@@ -50,6 +49,33 @@ namespace Gem2Go
 			}
 		}
 
+        public static List<BssInfo> CurrentBottomSheetInfo = new List<BssInfo>();
+
+        /// <summary>A connection for municipality gnr on the domain its stored config names (else the server root); null without a server.</summary>
+        public Gem2GoHttpConnection GetHttpConnectionByGnr(int gnr, bool isRedirect = false)
+        {
+            string domain = SqlDatabase.gemeindeKonfigGet(gnr)?.Domain;
+            return string.IsNullOrEmpty(domain) && Gem2GoHttpConnection.ServerRoot == null ? null : new Gem2GoHttpConnection(gnr, (int)App.CurrentLanguage, domain, false);
+        }
+
+        public Gem2GoHttpConnection CreateConnectionForGemeindeMenu(int gnr)
+        {
+            return new Gem2GoHttpConnection(gnr, (int)App.CurrentLanguage, SqlDatabase.gemeindeKonfigGet(gnr)?.Domain);
+        }
+
+        /// <summary>Fetches the list of a world's start funktion in the background and adds it to CurrentBottomSheetInfo.</summary>
+        public static void GetNewDataList(App.AppStartParameter param)
+        {
+            var info = CurrentBottomSheetInfo;
+            Task.Run(async () =>
+            {
+                var items = await new Gem2GoHttpConnection(param.Gnr, (int)App.CurrentLanguage, SqlDatabase.gemeindeKonfigGet(param.Gnr)?.Domain, false).getDataList<jsonDataItem>(param.Funktion.ToString());
+                if (items != null)
+                    lock (info)
+                        info.Add(new BssInfo { Gnr = param.Gnr, Funktion = param.Funktion, Items = items });
+            });
+        }
+
         public static bool KioskEndTask = false;
 
         public static bool AllowLandscape { get { return !IsBonusWorld && !IsTalberexWorld && !IsGemeindekarteWorld; } }
@@ -75,6 +101,14 @@ namespace Gem2Go
                 default:
                     return ThemeColor.Instance.GemInfoColor;
             }
+        }
+
+        /// <summary>
+        /// A colour sent by the server as hex text; an empty value gives Color.Default.
+        /// </summary>
+        public static Color getColorFromHexCode(string hexCode)
+        {
+            return string.IsNullOrEmpty(hexCode) ? Color.Default : Color.FromHex(hexCode);
         }
 
         public static Color LightAction
@@ -860,5 +894,13 @@ namespace Gem2Go
             }
             return ret;
         }
+    }
+
+    /// <summary>A world's entry of the bottom sheet: the newest records of its start funktion.</summary>
+    public class BssInfo
+    {
+        public int Gnr { get; set; }
+        public Gem2GoHttpConnection.Gem2GoFunktion Funktion { get; set; }
+        public List<jsonDataItem> Items { get; set; }
     }
 }

@@ -413,4 +413,10 @@ namespace Gem2Go
             }
         }
     }
+
+    // the tile id of the status bar's pseudo tile for the bonus world's businesses
+    public enum BonusWeltTag
+    {
+        BonusWelleGeschaefte
+    }
 }

@@ -37,6 +37,7 @@ namespace Gem2Go.ViewModels
         private string _validFrom;
         private menuItem _shortcutItem;
         private string _qrCodeValue;
+        private Color _qrCodeImageColor;
         private double _qrCountDownValue;
         private Task _runTask= Task.CompletedTask;
 

@@ -18,7 +18,6 @@ using System.Runtime.CompilerServices;
 using gem2go.data;
 using Gem2Go.ViewModels.Navigation;
 using Plugin.NFC;
-using SkiaSharp.Views.Forms;
 
 namespace Gem2Go.ViewModels
 {

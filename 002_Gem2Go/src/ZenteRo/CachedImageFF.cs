@@ -3,9 +3,9 @@ using System;
 using System.ComponentModel;
 using Xamarin.Forms;
 
-namespace ZenteRo
+namespace Gem2Go
 {
-    public class CachedImageFF : CachedImage
+    public class CachedImageFF : FFImageLoading.Forms.CachedImage
     {
         public static readonly BindableProperty CacheUrlSource =
                 BindableProperty.Create("UrlSource", typeof(string), typeof(CachedImageFF), null, BindingMode.TwoWay);
@@ -21,6 +21,19 @@ namespace ZenteRo
         public bool EnableZoom = false;
 
         public object Tag { get; set; }
+
+        public enum ItemCachedImageType
+        {
+            original
+        }
+
+        private ImageSource noImageSource;
+
+        public CachedImageFF setLayoutImage(LayoutSettings.LayoutImage mode)
+        {
+            LayoutSettings.setLayoutImage(this, mode);
+            return this;
+        }
 
         public string UrlSource
         {
@@ -224,7 +237,7 @@ namespace ZenteRo
             return value;
         }
 
-        public CachedImageFF(bool EnableZoom = false, bool EnableDoubleTap = true, ImageSource imageSource = null, TimeSpan? cacheDuration = null)
+        public CachedImageFF(bool EnableZoom = false, bool EnableDoubleTap = true, ImageSource imageSource = null, TimeSpan? cacheDuration = null, ImageSource noImageSource = null, bool isProfilePicture = false, bool enableProgressCircle = false, bool enableIndicator = false)
         {
             // On every platform except iOS the control starts with a default alt text.
             if (Device.RuntimePlatform != Device.iOS)
@@ -238,11 +251,12 @@ namespace ZenteRo
             this.CacheDuration = cacheDuration ?? TimeSpan.FromDays(7);
 
             this.EnableZoom = EnableZoom;
+            this.noImageSource = noImageSource;
 
             // These settings live on the shared image service, so every new instance changes them
             // for all images. Offline mode sets the HTTP timeouts to 0.
-            FFImageLoading.ImageService.Instance.Config.HttpReadTimeout = FFImageLoading.ImageService.Instance.Config.HttpHeadersTimeout = zentero.data.HttpRequest.EnableOfflineMode ? 0 : 15;
-            FFImageLoading.ImageService.Instance.Config.TryToReadDiskCacheDurationFromHttpHeaders = !zentero.data.HttpRequest.EnableOfflineMode;
+            FFImageLoading.ImageService.Instance.Config.HttpReadTimeout = FFImageLoading.ImageService.Instance.Config.HttpHeadersTimeout = gem2go.data.HttpRequest.EnableOfflineMode ? 0 : 15;
+            FFImageLoading.ImageService.Instance.Config.TryToReadDiskCacheDurationFromHttpHeaders = !gem2go.data.HttpRequest.EnableOfflineMode;
 
             if (imageSource != null)
                 Source = imageSource;
@@ -309,7 +323,7 @@ namespace ZenteRo
                 }
 
                 // An empty address clears the shown image rather than keeping the previous one.
-                Source = null;
+                Source = noImageSource;
             }
         }
     }

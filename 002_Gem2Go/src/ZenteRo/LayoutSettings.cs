@@ -1,7 +1,6 @@
 using System;
-using ZenteRo.Layout;
 using Xamarin.Forms;
-namespace ZenteRo
+namespace Gem2Go
 {
     public class LayoutSettings {
 
@@ -28,7 +27,9 @@ namespace ZenteRo
             ColorDetailText,
             ColorMainMenuHeader,
             ColorNavBarInaktiv,
-            TalberexWeltColor
+            TalberexWeltColor,
+            ThemeStatusDark,
+            TopHeader
         }
         public enum LayoutHeight{
             ActionRow,
@@ -52,7 +53,9 @@ namespace ZenteRo
             ListSearchBarHeight,
             HotButton,
             BottomSheetBar,
-            ActionSheetBar
+            ActionSheetBar,
+            ContentImageDatumHeight,
+            ContentImageBonusContentHeight
         }
         public enum LayoutImage
         {
@@ -71,6 +74,8 @@ namespace ZenteRo
             BadgeIcon,
             ProImageList,
             ListImageWithCorners,
+            MapEditIconPopUpWidth,
+            MapEditIconPopUpNormal,
             
         }
         public enum LayoutWidth{
@@ -89,7 +94,10 @@ namespace ZenteRo
             HotButton,
             ListImageWithSpaceing,
             ListImagePlaceholder,
-            BotButtonBonusWorldContainer
+            BotButtonBonusWorldContainer,
+            ContentImageDatumWith,
+            ContentImageDatumFontSize,
+            ContentImageBonusContentWith
         }
 
         public enum LabelLayout
@@ -145,6 +153,8 @@ namespace ZenteRo
             LabelStatusBar,
             LabelListItemWorlds,
             LabelListCoins,
+            LabelListItemTopRight,
+            LabelListItemContentDatum,
             
             LabelDetailHeaderTitleBonus,
             LabelDetailHeaderSubTitleBonus,            
@@ -159,7 +169,10 @@ namespace ZenteRo
             LabelActionInfoSheetMeldungSmall,
             LabelListHeaderTitleBonus,
             LabelKioskVeranstaltungHeader,
-            LabelKioskScreensaverVeranstaltungHeader
+            LabelKioskScreensaverVeranstaltungHeader,
+            LabelViewHeadline,
+            LabelViewText,
+            LabelViewLabel
         }
 
         public enum IconTextLabelLayout
@@ -192,6 +205,8 @@ namespace ZenteRo
             IconTextLabelFontAwesomeRegularMapIconStatic,
             IconTextLabelFontAwesomeSolidMapIconStatic,
             IconTextLabelFontAwesomeLightMapIconStatic,
+            IconTextLabelFontAwesomeRegularMapEditIconPopUpWidth,
+            IconTextLabelFontAwesomeRegularMapEditIconPopUpNormal,
             IconTextLabelFontAwesomeLightBigIcon,
             IconTextLabelFontAwesomeRegularMenuArrow,
             IconTextLabelFontAwesomeRegularLoginIcon,
@@ -314,6 +329,18 @@ namespace ZenteRo
                 return 2 * (appContainerHeightCurrent > appContainerWidthCurrent ? appContainerHeightCurrent : appContainerWidthCurrent);
             }
         }
+
+        /// <summary>
+        /// The reduced container width in percent of the full width (reduzeFaktor 0.8 gives 80).
+        /// </summary>
+        public static double appContainerWidthProcentual { get { return reduzeFaktor * 100; } }
+
+        /// <summary>
+        /// Half the width a reduced container leaves free, as a side margin.
+        /// </summary>
+        public static double appContainerMarginLeftRight { get { return (appContainerWidthCurrent - appContainerWidthCurrentWithFaktor) / 2; } }
+
+        public static Color appContainerColor { get { return ThemeColor.Instance.ColorBackgroundEven; } }
 
         /// <summary>
         /// The reduction factor scales appContainerWidth, appContainerHeight and the WithFaktor
@@ -497,6 +524,17 @@ namespace ZenteRo
                 case LayoutImage.MapIconsStatic:
                     img.Aspect = Aspect.AspectFit;
                     img.HeightRequest = appContainerWidth * 0.09;
+                    img.WidthRequest = img.HeightRequest;
+                    if (img is CircledImage)
+                    {
+                        ((CircledImage)img).FillColor = ThemeColor.Instance.ColorActionBar;
+                    }
+                    break;
+                case LayoutImage.MapEditIconPopUpWidth:
+                case LayoutImage.MapEditIconPopUpNormal:
+                    // The circle of the map edit popup: 15 % of the width for the wide popup, 25 % otherwise.
+                    img.Aspect = Aspect.AspectFit;
+                    img.HeightRequest = appContainerWidth * (mode == LayoutImage.MapEditIconPopUpWidth ? 0.15 : 0.25);
                     img.WidthRequest = img.HeightRequest;
                     if (img is CircledImage)
                     {
@@ -975,9 +1013,68 @@ namespace ZenteRo
             return button;
         }
 
+        public enum ButtonLayout { ButtonFormAusfuehren, ButtonFormChancel }
+
+        /// <summary>
+        /// A form button in the action bar colours (TorreviaButton has no other style); the id
+        /// becomes its AutomationId.
+        /// </summary>
+        public static TorreviaButton getLayoutButton(ButtonLayout mode, string automationId = null)
+        {
+            return new TorreviaButton(null) { AutomationId = automationId };
+        }
+
+        public enum FormInputLayout { InputLoginUsername, InputLoginPassword }
+
+        /// <summary>
+        /// The user name field takes an e-mail keyboard, the password field hides its input. The id
+        /// becomes its AutomationId.
+        /// </summary>
+        public static TorreviaMaterialTextField getLayoutFormInput(FormInputLayout mode, string automationId = null)
+        {
+            TorreviaMaterialTextField input = mode == FormInputLayout.InputLoginPassword
+                ? new TorreviaMaterialTextField(AppResourceTexts.frmPassword, isPassword: true)
+                : new TorreviaMaterialTextField(AppResourceTexts.frmUserName, keyboardType: Keyboard.Email);
+            input.AutomationId = automationId;
+            return input;
+        }
+
+        public static InputWrapper getLayoutInputWrapper(InputWrapper.WrapperTypes type, View formEntry, bool isRequired = false)
+        {
+            return new InputWrapper(type, formEntry, isRequired);
+        }
+
+        public enum LayoutItem { ViewDefaultWhiteBlock, ViewTeilnahmebedingung }
+
+        /// <summary>
+        /// A padded block for detail content: white, or for the participation terms the odd
+        /// background.
+        /// </summary>
+        public static StackLayout getLayoutItem(LayoutItem mode)
+        {
+            StackLayout item = new StackLayout { Spacing = 5 * reduzeFaktor };
+            item.Padding = new Thickness(getLayoutWidth(LayoutWidth.ContentSpacingLeft), getLayoutHeight(LayoutHeight.DetailSpacingTop),
+                                         getLayoutWidth(LayoutWidth.ContentSpacingRight), getLayoutHeight(LayoutHeight.DetailSpacingBot));
+            item.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(mode == LayoutItem.ViewTeilnahmebedingung
+                                                                                                                ? nameof(ThemeColor.ColorBackgroundOdd) : nameof(ThemeColor.ColorWhite)));
+            return item;
+        }
+
         #endregion
 
         #region Labels        
+        /// <summary>
+        /// A label of the given mode showing text (any value, by its string form), as HTML when
+        /// htmltext is set.
+        /// </summary>
+        public static TextLabel getLayoutLabel(LabelLayout mode, object text, bool htmltext = false)
+        {
+            TextLabel lbl = getLayoutLabel(mode);
+            lbl.TextType = htmltext ? TextType.Html : TextType.Text;
+            lbl.Text = text?.ToString();
+            return lbl;
+        }
+
         /// <summary>
         /// Styles a label for the given mode and returns it. When a label is passed in, it is
         /// modified in place. Alignment, line-break and attribute settings from an earlier call are
@@ -1094,6 +1191,7 @@ namespace ZenteRo
                     fontsize = 30;                    
                     break;
                     
+                case LabelLayout.LabelViewText:
                 case LabelLayout.LabelDetailViewText:
                     fontsize = 24;
                     lbl.HorizontalTextAlignment = TextAlignment.Center;
@@ -1111,6 +1209,7 @@ namespace ZenteRo
                     lbl.HorizontalTextAlignment = TextAlignment.Center;
                     break;
 
+                case LabelLayout.LabelViewHeadline:
                 case LabelLayout.LabelDetailHeaderBlock:
                     fs = TextLabel.FontStyle.OpenSansBold;
                     lbl.LineBreakMode = LineBreakMode.WordWrap;
@@ -1285,6 +1384,23 @@ namespace ZenteRo
                     fontsize = 24;
                     break;
 
+                case LabelLayout.LabelListItemTopRight:
+                    lbl.LineBreakMode = LineBreakMode.NoWrap;
+                    lbl.HorizontalOptions = LayoutOptions.End;
+                    lbl.HorizontalTextAlignment = TextAlignment.End;
+                    lbl.VerticalOptions = LayoutOptions.Start;
+                    lbl.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorSubTitle)));
+                    fontsize = 18;
+                    break;
+
+                case LabelLayout.LabelListItemContentDatum:
+                    fs = TextLabel.FontStyle.OpenSansBold;
+                    lbl.LineBreakMode = LineBreakMode.NoWrap;
+                    lbl.HorizontalTextAlignment = TextAlignment.Center;
+                    lbl.VerticalTextAlignment = TextAlignment.Center;
+                    fontsize = 16;
+                    break;
+
                 case LabelLayout.LabelListItemWorlds:
                     fs = TextLabel.FontStyle.OpenSansBold;                    
                     lbl.LineBreakMode = LineBreakMode.NoWrap;
@@ -1318,6 +1434,7 @@ namespace ZenteRo
                     lbl.HorizontalTextAlignment = TextAlignment.Center;
                     break;
 
+                case LabelLayout.LabelViewLabel:
                 case LabelLayout.LabelFormInputLabel:
                     fontsize = 21;
                     break;
@@ -1464,7 +1581,7 @@ namespace ZenteRo
         /// width before the reduction factor, so text does not shrink together with a reduced
         /// container.
         /// </summary>
-        public static double getFontScaling(bool IgnoreFaktor){
+        public static double getFontScaling(bool IgnoreFaktor = false){
             double corrWidth = IgnoreFaktor == true? appContainerWidthWithoutFaktor : appContainerWidth;            
          
             // For example, a width of 480 gives 0.75 and a width of 1280 gives 2, which is then
@@ -1573,6 +1690,10 @@ namespace ZenteRo
                 case LayoutHeight.ActionSheetBar:
                     return appContainerHeight * 0.15;
 
+                case LayoutHeight.ContentImageDatumHeight:
+                case LayoutHeight.ContentImageBonusContentHeight:
+                    return getLayoutHeight(LayoutHeight.ListImage);
+
                 default:
                     throw new Exception("--not implemented--");                                   
                     
@@ -1633,6 +1754,14 @@ namespace ZenteRo
                 case LayoutWidth.BotButtonBonusWorldContainer:
                     return appContainerWidth * 0.26;
 
+                case LayoutWidth.ContentImageDatumWith:
+                case LayoutWidth.ContentImageBonusContentWith:
+                    return getLayoutWidth(LayoutWidth.ListImage);
+
+                case LayoutWidth.ContentImageDatumFontSize:
+                    // A font size, scaled as the labels are (LabelListDateItem's 30).
+                    return 30 * getFontScaling(false) * _fontSkaleFaktor;
+
                 case LayoutWidth.HotButton:
                     // This value is a fraction, not a size. It is 0.95 here, against 0.97 for
                     // LayoutHeight.HotButton.
@@ -1681,6 +1810,13 @@ namespace ZenteRo
         /// and bypass getFontScaling and fontSkaleFaktor. A mode without a case keeps the label's
         /// previous size and gets the OpenSans Regular font.
         /// </summary>
+        public static FontAwesomeIconTextLabel getFontAwesomeIconLabel(string text = null)
+        {
+            FontAwesomeIconTextLabel lbl = getFontAwesomeIconsLabel(IconTextLabelLayout.IconTextLabelFontAwesomeSolidListIcon);
+            lbl.Text = text;
+            return lbl;
+        }
+
         public static FontAwesomeIconTextLabel getFontAwesomeIconsLabel(IconTextLabelLayout mode, FontAwesomeIconTextLabel lbl = null)
         {
             var fs = TextLabel.FontStyle.OpenSansRegular;
@@ -1810,6 +1946,14 @@ namespace ZenteRo
                 case IconTextLabelLayout.IconTextLabelFontAwesomeLightMapIconStatic:
                     fs = mode == IconTextLabelLayout.IconTextLabelFontAwesomeRegularMapIconStatic ? TextLabel.FontStyle.FontAwesomeRegular : mode == IconTextLabelLayout.IconTextLabelFontAwesomeLightMapIconStatic ? TextLabel.FontStyle.FontAwesomeLight : TextLabel.FontStyle.FontAwesomeSolid;
                     lbl.CustomFontSize = appContainerHeight * 0.03;                    
+                    lbl.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorActionBarText)));
+                    break;
+
+                case IconTextLabelLayout.IconTextLabelFontAwesomeRegularMapEditIconPopUpWidth:
+                case IconTextLabelLayout.IconTextLabelFontAwesomeRegularMapEditIconPopUpNormal:
+                    fs = TextLabel.FontStyle.FontAwesomeRegular;
+                    // 60 % of the popup circle (see LayoutImage.MapEditIconPopUpWidth / Normal).
+                    lbl.CustomFontSize = appContainerWidth * (mode == IconTextLabelLayout.IconTextLabelFontAwesomeRegularMapEditIconPopUpWidth ? 0.15 : 0.25) * 0.6;
                     lbl.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorActionBarText)));
                     break;
 

@@ -1,7 +1,7 @@
 using Syncfusion.XForms.Pickers;
 using System;
 
-namespace ZenteRo
+namespace Gem2Go
 {
     /// <summary>
     /// Date picker shown as a dialog, themed through ThemeColor bindings, that only allows dates

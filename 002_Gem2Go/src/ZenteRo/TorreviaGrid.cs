@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-namespace ZenteRo
+namespace Gem2Go
 {
     public class TorreviaGrid : Grid
     {

@@ -1,16 +1,36 @@
+using Xamarin.Forms;
 using XF.Material.Forms.UI;
 
-namespace ZenteRo
+namespace Gem2Go
 {
     /// <summary>
     /// Material text field whose underline does not animate and whose colours follow ThemeColor.
     /// </summary>
     public class TorreviaMaterialTextField : MaterialTextField
     {
-        public TorreviaMaterialTextField()
+        public TorreviaMaterialTextField(string placeholder = null, ThemeColor holderColor = null, string holderProperty = null, ThemeColor textColor = null, string textProperty = null, Keyboard keyboardType = null, bool isPassword = false)
         {
             ShouldAnimateUnderline = false;
             ResetColors();
+            if (placeholder != null)
+                Placeholder = placeholder;
+            // A given theme object and colour name replace the default bindings of the placeholder and the text.
+            if (holderColor != null && holderProperty != null)
+            {
+                SetBinding(PlaceholderColorProperty, new Binding(holderProperty, source: holderColor));
+                SetBinding(FloatingPlaceholderColorProperty, new Binding(holderProperty, source: holderColor));
+            }
+            if (textColor != null && textProperty != null)
+                SetBinding(TextColorProperty, new Binding(textProperty, source: textColor));
+            if (isPassword)
+                InputType = MaterialTextFieldInputType.Password;
+            else if (keyboardType == Keyboard.Email)
+                InputType = MaterialTextFieldInputType.Email;
+        }
+
+        public double FontSize
+        {
+            get { return TextFontSize; }
         }
 
         /// <summary>

@@ -1,9 +1,8 @@
 using System;
 using System.Threading.Tasks;
-using ZenteRo.tools;
 using Xamarin.Forms;
 
-namespace ZenteRo
+namespace Gem2Go
 {
     /// <summary>
     /// TORREVIA ScrollTicker View

@@ -1,6 +1,6 @@
 using Xamarin.Forms;
 
-namespace ZenteRo
+namespace Gem2Go
 {
     /// <summary>
     /// StackLayout with the same RemoveAccessibility rules as TorreviaGrid.

@@ -5,8 +5,7 @@ using System.Linq;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using Gem2Go.Util;
-using ListBoxHelper;
+using static Gem2Go.ListBoxHelper;
 using Newtonsoft.Json;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.Shimmer;
@@ -16,7 +15,7 @@ namespace Gem2Go.views
 {
     public class amtlicherTerminListView : MasterListView
     {
-        public amtlicherTerminListView() : base(hasCellTapped: true, autoLoadData: true)
+        public amtlicherTerminListView() : base()
         {
         }
 
@@ -201,7 +200,7 @@ namespace Gem2Go.views
 
                             this.addContainer(ContainerType.FullWidth, this.fotoContainer, false, true);
 
-                            OnBarButtons(MainPage.BarButtons.ButtonSearch);
+                            OnBarButtons(MainPage.BarButtons.ButtonSearch, true);
                         }
                         // Runs on every load, including when the layout already exists, and shows
                         // the unfiltered list.

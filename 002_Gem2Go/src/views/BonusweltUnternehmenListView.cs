@@ -4,14 +4,13 @@ using System.Linq;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using gem2go.data.sql.model;
-using gem2go.data.sql.userSetting;
-using static App;
+using static gem2go.data.sql.userSetting;
+using static Gem2Go.App;
 using static gem2go.data.gpsTools;
 using static gem2go.data.Gem2GoHttpConnection;
-using static Gem2Go.views.ListBoxHelper;
+using static Gem2Go.ListBoxHelper;
 using static Gem2Go.views.MasterListView;
-using static MainPage;
+using static Gem2Go.views.MainPage;
 using Device = Xamarin.Forms.Device;
 using static gem2go.data.SqlDatabase;
 
@@ -94,8 +93,8 @@ namespace Gem2Go.views
 
             // A GPS position is read only outside kiosk mode and with location permission. Without
             // it the distance filter is never offered and no distances are shown.
-            if (KioskGnr == 0 && CheckPermission(AppPermission.Location))
-                gpsLocation = GetGpsLocation();
+            if (KioskGnr == 0 && CheckPermission(new[] { AppPermission.Location }))
+                gpsLocation = GetGpsLocation(false);
 
             gelbeseitelist =
                 connection.getDataList<jsonGelbeSeiteListItem>(data.Funktion.ToString(), gsDataList.ToArray()).Result;
@@ -279,7 +278,7 @@ namespace Gem2Go.views
                             }
                             else
                             {
-                                comboGsFilter.OnSelectionChange(this);
+                                comboGsFilter.OnSelectionChange(this, null);
                             }
                         }
 
@@ -437,7 +436,7 @@ namespace Gem2Go.views
 
                 if (mapPresent)
                 {
-                    OnBarButtons(BarButtons.ButtonMap);
+                    OnBarButtons(BarButtons.ButtonMap, true);
                 }
                 else
                 {

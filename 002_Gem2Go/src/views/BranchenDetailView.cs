@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using gem2go.data;
 using gem2go.data.json;
-using gem2go.data.sql.model;
 using Xamarin.Forms;
 
 namespace Gem2Go.views

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using gem2go.data;
 using gem2go.data.json;
-using gem2go.data.sql.model;
+using gem2go.data.sql;
 using static gem2go.data.Gem2GoHttpConnection;
 using static Gem2Go.views.MasterListView;
 using Device = Xamarin.Forms.Device;

@@ -41,7 +41,8 @@ namespace Gem2Go.views
 			LoadGemeindeWithoutWelcome = 1,
 			LoadGemeindeWithWelcome = 2,
 			LoadGemeindeNoForeground = 3,
-			ReloadGemeinde = 4
+			ReloadGemeinde = 4,
+			Initialize, LoadGemeinde, FirstLoadGemeinde, AskBeforeSwitch, LoadGemeindeWithF2GWelcome, LoadWorldAndGemeinde
 		}
 		public class FavoriteViewContentLoadedEventArgs : EventArgs
 		{
@@ -960,6 +961,16 @@ namespace Gem2Go.views
 			
 		}
 		
+		public static bool needToReload;
+
+		public override async Task OnViewAppeared() {
+			await base.OnViewAppeared();
+			if (needToReload && gemeinden != null) {
+				needToReload = false;
+				ReloadFavorites(this, null);
+			}
+		}
+
 		private void ReloadFavorites() {
 			OnFavoritesListChanged?.Invoke (this, null);
 		}
@@ -1531,7 +1542,7 @@ namespace Gem2Go.views
 					});
 				}
 				
-                    OnBarButtons((MainPage.BarButtons.ButtonSearch | (slSearchView.IsVisible ? MainPage.BarButtons.ButtonClose : MainPage.BarButtons.ButtonMap)), false);
+                    OnBarButtons((MainPage.BarButtons.ButtonSearch | (slSearchView.IsVisible ? MainPage.BarButtons.ButtonSearchActive : MainPage.BarButtons.ButtonMap)), false);
 				return slSearchView.IsVisible;
 			}
 			return false;

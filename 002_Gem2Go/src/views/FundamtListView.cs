@@ -5,7 +5,6 @@ using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
 using Xamarin.Forms;
-using gem2go.data.images;
 using System.Threading.Tasks;
 using Syncfusion.XForms.ComboBox;
 using gem2go;

@@ -10,7 +10,7 @@ using MvvmHelpers;
 using Plugin.NFC;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
-using static Gem2Go.views.LoadContentEventArgs;
+using static Gem2Go.LoadContentEventArgs;
 
 namespace Gem2Go.views
 {

@@ -2,7 +2,6 @@ using FFImageLoading;
 using Gem2Go.Contracts;
 using Gem2Go.Contracts.Models;
 using Gem2Go.Contracts.Views;
-using Gem2Go.Models;
 using Newtonsoft.Json;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Essentials;

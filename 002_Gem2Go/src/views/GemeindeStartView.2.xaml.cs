@@ -15,6 +15,8 @@ namespace Gem2Go.views
 {
 	public partial class GemeindeStartView : ViewContainer, IGemeindeStartView
 	{
+		double maxWidth;
+
 		public void LoadData(Gem2GoHttpConnection connection, gemeindeKonfig gmdConfig, List<menuItem> instanceMenuItems, List<menuItem> lastUsed, bool ShowEntdecken)
 		{
 			// Row spacing is 1% of the container height, so every height below that subtracts
@@ -54,7 +56,7 @@ namespace Gem2Go.views
 			}
 
 			lblTitle = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelHighlightHeaderTitle, null, false);
-			double maxWidth = LayoutSettings.appContainerWidthCurrentWithFaktor - (LayoutSettings.isKioskLandscape ? LayoutSettings.menuFaktor : 0);
+			maxWidth = LayoutSettings.appContainerWidthCurrentWithFaktor - (LayoutSettings.isKioskLandscape ? LayoutSettings.menuFaktor : 0);
 			if (Device.RuntimePlatform == Device.Android && LayoutSettings.isKioskLandscape)
 			{
 				maxWidth = System.Math.Ceiling(maxWidth);
@@ -288,9 +290,9 @@ namespace Gem2Go.views
 				// afterSlider is queued on the main thread so it runs after ShowSlider's layout
 				// work, and the detail messages load in the background.
 				Device.BeginInvokeOnMainThread(() =>
-					afterSlider());
+					initDataGotFromGemeinde());
 
-				Task.Factory.StartNew(async () => await loadDetailMessage());
+				Task.Factory.StartNew(async () => await fromServer());
 			}
 			else
 			{
@@ -305,7 +307,7 @@ namespace Gem2Go.views
 			BuildMostUsed(lastUsed);
 			Content = alRootLayout;
 			slInfoData.Children.Clear();
-			Task.Factory.StartNew(async () => await getGemeindeWappen());
+			Task.Factory.StartNew(async () => await Refresh(connection, slInfoData, (s, e) => OnSwitchContent(s, new LoadContentEventArgs { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.WetterView })));
 			this.IsClippedToBounds = true;
 
 			// Autoplay is turned off while the items are swapped and then on again, so rotation

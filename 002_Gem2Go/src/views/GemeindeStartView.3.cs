@@ -1,14 +1,10 @@
 using FFImageLoading.Transformations;
 
-using Gem2Go.Contracts.ApiClient;
-using Gem2Go.Contracts.Services;
 using Gem2Go.Contracts.Views;
 using Syncfusion.XForms.Shimmer;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Gem2Go.Contracts;
-using SkiaSharp.Views.Forms;
-using SkiaSharp;
 
 namespace Gem2Go.views
 {

@@ -4,7 +4,6 @@ using FFImageLoading.Svg.Forms;
 using FFImageLoading.Transformations;
 using Gem2Go.Contracts.Models;
 using gem2go.data;
-using gem2go.data.models;
 using gem2go.data.sql;
 using MvvmHelpers;
 using Newtonsoft.Json;
@@ -25,7 +24,6 @@ using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
 using Shadow = Sharpnado.Shadows.Shadow;
 using System.Net.Http;
-using Gem2Go.Contracts.Classes;
 using sql = gem2go.data.sql;
 
 namespace Gem2Go.views

@@ -1,13 +1,9 @@
 using FFImageLoading.Forms;
 using Gem2Go.Contracts;
-using Gem2Go.Contracts.Functions;
-using Gem2Go.Contracts.Services.HttpClient;
-using Gem2Go.Contracts.Utils;
 using Gem2Go.Contracts.Views;
 using gem2go.data.sql;
 using MvvmHelpers;
 using Newtonsoft.Json;
-using SkiaSharp;
 using Syncfusion.Licensing;
 using System.Collections.Generic;
 using System.Linq;

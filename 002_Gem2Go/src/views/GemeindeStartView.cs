@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Gem2Go.Contracts.Models;
 using Gem2Go.Contracts.Views;
-using Gem2Go.Models;
 using Gem2Go.ViewModels;
 using gem2go.data;
 using gem2go.data.json;

@@ -59,7 +59,7 @@ namespace Gem2Go.views
                     
                     // The header shadow is drawn only when there are no action bar items, so it
                     // must be decided after both actions are added.
-                    LoadStartElements(itemData.Foto, itemData.Title, itemData.SubTitle,  addShadow: !hasActionBarItems());
+                    LoadStartElements(itemData.Foto, itemData.Title, itemData.SubTitle);
                     addActionsGrid(false);
                     // The full text takes priority; the preview text is shown only when the full
                     // text is empty.

@@ -9,7 +9,6 @@ using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
 using Gem2Go.views;
-using SkiaSharp.Views.Forms;
 using Syncfusion.Licensing;
 using Syncfusion.SfRating.XForms;
 using Xamarin.Forms;
@@ -705,6 +704,21 @@ namespace Gem2Go.views
             SqlDatabase.gemeindePushTagAdd(tag);
 
             // Setting the flag before signalling means the sync loop sees it when it wakes.
+            pushNeedResync = true;
+            if (Tools.arePushTagSync != null)
+                Tools.arePushTagSync.Set();
+        }
+
+        void setPushNews(bool enabled)
+        {
+            SqlDatabase.setSetting<bool>(0, userSetting.SettingType.PushEnabled, enabled);
+            if (enabled)
+                new TaskFactory().StartNew(() => AddStandardPushes());
+        }
+
+        void Favoriten_ResetAllPushes(object sender, EventArgs e)
+        {
+            pushNeedReset = true;
             pushNeedResync = true;
             if (Tools.arePushTagSync != null)
                 Tools.arePushTagSync.Set();

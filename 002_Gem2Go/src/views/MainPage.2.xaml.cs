@@ -1,27 +1,13 @@
 using gem2go.data;
-using gem2go.data.ApiModels.Currency;
-using gem2go.data.Logger;
+using static gem2go.data.Logger;
 using gem2go.data.sql;
 using Gem2Go.Api.TalberexMobileApi;
-using Gem2Go.Api.TalberexMobileApi.Contracts;
-using Gem2Go.Api.TalberexMobileApi.Models.AccountModels;
-using Gem2Go.Api.TalberexMobileApi.Models.PrintModels;
 using Gem2Go.Contracts.Views;
-using Gem2Go.Services;
 using Gem2Go.ViewModels.Base;
 using Gem2Go.ViewModels.Detail;
-using Gem2Go.views.Xaml.Bonus;
-using Gem2Go.views.Xaml.Common;
-using Gem2Go.views.Xaml.ContentView;
-using Gem2Go.views.Xaml.Detail;
 using Gem2Go.views.Xaml.Talberex.Detail;
-using Gem2Go.views.Xaml.Talberex.List;
-using Gem2Go.views.Xaml.Talberex.PopUp;
-using Gem2Go.views.Xaml.List;
-using Gem2Go.views.Xaml.StempelPass;
 using Plugin.NFC;
 using RedCorners.Forms;
-using SkiaSharp;
 using Syncfusion.SfImageEditor.XForms;
 using System;
 using System.Collections.Generic;
@@ -30,14 +16,11 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Syncfusion.SfListView.XForms;
 using static gem2go.data.Gem2GoHttpConnection;
-using static Gem2Go.views.Tools;
+using static Gem2Go.Tools;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using RefreshView = Xamarin.Forms.RefreshView;
-using Gem2Go.views.Xaml.Intro;
-using Gem2Go.views.Xaml.Talberex.Common;
 using static Gem2Go.App;
-using Gem2Go.Api.TalberexMobileApi.Models.ProfileModels;
 
 namespace Gem2Go.views
 {
@@ -438,9 +421,9 @@ namespace Gem2Go.views
 							GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, string.Format(AppResourceTexts.lblSaveKontakt, contactDisplayName),
 								DeviceExtensions.OnPlatform(MessageBoxButtons.Yes | MessageBoxButtons.No,
 									MessageBoxButtons.Yes | MessageBoxButtons.No,
-									MessageBoxButtons.Cancel | MessageBoxButtons.Ok), (val) =>
+									MessageBoxButtons.Cancel | MessageBoxButtons.Ok), (vs, vr) =>
 							   {
-								   if (val == MessageBoxButtons.Yes || val == MessageBoxButtons.Ok)
+								   if (vr.ButtonClicked == MessageBoxButtons.Yes || vr.ButtonClicked == MessageBoxButtons.Ok)
 								   {
 									   GetContactManager((ContactData)ale.ActionValue);
 								   }
@@ -528,13 +511,13 @@ namespace Gem2Go.views
 										fileBezFootnoteMarker, ((MasterDetailView.FileData)ale.ActionValue).FileSize),
 										DeviceExtensions.OnPlatform(MessageBoxButtons.Download | MessageBoxButtons.Open | MessageBoxButtons.CancelNo,
 											MessageBoxButtons.Download | MessageBoxButtons.Open | MessageBoxButtons.CancelNo,
-											MessageBoxButtons.Cancel | MessageBoxButtons.Download | MessageBoxButtons.Open), (val) =>
+											MessageBoxButtons.Cancel | MessageBoxButtons.Download | MessageBoxButtons.Open), (vs, vr) =>
 											{
-												if (val == MessageBoxButtons.Download)
+												if (vr.ButtonClicked == MessageBoxButtons.Download)
 												{
 													GetUriLauncher(((MasterDetailView.FileData)ale.ActionValue).FileUrl);
 												}
-												else if (val == MessageBoxButtons.Open)
+												else if (vr.ButtonClicked == MessageBoxButtons.Open)
 												{
 													// ActionValue is replaced by the plain URL before it
 													// is passed to OpenPDFViewer. That viewer therefore
@@ -550,9 +533,9 @@ namespace Gem2Go.views
 									fileBezFootnoteMarker, ((MasterDetailView.FileData)ale.ActionValue).FileSize),
 									DeviceExtensions.OnPlatform(MessageBoxButtons.Yes | MessageBoxButtons.No,
 									MessageBoxButtons.Yes | MessageBoxButtons.No,
-									MessageBoxButtons.Cancel | MessageBoxButtons.Ok), (val) =>
+									MessageBoxButtons.Cancel | MessageBoxButtons.Ok), (vs, vr) =>
 									{
-										if (val == MessageBoxButtons.Yes || val == MessageBoxButtons.Ok)
+										if (vr.ButtonClicked == MessageBoxButtons.Yes || vr.ButtonClicked == MessageBoxButtons.Ok)
 										{
 											GetUriLauncher(((MasterDetailView.FileData)ale.ActionValue).FileUrl);
 										}
@@ -654,7 +637,7 @@ namespace Gem2Go.views
 
 						// The overlay is shown only once: the setting is cleared before the
 						// instance reloads without the welcome screen.
-						SqlDatabase.setSetting<bool>(Settings.Usr, userSetting.SettingType.OverlayAnzeigen, false);
+						SqlDatabase.setSetting<bool>(0, userSetting.SettingType.OverlayAnzeigen, false);
 						EnableVoiceOver();
 
 						MainPage_OnGemeindeSwitch(instanceConfig.Gnr, FavoritenView.GemeindeSwitchMode.LoadGemeindeWithoutWelcome);
@@ -666,7 +649,7 @@ namespace Gem2Go.views
 
 						// This rating request is not shown again once the user has been redirected
 						// to the store.
-						SqlDatabase.setSetting<bool>(Settings.Usr, userSetting.SettingType.OverlayRatingAnzeigen, false);
+						SqlDatabase.setSetting<bool>(0, userSetting.SettingType.OverlayRatingAnzeigen, false);
 
 						SetBarButtons(null, new ViewContainer.BarButtonEventArgs { addButton = false, barButtons = BarButtons.ButtonHome | BarButtons.ButtonNotification }, IconImage.TapImageType.None);
 
@@ -690,7 +673,7 @@ namespace Gem2Go.views
 						fotogalerieDetailView.LoadContentFotogalerieEventArgs lcfg = lcd as fotogalerieDetailView.LoadContentFotogalerieEventArgs;
 						fotoView newDetail = new fotoView(instanceHttpConnection, (lcfg == null ? false : lcfg.IsIdleTimerSlideshow));
 
-						newDetail.OnFotoZoomed += MainPage_OnFotoZoomed;
+						newDetail.OnFotoZoomed += OnZoomedIn;
 
 						bool trackView = true;
 						if (lcfg != null)
@@ -709,8 +692,8 @@ namespace Gem2Go.views
 
 						busyIndicatorRelease = true;
 
-						newDetail.ContentLoaded += MainPage_ContentLoadedFoto;
-						newDetail.OnFotoClicked += Fv_OnFotoClicked;
+						newDetail.ContentLoaded += Content_Loaded;
+						newDetail.OnFotoClicked += OnBackToScreensaver;
 
 						newDetail.LoadDetailData((fotogalerieItem)lcd.SourceItemData);
 
@@ -732,7 +715,7 @@ namespace Gem2Go.views
 							// here.
 							Device.BeginInvokeOnMainThread(async () =>
 							{
-								await (newDetail.Content as MasterDetailPage).Detail.Navigation.PushModalAsync(fotoView.SlideshowViewCallback(sender, null), false);
+								await Navigation.PushModalAsync(fotoView.SlideshowViewCallback(sender, null), false);
 							});
 						}
 						return;
@@ -752,8 +735,8 @@ namespace Gem2Go.views
 						kioskView newDetail = new kioskView(instanceHttpConnection, lck.CurrentPlayList, kiosk);
 						busyIndicatorRelease = true;
 
-						newDetail.ContentLoaded += MainPage_ContentLoadedKiosk;
-						newDetail.OnFotoClicked += Kv_OnFotoClicked;
+						newDetail.ContentLoaded += Content_Loaded;
+						newDetail.OnFotoClicked += OnLoadFileFromUrl;
 						newDetail.LoadDetailData(true);
 
 						if (!IsAnimationEnabled())
@@ -770,11 +753,17 @@ namespace Gem2Go.views
 						// The kiosk view always starts straight into the slideshow.
 						Device.BeginInvokeOnMainThread(async () =>
 						{
-							await (newDetail.Content as MasterDetailPage).Detail.Navigation.PushModalAsync(fotoView.SlideshowViewCallback(sender, null), false);
+							await Navigation.PushModalAsync(fotoView.SlideshowViewCallback(sender, null), false);
 						});
 						return;
 					}
 					#endregion
+
+					else if (lcd.Target == LoadContentEventArgs.SwitchTarget.DoNothing)
+					{
+						closeMenu();
+						return;
+					}
 
 					#region Menu
 					else if (lcd.Target == LoadContentEventArgs.SwitchTarget.Menu)
@@ -817,7 +806,7 @@ namespace Gem2Go.views
 						var menuCloserTap = new TapGestureRecognizer();
 						menuCloserTap.Tapped += (s, ev) =>
 						{
-							ResetAutoCloseTimer();
+							resetIdleTimer();
 
 							// Closing goes back through this method with a DoNothing target
 							// instead of undoing the translation directly.
@@ -903,9 +892,9 @@ namespace Gem2Go.views
 
 						busyIndicatorRelease = true;
 
-						map.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						map.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 
-						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback(map_PinClicked), true);
+						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback((s, ev) => HandleMapClickAction(s, ev, map, sender)), true);
 						return;
 					}
 
@@ -969,9 +958,9 @@ namespace Gem2Go.views
 						busyIndicatorRelease = true;
 
 						map.SetBarButtons += new ViewContainer.BarButtonDelegate(SetBarButtons);
-						map.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						map.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 
-						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback(map_PinClicked), true);
+						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback((s, ev) => HandleMapClickAction(s, ev, map, sender)), true);
 						// The bar buttons are restored only after the map starts loading, because
 						// the map has just subscribed to SetBarButtons.
 						map.RestoreBarButtons();
@@ -985,7 +974,7 @@ namespace Gem2Go.views
 
 						Tools.piwikTracker.trackAction(null, "Bluecode Pinview aufrufen", null);
 
-                        if (SqlDatabase.getSetting<bool>(Settings.Usr, userSetting.SettingType.BlueCodeIntroShown, true))
+                        if (SqlDatabase.getSetting<bool>(0, userSetting.SettingType.BlueCodeIntroShown, true))
 						{
 							Dictionary<string, string> logParam = new Dictionary<string, string>();
 							logParam.Add("openIntro", "1");
@@ -1058,7 +1047,7 @@ namespace Gem2Go.views
 						busyIndicatorRelease = true;
 						newView.RestoreBarButtons();
 
-						newView.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						newView.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 						newView.LoadDetailData(instanceHttpConnection);
 					}
 
@@ -1100,7 +1089,7 @@ namespace Gem2Go.views
 
 						busyIndicatorRelease = true;
 
-						newView.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						newView.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 						newView.LoadDetailData(instanceHttpConnection);
 					}
 					#endregion
@@ -1123,10 +1112,10 @@ namespace Gem2Go.views
 
 						busyIndicatorRelease = true;
 
-						newView.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						newView.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 						// A WikitudeView request must carry MapData; its pins are used without a
 						// null check.
-						newView.LoadDetailData(instanceHttpConnection, lcd.MapData.Pins, new WikitudeRender.PinClickCallback(WikitudePin_Clicked));
+						newView.LoadDetailData(instanceHttpConnection, lcd.MapData.Pins, new WikitudeRender.PinClickCallback((s, ev) => HandleClickAction(ev, sender)));
 					}
 					#endregion
 
@@ -1148,7 +1137,7 @@ namespace Gem2Go.views
 
 						// The pan gesture is removed only for the favourites management page.
 						RemovePanGestureRecognizer = true;
-						newDetail.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						newDetail.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 						newDetail.LoadListData(true, false);
 
 						nextViewContainer = getGenericInnerContentPage("Gemeinden verwalten", AppResourceTexts.lblGmdVerwalten, newDetail, false);
@@ -1169,7 +1158,7 @@ namespace Gem2Go.views
 							Funktion = Gem2GoFunktion.BarriereFreiheitsDetail
 						}, false);
 
-						newDetail.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						newDetail.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 
 						nextViewContainer = getGenericInnerContentPage(AppResourceTexts.lblBarrierefreiheitserklärung, AppResourceTexts.lblBarrierefreiheitserklärung,
 							newDetail, false);
@@ -1185,13 +1174,13 @@ namespace Gem2Go.views
 						busyIndicatorRelease = true;
 
 						SprachenListView newList = new SprachenListView(busyIndicator);
-						newList.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						newList.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 
 						newList.LoadListData();
 						// A language change reloads the current instance, then refreshes the
 						// favourites and the menu item language. The handlers run in the order
 						// they are subscribed.
-						newList.UpdateFavs += (list) =>
+						newList.UpdateFavs += (s2, e2) =>
 						{
 							MainPage_OnGemeindeSwitch(instanceConfig.Gnr, FavoritenView.GemeindeSwitchMode.LoadGemeinde);
 						};
@@ -1200,7 +1189,7 @@ namespace Gem2Go.views
 							newList.UpdateFavs += favoritenLayout.ReloadFavorites;
 						}
 
-						newList.UpdateFavs += syncInstanceMenuItemLangToSelectedGemeindeLang;
+						newList.UpdateFavs += (s2, e2) => MenuController?.RefreshMenuItems();
 
 						nextViewContainer = getGenericInnerContentPage("Sprachen verwalten", AppResourceTexts.lblSprachenVerw, newList, false);
 					}
@@ -1219,7 +1208,7 @@ namespace Gem2Go.views
 						nextViewContainer = getGenericInnerContentPage("Meine Einstellungen", AppResourceTexts.lblEinstellungen, newDetail, false);
 						newDetail.LoadDetailData(instanceHttpConnection, null, false);
 
-						newDetail.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+						newDetail.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 					}
 					#endregion
 
@@ -1281,7 +1270,7 @@ namespace Gem2Go.views
 								// containers stay valid while items are removed.
 								for (int i = viewContainers.Count - 1; i >= 0; i--)
 								{
-									removeViewContainer(viewContainers[i], true);
+									removeViewContainer(viewContainers[i]);
 								}
 							});
 
@@ -1328,15 +1317,18 @@ namespace Gem2Go.views
 								break;
 
 							#region Notification
+							case Gem2GoFunktion.iApiCall_Content_Screen_InfoList:
 							case Gem2GoFunktion.PushListe:
 								masterListView = new notificationListView();
 								break;
+							case Gem2GoFunktion.PushDetailedNotificationsDetailedViewData:
 							case Gem2GoFunktion.PushDetail:
 								masterDetailView = new notificationDetailView();
 								break;
 							#endregion
 
 							#region FAQ
+							case Gem2GoFunktion.FAQ:
 							case Gem2GoFunktion.FAQListe:
 								keepMenuOnStack = true;
 								masterListView = new faqListView();
@@ -1344,6 +1336,7 @@ namespace Gem2Go.views
 							#endregion
 
 							#region Galerie
+							case Gem2GoFunktion.Bildnachweis:
 							case Gem2GoFunktion.BildnachweisListe:
 								keepMenuOnStack = true;
 								masterListView = new bildnachweisListView();
@@ -1357,11 +1350,13 @@ namespace Gem2Go.views
 								break;
 							#endregion
 
+							case Gem2GoFunktion.faqdetail:
 							case Gem2GoFunktion.FAQDetail:
 								masterDetailView = new faqDetailView();
 								break;
 
 							// Impressum
+							case Gem2GoFunktion.kacheltexteditor:
 							case Gem2GoFunktion.Impressum:
 								masterDetailView = new textDetailView();
 								break;
@@ -1383,6 +1378,7 @@ namespace Gem2Go.views
 							#endregion
 
 							// Suche
+							case Gem2GoFunktion.iApiCall_Content_Screen_SearchTextList:
 							case Gem2GoFunktion.Search:
 								textSearchListView searchListView = new textSearchListView(instanceHttpConnection, instanceMenuItems);
 
@@ -1404,13 +1400,14 @@ namespace Gem2Go.views
 								{
 									sender = searchListView;
 
-									MainPage_SwitchContent(sender, loadContentByUrlArgs);
+									OpenContentFromUrl(loadContentByUrlArgs, searchListView);
 								};
 
 								Tools.piwikTracker.trackAction("v1?view=textSearch", AppResourceTexts.lblSuche, null);
 								break;
 
 							// Push-Liste Detail
+							case Gem2GoFunktion.PushVerwalten:
 							case Gem2GoFunktion.PushListeVocDetail:
 							case Gem2GoFunktion.PushListeVoeDetail:
 							case Gem2GoFunktion.PushListeVklDetail:
@@ -1421,6 +1418,7 @@ namespace Gem2Go.views
 								break;
 
 							#region Nachrichtencenter
+							case Gem2GoFunktion.iApiCall_Content_Screen_PushMitteilungPage:
 							case Gem2GoFunktion.Nachrichtencenter:
 							case Gem2GoFunktion.NachrichtencenterDetail:
 								masterDetailView = new nachrichtencenterView();
@@ -1428,19 +1426,21 @@ namespace Gem2Go.views
 							#endregion
 
 							#region Appsetting
+							case Gem2GoFunktion.UserAppSettings:
 							case Gem2GoFunktion.Appsettings:
 								// Settings opened from a menu item view may leave the menu stack.
 								// Opened from anywhere else, the menu is kept.
 								keepMenuOnStack = !(sender is menuGroupView.menuItemView);
 
 								masterDetailView = new appsettingsDetailView(busyIndicator);
-								((appsettingsDetailView)masterDetailView).OnReloadMenu += MainPage_OnReloadMenu;
-								((appsettingsDetailView)masterDetailView).Refresh += MainPage_OnRefresh;
-								((appsettingsDetailView)masterDetailView).OnEnableBlueCode += MainPage_OnEnableBlueCode;
+								((appsettingsDetailView)masterDetailView).OnReloadMenu += Menu_ReloadPageNeeded;
+								((appsettingsDetailView)masterDetailView).Refresh += (s, ev) => ReloadLayout(true);
+								((appsettingsDetailView)masterDetailView).OnEnableBlueCode += (s, eF) => OnBlueCodeSwitched(s, eF, logParam);
 								break;
 								#endregion
 
 							#region Offline
+							case Gem2GoFunktion.OfflineModeSettings:
 							case Gem2GoFunktion.Offline:
 								keepMenuOnStack = !(sender is menuGroupView.menuItemView);
 								// The view receives the text of the Offline tile as its title when
@@ -1450,6 +1450,7 @@ namespace Gem2Go.views
 							#endregion
 
 							#region UserAuthentification
+							case Gem2GoFunktion.iApiCall_Content_Screen_UserAuthentification:
 							case Gem2GoFunktion.UserAuthentification:
 								// Only one authentication view can be on the stack; an older one
 								// is removed first.
@@ -1460,7 +1461,7 @@ namespace Gem2Go.views
 								}
 
 								userAuthentificationDetailView userauthdetailView = new userAuthentificationDetailView(busyIndicator, false);
-								userauthdetailView.OnGemeindeSwitch += (onr, forceReLoad, beforeSwitch) => MainPage_OnGemeindeSwitch(onr, forceReLoad, beforeSwitch);
+								userauthdetailView.OnGemeindeSwitch += MainPage_OnGemeindeSwitch;
 
 								masterDetailView = userauthdetailView;
 								break;
@@ -1486,6 +1487,7 @@ namespace Gem2Go.views
 									break;
 								}
 
+							case Gem2GoFunktion.anfrageDetail:
 							case Gem2GoFunktion.AnfrageNeu:
 								{
 									masterDetailView = new anfrageDetailView(busyIndicator, false);
@@ -1510,6 +1512,8 @@ namespace Gem2Go.views
 								masterListView = new newsFromGsListView();
 								break;
 
+							case Gem2GoFunktion.getNewsDetail:
+							case Gem2GoFunktion.newsdetail:
 							case Gem2GoFunktion.GlobalAktuellesDetail:
 								{
 									masterDetailView = new newsDetailView();
@@ -1523,6 +1527,7 @@ namespace Gem2Go.views
 								masterListView = new zusatzseiteListView();
 								break;
 
+							case Gem2GoFunktion.GetPressDetailToggelzusatzseite:
 							case Gem2GoFunktion.DetailInformation:
 								masterDetailView = new zusatzseiteDetailView();
 								break;
@@ -1543,6 +1548,8 @@ namespace Gem2Go.views
 								masterListView = new veranstaltungFromGsListView();
 								break;
 
+							case Gem2GoFunktion.veranstaltungDetail:
+							case Gem2GoFunktion.restViewVeranstaltung:
 							case Gem2GoFunktion.VADetail1:
 								masterDetailView = new veranstaltungDetailView();
 								break;
@@ -1553,6 +1560,7 @@ namespace Gem2Go.views
 								masterListView = new fotogalerieListView();
 								break;
 
+							case Gem2GoFunktion.GETJSONFOTOGALERIEDETAIL:
 							case Gem2GoFunktion.DetailFotogalerie:
 								masterDetailView = new fotogalerieDetailView();
 								break;
@@ -1563,6 +1571,8 @@ namespace Gem2Go.views
 								masterListView = new personListView();
 								break;
 
+							case Gem2GoFunktion.getPersonDetails:
+							case Gem2GoFunktion.personjson:
 							case Gem2GoFunktion.DetailPersonen:
 								masterDetailView = new personDetailView();
 								break;
@@ -1573,6 +1583,7 @@ namespace Gem2Go.views
 								masterListView = new notdienstListView();
 								break;
 
+							case Gem2GoFunktion.getNotdienstDetail:
 							case Gem2GoFunktion.NotdienstDetail:
 								// LocalNotdienst
 								if (lcd.SourceItemData != null && lcd.SourceItemData is notdienstItem)
@@ -1630,6 +1641,12 @@ namespace Gem2Go.views
 								break;
 
 							// GelbeSeitenDetail
+							case Gem2GoFunktion.nsc_gelbe_seiten_detail:
+							case Gem2GoFunktion.bonusshop_rabatt_detail:
+							case Gem2GoFunktion.gemetz_details:
+							case Gem2GoFunktion.branchen_detail:
+							case Gem2GoFunktion.bethel_detailinfo:
+							case Gem2GoFunktion.gsbranchendetail:
 							case Gem2GoFunktion.DetailGelbeSeiten:
 								//ist aus gelbeSeiteTypListView direkt aufrufbar, 
 								//nicht zu verwechseln mit Gem2GoFunktion.DetailWirtschaftsInfo
@@ -1664,10 +1681,11 @@ namespace Gem2Go.views
 								masterListView = new zeitungListView();
 								break;
 
+							case Gem2GoFunktion.GetPressDetails:
 							case Gem2GoFunktion.DetailBeitrag:
 								// These functions reload the current detail in the background and
 								// add no container. The finally block clears the busy indicator.
-								new Task(() => reLoadDetailView()).Start();
+								new Task(() => LoadZeitungFile(lcd)).Start();
 								return;
 							#endregion
 
@@ -1676,6 +1694,7 @@ namespace Gem2Go.views
 								masterListView = new zustaendigkeitListView();
 								break;
 
+							case Gem2GoFunktion.loadZustaendigkeitDetail:
 							case Gem2GoFunktion.DetailStellenangebot:
 								masterDetailView = new zustaendigkeitDetailView();
 								break;
@@ -1686,6 +1705,7 @@ namespace Gem2Go.views
 								masterListView = new abteilungListView();
 								break;
 
+							case Gem2GoFunktion.fnkt038:
 							case Gem2GoFunktion.DetailVeranstaltung:
 								masterDetailView = new abteilungDetailView();
 								break;
@@ -1697,6 +1717,7 @@ namespace Gem2Go.views
 								masterListView = new gemeindebetriebListView();
 								break;
 
+							case Gem2GoFunktion.GnrICE95:
 							case Gem2GoFunktion.DetailStellenangeboteUnternehmen:
 								masterDetailView = new gemeindebetriebDetailView();
 								break;
@@ -1723,6 +1744,7 @@ namespace Gem2Go.views
 								masterListView = new gremiumListView();
 								break;
 
+							case Gem2GoFunktion.listFuehrungsgremien:
 							case Gem2GoFunktion.DetailEinzelGremium:
 								masterDetailView = new gremiumDetailView();
 								break;
@@ -1733,6 +1755,8 @@ namespace Gem2Go.views
 								masterListView = new gebuehrListView();
 								break;
 
+							case Gem2GoFunktion.getItemGebuehr:
+							case Gem2GoFunktion.getItemSuche:
 							case Gem2GoFunktion.DetailGebuehren:
 								masterDetailView = new gebuehrDetailView();
 								break;
@@ -1743,6 +1767,7 @@ namespace Gem2Go.views
 								masterListView = new foerderungListView();
 								break;
 
+							case Gem2GoFunktion.b49_foerderung_detail:
 							case Gem2GoFunktion.DetailFoerderung:
 								masterDetailView = new foerderungDetailView();
 								break;
@@ -1754,6 +1779,7 @@ namespace Gem2Go.views
 								masterListView = new notrufListView();
 								break;
 
+							case Gem2GoFunktion.ONoAppPinwandOrgDetailViewData:
 							case Gem2GoFunktion.DetailNotruf:
 								masterDetailView = new notrufDetailView();
 								break;
@@ -1764,6 +1790,7 @@ namespace Gem2Go.views
 								masterListView = new presseinfoListView();
 								break;
 
+							case Gem2GoFunktion.DataDetailPresseinfo:
 							case Gem2GoFunktion.DetailPressmitteilungTmplt:
 								masterDetailView = new presseinfoDetailView();
 								break;
@@ -1775,8 +1802,9 @@ namespace Gem2Go.views
 								masterListView = new dateiListView();
 								break;
 
+							case Gem2GoFunktion.nachricht:
 							case Gem2GoFunktion.ShowFileFromListDateien:
-								new Task(() => reLoadDetailView()).Start();
+								new Task(() => LoadDateiFile(lcd)).Start();
 								return;
 							#endregion
 
@@ -1786,6 +1814,7 @@ namespace Gem2Go.views
 								masterListView = new archivListView();
 								break;
 
+							case Gem2GoFunktion.DetilViewArchiv:
 							case Gem2GoFunktion.DetailArchive:
 								masterDetailView = new archivDetailView();
 								break;
@@ -1803,6 +1832,7 @@ namespace Gem2Go.views
 								masterListView = new sitzungsprotokollListView();
 								break;
 
+							case Gem2GoFunktion.APP_SITZUNGSPROTOKOLL_DETAIL:
 							case Gem2GoFunktion.DetailSitzungsprotokolle:
 								masterDetailView = new sitzungsprotokollDetailView();
 								break;
@@ -1825,6 +1855,8 @@ namespace Gem2Go.views
 								Gem2Go.App.LogEvent("startMuell", logParam);
 								break;
 
+							case Gem2GoFunktion.KalInformationHistorie:
+							case Gem2GoFunktion.KalenderTypItem:
 							case Gem2GoFunktion.DetailObjektkalender:
 								masterDetailView = new kalenderDetailView();
 								break;
@@ -1857,18 +1889,21 @@ namespace Gem2Go.views
 								}
 								break;
 
+							case Gem2GoFunktion.amtstafel:
 							case Gem2GoFunktion.OffiziellTafelSD:
 								masterDetailView = new amtstafelDetailView(false);
 								break;
 							#endregion
 
 							#region Amtstafel der SGVs
+							case Gem2GoFunktion.amtstafelSolnorenList:
 							case Gem2GoFunktion.ListOffiziellTafelSOLNOREN:
 								// The SOLNOREN list is told whether it was opened without a list item,
 								// which means directly rather than from a parent entry.
 								masterListView = new amtstafelSolnorenListView(!(lcd != null && lcd.SourceItemData != null && lcd.SourceItemData is AmtstafelSolnorenListItem), lcd.TypeIds);
 								break;
 
+							case Gem2GoFunktion.amtstafelSolnorenDetail:
 							case Gem2GoFunktion.OffiziellTafelSOLNORENDetail:
 								masterDetailView = new amtstafelSolnorenDetailView(lcd.TypeIds);
 								break;
@@ -1879,6 +1914,7 @@ namespace Gem2Go.views
 								masterListView = new sehenswuerdigkeitListView();
 								break;
 
+							case Gem2GoFunktion.sehenswuerdigkeit:
 							case Gem2GoFunktion.DetailSehenswuerdigkeiten:
 								masterDetailView = new sehenswuerdigkeitDetailView();
 								break;
@@ -1889,6 +1925,7 @@ namespace Gem2Go.views
 								masterListView = new televotingListView();
 								break;
 
+							case Gem2GoFunktion.Televoting:
 							case Gem2GoFunktion.VotingErgebnis:
 								masterDetailView = new televotingDetailView(busyIndicator);
 								break;
@@ -1916,6 +1953,8 @@ namespace Gem2Go.views
 								}
 								break;
 
+							case Gem2GoFunktion.Poi_Item:
+							case Gem2GoFunktion.Poi_Kat_Item:
 							case Gem2GoFunktion.POIDetailView:
 								if (lcd.SourceItemData != null && lcd.SourceItemData is poiKat)
 								{
@@ -1930,11 +1969,13 @@ namespace Gem2Go.views
 							#endregion
 
 							#region Route
+							case Gem2GoFunktion.getRoutenList:
 							case Gem2GoFunktion.ListRouten:
 							case Gem2GoFunktion.ListRoutenAll:
 								masterListView = new routeListView();
 								break;
 
+							case Gem2GoFunktion.neueRouteWithPraesentation:
 							case Gem2GoFunktion.DetailRoutenAll:
 								masterDetailView = new routeDetailView();
 								break;
@@ -1957,6 +1998,7 @@ namespace Gem2Go.views
 								masterListView = new immobilienListView();
 								break;
 
+							case Gem2GoFunktion.funcImmobilieData:
 							case Gem2GoFunktion.DetailImmobilien:
 								masterDetailView = new immobilienDetailView(null);
 								break;
@@ -1967,6 +2009,7 @@ namespace Gem2Go.views
 								masterListView = new jobsListView();
 								break;
 
+							case Gem2GoFunktion.JOB_DETAIL:
 							case Gem2GoFunktion.DetailJobs:
 								masterDetailView = new jobsDetailView(null);
 								break;
@@ -1977,6 +2020,7 @@ namespace Gem2Go.views
 								masterListView = new jobProfilListView();
 								break;
 
+							case Gem2GoFunktion.jobprofil:
 							case Gem2GoFunktion.DetailJobProfil:
 								masterDetailView = new jobProfilDetailView(null);
 								break;
@@ -1987,6 +2031,7 @@ namespace Gem2Go.views
 								masterListView = new lebenslageListView();
 								break;
 
+							case Gem2GoFunktion.APPJSON_LEBENSLAGENCONTENT:
 							case Gem2GoFunktion.DetailLebenslage:
 							case Gem2GoFunktion.DetailLebenslageSubInfo:
 								masterDetailView = new lebenslageDetailView();
@@ -2000,6 +2045,7 @@ namespace Gem2Go.views
 								App.subscribeForSchnitzeljagd((schnitzeljagdListView)masterListView);
 								break;
 
+							case Gem2GoFunktion.spappgetschnitzeljadg:
 							case Gem2GoFunktion.DetailSchnitzeljagd:
 							case Gem2GoFunktion.DetailSchnitzeljagdQR:
 							case Gem2GoFunktion.DetailSchnitzeljagdAward:
@@ -2046,6 +2092,8 @@ namespace Gem2Go.views
 								break;
 							#endregion
 
+							case Gem2GoFunktion.iApiCall_Content_Screen_Datei:
+							case Gem2GoFunktion.iApiCall_Page_Screen:
 							case Gem2GoFunktion.PDF:
 							case Gem2GoFunktion.PDFU:
 								masterDetailView = new PdfDetailView(busyIndicator);
@@ -2064,6 +2112,7 @@ namespace Gem2Go.views
 								masterListView = new verordnungListView();
 								break;
 
+							case Gem2GoFunktion.VERORDNUN_SHOW_DETAIL:
 							case Gem2GoFunktion.DetailVerordnung:
 								masterDetailView = new verordnungDetailView();
 								break;
@@ -2083,6 +2132,7 @@ namespace Gem2Go.views
 								masterListView = new beschluesseSolnorenListView();
 								break;
 
+							case Gem2GoFunktion.beschluesseSolnorenDetail:
 							case Gem2GoFunktion.DetailBeschluesseSOLNOREN:
 								masterDetailView = new beschluesseSolnorenDetailView();
 								break;
@@ -2093,6 +2143,7 @@ namespace Gem2Go.views
 								masterListView = new fundamtListView(busyIndicator);
 								break;
 
+							case Gem2GoFunktion.fundamt_detail:
 							case Gem2GoFunktion.DetailFundamt:
 								masterDetailView = new fundamtDetailView(null);
 								break;
@@ -2104,6 +2155,7 @@ namespace Gem2Go.views
 								masterListView = new videoListView();
 								break;
 
+							case Gem2GoFunktion.VIDEO_SHOW_DETAIL:
 							case Gem2GoFunktion.DetailVideo:
 								masterDetailView = new videoDetailView();
 								break;
@@ -2114,6 +2166,7 @@ namespace Gem2Go.views
 								masterListView = new wahlListView();
 								break;
 
+							case Gem2GoFunktion.wahlpageItemSelect:
 							case Gem2GoFunktion.DetailWahltermin:
 								masterDetailView = new wahlDetailView();
 								break;
@@ -2127,6 +2180,9 @@ namespace Gem2Go.views
 
 
                             #region login
+							case Gem2GoFunktion.iApiCall_Content_Screen_Login:
+							case Gem2GoFunktion.Login:
+							case Gem2GoFunktion.LoginActivation:
 							case Gem2GoFunktion.DigitalesRathaus:
 							case Gem2GoFunktion.BonusSpeicher:
 							case Gem2GoFunktion.BonusGutschein:
@@ -2142,7 +2198,7 @@ namespace Gem2Go.views
 
 								loginDetailView logindetailView = new loginDetailView(busyIndicator, wvrUA.UserAgentData, lcd.RedirectFunktion);
 								logindetailView.ShowPromotion = lcd.TargetFunktion == Gem2GoFunktion.BonusSpeicher;
-								logindetailView.OnGemeindeSwitch += (onr, forceReLoad, beforeSwitch) => MainPage_OnGemeindeSwitch(onr, forceReLoad, beforeSwitch);
+								logindetailView.OnGemeindeSwitch += (onr, forceReLoad, beforeSwitch, sheet) => MainPage_OnGemeindeSwitch(onr, forceReLoad, beforeSwitch, sheet, logindetailView);
 								masterDetailView = logindetailView;
 								break;
 
@@ -2152,6 +2208,7 @@ namespace Gem2Go.views
                             #endregion
 
                             #region HTMLView
+							case Gem2GoFunktion.iApiCall_Content_Screen_htmlLink:
 							case Gem2GoFunktion.HtmlDetail:
 								masterDetailView = new htmlDetailView();
 								break;
@@ -2161,6 +2218,10 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.AmtswegeListeAll:
 								masterListView = new amtswegeListView();
 								break;
+
+							case Gem2GoFunktion.amtsweg:
+								new Task(() => OpenAmtswegeFormularLink(lcd)).Start();
+								return;
 							#endregion
 
 							#region Merkliste
@@ -2175,6 +2236,7 @@ namespace Gem2Go.views
 								masterListView = new ausschreibungListView();
 								break;
 
+							case Gem2GoFunktion.DetilViewAusschreibung:
 							case Gem2GoFunktion.DetailAusschreibung:
 								masterDetailView = new ausschreibungDetailView();
 								break;
@@ -2220,6 +2282,7 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.GlossarListView:
 								masterListView = new glossarListView(busyIndicator);
 								break;
+							case Gem2GoFunktion.listGlossar:
 							case Gem2GoFunktion.GlossarDetailview:
 								masterDetailView = new glossarDetailView();
 								break;
@@ -2230,6 +2293,7 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.ListMeinInserate:
 								masterListView = new inseratListView();
 								break;
+							case Gem2GoFunktion.GetInseratDetail:
 							case Gem2GoFunktion.DetailInserat:
 								masterDetailView = new inseratDetailView();
 								break;
@@ -2247,11 +2311,11 @@ namespace Gem2Go.views
 									GetMessageBoxDialog(AppResourceTexts.pushMsgBoxTitle, string.Format(AppResourceTexts.pushSvcGemeinde, Tools.instanceConfig.HeaderTitle),
 									DeviceExtensions.OnPlatform(MessageBoxButtons.Yes | MessageBoxButtons.No,
 									MessageBoxButtons.Yes | MessageBoxButtons.No,
-									MessageBoxButtons.Cancel | MessageBoxButtons.Ok), (val) =>
+									MessageBoxButtons.Cancel | MessageBoxButtons.Ok), (vs, vr) =>
 									{
 										// Accepting turns push news on and then runs the same
 										// request again. Declining only stores the choice.
-										if (val == MessageBoxButtons.Yes || val == MessageBoxButtons.Ok)
+										if (vr.ButtonClicked == MessageBoxButtons.Yes || vr.ButtonClicked == MessageBoxButtons.Ok)
 										{
 											setPushNews(true);
 											MainPage_SwitchContent(sender, lcd);
@@ -2280,6 +2344,8 @@ namespace Gem2Go.views
 								masterListView = new bonusweltCouponListView();
 								break;
 
+							case Gem2GoFunktion.bonusWeltCoupon:
+							case Gem2GoFunktion.eGetBonusWalletCouponDetail:
 							case Gem2GoFunktion.DigitalesRathausDetail:
 								masterDetailView = new bonusweltCouponDetailView(busyIndicator, wvrUA.UserAgentData);
 								break;
@@ -2288,6 +2354,7 @@ namespace Gem2Go.views
 								masterListView = new bonusweltUnternehmenListView();
 								break;
 
+							case Gem2GoFunktion.gutscheindetail4:
 							case Gem2GoFunktion.BonusUnternehmenDetail:
 								masterDetailView = new bonusweltUnternehmenDetailView();
 								break;
@@ -2296,6 +2363,7 @@ namespace Gem2Go.views
 								masterListView = new bonusweltStempelpassListView();
 								break;
 
+							case Gem2GoFunktion.bonusweltIPArtikelList:
 							case Gem2GoFunktion.BonusStempelpassRedeem:
 							case Gem2GoFunktion.BonusStempelpassProgress:
 								masterDetailView = new bonusweltStempelpassDetailView(busyIndicator, wvrUA.UserAgentData);
@@ -2305,6 +2373,7 @@ namespace Gem2Go.views
 								masterDetailView = new bonusweltInfoDetailView();
 								break;
 
+							case Gem2GoFunktion.BonusScanner:
 							case Gem2GoFunktion.QrScanBonusView:
 							case Gem2GoFunktion.QrGewinnspielView:
 
@@ -2390,6 +2459,7 @@ namespace Gem2Go.views
 									BindingContext = talberexProfileViewModel
 								};
 								break;
+							case Gem2GoFunktion.iApiCall_Content_Screen_Products:
 							case Gem2GoFunktion.TalberexProducts:
 								var talberexProductsViewModel = new TalberexProductsViewModel(busyIndicator, TalberexApiInstance);
 								talberexProductsViewModel.GemeindeSwitch += MainPage_OnGemeindeSwitch;
@@ -2418,9 +2488,9 @@ namespace Gem2Go.views
 
 							// Back navigation from lists is sent with this page as sender. Detail
 							// views keep the original sender.
-							masterListView.GoBack += (e2) => { MainPage_SwitchContent(this, e2); };
-							masterListView.OnRequestCurrentMenuItem += MainPage_OnRequestCurrentMenuItem;
-							masterListView.ContentLoaded += new ViewContainer.ContentLoadedDelegate((s, ev) => { content_Loaded(s, ev); });
+							masterListView.GoBack += (s2, e2) => { MainPage_SwitchContent(this, e2); };
+							masterListView.OnRequestCurrentMenuItem += GetDefaultImageMenuItem;
+							masterListView.ContentLoaded += new ViewContainer.ContentLoadedDelegate((s, ev) => { Content_Loaded(s, ev); });
 
 							MainPageViewContainer pageContainer = new MainPageViewContainer()
 							{
@@ -2609,8 +2679,8 @@ namespace Gem2Go.views
 						{
 							busyIndicatorRelease = true;
 
-							masterDetailView.GoBack += (e2) => { MainPage_SwitchContent(sender, e2); };
-							masterDetailView.ContentLoaded += (s, ev) => { content_Loaded(s, ev); };
+							masterDetailView.GoBack += (s2, e2) => { MainPage_SwitchContent(sender, e2); };
+							masterDetailView.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 
 							// Details opened from a menu tile, and the listed view types, may
 							// clear the stack beneath them.
@@ -2678,7 +2748,7 @@ namespace Gem2Go.views
 								addViewContainer(nextViewContainer);
 							}
 
-							if (lcd.TargetFunktion == Gem2GoFunktion.AnfrageNeu || lcd.TargetFunktion == Gem2GoFunktion.AnfrageMeldung)
+							if (lcd.TargetFunktion == Gem2GoFunktion.AnfrageNeu || lcd.TargetFunktion == Gem2GoFunktion.AnfrageMeldung || lcd.TargetFunktion == Gem2GoFunktion.anfrageDetail)
 							{
 								anfrageDetailView.AnfrageDetailLoadingData data = new anfrageDetailView.AnfrageDetailLoadingData();
 
@@ -2898,7 +2968,7 @@ namespace Gem2Go.views
 						else
 						{
 							_userTapped = true;
-							nextViewContainer.viewMove(MainPageViewContainer.ViewParking.Visible, true, true).ContinueWith(t => nextViewContainerMoved(t));
+							nextViewContainer.viewMove(MainPageViewContainer.ViewParking.Visible, true, true).ContinueWith(t => CleanViewContainerStackAfterLoad(t, clearStack, keepMenuOnStack, nextViewContainer));
 						}
 					}
 					else
@@ -2977,7 +3047,7 @@ namespace Gem2Go.views
 								// above.
 								for (int i = viewContainers.Count - 1; i >= 0; i--)
 								{
-									removeViewContainer(viewContainers[i], true);
+									removeViewContainer(viewContainers[i]);
 								}
 							});
 

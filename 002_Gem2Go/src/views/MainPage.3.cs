@@ -4,10 +4,7 @@ namespace Gem2Go.views
     using FFImageLoading.Transformations;
     using FFImageLoading.Work;
     using FFImageLoading.Forms;
-    using Gem2Go.helpers;
-    using Gem2Go.common;
     using gem2go.data.sql;
-    using Gem2Go.bluecodePayment;
     using ZXing;
     using ZXing.QrCode;
     using ZXing.Net.Mobile.Forms;
@@ -16,7 +13,6 @@ namespace Gem2Go.views
     using Newtonsoft.Json;
     using Xamarin.Essentials;
     using Xamarin.Forms;
-    using SkiaSharp;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -26,7 +22,7 @@ namespace Gem2Go.views
     using System.Web;
     using Syncfusion.SfPicker.XForms;
     using Syncfusion.SfComboBox.XForms;
-    using static Gem2Go.helpers.Tools;
+    using static Gem2Go.Tools;
 
     public partial class MainPage : ContentPage
     {

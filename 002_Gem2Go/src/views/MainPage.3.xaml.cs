@@ -1,12 +1,6 @@
-using gem2go.api.PushService;
-using gem2go.api.WikiService;
-using gem2go.controls;
 using gem2go.data;
-using gem2go.data.Data;
 using gem2go.data.json;
-using gem2go.data.resources;
 using gem2go.data.sql;
-using Gem2Go.setting;
 using Plugin.NFC;
 using Syncfusion.DataSource.Extensions;
 using System;
@@ -14,8 +8,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using static Gem2Go.LoadContentEventArgs;
-using static Gem2Go.setting.LayoutSettings;
-using static Gem2Go.TabbarView;
+using static Gem2Go.LayoutSettings;
 using static Gem2Go.views.MainPageViewContainer;
 using static gem2go.data.Gem2GoHttpConnection;
 

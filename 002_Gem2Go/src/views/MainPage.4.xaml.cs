@@ -14,9 +14,7 @@ using Device = Xamarin.Forms.Device;
 using static Gem2Go.App;
 using static gem2go.data.Gem2GoHttpConnection;
 using FFImageLoading.Forms;
-using static Gem2Go.dialogs.PopUpTypes;
 using System.Net.Http;
-using Gem2Go.Controls;
 using XF.Material.Forms.UI;
 using System.Net.Http.Headers;
 
@@ -34,7 +32,7 @@ namespace Gem2Go.views
         private async Task PrepareNewGemeinde(int gnr, FavoritenView.GemeindeSwitchMode mode, Action afterPrepareOnUiThread = null, PushRed push_data = null, bool forceNewList = false, bool isRedirect = false)
         {
             MainPage mainPage = this;
-            Action buildMenu = new Action(mainPage.BuildMenu);
+            Action buildMenu = new Action(() => mainPage.SetTopStandardView(null));
             bool isPrepared = false;
             bool setPushGelesen = false;
             // The page counts as already prepared when the current connection already points at
@@ -162,7 +160,7 @@ namespace Gem2Go.views
                     Device.BeginInvokeOnMainThread((Action)(() => Gem2GoBotBarController.SetBadge(add: false)));
                     Gem2GoBotBarController.SetBadge(false);
                 }
-                Device.BeginInvokeOnMainThread((Action)(() => mainPage.BuildMenu()));
+                Device.BeginInvokeOnMainThread((Action)(() => mainPage.SetTopStandardView(null)));
                 List<menuGroup> gemeindeKachelGruppe = null;
                 List<menuItem> gemeindeKachelItem = null;
                 // The tile source depends on the world. If the bonus main municipality differs
@@ -408,7 +406,7 @@ namespace Gem2Go.views
                     else
                         mainPage.FavoritenMenu.LoadMenu(true, null, true);
                     mainPage.Menu.TopMenu = topMenu;
-                    mainPage.CloseMenu(true);
+                    mainPage.closeMenu();
                     if (mode == FavoritenView.GemeindeSwitchMode.FirstLoadGemeinde)
                     {
                         mainPage.FavoritenMenu.openMenuArea();

@@ -380,7 +380,7 @@ namespace Gem2Go.views
                 // child, so hidden siblings can carry their own tags without being triggered.
                 senderTag = (sender as AbsoluteLayout).Children.Where(x => x.IsVisible).FirstOrDefault() as TaggedImage;
                 if (senderTag == null)
-                    senderTag = (sender as AbsoluteLayout).Children.Where(x => x.IsVisible).FirstOrDefault() as Gem2Go.views.IconImage;
+                    senderTag = (sender as AbsoluteLayout).Children.Where(x => x.IsVisible).FirstOrDefault() as Gem2Go.IconImage;
                 if (senderTag == null)
                     senderTag = (sender as AbsoluteLayout).Children.Where(x => x.IsVisible).FirstOrDefault() as CachedImageFF;
             }
@@ -490,12 +490,12 @@ namespace Gem2Go.views
                                     }
                                     else
                                     {
-                                        cleanViewContainer(fromOnShown: false);
+                                        cleanViewContainer(false);
                                     }
                                 }
                                 else
                                 {
-                                    cleanViewContainer(fromOnShown: false);
+                                    cleanViewContainer(false);
                                 }
                             }
                         }
@@ -575,7 +575,7 @@ namespace Gem2Go.views
                         break;
                     case IconImage.TapImageType.HomeButton:
 
-                        cleanViewContainer(fromOnShown: false);
+                        cleanViewContainer(false);
 
                         // Tools.instanceConfig must be set here, because a null config throws
                         // before the home page is loaded.

@@ -12,11 +12,6 @@ using FFImageLoading.Transformations;
 using gem2go.data;
 using Gem2Go.Contracts.Api;
 using Gem2Go.Api.TalberexMobileApi;
-using Gem2Go.Api.TalberexMobileApi.Models;
-using Gem2Go.Api.TalberexMobileApi.Models.Request;
-using Gem2Go.Api.TalberexMobileApi.Models.Response;
-using Gem2Go.Api.TalberexMobileApi.Models.Response.Custom;
-using Gem2Go.Contracts.Api.Models;
 using MvvmHelpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -105,7 +100,7 @@ namespace Gem2Go.views
 			// colour background of info sheet according to sheetItem.EStatus
 			switch (sheetItem.EStatus)
 			{
-				case LoadBottomInfoSheetEventArgs.Status.Gruen:
+				case LoadBottomInfoSheetEventArgs.Status.Green:
 					bottomInfoSheet.sheet.SetBinding(BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen")); 
 					
 					break;

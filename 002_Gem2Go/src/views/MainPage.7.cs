@@ -7,7 +7,7 @@ using Gem2Go.Contracts.Views;
 using gem2go.data;
 using gem2go.data.sql;
 using Xamarin.Forms;
-using static global::Gem2Go.views.App;
+using static Gem2Go.App;
 using static gem2go.data.Gem2GoHttpConnection;
 
 namespace Gem2Go.views
@@ -35,10 +35,11 @@ namespace Gem2Go.views
             {
                 this.clearViewContainers();
             }
-            this.loadContentFromUrl(param);
+            this.loadContentFromStartParam(param);
         }
 
 
+#if false // another version, uncalled; casts a MainPageViewContainer to TabbedPage, which cannot compile
         public void FavoritenView_OnGemeindeSwitch(object sender, EventArgs e)
         {
             var eArgs = (FavoritenView.FavoriteViewContentLoadedEventArgs)e;
@@ -74,12 +75,13 @@ namespace Gem2Go.views
             }
             this.isUrlLoading = false;
         }
+#endif
 
         /// <summary>
         /// Progress the content of the app start parameter.
         /// </summary>
         /// <param name="param">Parameter.</param>
-        public void loadContentFromUrl(AppStartParameter param)
+        public void loadContentFromStartParam(AppStartParameter param)
         {
             // load content of hashparam with kachel
             if (param != null && param.MenuKachelId > 0)

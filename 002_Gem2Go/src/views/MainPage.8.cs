@@ -271,6 +271,13 @@ namespace Gem2Go.views
             });
         }
 
+        private void finishSwitchContent(Task<bool> t, MainPageViewContainer currentViewContainer,
+            MainPageViewContainer nextViewContainer, bool clearStack, bool keepMenuOnStack)
+        {
+            HideViewContainerAfterLoad(t, currentViewContainer);
+            CleanViewContainerStackAfterLoad(t, clearStack, keepMenuOnStack, nextViewContainer);
+        }
+
         private void CleanViewContainerStack(bool clearStack, bool keepMenuOnStack,
             MainPageViewContainer nextViewContainer)
         {
@@ -591,5 +598,11 @@ namespace Gem2Go.views
 
             busyIndicator.setLoading(false);
         }
-    }
+    
+        // Loads the shown detail view again, e.g. after the watch list changed.
+        private void reLoadDetailView()
+        {
+            Device.BeginInvokeOnMainThread(() => (viewContainers?.LastOrDefault()?.Content as MasterDetailView)?.ReloadDetailData());
+        }
+}
 }

@@ -26,9 +26,11 @@ namespace Gem2Go.views
             ButtonHome = 4,
             ButtonNotification = 8,
             ButtonMapActive = 16,
-            ButtonSearchActive = 32
+            ButtonSearchActive = 32,
+            Back = 64
         }
 
+#if false // another version of the municipality switch, uncalled; rests on members no part defines
         /// <summary>
         /// Called when [gemeinde switch].
         /// </summary>
@@ -109,6 +111,7 @@ namespace Gem2Go.views
             // moves.
             return Task.FromResult(true);
         }
+#endif
     }
 
     public class MainPageViewContainer : ContentView

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using gem2go.threadsafe;
 using Gem2Go.Api.TalberexMobileApi;
 using Gem2Go.Contracts.Api.AccessControl;
 using Gem2Go.Contracts.Models;
@@ -88,7 +87,7 @@ namespace Gem2Go.views
             Tools.piwikTracker = new PiwikTracking(false, 0);
             // Kiosk number 0 is the default when no kiosk is set; InitRating below relies on this
             // value.
-            App.KioskGnr = SqlDatabase.getSetting<int>(0, userSetting.SettingType.KioskGemeindeNummer);
+            App.KioskGnr = SqlDatabase.getSetting<int>(0, userSetting.SettingType.selectedKiosk);
             // 20210409.gemeindependent
             LayoutSettings.reduzeFaktor = 1.0;
 
@@ -150,7 +149,7 @@ namespace Gem2Go.views
                 // On this platform one hidden label per custom font style, except none, is added
                 // above the screen at y -50, so every font is used once before real content
                 // appears.
-                foreach (var fc in Enum.GetValues(typeof(TextLabel.FontStyle))) { if ((TextLabel.FontStyle)fc != TextLabel.FontStyle.none) { fontCollection.Children.Add(new TextLabel() { CustomFont = (TextLabel.FontStyle)fc, Text = "dummy" }); } }
+                foreach (var fc in Enum.GetValues(typeof(TextLabel.FontStyle))) { if ((TextLabel.FontStyle)fc != TextLabel.FontStyle.Default) { fontCollection.Children.Add(new TextLabel() { CustomFont = (TextLabel.FontStyle)fc, Text = "dummy" }); } }
                 Xamarin.Forms.AbsoluteLayout.SetLayoutBounds(fontCollection, new Rectangle(0, -50, -1, 1));
                 ((AbsoluteLayout)this.Content).Children.Insert(0, fontCollection);
             }, null);

@@ -2,7 +2,7 @@ using Gem2Go.Contracts;
 using Gem2Go.Contracts.Models;
 using Gem2Go.Contracts.Views;
 using gem2go.data;
-using gem2go.data.Logger;
+using static gem2go.data.Logger;
 using gem2go.data.sql;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -327,7 +327,7 @@ namespace Gem2Go.views
                 busyIndicator.setLoading(true);
 
                 var detail = new userAuthentificationDetailView(busyIndicator, true);
-                detail.ContentLoaded += ViewContainer_ContentLoaded;
+                detail.ContentLoaded += Content_Loaded;
 
                 var vcAuth = new MainPageViewContainer
                 {
@@ -373,7 +373,7 @@ namespace Gem2Go.views
                         favoritenLayout = new FavoritenView(busyIndicator, FavoritenView.FavoriteViewMode.ViewFavoriten);
                         favoritenLayout.OnGemeindeSwitch += MainPage_OnGemeindeSwitch;
                         favoritenLayout.SetBarButtons += SetBarButtons;
-                        favoritenLayout.ContentLoaded += ViewContainer_ContentLoaded;
+                        favoritenLayout.ContentLoaded += Content_Loaded;
                         favoritenLayout.ResetAllPushes += Favoriten_ResetAllPushes;
 
                         addViewContainer(new MainPageViewContainer
@@ -429,6 +429,11 @@ namespace Gem2Go.views
             isInitialContentLoading = false;
         }
 
+        private void Detail_Submit(object sender, EventArgs e)
+        {
+            App.ReloadInitialization();
+        }
+
         private void SwitchByStartParam(App.AppStartParameter param)
         {
             // AppForeground with a tile id opens that tile; without a tile id the function in the
@@ -438,7 +443,7 @@ namespace Gem2Go.views
                 if (param.MenuKachelId > 0 && instanceMenuItems != null)
                 {
                     menuItem mi = null;
-                    mi = instanceMenuItems.FirstOrDefault(x => x.KachelGid == param.MenuKachelId);
+                    mi = instanceMenuItems.FirstOrDefault(x => x.KachelId == param.MenuKachelId);
                     if (mi != null)
                     {
                         MainPage_OnGemeindeSwitch(param.Gnr, FavoritenView.GemeindeSwitchMode.LoadGemeindeNoForeground, () =>
@@ -465,7 +470,7 @@ namespace Gem2Go.views
                         {
                             Target = LoadContentEventArgs.SwitchTarget.GenericView,
                             TargetFunktion = param.Funktion,
-                            InputValue = param
+                            SourceItemData = param
                         });
 
                     }, param);
@@ -482,7 +487,7 @@ namespace Gem2Go.views
                     {
                         Target = LoadContentEventArgs.SwitchTarget.GenericView,
                         TargetFunktion = param.Funktion,
-                        InputValue = param
+                        SourceItemData = param
                     });
                 }, param);
             }
@@ -637,7 +642,7 @@ namespace Gem2Go.views
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null, null);
+                        App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null);
                         busyIndicator.setLoading(false);
                         isGemeindeLoading = false;
                     });
@@ -673,7 +678,7 @@ namespace Gem2Go.views
                         Log.Invoke("MainPage_OnGemeindeSwitch(" + gnr + "): " + e.Message + " -> RAW: '" + json + "'", debugMessage.DebugCategory.Error);
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null, null);
+                            App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null);
                             busyIndicator.setLoading(false);
                             isGemeindeLoading = false;
                         });
@@ -687,7 +692,7 @@ namespace Gem2Go.views
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null, null);
+                        App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null);
                         busyIndicator.setLoading(false);
                         isGemeindeLoading = false;
                     });
@@ -822,7 +827,7 @@ namespace Gem2Go.views
 
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null, null);
+                            App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.lblServerConnectionError, App.MessageBoxButtons.Ok, null);
                             busyIndicator.setLoading(false);
                             isGemeindeLoading = false;
                         });
@@ -900,6 +905,10 @@ namespace Gem2Go.views
                             });
                         }
 
+                        Tools.instanceConfig = new GemeindeData(App.IndependentGnr).GetGmdKonfig(gnr, ForceNewList).Result;
+                        instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeGetList(gnr);
+                        instanceMenuItems = SqlDatabase.gemeindeKachelGetList(gnr);
+
                         Device.BeginInvokeOnMainThread(delegate
                         {
                             Log.Invoke("Case: OnGemeindeSwitch CreateList");
@@ -921,7 +930,10 @@ namespace Gem2Go.views
 
                             if (vcGemeindeLogin == null)
                             {
-                                vcGemeindeLogin = addViewContainer(null);
+                                instanceHttpConnection = viewGv;
+                                isGemeindeLoading = false;
+                                PrepareStartView(mode, false, afterPrepareOnUiThread, Params);
+                                return;
                             }
                             else
                             {
@@ -930,19 +942,19 @@ namespace Gem2Go.views
                                 if (vcGemeindeLogin == viewContainers.Last())
                                 {
                                     vcGemeindeLogin.ParkPosition = MainPageViewContainer.ViewParking.Visible;
-                                    removeLastViewContainer();
+                                    removeViewContainer();
                                 }
                                 else
                                 {
                                     vcGemeindeLogin.ParkPosition = MainPageViewContainer.ViewParking.Visible;
                                     if (viewContainers.Contains(vcGemeindeLogin))
                                     {
-                                        viewContainers.Move(viewContainers.FindIndex(pos => pos.Content == vcGemeindeLogin.Content), viewContainers.FindIndex(pos => pos.Content == viewContainers.Last().Content));
+                                        { viewContainers.Remove(vcGemeindeLogin); viewContainers.Add(vcGemeindeLogin); }
                                     }
 
                                     // The callback clears gsv so no handler stays tied to the
                                     // removed view.
-                                    removeLastViewContainer(false, true, true, () => { gsv = null; });
+                                    removeViewContainer(); gsv = null;
 
                                     addViewContainer(vcGemeindeLogin);
                                 }
@@ -956,13 +968,13 @@ namespace Gem2Go.views
 
                                 // Handlers are removed before adding so a reused view does not
                                 // fire them twice.
-                                gsv.ContentLoaded -= ViewContainer_ContentLoaded;
-                                gsv.ContentLoaded += ViewContainer_ContentLoaded;
+                                gsv.ContentLoaded -= Content_Loaded;
+                                gsv.ContentLoaded += Content_Loaded;
 
                                 gsv.Background = settingLayout.Background;
 
-                                gsv.mainPageWidth = App.ScreenWidth;
-                                gsv.mainPageHeight = App.ScreenHeight;
+                                gsv.mainPageWidth = LayoutSettings.appContainerWidth;
+                                gsv.mainPageHeight = LayoutSettings.appContainerHeight;
 
                                 gsv.OnGemeindeStartActivityLoad -= MainPage_OnGemeindeStartActivityLoad;
                                 gsv.OnGemeindeStartActivityLoad += MainPage_OnGemeindeStartActivityLoad;
@@ -977,7 +989,7 @@ namespace Gem2Go.views
 
                                 gsv.Content.IsVisible = true;
 
-                                gsv.SetBarButtons();
+                                gsv.RestoreBarButtons();
 
                                 // The menu is enabled or disabled only for a new container, not
                                 // for a reused Gnr 0 container.
@@ -1092,6 +1104,21 @@ namespace Gem2Go.views
 
                 return Task.CompletedTask;
             });
+        }
+
+        private void MainPage_OnGemeindeStartActivityLoad(object sender, EventArgs e)
+        {
+            busyIndicator.setLoading(true);
+        }
+
+        private void MainPage_OnGemeindeStartPrepareBusy(object sender, EventArgs e)
+        {
+            busyIndicator.setIntro();
+        }
+
+        private void MainPage_DynamicMenuOpenClose(object sender, EventArgs e)
+        {
+            MainPage_SwitchContent(sender, new LoadContentEventArgs { Target = LoadContentEventArgs.SwitchTarget.Menu });
         }
 
         public void StopTasks(bool OnlyTasksAndAutoReset = false)

@@ -4,10 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using FFImageLoading.Svg.Forms;
 using gem2go.data;
-using gem2go.data.geoData;
 using gem2go.data.json;
 using gem2go.data.sql;
-using gem2go.ressources;
 using Gem2Go.Contracts;
 using MvvmHelpers;
 using Newtonsoft.Json;
@@ -26,6 +24,7 @@ namespace Gem2Go.views
 
 	{
 
+#if false // other version of LayoutSettings/App/CachedImageFF (LayoutDistance, LayoutOrientation, ItemCachedImageType), unreferenced
 		#region header photo
 
 		protected Grid getHeaderPhoto(string headerImage, CachedImageFF.ItemCachedImageType itemCachedImageType)
@@ -517,6 +516,7 @@ namespace Gem2Go.views
 		}
 
 		#endregion
+#endif
 	}
 
 	#endregion

@@ -5,20 +5,14 @@ using Xamarin.Forms;
 
 using FFImageLoading.Svg.Forms;
 
-using SkiaSharp.Views.Forms;
 using System.Threading.Tasks;
 using gem2go.data;
-using SkiaSharp;
 using gem2go.data.sql;
 using Sharpnado.Shadows;
 using static gem2go.data.Gem2GoHttpConnection;
 using gem2go.data.json;
-using Gem2Go.Element.ImageBarcodeElement;
 using Xamarin.Essentials;
-using Gem2Go.Element.ImageBarcodeElement.ItemViewModels;
 using FFImageLoading.Transformations;
-using Gem2Go.Element.ExpanderElement;
-using Gem2Go.Element.ImageEditElement;
 using Plugin.NFC;
 using System.Net.Http;
 
@@ -26,6 +20,7 @@ namespace Gem2Go.views
 {
     public abstract partial class MasterDetailView : ViewContainer
     {
+#if false // other version of ActionBarItem (ActionBarItemType/-Target, control, actionLevel), unreferenced
         /// <summary>
         /// Wires one toolbar icon. The sender must be an ActionBarItem, or the cast throws. Each
         /// call builds a new TapGestureRecognizer that replaces every recognizer on the icon, so
@@ -462,5 +457,6 @@ namespace Gem2Go.views
                 faLabel.IconText = FontAwesome.NewspaperO;
             }
         }
+#endif
     }
 }

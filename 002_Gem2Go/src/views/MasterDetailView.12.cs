@@ -56,14 +56,18 @@ namespace Gem2Go.views
             ShopUrl,
             DetailPage,
             BonusUnternehmen,
-            VAAnmeldung
+            VAAnmeldung,
+            Text,
+            AddToCalendar,
+            RemoveFromCalendar
         };
         protected enum ContactBlockVerwendung { Kontakt, Vorstand, Ansprechperson };
         /// <summary>
         /// Layout kinds a screen element can be placed with.
         /// </summary>
-        public enum ContainerType { Content, ContentToRight, Line, FullWidth, ListOnDetail, FormInput };
+        public enum ContainerType { Content, ContentToRight, Line, FullWidth, ListOnDetail, FormInput, ListRow, FullScreen, EmptySpacer };
         public delegate void SwitchBonusFlashDelegate(object sender, EventArgs e);
+#if false // decompiler closure of GetWebViewExpander (.9), unreferenced
         private sealed partial class aaw
         {
             /// <summary>
@@ -107,5 +111,6 @@ namespace Gem2Go.views
                 } 
             }
         }
+#endif
     }
 }

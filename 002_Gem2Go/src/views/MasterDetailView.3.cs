@@ -500,5 +500,10 @@ namespace Gem2Go.views
                 });
             }
         }
-    }
+    
+        public void ReloadDetailData()
+        {
+            LoadDetailData(connection, _loaderData, true);
+        }
+}
 }

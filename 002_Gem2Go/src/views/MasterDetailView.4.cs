@@ -1,8 +1,7 @@
 using gem2go.data;
 using gem2go.data.sql;
-using Gem2Go.Contracts.data;
-using Gem2Go.views.generics;
 using Plugin.NFC;
+using Rg.Plugins.Popup.Services;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
@@ -21,7 +20,7 @@ namespace Gem2Go.views
         private bool addActionGridItem(Grid actionGrid, ActionBarItem data)
         {
                     ImageSourceValueConverter imgSourceValueConverter = new ImageSourceValueConverter();
-            FontAwesomeLabel imgFont = null;
+            FontAwesomeIconTextLabel imgFont = null;
             // Calls are offered only on phones. On tablets and desktops the item is dropped before
             // any handler is built.
             if (Device.Idiom != TargetIdiom.Phone && data.actionType == ActionType.Telefon)
@@ -730,7 +729,7 @@ namespace Gem2Go.views
 
                         // The URL comes from the app configuration on each tap, not when the item
                         // is built.
-                        string url = LayoutSettings.getImageDataForProvider(App.AppConfiguration);
+                        string url = ((List<string>)data.actionData)[2];
                         await Xamarin.Essentials.Launcher.OpenAsync(url);
                     };
                 }
@@ -811,11 +810,11 @@ namespace Gem2Go.views
                                                 ((itemBase)e2.SourceItemData).Bez = startSn.Msg;
                                                 ((itemBase)e2.SourceItemData).GNr = startSn.RaeTselGnr;
 
-                                                OnLoadContent(this, e2);
+                                                OnSwitchContent(this, e2);
                                             }
                                             else
                                             {
-                                                OnLoadContent(null, new LoadContentEventArgs()
+                                                OnSwitchContent(null, new LoadContentEventArgs()
                                                 {
                                                     Target = LoadContentEventArgs.SwitchTarget.LogIn,
                                                     TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default
@@ -836,11 +835,11 @@ namespace Gem2Go.views
                                                 // inside the async handler.
                                                 e2.SourceItemData = ((gem2go.data.sql.SnGeraetItem)data.actionData).SnVideos[0];
 
-                                                OnLoadContent(this, e2);
+                                                OnSwitchContent(this, e2);
                                             }
                                             else
                                             {
-                                                OnLoadContent(null, new LoadContentEventArgs()
+                                                OnSwitchContent(null, new LoadContentEventArgs()
                                                 {
                                                     Target = LoadContentEventArgs.SwitchTarget.LogIn,
                                                     TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default
@@ -870,9 +869,9 @@ namespace Gem2Go.views
                         // The busy indicator is switched on before awaiting the result and off
                         // right after it returns. An exception in deleteFirst would skip the
                         // second Post and leave the indicator on.
-                        h.Post(new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "true" });
+                        OnSwitchContent(this, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "true" });
                         var info = await gem2GoWeb.deleteFirst<Gem2GoFullActionResult>();
-                        h.Post(new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "false" });
+                        OnSwitchContent(this, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "false" });
                         switch (info.TypeResult)
                         {
                             case gem2go.data.Gem2GoHttpConnection.Gem2GoActionResult.Success:
@@ -882,7 +881,7 @@ namespace Gem2Go.views
                                 // the label switches between add and remove.
                                 if (itemAnzeigeTyp == gem2go.data.sql.itemBase.shopsortType.Favoriten && !data.IsAktiv)
                                 {
-                                    OnLoadContent(null, new LoadContentEventArgs()
+                                    OnSwitchContent(null, new LoadContentEventArgs()
                                     {
                                         Target = LoadContentEventArgs.SwitchTarget.Back,
                                         ForceLoadNextTime = true
@@ -910,7 +909,7 @@ namespace Gem2Go.views
                     // throws at that point, not when the item is built.
                     tgr.Tapped += (s, e) =>
                     {
-                        OnLoadContent(null, new LoadContentEventArgs() {
+                        OnSwitchContent(null, new LoadContentEventArgs() {
 
                             Target = LoadContentEventArgs.SwitchTarget.GenericView,
                             TargetFunktion =  Gem2GoHttpConnection.Gem2GoFunktion.DetailsPage,
@@ -925,10 +924,10 @@ namespace Gem2Go.views
                     {
                        
                         // Reloads the view's own container function with no source item and Id 0.
-                        OnLoadContent(null, new LoadContentEventArgs()
+                        OnSwitchContent(null, new LoadContentEventArgs()
                         {
                             Target = LoadContentEventArgs.SwitchTarget.GenericView,
-                            TargetFunktion = itemContainerFunktion,
+                            TargetFunktion = _loaderData.Funktion,
                             SourceItemData = null,
                             Id = 0
                         });
@@ -939,7 +938,7 @@ namespace Gem2Go.views
                     tgr.Tapped += async(s, e) =>
                     {
                         // Each tap creates a new popup for the current container function.
-                        FilterPopupView filterPopupView = new FilterPopupView(itemContainerFunktion);
+                        FilterPopupView filterPopupView = new FilterPopupView(_loaderData.Funktion);
                         await PopupNavigation.Instance.PushAsync(filterPopupView);
                     };
                 }
@@ -962,13 +961,13 @@ namespace Gem2Go.views
                             // Both the container field and the scroll view returned by Container()
                             // are checked before scrolling. The view may have been detached by the
                             // time the tap arrives.
-                            if(container != null && Container()?.containerScrollView != null)
+                            if(scrollView != null)
                             {
                                 var elementBounds = VisualElement.Bounds;
                                 // Scrolls to 85% of the target's top, minus the bar height and the
                                 // first body row, so the target is not hidden under them. Example:
                                 // Top 1000, bar 60, row 40 gives 850 - 60 - 40 = 750.
-                                Container().containerScrollView.ScrollToY(elementBounds.Top * 0.85 - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.TopBottomBar) - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.BodyRow1));
+                                scrollView.ScrollToAsync(0, elementBounds.Top * 0.85 - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.TopBottomBar) - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.ActionRow), true);
                             }
                         }; 
                     }
@@ -977,7 +976,7 @@ namespace Gem2Go.views
                 {
                     tgr.Tapped += (s, e) =>
                     {
-                        OnLoadContent(null, new LoadContentEventArgs() { 
+                        OnSwitchContent(null, new LoadContentEventArgs() { 
                         Target = LoadContentEventArgs.SwitchTarget.MapView,
                         TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Map,
                         MapData = getOnMapClickData()
@@ -989,7 +988,7 @@ namespace Gem2Go.views
                     {
                         // Unlike the command parameter built above, this event carries no
                         // SourceItemData.
-                        OnLoadContent(null, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.SchnitzeljagdReset });
+                        OnSwitchContent(null, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.SchnitzeljagdReset });
                     };
                 } else if (data.actionType == ActionType.NotAvaliableNo)
                 { 
@@ -1018,7 +1017,7 @@ namespace Gem2Go.views
                                 await DisplayAlert(AppResourceTexts.lblBuchungstornierungBestätigung, AppResourceTexts.lblBuchungstornierungYes, AppResourceTexts.lblOk);
                                 // On success the view is redisplayed through show(). On any other
                                 // result only the error alert is shown.
-                                show();
+                                LoadDetailData(connection, _loaderData, true);
                                 break;
                             default:
                                 await DisplayAlert(AppResourceTexts.lblBuchungstornierungBestätigung, AppResourceTexts.lblBuchungstornierungFehler, AppResourceTexts.lblOk);
@@ -1030,7 +1029,7 @@ namespace Gem2Go.views
                 {
                     tgr.Tapped += (s, e) =>
                     {
-                        toogleFlashlightMode();
+                        OnSwitchBonusFlash(s, e);
                     };
                 }
                 else if (data.actionType == ActionType.Share)
@@ -1043,7 +1042,7 @@ namespace Gem2Go.views
                         // the concrete view type at run time.
                         if (data.actionData is string tmp)
                         {
-                            if (this is gem2go.views.anhang.detailsPage.KontaktView)
+                            if (this is personDetailView)
                             {
                                 message_subject = AppResourceTexts.shareContactHeader;
 
@@ -1053,7 +1052,7 @@ namespace Gem2Go.views
                                 message_subject = AppResourceTexts.shareVehicleHeader;
 
                             }
-                            else if (this is gem2go.views.anhang.detailsPage.ImmobilieView)
+                            else if (this is immobilienDetailView)
                             {
                                 message_subject = AppResourceTexts.shareRealEstateHeader;
                             }
@@ -1076,11 +1075,11 @@ namespace Gem2Go.views
 
                     tgr.Tapped += (s, e) =>
                     {
-                        gem2go.views.generics.CalenderPopupView clanderPopupView = new gem2go.views.generics.CalenderPopupView(noti);
+                        gem2go.views.generics.CalenderPopupView clanderPopupView = new gem2go.views.generics.CalenderPopupView(data.Noti);
                      
 
                         // The popup is pushed through h.Post, not directly from the tap handler.
-                        h.Post(async () =>
+                        Device.BeginInvokeOnMainThread(async () =>
                         {
                             await PopupNavigation.Instance.PushAsync(clanderPopupView);
                         });
@@ -1106,10 +1105,10 @@ namespace Gem2Go.views
                 {
                     tgr.Tapped += (s, e) =>
                     {
-                        if (container != null && Container()?.containerScrollView != null)
+                        if (scrollView != null)
                         {
                             var elementBounds = VisualElement.Bounds;
-                            Container().containerScrollView.ScrollToY(elementBounds.Top * 0.85 - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.TopBottomBar) - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.BodyRow1));
+                            scrollView.ScrollToAsync(0, elementBounds.Top * 0.85 - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.TopBottomBar) - LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.ActionRow), true);
                         }
                     };
                 }
@@ -1122,6 +1121,42 @@ namespace Gem2Go.views
             }
             // Reached only when the item was not placed in the grid.
             return false;
+        }
+
+        private bool canScanning;
+
+        protected itemBase.shopsortType? itemAnzeigeTyp;
+
+        private void OnSendMessage(object sender, string message)
+        {
+            App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, message, App.MessageBoxButtons.Ok, null);
+        }
+
+        private void OnSendOkMessageFullscreen(object sender, string message)
+        {
+            OnSendMessage(sender, message);
+        }
+
+        private void OnInfoClicked(EventArgs e)
+        {
+            OnSwitchContent(this, new LoadContentEventArgs { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.INFO, KachelPosition = _loaderData.KachelPosition, SourceItemData = new textItem { Text = (string)((TappedEventArgs)e).Parameter } });
+        }
+
+        private void updateActioItemBar()
+        {
+            grid.Children.Clear();
+            grid.ColumnDefinitions.Clear();
+            addActionsGrid();
+        }
+
+        private System.Threading.Tasks.Task DisplayAlert(string title, string message, string cancel)
+        {
+            return Application.Current.MainPage.DisplayAlert(title, message, cancel);
+        }
+
+        private void onActionbarItemTapped(object sender, EventArgs e)
+        {
+            OnSwitchContent(sender, (EventArgs)((TappedEventArgs)e).Parameter);
         }
 
     }

@@ -1,10 +1,6 @@
-using Gem2Go.Assets.Fonts;
 using Gem2Go.Contracts;
-using Gem2Go.Contracts.NFC;
 using gem2go.data;
-using gem2go.data.gql;
 using gem2go.data.json;
-using gem2go.data.sql.userDb;
 using Syncfusion.XForms.ComboBox;
 using System;
 using System.Collections.Generic;
@@ -118,7 +114,7 @@ namespace Gem2Go.views
             // skip the calendar picker and save directly.
             if (Device.RuntimePlatform == Device.WPF && (((CalendarData)action.ActionValue).Daten != null && (((CalendarData)action.ActionValue).Daten).Length > 1))
             {
-                App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.dlgNotSupportedMultipleAppointments, App.MessageBoxButtons.Ok);
+                App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.dlgNotSupportedMultipleAppointments, App.MessageBoxButtons.Ok, null);
             } 
             else if (Device.RuntimePlatform == Device.UWP || Device.RuntimePlatform == Device.WPF)
             {

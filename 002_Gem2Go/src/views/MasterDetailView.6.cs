@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using Xamarin.Forms;
 using Gem2Go.Contracts;
-using Gem2Go.Contracts.Plugins;
 using Newtonsoft.Json;
 using ZXing;
 using ZXing.Common;

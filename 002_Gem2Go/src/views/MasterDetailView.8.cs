@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using gem2go.data.json;
 using gem2go.data.sql;
 using Xamarin.Forms;
-using static Gem2Go.MainPage;
+using static Gem2Go.views.MainPage;
 using static Gem2Go.views.MasterDetailView;
 
 namespace Gem2Go.views

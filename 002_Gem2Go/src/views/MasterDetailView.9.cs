@@ -1,11 +1,7 @@
 using FFImageLoading.Svg.Forms;
 using FFImageLoading.Transformations;
-using Gem2Go.Classes;
 using gem2go.data;
 using gem2go.data.sql;
-using gem2go.data.xamarin;
-using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using Syncfusion.DataSource.Extensions;
 using Syncfusion.SfComboBox.XForms;
 using System;
@@ -55,6 +51,7 @@ namespace Gem2Go.views
 		{
 			public ActionType TypeOfAction { get; set; }
 			public object ActionValue { get; set; }
+			public object ActionList { get; set; }
 		}
 
 		public class FileData
@@ -75,8 +72,17 @@ namespace Gem2Go.views
 			public List<View> filters { get; set; }
 			public string FAIcon { get; set; }
 			public bool IsAktiv { get; set; }
+			public string Noti { get; set; }
 		}
 		
+		private class Launcher
+		{
+			public void OpenLink(string url)
+			{
+				Xamarin.Essentials.Launcher.TryOpenAsync(url);
+			}
+		}
+
 		protected class ContactBlockData
 		{
 			public string Bezeichnung { get; set; }
@@ -234,8 +240,8 @@ namespace Gem2Go.views
 			wvr.OnNavigateTo += (s1, e1) =>
 			{
 				var launcher = new Launcher();
-				launcher.OpenLink(System.Net.WebUtility.UrlDecode(e1.Url));
-				e1.Cancel = true;
+				launcher.OpenLink(System.Net.WebUtility.UrlDecode(e1.OriginalString));
+				return true;
 			};
 
 			wvr.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBackgroundOdd)));

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FFImageLoading.Transformations;
 using FFImageLoading.Work;
 using Gem2Go.Contracts;
-using Gem2Go.entities;
 using gem2go.data;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
@@ -12,9 +11,6 @@ using FFImageLoading.Forms;
 using FFImageLoading;
 using FFImageLoading.Cache;
 using FFImageLoading.Config;
-using Gem2Go.Control;
-using Gem2Go.Helpers;
-using Gem2Go.classes;
 
 namespace Gem2Go.views {
     public abstract partial class MasterDetailView : ViewContainer {

@@ -1,7 +1,4 @@
-using AppCenterCode.Controls;
 using FFImageLoading.Forms;
-using Gem2Go.Models;
-using Gem2Go.UIC;
 using Syncfusion.SfComboBox.XForms;
 using Syncfusion.XForms.Shimmer;
 using Syncfusion.XForms.TextInputLayout;
@@ -10,9 +7,6 @@ using System.ComponentModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Gem2Go.views.Components.GemListDataView;
-using static Gem2Go.views.Components.InnerGemListDataView;
-using static Gem2Go.views.GemListView;
 using static Gem2Go.views.MasterListView;
 
 namespace Gem2Go.views
@@ -404,7 +398,7 @@ namespace Gem2Go.views
                     var pushswitch = new PushSwitch(default);
                     pushswitch.SetBinding(PushSwitch.ItemProperty,"Item");
                     pushswitch.SetBinding(PushSwitch.IsSwitchOnProperty,"PushSwitchStatus");
-                    pushswitch.OnSwitchStatusChanged += Pushswitch_OnSwitchStatusChanged;
+                    pushswitch.OnSwitchStatusChanged += (s, e) => Sw_OnSwitchStatusChanged(s, e);
                     // The new auto-width column is appended at the end, and the switch goes into
                     // the last column index.
                     itemRow.ColumnDefinitions.Add(new Xamarin.Forms.ColumnDefinition { Width = GridLength.Auto });

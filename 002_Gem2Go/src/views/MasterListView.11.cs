@@ -6,14 +6,6 @@ using gem2go.data;
 using gem2go.data.sql;
 using Gem2Go.Api.TalberexMobileApi;
 using Gem2Go.Contracts.Models;
-using Gem2Go.Prilazo.Utils;
-using Gem2Go.Prilazo.Utils.CoreServices;
-using Gem2Go.Services;
-using Gem2Go.Utils;
-using Gem2Go.viewmodels;
-using Gem2Go.views.Controls;
-using Gem2Go.views.Mamis;
-using Gem2Go.views.Popups;
 using MvvmHelpers;
 using Newtonsoft.Json;
 using RedCorners.Forms;
@@ -62,7 +54,19 @@ namespace Gem2Go.views
             None = int.MinValue,
             Foto = 8500,
             Datum = 8501,
-            Ranking = 8502
+            Ranking = 8502,
+            BackgroundSmall = 8503,
+            Background = 8504,
+            BackgroundMicro = 8505,
+            BonusContent = 8506,
+            List = 8507,
+            ListSquare = 8508
+        }
+
+        public enum itemImageType
+        {
+            BackgroundImage,
+            ContentImage
         }
     }
 }

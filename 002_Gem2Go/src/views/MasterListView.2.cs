@@ -9,10 +9,6 @@ using gem2go.data.sql;
 
 using Gem2Go.Contracts;
 using Gem2Go.Contracts.Api;
-using Gem2Go.Contracts.Api.TalberexMobile;
-using Gem2Go.Contracts.Api.Model;
-using gem2go.data.helper;
-using Gem2Go.Contracts.Objects.Helper;
 
 using Syncfusion.XForms.ComboBox;
 
@@ -243,11 +239,11 @@ namespace Gem2Go.views {
 
                         // While the bound item has an image, the shimmer animates until loading
                         // finishes. Items without an image never start it.
-                        shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.IsActiveProperty, new Binding(nameof(RislistViewItem.HasImage)));
+                        shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.IsActiveProperty, new Binding("HasImage"));
 
-                        img.SetBinding(CachedImageFF.CacheUrlSource, nameof(RislistViewItem.Image), BindingMode.OneWay, imageSrcConverter);
-                        img.SetBinding(CachedImageFF.IsVisibleProperty, nameof(RislistViewItem.HasImage), BindingMode.OneWay);
-                        shimmer.SetBinding(CachedImageFF.IsVisibleProperty, nameof(RislistViewItem.HasImage), BindingMode.OneWay);
+                        img.SetBinding(CachedImageFF.CacheUrlSource, "Image", BindingMode.OneWay, imageSrcConverter);
+                        img.SetBinding(CachedImageFF.IsVisibleProperty, "HasImage", BindingMode.OneWay);
+                        shimmer.SetBinding(CachedImageFF.IsVisibleProperty, "HasImage", BindingMode.OneWay);
                         imgFA.Padding = new Thickness(5 * LayoutSettings.reduzeFaktor, 5 * LayoutSettings.reduzeFaktor, 5 * LayoutSettings.reduzeFaktor, 5 * LayoutSettings.reduzeFaktor);
                         // The icon glyph is half the image height, so with an image height of 60
                         // the font size is 30.
@@ -257,8 +253,8 @@ namespace Gem2Go.views {
                         imgFA.HorizontalOptions = LayoutOptions.CenterAndExpand;
                         imgFA.VerticalTextAlignment = TextAlignment.Center;
                         imgFA.HorizontalTextAlignment = TextAlignment.Center;
-                        imgFA.SetBinding(Label.TextProperty, nameof(RislistViewItem.FAImage), BindingMode.OneWay);
-                        imgFA.SetBinding(CachedImageFF.IsVisibleProperty, nameof(RislistViewItem.FAHasImage), BindingMode.OneWay);
+                        imgFA.SetBinding(Label.TextProperty, "FAImage", BindingMode.OneWay);
+                        imgFA.SetBinding(CachedImageFF.IsVisibleProperty, "FAHasImage", BindingMode.OneWay);
                         StackLayout sl = new StackLayout() {
                             Spacing = (0),
                         };
@@ -271,7 +267,7 @@ namespace Gem2Go.views {
 
                         // The icon overlay is shown only when the item reports FAHasImage,
                         // independently of whether a photo is shown.
-                        sl.SetBinding(CachedImageFF.IsVisibleProperty, nameof(RislistViewItem.FAHasImage), BindingMode.OneWay);
+                        sl.SetBinding(CachedImageFF.IsVisibleProperty, "FAHasImage", BindingMode.OneWay);
                         sl.Children.Add(imgFA);
                         layout.Children.Add(sl);
 
@@ -325,7 +321,7 @@ namespace Gem2Go.views {
                     lblFav.CustomFont = TextLabel.FontStyle.FontAwesomeSolid;
                     lblFav.Text = FontAwesome.FAStar;
                     lblFav.VerticalTextAlignment = TextAlignment.Start;
-                    lblFav.SetBinding(Label.IsVisibleProperty, nameof(RislistViewItem.IsFavorit), BindingMode.OneWay);
+                    lblFav.SetBinding(Label.IsVisibleProperty, "IsFavorit", BindingMode.OneWay);
                     lblFav.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBonusWeltMainDetailTextColor)));
                     sl.Children.Add(lblFav);
                     sl.MinimumWidthRequest = sl.WidthRequest = ( lblFav.CustomFontSize * 1.2 );
@@ -341,7 +337,7 @@ namespace Gem2Go.views {
                     VerticalOptions = (LayoutOptions.CenterAndExpand),
                     HorizontalOptions = (LayoutOptions.FillAndExpand),
                 };
-                lblTitle.SetBinding(Label.TextProperty, new Binding(nameof(RislistViewItem.Title)));
+                lblTitle.SetBinding(Label.TextProperty, new Binding("Title"));
                 // The title stays on a single truncated line unless the block below allows two
                 // lines for the bonus lists.
                 lblTitle.LineBreakMode = LineBreakMode.TailTruncation;
@@ -370,8 +366,8 @@ namespace Gem2Go.views {
                             lblSubTitle.LineBreakMode = LineBreakMode.WordWrap;
                         }
                     }
-                    lblSubTitle.SetBinding(Label.TextProperty, new Binding(nameof(RislistViewItem.SubTitle)));
-                    lblSubTitle.SetBinding(Label.IsVisibleProperty, new Binding(nameof(RislistViewItem.SubTitleVisible)));
+                    lblSubTitle.SetBinding(Label.TextProperty, new Binding("SubTitle"));
+                    lblSubTitle.SetBinding(Label.IsVisibleProperty, new Binding("SubTitleVisible"));
                     itemStack.Children.Add(lblSubTitle);
                 }
                 // Company name and distance appear only for the bonus lists, and each item
@@ -381,16 +377,16 @@ namespace Gem2Go.views {
                         TextLabel
                             lblYellowPageTitle = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelListSubItem);
                         lblYellowPageTitle.LineBreakMode = LineBreakMode.TailTruncation;
-                        lblYellowPageTitle.SetBinding(Label.TextProperty, new Binding(nameof(RislistViewItem.GelbeseiteName)));
-                        lblYellowPageTitle.SetBinding(Label.IsVisibleProperty, new Binding(nameof(RislistViewItem.SubVisible)));
+                        lblYellowPageTitle.SetBinding(Label.TextProperty, new Binding("GelbeseiteName"));
+                        lblYellowPageTitle.SetBinding(Label.IsVisibleProperty, new Binding("SubVisible"));
                         itemStack.Children.Add(lblYellowPageTitle);
                     }
                     TextLabel
                         lblSubTitle1 = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelListSubItem);
-                    lblSubTitle1.SetBinding(Label.TextProperty, new Binding(nameof(RislistViewItem.Distance)));
-                    lblSubTitle1.SetBinding(Label.IsVisibleProperty, new Binding(nameof(RislistViewItem.DistanceAvailable)));
+                    lblSubTitle1.SetBinding(Label.TextProperty, new Binding("Distance"));
+                    lblSubTitle1.SetBinding(Label.IsVisibleProperty, new Binding("DistanceAvailable"));
                     itemStack.Children.Add(lblSubTitle1);
-                    itemStack.SetBinding(StackLayout.SpacingProperty, new Binding(nameof(RislistViewItem.Spacing)));
+                    itemStack.SetBinding(StackLayout.SpacingProperty, new Binding("Spacing"));
                 }
                 if (!( this is snRankingListView )) {
                     AddArrowToList(itemRow);

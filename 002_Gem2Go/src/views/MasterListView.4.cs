@@ -407,15 +407,15 @@ namespace Gem2Go.views
             // The subtype decides which bar buttons appear; beacon lists get none.
             if (this is schnitzeljagdListView)
             {
-                OnBarButtons(MainPage.BarButtons.ButtonSearch | MainPage.BarButtons.ButtonMap);
+                OnBarButtons(MainPage.BarButtons.ButtonSearch | MainPage.BarButtons.ButtonMap, false);
             }
             else if (this is beaconListView)
             {
-                OnBarButtons(MainPage.BarButtons.None);
+                OnBarButtons(MainPage.BarButtons.None, false);
             }
             else
             {
-                OnBarButtons(MainPage.BarButtons.ButtonSearch);
+                OnBarButtons(MainPage.BarButtons.ButtonSearch, false);
             }
 
             // Runs last, after every control it may touch has been created.

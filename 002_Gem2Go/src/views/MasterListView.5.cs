@@ -1,5 +1,4 @@
 using Gem2Go.Api.TalberexMobileApi;
-using Gem2GoData.Create;
 using MvvmHelpers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -478,7 +477,7 @@ namespace Gem2Go.views
         /// Items are only collected here. Nothing is drawn until addActionsGrid runs, and the
         /// five-item limit is applied there.
         /// </summary>
-        protected void addActionBarItem(ActionType type, object actionData, string sText = null, List<View> filters = null)
+        protected void addActionBarItem(ActionType type, object actionData = null, string sText = null, List<View> filters = null)
         {
             if (actionItemsData == null)
             {

@@ -4,35 +4,18 @@ using System.Linq;
 
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Gem2Go.Api.TalberexMobileApi.Model;
 
 using MvvmHelpers;
 
-using Gem2Go.Core;
 using Gem2Go.Contracts;
 using gem2go.data;
 using gem2go.data.sql;
-using Gem2Go.Api.GFApiAdapter;
-using ImageExpand;
 using Newtonsoft.Json;
 
 namespace Gem2Go.views
 {
-	public abstract class MasterListView : ViewContainer
+	public abstract partial class MasterListView : ViewContainer
 	{
-		protected AbsoluteLayout alRootLayout;
-		public TorreviaStacklayout slHeaderAndList;
-		public StackLayout slFooterAction;
-		public StackLayout slFilter;
-		BadgeLabel lblBadge;
-		FontAwesomeIconTextLabel imgFontFilter;
-		AbsoluteLayout alProviderPopUp;
-		FontAwesomeIconTextLabel imgListIcon;
-		FontAwesomeIconTextLabel imgMapIcon;
-		int actionBarItems;
-		public bool InitShowFilter;
-        FontAwesomeIconTextLabel imgFontBonusRechnung;
-        FontAwesomeIconTextLabel imgFontBonusCoupon;
 
 
 		#region Application actions (support user interaction)

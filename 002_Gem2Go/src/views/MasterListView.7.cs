@@ -132,7 +132,7 @@ namespace Gem2Go.views {
             // The bar's search button follows the visibility of the search panel when the map is
             // opened.
             if (slSearch.IsVisible)
-                this.OnBarButtons(MainPage.BarButtons.ButtonSearchActive);
+                this.OnBarButtons(MainPage.BarButtons.ButtonSearchActive, true);
             else
                 this.OnBarButtonsRemove(MainPage.BarButtons.ButtonSearchActive);
         }

@@ -1,6 +1,4 @@
 using Gem2Go.Api.TalberexMobileApi;
-using Gem2Go.Api.TalberexMobileApi.Api;
-using Gem2Go.Api.TalberexMobileApi.Entities;
 using Sharpnado.Shadows;
 using System;
 using System.Collections.Generic;
@@ -149,7 +147,7 @@ namespace Gem2Go.views
                 bool anyPins = mapPins != null && ((mapPins.Pins != null && mapPins.Pins.Any()) || (mapPins.Route != null && mapPins.Route.Any()));
                 // The map is shown again only if it was visible and has pins or a route to show;
                 // otherwise the list is shown.
-                toggleListAndMap(slMap.IsVisible && anyPins ? ActionType.ShowMap : ActionType.ShowList, true);
+                toggleListAndMap(slMap.IsVisible && anyPins ? ActionType.Map : ActionType.List, true);
                 return true; //very important because the mainpages with lists also check the value of OnBackButtonPressed in android
             }
 
@@ -211,7 +209,7 @@ namespace Gem2Go.views
             abLay.HeightRequest = LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.ActionRow);
 
             AbsoluteLayout.SetLayoutBounds(grid, new Rectangle(0, .5, 1, AbsoluteLayout.AutoSize));
-            AbsoluteLayout.SetLayoutFlags(grid, AbsoluteLayoutFlags.WidthProportional | AbsoluteLayoutFlags.YPositionProportional);
+            AbsoluteLayout.SetLayoutFlags(grid, AbsoluteLayoutFlags.WidthProportional | AbsoluteLayoutFlags.YProportional);
 
             abLay.Children.Add(grid);
 
@@ -394,7 +392,7 @@ namespace Gem2Go.views
                     // 2000-01-01.
                     ginoDbEntry.PushDate = new DateTime(2000, 1, 1, (int)((ListBoxHelper.ListBoxEntry)item[1]).Value, (int)((ListBoxHelper.ListBoxEntry)item[2]).Value, 0, DateTimeKind.Local).AddDays((int)((ListBoxHelper.ListBoxEntry)item[0]).Value).ToUniversalTime();
 
-                    OnSwitchContent(sender, new MasterDetailView.ActionLoadEventArgs { ActionValue = ginoDbEntry, TypeOfAction = e.NewState ? MasterDetailView.ActionType.PushTagSave : MasterDetailView.ActionType.PushTagDel });
+                    OnSwitchContent(sender, new MasterDetailView.ActionLoadEventArgs { ActionValue = ginoDbEntry, TypeOfAction = e.NewState ? MasterDetailView.ActionType.PushTagAdd : MasterDetailView.ActionType.PushTagDel });
                 }
                 else
                 {
@@ -464,7 +462,7 @@ namespace Gem2Go.views
                         App.LogEvent(e.NewState ? "enableMuellPush" : "disableMuellPush", anlyticsProps);
                     }
 
-                    OnSwitchContent(sender, new MasterDetailView.ActionLoadEventArgs { ActionValue = ginoDbEntry, TypeOfAction = e.NewState ? MasterDetailView.ActionType.PushTagSave : MasterDetailView.ActionType.PushTagDel });
+                    OnSwitchContent(sender, new MasterDetailView.ActionLoadEventArgs { ActionValue = ginoDbEntry, TypeOfAction = e.NewState ? MasterDetailView.ActionType.PushTagAdd : MasterDetailView.ActionType.PushTagDel });
                 }
             }
         }

@@ -1,29 +1,22 @@
 using System;
 using System.Collections.Generic;
 
-using Gem2Go.Avatar;
-using Gem2Go.views.settings;
 using System.Linq;
 using Syncfusion.DataSource.Extensions;
 using Xamarin.Essentials;
-using Gem2Go.views.torrevia10.Numbers;
 using gem2go.data;
 using gem2go.data.sql;
 using ZXing.Mobile;
 using FFImageLoading;
-using Gem2Go.Contracts.Interfaces;
 using ZXing.Net.Mobile.Forms;
 using ZXing;
 using ZXing.QrCode;
 using Xamarin.Forms;
 using Gem2Go.Contracts.Models;
 using Syncfusion.SfPicker.XForms;
+using SelectionChangedEventArgs = Xamarin.Forms.SelectionChangedEventArgs;
 using FFImageLoading.Transformations;
-using Gem2Go.Api.TalberexMobileApi.Request;
 using Gem2Go.Api.TalberexMobileApi;
-using Gem2Go.Api.TalberexMobileApi.Response.Common.Models;
-using gem2go.data.sql.Infos;
-using Gem2Go.views.torrevia10;
 
 
 namespace Gem2Go.views
@@ -240,6 +233,7 @@ namespace Gem2Go.views
             public string Capiton { get; set; }
             public object ListItems { get; set; }
             public bool ShowAdditionalFilter { get; set; }
+            public string RoutesColor { get; set; }
         }
         void OnFilterButtonClicked(object s, EventArgs e)
         {

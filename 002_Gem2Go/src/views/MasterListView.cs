@@ -11,6 +11,7 @@ using static gem2go.data.Gem2GoHttpConnection;
 using static Gem2Go.LayoutSettings;
 using AbsoluteLayout = Xamarin.Forms.AbsoluteLayout;
 using Device = Xamarin.Forms.Device;
+using sql = gem2go.data.sql;
 
 namespace Gem2Go.views
 {
@@ -508,7 +509,7 @@ namespace Gem2Go.views
             {
                 var label = getLayoutLabel(LabelLayout.LabelListItem);
                 label.SetBinding(Label.TextProperty, "Name");
-                label.SetBinding(Layout.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorWhite)));
+                label.SetBinding(Xamarin.Forms.Layout.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorWhite)));
 
                 var grid = new Grid
                 {
@@ -525,12 +526,12 @@ namespace Gem2Go.views
                         new RowDefinition()
                     }
                 };
-                grid.SetBinding(Layout.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorWhite)));
+                grid.SetBinding(Xamarin.Forms.Layout.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorWhite)));
                 var labelLayout = new StackLayout
                 {
                     VerticalOptions = LayoutOptions.EndAndExpand
                 };
-                labelLayout.SetBinding(Layout.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorWhite)));
+                labelLayout.SetBinding(Xamarin.Forms.Layout.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorWhite)));
                 labelLayout.Children.Add(label);
                 grid.Children.Add(labelLayout, 0, 0);
 
@@ -581,6 +582,31 @@ namespace Gem2Go.views
                 return GemeindeTemplate(even);
             }
         }
+
+        Image getImageForItem(itemImageType type)
+        {
+            var image = new Image();
+            LayoutSettings.setLayoutImage(image, LayoutImage.ListImage);
+            image.Aspect = type == itemImageType.BackgroundImage ? Aspect.AspectFill : Aspect.AspectFit;
+            return image;
+        }
+
+        Image getListItemEntryImage()
+        {
+            var image = new Image();
+            LayoutSettings.setLayoutImage(image, LayoutImage.ListImage);
+            return image;
+        }
+
+        Image getListItemEntrySquareImage()
+        {
+            var image = new Image();
+            LayoutSettings.setLayoutImage(image, LayoutImage.ListImageWithCorners);
+            return image;
+        }
+
+        // the list colours the municipality's config sends
+        sql.gemeindeKonfig themeData { get { return Tools.instanceConfig ?? new sql.gemeindeKonfig(); } }
 
         private DataTemplate GemeindeTemplate(bool even)
         {
@@ -790,11 +816,11 @@ namespace Gem2Go.views
                             // These icons are stored in fields and replaced each time a template
                             // instance is built, so the fields hold only the most recently built
                             // cell's icons.
-                            imgFontBonusRechnung = LayoutSettings.getFontAwesomeIconLabel(gem2go.FontAwesome.FontAwesomeIcons.FileInvoice);
+                            imgFontBonusRechnung = LayoutSettings.getFontAwesomeIconLabel(FontAwesome.FAFileInvoice);
                             imgFontBonusRechnung.TextColor = Color.White;
                             imgFontBonusRechnung.IsVisible = false;
 
-                            imgFontBonusCoupon = LayoutSettings.getFontAwesomeIconLabel(gem2go.FontAwesome.FontAwesomeIcons.Tags);
+                            imgFontBonusCoupon = LayoutSettings.getFontAwesomeIconLabel(FontAwesome.FATags);
                             imgFontBonusCoupon.TextColor = Color.White;
                             imgFontBonusCoupon.IsVisible = false;
 
@@ -866,7 +892,7 @@ namespace Gem2Go.views
                     {
                         BackgroundColor = backgroundColorTray
                     };
-                    itemLayout.SetBinding(Layout.BackgroundColorProperty, new Binding(nameof(itemBase.Selectioned), converter: new BooleanValueConverter
+                    itemLayout.SetBinding(Xamarin.Forms.Layout.BackgroundColorProperty, new Binding(nameof(itemBase.Selectioned), converter: new BooleanValueConverter
                     {
                         ReturnWhenTrue = ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.MapSearchFilterHighlightBackgroundColor)),
                         ReturnWhenFalse = ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.MapSearchFilterBackgroundColor))

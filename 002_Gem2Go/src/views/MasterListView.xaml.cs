@@ -3,8 +3,6 @@ using System.Linq;
 using Xamarin.Forms;
 using gem2go.data.sql;
 using Xamarin.Forms.Xaml;
-using Gem2Go.views.masterdetail;
-using Gem2Go.helper;
 using Syncfusion.SfListView.XForms;
 using Xamarin.Forms.PancakeView;
 

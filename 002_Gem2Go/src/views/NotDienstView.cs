@@ -32,7 +32,7 @@ namespace Gem2Go.views
         {
             // Reset means no type filter, so the item type is shown as subtitle only for other
             // values; this must be set before the list renders.
-            listWithTyp = data.NotDienstTyp != StartMenu.NotdienstArt.Reset;
+            listWithTyp = data.NotDienstTyp != 0;
             // Blocking HTTP call; must run off the UI thread.
             var notdienstlist = connection.getDataList<jsonNotdienstListItem>(data.Funktion.ToString(),
                 new KeyValuePair<string, string>("kachelgid", data.KachelGuid.ToString()),
@@ -101,7 +101,7 @@ namespace Gem2Go.views
 
                     TextLabel headerLabel;
 
-                    var contactData = new MasterDetailView.ContactData()
+                    var contactData = new ContactData()
                     {
                         Vorname = itemData.Vorname,
                         Nachname = itemData.Name,
@@ -117,9 +117,8 @@ namespace Gem2Go.views
                     if (!string.IsNullOrEmpty(itemData.Tel))
                         addActionBarItem(MasterDetailView.ActionType.Telefon, contactData);
 
-                    LoadStartElements(title: itemData.Title,
-                                           subTitle: itemData.SubTitle,
-                                           overExpand: !hasActionBarItems());
+                    LoadStartElements(null, headerTitle: itemData.Title,
+                                           headerSubTitle: itemData.SubTitle);
                     addActionsGrid(false);
 
                     if (!string.IsNullOrEmpty(itemData.Zeiten))
@@ -156,7 +155,7 @@ namespace Gem2Go.views
                         if (contentAdded)
                             addContainer(MasterDetailView.ContainerType.Line, LayoutSettings.getLayoutLine());
                         contentAdded = true;
-                        addContainer(MasterDetailView.ContainerType.Content, contactBlock, overExpand: true);
+                        addContainer(MasterDetailView.ContainerType.Content, contactBlock);
                     }
 
                     if (!string.IsNullOrEmpty(itemData.Info))
@@ -208,8 +207,8 @@ namespace Gem2Go.views
                             addContainer(MasterDetailView.ContainerType.Line, LayoutSettings.getLayoutLine());
                         contentAdded = true;
                         addContainer(MasterDetailView.ContainerType.FullWidth,
-                            ViewContainer.GetMap(new mapViewDataPin() { Latitude = itemData.Latitude, Longitude = itemData.Longitude, PinTitle = itemData.Title }, connection, this), overExpand: true);
-                        OnBarButtons<MainPage.BarButtons>(MainPage.BarButtons.ButtonMap, true);
+                            ViewContainer.GetMap(new mapViewDataPin() { Latitude = itemData.Latitude, Longitude = itemData.Longitude, PinTitle = itemData.Title }, connection, this));
+                        OnBarButtons(MainPage.BarButtons.ButtonMap, true);
                     }
                 });
             }

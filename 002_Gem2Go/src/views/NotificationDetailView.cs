@@ -37,7 +37,7 @@ namespace Gem2Go.views
                     var notification = new notificationItem();
                     notification.loadFromJson(connection.Gnr, false, notificationlist[0]);
                     // The date line is prefixed with its label only when a subtitle exists.
-                    LoadStartElements(title: notification.Title, subTitle: notification.SubTitle != null ? AppResourceTexts.lblDatum + ": " + notification.SubTitle : null, showGemeindeLogo: true);
+                    LoadStartElements(null, headerTitle: notification.Title, headerSubTitle: notification.SubTitle != null ? AppResourceTexts.lblDatum + ": " + notification.SubTitle : null);
 
                     if (!String.IsNullOrEmpty(notification.Text))
                     {

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
-using gem2go.data.sql.itemBase;
+using gem2go.data.json;
+using static gem2go.data.sql.itemBase;
 
 namespace Gem2Go.views
 {
@@ -160,6 +163,30 @@ namespace Gem2Go.views
         /// </summary>
         public PushSwitch(string AltText = null) : this(Color.Transparent, AltText)
         {
+        }
+
+        public List<PushSwitchItem> Items { get; private set; }
+
+        /// <summary>
+        /// One switch for a group of entries; it starts on when an entry's selected value is its
+        /// group value.
+        /// </summary>
+        public PushSwitch(List<PushSwitchItem> items, string AltText = null) : this(Color.Transparent, AltText)
+        {
+            Items = items;
+            if (items.Any(i => i.SelectedValue != null && Equals(i.SelectedValue, i.ValueGroup)))
+            {
+                IsSwitchOn = SwitchStatus.unactive;
+            }
+        }
+
+        /// <summary>
+        /// The switch in a row, inside a stack: Children[0] is the row.
+        /// </summary>
+        public StackLayout GetSwitch()
+        {
+            StackLayout row = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { this } };
+            return new StackLayout { Children = { row } };
         }
     }
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
-using Gem2Go.Contracts.Controls;
 using ListView = Xamarin.Forms.ListView;
 using TextAlignment = Xamarin.Forms.TextAlignment;
 using gem2go.data;

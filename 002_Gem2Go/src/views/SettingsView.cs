@@ -1,7 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using Gem2Go.Elements;
-using Gem2Go.Settings;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using Gem2Go.abstracts;
 using Gem2Go.Contracts.ViewModels.Base;
 using gem2go.data;
 using gem2go.data.sql;
@@ -52,6 +51,20 @@ namespace Gem2Go.views
         public event GoBackDelegate GoBack;
         public event BarButtonDelegate SetBarButtons;
         public event ShowMapDelegate ShowMapButton;
+        public event EventHandler OnGemeindeStartActivityLoad;
+        public event EventHandler OnGemeindeStartPrepareBusy;
+        public event EventHandler OnDynamicMenuOpenClose;
+
+        /// <summary>Gnr of the municipality whose start this container shows; -1 for none.</summary>
+        public int activeGnr { get; set; } = -1;
+        public double mainPageWidth { get; set; }
+        public double mainPageHeight { get; set; }
+
+        /// <summary>A start view takes taps only while the municipality offers the app.</summary>
+        public void enableOrDisableMenu()
+        {
+            IsEnabled = Tools.instanceConfig == null || Tools.instanceConfig.HasApp;
+        }
 
 
         protected void OnSwitchContent(object sender, EventArgs e)
@@ -93,7 +106,7 @@ namespace Gem2Go.views
             OnBarButtons(supportedButtons ^ barButtons, false);
         }
 
-        protected void OnBarButtons(MainPage.BarButtons barButtons, bool addButtons)
+        protected void OnBarButtons(MainPage.BarButtons barButtons, bool addButtons = false)
         {
             // Without addButtons the stored set is replaced by barButtons; with it, barButtons is
             // OR-ed into the current set. The event always carries the whole resulting set and
@@ -446,7 +459,7 @@ namespace Gem2Go.views
             var mapType = SqlDatabase.getSetting<string>(0, userSetting.SettingType.Map, MapType.Street.ToString());
             // Offline mode and kiosks that read their data force the base map, ignoring the stored
             // choice. Without a base map they fall back to street, never satellite.
-            if (mapType == "Basemap" || offlineMode || ((App.KioskGnr > 0) && (App.ApplicationRunAs == App.KioskRunAs.ByReadData)))
+            if (mapType == "Basemap" || offlineMode || ((App.KioskGnr > 0) && (App.ApplicationRunAs == App.AppRunAs.KioskMode)))
             {
                 if(hasBaseMap)
                     r.ShowBaseMap = true;

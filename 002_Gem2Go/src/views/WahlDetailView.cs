@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Gem2Go.Controls;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
@@ -358,7 +357,7 @@ namespace Gem2Go.views
                     slDataBeteiligung.Children.Add(gdDataBeteiligung);
                     slOuter.Children.Add(slInner, 0, 0);
                     slOuter.Children.Add(sBeteiligungView, 1, 0);
-                    addContainer(ContainerType.Content, slOuter, contentVStretch: true, contentHStretch: true, toggleContainerHeight:true);
+                    addContainer(ContainerType.Content, slOuter);
                     // The data grid is put into the ScrollView on a later main-thread pass, after
                     // the container holding it has already been added.
                     Task.Run(() =>
@@ -635,7 +634,7 @@ namespace Gem2Go.views
                         slOuterWahlErg.Children.Add(slInnerWahlErg, 0, 0);
                         slOuterWahlErg.Children.Add(sWahlErgView, 1, 0);
 
-                        addContainer(ContainerType.Content, slOuterWahlErg, contentVStretch: true, contentHStretch: true, toggleContainerHeight: true);
+                        addContainer(ContainerType.Content, slOuterWahlErg);
 
                         // As with the turnout table, the scrolling content is attached on a later
                         // main-thread pass.
@@ -690,7 +689,7 @@ namespace Gem2Go.views
                         // DoSwitchContent casts the tapped item to that type.
                         itemList.ItemsSource = new System.Collections.ObjectModel.ObservableCollection<itemBase>(itemData.Sprengeln);
                         innerDetailGrid.Children.Add(itemList);
-                        addContainer(ContainerType.ListOnDetail, innerDetailGrid, contentVStretch: true, contentHStretch: true, toggleContainerHeight: true);
+                        addContainer(ContainerType.ListOnDetail, innerDetailGrid);
                     }
 
                 });

@@ -210,7 +210,7 @@ namespace Gem2Go.views {
 			}
 
 			if (e is ItemTappedEventArgs) {
-				OnSwitchContent(sender, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = funktion, KachelId = _loaderData.KachelId, SourceItemData = ((ItemTappedEventArgs)e).Item, TypeIds = typeIds});
+				OnSwitchContent(sender, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = funktion, KachelId = _loaderData.KachelId, SourceItemData = (itemBase)((ItemTappedEventArgs)e).Item, TypeIds = typeIds});
 			}
 		}
 

@@ -1141,7 +1141,7 @@ namespace Gem2Go.views
                                     // Parent is that row. The item before it is the spacer, which
                                     // serves as the scroll target so the row is not cut off at the
                                     // top.
-                                    int index = slForm.Children.IndexOf(nextFocusIfFilled.Parent);
+                                    int index = slForm.Children.IndexOf((View)nextFocusIfFilled.Parent);
                                     // Index 0 or -1 means there is no row before it, or the row is
                                     // not in slForm, so no scroll happens.
                                     if (index > 0)

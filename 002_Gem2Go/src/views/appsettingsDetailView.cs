@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Gem2Go.helpers;
 
 namespace Gem2Go.views
 {
@@ -233,7 +232,7 @@ namespace Gem2Go.views
                     ThemeColor.ThemeMode newThemeMode = (ThemeColor.ThemeMode)curThemeMode;
                     // Automatic is stored as 0, but when the system is dark the Dark mode is
                     // applied, so the saved choice and the applied mode can differ.
-                    if (newThemeMode == ThemeColor.ThemeMode.Automatic && App.IsDarkMode())
+                    if (newThemeMode == ThemeColor.ThemeMode.Default && App.IsDarkMode())
                     {
                         newThemeMode = ThemeColor.ThemeMode.Dark;
                     }
@@ -245,7 +244,7 @@ namespace Gem2Go.views
                 };
 
                 //Blaucode Anzeige
-                if (App.KioskGnr == 0 && App.ApplicationRunAs == App.ApplicationRunMode.Gem2Go && Tools.instanceConfig != null && Tools.instanceConfig.Gnr > 0 && Tools.instanceConfig.DisableBluecode)
+                if (App.KioskGnr == 0 && App.ApplicationRunAs == App.AppRunAs.Gem2Go && Tools.instanceConfig != null && Tools.instanceConfig.Gnr > 0 && Tools.instanceConfig.DisableBluecode)
                 {
                     Grid gridBlueCode = new Grid
                     {

@@ -1,5 +1,4 @@
 using gem2go.data;
-using gem2go.data.Api;
 using gem2go.data.json;
 using gem2go.data.sql;
 using Plugin.NFC;

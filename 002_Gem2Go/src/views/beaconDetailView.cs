@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FFImageLoading.Forms;
 
-using Gem2Go.misc;
 
 using gem2go.data;
 using gem2go.data.json;
@@ -10,7 +9,6 @@ using gem2go.data.sql;
 
 using Xamarin.Forms;
 using App = Gem2Go.App;
-using gem2go.contracts.json;
 
 namespace Gem2Go.views
 {

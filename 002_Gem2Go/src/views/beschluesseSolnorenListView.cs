@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Gem2Go.settingsMenuView;
 using static Gem2Go.views.MasterListView;
 
 namespace Gem2Go.views

@@ -1,5 +1,4 @@
 using gem2go.data;
-using Gem2Go.CustomElements;
 using RedCorners.Forms;
 using System;
 using System.Collections.Generic;

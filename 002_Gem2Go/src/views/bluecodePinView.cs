@@ -445,5 +445,10 @@ namespace Gem2Go.views
             return carousel != null;
         }
 
-    }
+    
+        // The pin view has no winner message element to show or hide.
+        public void AnimateMessage(bool show)
+        {
+        }
+}
 }

@@ -1,18 +1,14 @@
-using Gem2Go.helper;
-using Gem2Go.views.customcontrols;
 using gem2go.data;
 using gem2go.data.sql;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syncfusion.XForms.ComboBox;
-using static Gem2Go.views.customcontrols.FilterCheckbox;
+using static Gem2Go.FilterCheckbox;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using animations;
 using gem2go.data.json;
-using static Gem2Go.views.App;
-using static Gem2Go.views.customcontrols.TorreviaThumbSlider;
+using static Gem2Go.App;
 
 namespace Gem2Go.views
 {
@@ -50,6 +46,7 @@ namespace Gem2Go.views
     private int umkreis = -1;
     private int userPunkte = 0;
     private bool onlyEinloesbar = false;
+    private List<jsonBonusCouponlist> bonusCouponList = null;
 
     protected override void loadListData(Gem2GoHttpConnection connection, ListLoadingData data)
     {
@@ -258,7 +255,7 @@ namespace Gem2Go.views
 
             if (katFilter != null)
             {
-              comboGSFilter = new FilterCombo(AppResourceTexts.lblBonusweltUnternehmen, multiSelect: false, allowAutomaticSingleSelect: false, singleEmptySelect: true);
+              comboGSFilter = new FilterCombo(AppResourceTexts.lblBonusweltUnternehmen, IsMutliselect: false);
               comboGSFilter.ComboBoxSource = katFilter;
               filterList.Add(comboGSFilter);
             }

@@ -13,6 +13,9 @@ namespace Gem2Go.views
     {
 
       
+        // the embedded OpenSans font of the iOS text view; its data is not in the sources
+        const string c_nativeFontSourceBase64 = "";
+
         public bonusweltInfoDetailView() { }
 
         protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
@@ -58,7 +61,7 @@ namespace Gem2Go.views
                             contentLayout.Children.Add(textLabel);
 
                             // Only the entry whose number equals data.DetailOnr starts expanded.
-                            Expander expander = GetExpander(item.bez, contentLayout, item.onrAsInt == data.DetailOnr, useFlairButton: true);
+                            Expander expander = GetExpander(item.bez, contentLayout, item.onrAsInt == data.DetailOnr);
 
                             Grid grid = new Grid() { VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand };
                             grid.Children.Add(expander);

@@ -53,16 +53,16 @@ namespace Gem2Go.views
                     }
                 },
                 Padding = new Thickness(
-                    BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingLeft),
-                    BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingTop),
-                    BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingRight),
-                    BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingBot)
+                    LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft),
+                    LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingTop),
+                    LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight),
+                    LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingBot)
                     )
             };
 
-            headerGrid.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+            headerGrid.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
 
-            var headerMeldung = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
+            var headerMeldung = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
             headerMeldung.Text = String.Format(AppResourceTexts.lblBonusStempelEingeloest, itemData.AnzahlStempel).ToUpper();
             headerMeldung.VerticalTextAlignment = TextAlignment.Center;
             headerMeldung.HorizontalTextAlignment = TextAlignment.Start;
@@ -70,11 +70,11 @@ namespace Gem2Go.views
 
             headerGrid.Children.Add(headerMeldung, 0, 0);
 
-            var headerIcon = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed, null, false);
+            var headerIcon = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed, null, false);
             headerIcon.VerticalTextAlignment = TextAlignment.Center;
             headerIcon.CustomFont = TextLabel.FontStyle.FontAwesomeRegular;
             headerIcon.Text = FontAwesome.FACheckCircle;
-            headerIcon.SetBinding(Xamarin.Forms.Label.TextColorProperty, ThemeColor.Instance.GetBinding("White"));
+            headerIcon.SetBinding(Xamarin.Forms.Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("White"));
             AutomationProperties.SetIsInAccessibleTree(headerIcon, false);
 
             headerGrid.Children.Add(headerIcon, 1, 0);
@@ -108,16 +108,16 @@ namespace Gem2Go.views
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = new Thickness(
-                    BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingLeft),
-                    BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingTop),
-                    BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingRight),
-                    BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingBot)
+                    LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft),
+                    LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingTop),
+                    LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight),
+                    LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingBot)
                     )
             };
 
-            contentLayout.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+            contentLayout.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
 
-            var headerContent = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
+            var headerContent = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
             headerContent.Text = itemData.Bezeichnung;
             headerContent.VerticalTextAlignment = TextAlignment.Center;
             headerContent.HorizontalTextAlignment = TextAlignment.Center;
@@ -152,14 +152,14 @@ namespace Gem2Go.views
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = new Thickness(
-                    BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingLeft),
-                    BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingTop),
-                    BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingRight),
-                    BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingBot)
+                    LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft),
+                    LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingTop),
+                    LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight),
+                    LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingBot)
                     )
             };
 
-            checkLayout.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+            checkLayout.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
 
             var bonusTicketEingeloestItem = SqlDatabase.ticketEingeloestGet(itemData.Gnr);
             // RedeemTicks of zero or below, or no stored entry for this Gnr, means there is no
@@ -167,7 +167,7 @@ namespace Gem2Go.views
             // still shows the countdown below.
             if (bonusTicketEingeloestItem != null && bonusTicketEingeloestItem.RedeemTicks > 0)
             {
-                var lblCheckTickettime = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
+                var lblCheckTickettime = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
                 lblCheckTickettime.VerticalTextAlignment = TextAlignment.Center;
                 lblCheckTickettime.HorizontalTextAlignment = TextAlignment.Center;
                 // The window runs from the stored redeem time to 300 seconds later. For example, a
@@ -178,13 +178,13 @@ namespace Gem2Go.views
                 checkLayout.Children.Add(lblCheckTickettime);
             }
 
-            var lblEinloeseStanzeAble = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelActionInfoSheetMeldungSmall, null, false);
+            var lblEinloeseStanzeAble = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelActionInfoSheetMeldungSmall, null, false);
             lblEinloeseStanzeAble.Text = AppResourceTexts.lblBonusGueltigFuer.ToUpper();
             lblEinloeseStanzeAble.VerticalTextAlignment = TextAlignment.Center;
             lblEinloeseStanzeAble.HorizontalTextAlignment = TextAlignment.Center;
             checkLayout.Children.Add(lblEinloeseStanzeAble);
 
-            lblStempelpassTime = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelActionInfoSheetMeldungBig, null, false);
+            lblStempelpassTime = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelActionInfoSheetMeldungBig, null, false);
             // The countdown label is bound to the shared TorreviaStatusBar.bonusTicketItem, not to
             // itemData. It shows whatever that object reports through TimeLeftString. The label is
             // kept in the lblStempelpassTime field, so each call replaces the reference from the
@@ -220,38 +220,38 @@ namespace Gem2Go.views
                 var gsItem = itemData.GelbeSeiteList.FirstOrDefault();
                 var hasFoto = !string.IsNullOrEmpty(gsItem.Foto);
 
-                var shopHinweis = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
+                var shopHinweis = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelActionInfoSheetMeldung, null, false);
                 shopHinweis.Text = AppResourceTexts.lblBonusStempelpassEinloesenShopHinweis.ToUpper();
                 mainLayout.Children.Add(shopHinweis);
 
                 var bonusticketUseShopLayout = new Xamarin.Forms.StackLayout { Spacing = 0, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand };
-                bonusticketUseShopLayout.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding("White"));
+                bonusticketUseShopLayout.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("White"));
 
                 var headerGridUse = new Xamarin.Forms.Grid
                 {
                     VerticalOptions = Xamarin.Forms.LayoutOptions.CenterAndExpand,
                     HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand,
-                    ColumnDefinitions = new Xamarin.Forms.ColumnDefinitionCollection { new Xamarin.Forms.ColumnDefinition { Width = (hasFoto ? BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ListImage) : 0) }, new Xamarin.Forms.ColumnDefinition { Width = Xamarin.Forms.GridLength.Star } },
+                    ColumnDefinitions = new Xamarin.Forms.ColumnDefinitionCollection { new Xamarin.Forms.ColumnDefinition { Width = (hasFoto ? LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ListImage) : 0) }, new Xamarin.Forms.ColumnDefinition { Width = Xamarin.Forms.GridLength.Star } },
                     RowDefinitions = new Xamarin.Forms.RowDefinitionCollection { new Xamarin.Forms.RowDefinition { Height = Xamarin.Forms.GridLength.Auto } },
                     Padding = new Xamarin.Forms.Thickness(
-                        BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingLeft) / 2,
-                        BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingTop),
-                        BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingRight) / 2,
-                        BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingBot))
+                        LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft) / 2,
+                        LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingTop),
+                        LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight) / 2,
+                        LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingBot))
                 };
 
-                var lblUnternehmen = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelListItemWorlds, null, false);
+                var lblUnternehmen = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelListItemWorlds, null, false);
                 if (hasFoto)
                 {
                     var img = new Gem2Go.CachedImageFF(false, true, null, null);
                     img.Aspect = Aspect.AspectFill;
-                    BasePageAppSettings.LayoutSettings.setLayoutImage(img, BasePageAppSettings.LayoutSettings.LayoutImage.ListImageWithCorners);
+                    LayoutSettings.setLayoutImage(img, LayoutSettings.LayoutImage.ListImageWithCorners);
                     // Shrinks the image by one unit below its layout height. The shimmer then
                     // copies this reduced size, so the two stay the same size.
                     img.HeightRequest = img.HeightRequest - 1;
 
                     var shimmerBox = new Xamarin.Forms.BoxView { HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand, VerticalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand };
-                    shimmerBox.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding("White"));
+                    shimmerBox.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("White"));
 
                     var shimmer = new Syncfusion.XForms.Shimmer.SfShimmer
                     {
@@ -265,8 +265,8 @@ namespace Gem2Go.views
                         }
                     };
 
-                    shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.WaveColorProperty, ThemeColor.Instance.GetBinding("White"));
-                    shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.ColorProperty, ThemeColor.Instance.GetBinding("White"));
+                    shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.WaveColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("White"));
+                    shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.ColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("White"));
                     // The shimmer takes the image's size requests. The two are stacked in an
                     // AbsoluteLayout, where the shimmer covers the image area while the image
                     // loads. This only works if the image size is set before these lines, which is
@@ -327,7 +327,7 @@ namespace Gem2Go.views
                 // on it.
                 lblUnternehmen.Text = gsItem.Bez.ToUpper();
                 lblUnternehmen.LineBreakMode = LineBreakMode.TailTruncation;
-                lblUnternehmen.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+                lblUnternehmen.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
 
                 var stInfos = new Xamarin.Forms.StackLayout { Spacing = 3, VerticalOptions = Xamarin.Forms.LayoutOptions.CenterAndExpand, HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand };
                 stInfos.Children.Add(lblUnternehmen);
@@ -335,8 +335,8 @@ namespace Gem2Go.views
                 // business name stands alone in stInfos.
                 if (itemData.DistanceAvailable)
                 {
-                    var entryDist = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelListSubItem, null, false);
-                    entryDist.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+                    var entryDist = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelListSubItem, null, false);
+                    entryDist.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
                     entryDist.Text = itemData.Distance;
                     stInfos.Children.Add(entryDist);
                 }
@@ -345,12 +345,12 @@ namespace Gem2Go.views
                 // The arrow column is appended after the grid is built, so it is always the last
                 // one. Its index is taken from ColumnDefinitions.Count, which gives 2 here.
                 headerGridUse.ColumnDefinitions.Add(new Xamarin.Forms.ColumnDefinition { Width = Xamarin.Forms.GridLength.Auto });
-                var headerArrow = BasePageAppSettings.LayoutSettings.getFontAwesomeIconsLabel(BasePageAppSettings.LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeRegularListIconLarge, null);
+                var headerArrow = LayoutSettings.getFontAwesomeIconsLabel(LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeRegularListIconLarge, null);
                 headerArrow.Text = FontAwesome.FAChevronRight;
-                headerArrow.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding("ColorListArrow"));
+                headerArrow.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorListArrow"));
                 // This binding replaces the ColorListArrow binding set just before it on the same
                 // property, so the arrow shows in ColorBonusActionGreen.
-                headerArrow.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+                headerArrow.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
                 headerArrow.VerticalOptions = Xamarin.Forms.LayoutOptions.Center;
                 headerArrow.HorizontalOptions = Xamarin.Forms.LayoutOptions.Center;
                 headerArrow.VerticalTextAlignment = TextAlignment.Center;
@@ -379,12 +379,12 @@ namespace Gem2Go.views
             // outer sheet, so the whole rounded area responds to taps, not only the label.
             var gsViewAllTapped = new TapGestureRecognizer { Command = new Command(BranchNoSelected) };
             var stCancel = new Xamarin.Forms.StackLayout { Spacing = 0, VerticalOptions = Xamarin.Forms.LayoutOptions.CenterAndExpand, HorizontalOptions = Xamarin.Forms.LayoutOptions.FillAndExpand, Padding = new Xamarin.Forms.Thickness(
-                       BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingLeft),
-                       BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingTop),
-                       BasePageAppSettings.LayoutSettings.getLayoutWidth(BasePageAppSettings.LayoutSettings.LayoutWidth.ContentSpacingRight),
-                       BasePageAppSettings.LayoutSettings.getLayoutHeight(BasePageAppSettings.LayoutSettings.LayoutHeight.DetailSpacingBot)
+                       LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft),
+                       LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingTop),
+                       LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight),
+                       LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingBot)
                        ) };
-            stCancel.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding("White"));
+            stCancel.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("White"));
 
             var gsViewAll = new Xamarin.Forms.Grid
             {
@@ -394,18 +394,18 @@ namespace Gem2Go.views
                 RowDefinitions = new Xamarin.Forms.RowDefinitionCollection { new Xamarin.Forms.RowDefinition { Height = Xamarin.Forms.GridLength.Auto } }
             };
 
-            var lblgsViewAll = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed, null, false);
+            var lblgsViewAll = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed, null, false);
             lblgsViewAll.Text = AppResourceTexts.lblBonusCancelStempelpass.ToUpper();
             lblgsViewAll.VerticalTextAlignment = TextAlignment.Center;
-            lblgsViewAll.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+            lblgsViewAll.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
             Xamarin.Forms.AutomationProperties.SetIsInAccessibleTree(lblgsViewAll, false);
             gsViewAll.Children.Add(lblgsViewAll, 0, 0);
 
-            var lblgsViewAllArrow = BasePageAppSettings.LayoutSettings.getLayoutLabel(BasePageAppSettings.LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed, null, false);
+            var lblgsViewAllArrow = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed, null, false);
             lblgsViewAllArrow.CustomFont = TextLabel.FontStyle.FontAwesomeSolid;
             lblgsViewAllArrow.Text = FontAwesome.FAChevronRight;
             lblgsViewAllArrow.VerticalTextAlignment = TextAlignment.Center;
-            lblgsViewAllArrow.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding("ColorBonusActionGreen"));
+            lblgsViewAllArrow.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBonusActionGreen"));
             Xamarin.Forms.AutomationProperties.SetIsInAccessibleTree(lblgsViewAllArrow, false);
             gsViewAll.Children.Add(lblgsViewAllArrow, 1, 0);
             stCancel.Children.Add(gsViewAll);
@@ -432,6 +432,21 @@ namespace Gem2Go.views
             loadBottomInfoSheetEventArgs.Content = mainLayout;
 
             OnSwitchContent(this, loadBottomInfoSheetEventArgs);
+        }
+
+        private void BranchSelected()
+        {
+            OnSwitchContent(this, new LoadContentEventArgs
+            {
+                Target = LoadContentEventArgs.SwitchTarget.GenericView,
+                TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.gelbeSeiten,
+                SourceItemData = itemData.GelbeSeiteList.FirstOrDefault()
+            });
+        }
+
+        private void BranchNoSelected()
+        {
+            OnSwitchContent(this, new LoadBottomInfoSheetEventArgs());
         }
         #endregion
     }

@@ -23,6 +23,8 @@ namespace Gem2Go.views
         App.GpsLocation gpsLocation = null;
         List<favoritObjektItem> favObj = null;
         string userAgent = null;
+        jsonBonusStempelpasslist bonusStempelpass = null;
+        bool isFavorit = false;
 
         public bonusweltStempelpassDetailView(busyIndicatorView biv,string userAgent) : base()
         {
@@ -64,7 +66,7 @@ namespace Gem2Go.views
             var hasCameraPermission = false;
             Task.Factory.StartNew(async () =>
             {
-                hasCameraPermission = await ezf.RegisterThread();
+                hasCameraPermission = await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.Camera>() == Xamarin.Essentials.PermissionStatus.Granted;
             });
 
             // A stamp is collected only when the view is opened through a QR code start parameter
@@ -189,6 +191,13 @@ namespace Gem2Go.views
                     showLoadedPage(data, connection, isFavorit != null, bonusStempelpass);
                 });
             }
+        }
+
+        private void showLoadedPage(MasterDetailView.DetailLoadingData data, Gem2GoHttpConnection connection, bool isFavorit, jsonBonusStempelpasslist bonusStempelpass)
+        {
+            this.isFavorit = isFavorit;
+            this.bonusStempelpass = bonusStempelpass;
+            loadContent(false, connection);
         }
 
         public TextLabel lblStempelpassTime;

@@ -1,9 +1,6 @@
 using FFImageLoading.Forms;
-using Gem2Go.api.AppApi;
-using Gem2Go.Contracts.ApiRequests;
 using gem2go.data;
 using gem2go.data.json;
-using gem2go.data.helper;
 using gem2go.data.sql;
 using Syncfusion.XForms.Shimmer;
 using System;
@@ -24,7 +21,7 @@ namespace Gem2Go.views
         /// records the redemption locally. The work runs on a background task and is not awaited,
         /// so callers return before the server answers.
         /// </summary>
-        private async Task LoadStempelSammeln(Gem2GoHttpConnection connection)
+        private async Task CashStempelpass(Gem2GoHttpConnection connection)
         {
             this.biv.setLoading(true);
             // The started task is not observed; an exception thrown by the request is not surfaced
@@ -144,7 +141,7 @@ namespace Gem2Go.views
                 TextLabel lblGemeindeStart = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed);
                 lblGemeindeStart.LineBreakMode = Xamarin.Forms.LineBreakMode.TailTruncation;
                 lblGemeindeStart.VerticalTextAlignment = TextAlignment.Center;
-                lblGemeindeStart.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorActionBarText)));
+                lblGemeindeStart.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorActionBarText)));
                 gridStempelAnfordern.Children.Add(lblGemeindeStart, 0, 0);
 
                 FontAwesomeIconTextLabel fa2 = LayoutSettings.getFontAwesomeIconsLabel(LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeLightAction);
@@ -152,7 +149,7 @@ namespace Gem2Go.views
                 // The icon is half the top or bottom bar height, e.g. a 50-unit bar gives a
                 // 25-unit icon.
                 fa2.CustomFontSize = (double)LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.TopBottomBarByOrientation) / 2.0;
-                fa2.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorActionBarText)));
+                fa2.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorActionBarText)));
 
                 // Label and icon are hidden from accessibility so the grid is read as one element
                 // named after the label text.
@@ -168,7 +165,7 @@ namespace Gem2Go.views
                 // has accepted the bonus program and the card has not expired.
                 if (this.itemData.CanBenutzerCashStempelpass || this.itemData.CanBenutzerInsertStempelpass)
                 {
-                    if (connection.UserOnr > 0 && connection.BonusweltUserStatus == Gem2GoHttpConnection.Gem2GoFunktion.bonusStempelpassAngenommen)
+                    if (connection.UserOnr > 0 && connection.BonusweltUserStatus == (int)Gem2GoHttpConnection.Gem2GoFunktion.bonusStempelpassAngenommen)
                     {
                         // DateTime.MinValue means the card has no end date. Otherwise the end date
                         // is compared in local time and stays valid through the exact moment it
@@ -192,19 +189,19 @@ namespace Gem2Go.views
                             // An expired card gets the same text and coloring as a card that
                             // cannot be used.
                             lblGemeindeStart.Text = AppResourceTexts.lblBonusStempelpassNichtEinloesbar;
-                            slThirdLevelBar.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBonusWeltCouponEingeloest)));
+                            slThirdLevelBar.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBonusWeltCouponEingeloest)));
                         }
                     }
                     else
                     {
                         lblGemeindeStart.Text = AppResourceTexts.lblBonusStempelpassNichtEinloesbar;
-                        slThirdLevelBar.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBonusWeltCouponEingeloest)));
+                        slThirdLevelBar.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBonusWeltCouponEingeloest)));
                     }
                 }
                 else
                 {
                     lblGemeindeStart.Text = AppResourceTexts.lblBonusStempelpassNichtEinloesbar;
-                    slThirdLevelBar.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBonusWeltCouponEingeloest)));
+                    slThirdLevelBar.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBonusWeltCouponEingeloest)));
                 }
 
                 fa2.Text = FontAwesome.FAStamp;
@@ -292,7 +289,7 @@ namespace Gem2Go.views
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
-                slBeschreibung.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBackgroundOdd)));
+                slBeschreibung.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBackgroundOdd)));
                 // Unlike the terms below, the description expander is passed true as its third
                 // argument.
                 Expander expBeschreibung = this.GetWebViewExpander(AppResourceTexts.lblBonusBeschreibung, this.itemData.Text, true, true);
@@ -331,7 +328,7 @@ namespace Gem2Go.views
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
-                slDisclaimer.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBackgroundOdd)));
+                slDisclaimer.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBackgroundOdd)));
                 Expander expDisclaimer = this.GetWebViewExpander(AppResourceTexts.lblBonusDisclaimer, this.itemData.Disclaimer, false, true);
                 Grid gridexpDisclaimer = new Grid
                 {
@@ -389,7 +386,7 @@ namespace Gem2Go.views
 
                 tableView.GestureRecognizers.Add(tgUnternehmen);
 
-                tableView.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBackgroundOdd)));
+                tableView.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBackgroundOdd)));
                 slUntGestureRec.Children.Add(tableView);
                 this.addContainer(ContainerType.FullWidth, slUntGestureRec, true, true);
 
@@ -490,7 +487,7 @@ namespace Gem2Go.views
                     if (!String.IsNullOrEmpty(this.gsItemData.Oeffnungszeiten))
                     {
                         WebViewRender wedVieOz = new WebViewRender(true, false, false);
-                        wedVieOz.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBackgroundOdd)));
+                        wedVieOz.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBackgroundOdd)));
                         wedVieOz.HtmlBodyContent = this.gsItemData.Oeffnungszeiten;
 
                         slOeffnungszeiten.Children.Add(wedVieOz);
@@ -501,7 +498,7 @@ namespace Gem2Go.views
                 else if (!String.IsNullOrEmpty(this.gsItemData.Zeiten))
                 {
                     WebViewRender wedVieOz = new WebViewRender(true, false, false);
-                    wedVieOz.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding(nameof(ThemeColor.ColorBackgroundOdd)));
+                    wedVieOz.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBackgroundOdd)));
                     wedVieOz.HtmlBodyContent = this.gsItemData.Zeiten;
 
                     this.addBonusContainer(ContainerType.Content, wedVieOz, AppResourceTexts.lblNotdienstZeiten);

@@ -5,7 +5,7 @@ using gem2go.data;
 using static gem2go.data.Gem2GoHttpConnection;
 using gem2go.data.json;
 using gem2go.data.sql;
-using gem2go.data.sql.userSetting;
+using static gem2go.data.sql.userSetting;
 using Xamarin.Forms;
 
 namespace Gem2Go.views

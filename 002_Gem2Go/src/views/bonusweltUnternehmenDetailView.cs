@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using FFImageLoading.Svg.Forms;
-using Gem2Go.Controls;
-using Gem2Go.Helpers;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
@@ -1107,7 +1105,7 @@ namespace Gem2Go.views
                                         Telefon1 = itemData.VorTel1 }
                                         , ContactBlockVerwendung.Vorstand);
 
-                if (vorstandBlock != null) addContainer(ContainerType.Content, vorstandBlock, addSeparatorLine: true);
+                if (vorstandBlock != null) addContainer(ContainerType.Content, vorstandBlock, layout2: LayoutSettings.getLayoutLine());
 
                 var ansprechpartnerBlock1 = string.IsNullOrEmpty(itemData.KonVorname) && string.IsNullOrEmpty(itemData.KonNachname) ? null :
                     addContactBlockBonus(!string.IsNullOrEmpty(itemData.KonFunktion) ? itemData.KonFunktion : AppResourceTexts.contactContact, new ContactBlockData
@@ -1124,7 +1122,7 @@ namespace Gem2Go.views
                                 Telefon1 = itemData.KonTel1
                     }, ContactBlockVerwendung.Ansprechperson);
 
-                if (ansprechpartnerBlock1 != null) addContainer(ContainerType.Content, ansprechpartnerBlock1, addSeparatorLine: true);
+                if (ansprechpartnerBlock1 != null) addContainer(ContainerType.Content, ansprechpartnerBlock1, layout2: LayoutSettings.getLayoutLine());
 
                 var ansprechpartnerBlock2 = string.IsNullOrEmpty(itemData.KonVorname2) && string.IsNullOrEmpty(itemData.KonNachname2) ? null :
                                             addContactBlockBonus(!string.IsNullOrEmpty(itemData.KonFunktion2) ? itemData.KonFunktion2 : AppResourceTexts.contactContact, new ContactBlockData
@@ -1141,7 +1139,7 @@ namespace Gem2Go.views
                                                 Telefon1 = itemData.KonTel2
                                             }, ContactBlockVerwendung.Ansprechperson);
 
-                if (ansprechpartnerBlock2 != null) addContainer(ContainerType.Content, ansprechpartnerBlock2, addSeparatorLine: true);
+                if (ansprechpartnerBlock2 != null) addContainer(ContainerType.Content, ansprechpartnerBlock2, layout2: LayoutSettings.getLayoutLine());
 
                 
             }

@@ -32,7 +32,7 @@ namespace Gem2Go.views
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                LoadStartElements(null, "Karten Scanner", null, hideBackButton: false, hideQrCodeButton: false, showHelpButton: true, hideSearchButton: false, null);
+                LoadStartElements(null, "Karten Scanner", null);
 
                 StackLayout inputContainer = new StackLayout();
 

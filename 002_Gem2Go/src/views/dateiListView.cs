@@ -11,7 +11,7 @@ namespace Gem2Go.views
     /// </summary>
     public class dateiListView : MasterListView
     {
-        public dateiListView() : base(scrollToTopOnAppear: true, initializeElementsWithMetaData: false) { }
+        public dateiListView() : base() { }
 
 
         protected override Gem2GoHttpConnection.Gem2GoFunktion ItemTappedFunction()

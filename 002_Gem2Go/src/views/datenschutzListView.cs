@@ -13,7 +13,7 @@ namespace Gem2Go.views
     /// </summary>
     public class datenschutzListView : MasterListView
     {
-        public datenschutzListView() : base(scrollToTopOnAppear: true, initializeElementsWithMetaData: false) { }
+        public datenschutzListView() : base() { }
 
         protected override MasterListView.eListImageTyp ListPicturesTyp()
         {

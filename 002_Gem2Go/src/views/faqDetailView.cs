@@ -1,4 +1,3 @@
-using Gem2Go.Contracts.App.Views;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;

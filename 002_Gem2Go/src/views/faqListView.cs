@@ -12,7 +12,7 @@ namespace Gem2Go.views
     /// </summary>
     public class faqListView : MasterListView
     {
-        public faqListView() : base(scrollToTopOnAppear: true, initializeElementsWithMetaData: true) { }
+        public faqListView() : base() { }
 
         protected override bool ListHasSubtitle()
         {

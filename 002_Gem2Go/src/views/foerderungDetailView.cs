@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using gem2go.data.json;
 using gem2go.data.sql;
 using System.Collections.ObjectModel;
-using ListBoxHelper;
+using static Gem2Go.ListBoxHelper;
 
 namespace Gem2Go.views
 {

@@ -5,7 +5,7 @@ using gem2go.data.json;
 using gem2go.data.sql;
 using Syncfusion.DataSource.Extensions;
 using Syncfusion.XForms.ComboBox;
-using ListBoxHelper;
+using static Gem2Go.ListBoxHelper;
 using System.Linq;
 
 namespace Gem2Go.views

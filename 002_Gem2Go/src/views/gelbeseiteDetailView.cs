@@ -980,7 +980,7 @@ namespace Gem2Go.views
                                 Spacing = 0
                             };
                             slMehr.Children.Add(gridCarousel);
-                            TerminFilter.FilterButton btnMehr = new TerminFilter.FilterButton(AppResourceTexts.lblMehr);
+                            TerminFilter.FilterButton btnMehr = new TerminFilter.FilterButton(AppResourceTexts.lblMehr, null);
                             btnMehr.WidthRequest = LayoutSettings.appContainerWidth / 3;
                             btnMehr.Clicked += (s, e) => DoSwitchContent(s, new TappedEventArgs(itemData), Gem2GoFunktion.NewsListe);
 
@@ -1008,7 +1008,7 @@ namespace Gem2Go.views
                             }
                             hasContent = true;
 
-                            TerminFilter.FilterButton btnMehrVA = new TerminFilter.FilterButton(AppResourceTexts.lblMehr);
+                            TerminFilter.FilterButton btnMehrVA = new TerminFilter.FilterButton(AppResourceTexts.lblMehr, null);
                             btnMehrVA.WidthRequest = LayoutSettings.appContainerWidth / 3;
                             btnMehrVA.Clicked += (s, e) => DoSwitchContent(s, new TappedEventArgs(itemData), Gem2GoFunktion.Veranstaltung);
 

@@ -339,7 +339,7 @@ namespace Gem2Go.views
                         // For example, 3 persons at 60 give 185.
                         lvPersons.HeightRequest = (lvPersons.RowHeight * personen.Count) + 5;
                        
-                        Data.AlternateColorDataTemplateSelector personenTamplate = new Data.AlternateColorDataTemplateSelector();
+                        AlternateColorDataTemplateSelector personenTamplate = new AlternateColorDataTemplateSelector();
                         // Even and odd rows use alternating templates. The third flag is false
                         // only when the app runs as FensaRen.
                         personenTamplate.EvenTemplate = getPersonItemTemplateItem(true, false, (App.ApplicationRunAs != App.AppRunAs.FensaRen));

@@ -90,7 +90,7 @@ namespace Gem2Go.views
                                 // when no item in range has coordinates.
                                 this.OnShowMap(hasAnyMapEntries);
                                 if (hasAnyMapEntries)
-                                    this.OnBarButtons(MainPage.BarButtons.ButtonMap);
+                                    this.OnBarButtons(MainPage.BarButtons.ButtonMap, true);
                                 else
                                     this.OnBarButtonsRemove(MainPage.BarButtons.ButtonMap);
                             };

@@ -1,8 +1,7 @@
-using Gem2Go.Views;
+using Gem2Go.views;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using gem2go.helper;
 using Syncfusion.XForms.TextInputLayout;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-using Gem2Go.Views;
+using Gem2Go.views;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;

@@ -1,9 +1,7 @@
 #region
 
 using System.Collections.Generic;
-using Gem2Go.Contracts.enums;
 using gem2go.data;
-using gem2go.data.helper;
 using gem2go.data.json;
 using gem2go.data.sql;
 using Newtonsoft.Json;

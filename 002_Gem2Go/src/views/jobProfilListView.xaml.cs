@@ -1,6 +1,4 @@
 using Gem2Go.ViewModels;
-using Gem2Go.ViewModels.Customs;
-using Gem2Go.views.customs;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;

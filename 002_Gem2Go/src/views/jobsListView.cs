@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gem2Go.data;
+using gem2go.data;
 using gem2go.data;
 using gem2go.data.sql;
 using gem2go.data.json;
-using Gem2Go.viewmodels;
 using Xamarin.Forms;
 using Syncfusion.XForms.ComboBox;
 

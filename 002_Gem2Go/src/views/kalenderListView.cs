@@ -165,7 +165,7 @@ namespace Gem2Go.views
 							}
 
 
-							this.comboKalFilter.SelectionChanged += (s, e) =>
+							this.comboKalFilter.SelectionChanged += (o, e) =>
 							{
 								var selGnrs = this.comboKalFilter.SelectedItems;
 
@@ -436,7 +436,7 @@ namespace Gem2Go.views
 					}
 					viewList.Add (this.comboBoxStrassen);
 					viewList.Add(this.comboBoxHnr);
-					addActionBarItem(App.KioskGnr == 0 ? ActionType.All : ActionType.Filter, null, AppResourceTexts.lblFilter, viewList);
+					addActionBarItem(App.KioskGnr == 0 ? ActionType.Reminder : ActionType.Filter, null, AppResourceTexts.lblFilter, viewList);
 
 					addActionsGrid(false);
 

@@ -9,8 +9,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
-using SkiaSharp.Views.Forms;
-using SkiaSharp;
 using FFImageLoading.Transformations;
 using FFImageLoading.Svg.Forms;
 

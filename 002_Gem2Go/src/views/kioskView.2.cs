@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Xamarin.Forms.PancakeView;
+using sql = gem2go.data.sql;
 
 namespace Gem2Go.views
 {

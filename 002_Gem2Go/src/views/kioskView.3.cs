@@ -1,6 +1,6 @@
 using gem2go.data;
 using gem2go.data.json;
-using gem2go.data.json.jsonGmdKonfig;
+using static gem2go.data.json.jsonGmdKonfig;
 using gem2go.data.sql;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,7 @@ namespace Gem2Go.views
     using System.Text.RegularExpressions;
     using System.Threading.Tasks;
     using gem2go.data;
-    using gem2go.data.FileInfo;
+    using static gem2go.data.FileInfo;
     using gem2go.data.sql;
     using Xamarin.Forms;
     using Xamarin.Forms.PancakeView;

@@ -5,10 +5,8 @@ using gem2go.data;
 using gem2go.data.sql;
 using Xamarin.Essentials;
 using ZXing.Net.Mobile.Forms;
-using Gem2Go.Contracts.controls;
 using gem2go.data.json;
 using FFImageLoading.Forms;
-using Gem2Go.Contracts.tools;
 
 namespace Gem2Go.views
 {
@@ -53,7 +51,8 @@ namespace Gem2Go.views
         public enum Status
         {
             Running,
-            Stopped
+            Stopped,
+            NoTimeline
         }
         public AbsoluteLayout al;
         public TapGestureRecognizer tgr;

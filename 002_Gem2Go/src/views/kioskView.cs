@@ -1,12 +1,8 @@
 using FFImageLoading.Forms;
-using ggemCore.logic.InAppBilling;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using Gem2Go.Api.TalberexMobileApi.ApiCalls;
-using Gem2Go.configuration;
 using Gem2Go.views;
-using Gem2Go.views.Shares;
 using Newtonsoft.Json;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.PDFViewer;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using gem2go.data.json;
 using gem2go.data.sql;
-using Gem2Go.Contracts.controls;
 
 namespace Gem2Go.views
 {

@@ -4,7 +4,6 @@ using gem2go.data.sql;
 using gem2go.data.json;
 using System.Collections.Generic;
 using Gem2Go.Contracts;
-using Gem2Go.Contracts.controls;
 
 namespace Gem2Go.views
 {
@@ -27,7 +26,7 @@ namespace Gem2Go.views
             if(e is ItemTappedEventArgs && ((ItemTappedEventArgs)e).Item is linkItem)
             {
                 String link = ((linkItem)((ItemTappedEventArgs)e).Item).Url;
-                OnSwitchContent(this, new ActionLoadEventArgs() { TypeOfAction = ActionType.Web, ActionValue = link });
+                OnSwitchContent(this, new MasterDetailView.ActionLoadEventArgs() { TypeOfAction = MasterDetailView.ActionType.Web, ActionValue = link });
             }
         }
 

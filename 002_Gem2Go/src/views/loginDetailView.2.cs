@@ -120,7 +120,7 @@ namespace Gem2Go.views
             lblYourCode.VerticalTextAlignment = TextAlignment.Center;
             gMyReferalCode.Children.Add(lblYourCode, 0, 0);
 
-            FontAwesomeIconTextLabel lblCopy = LayoutSettings.getFontAwesomeIconsLabel(style: LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
+            FontAwesomeIconTextLabel lblCopy = LayoutSettings.getFontAwesomeIconsLabel(LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
             lblCopy.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorDetailText)));
             lblCopy.Text = FontAwesome.FACopy;
             lblCopy.VerticalTextAlignment = TextAlignment.Center;
@@ -150,7 +150,7 @@ namespace Gem2Go.views
             AutomationProperties.SetIsInAccessibleTree(lblCopy, true);
             gMyReferalCode.Children.Add(lblCopy, 1, 0);
 
-            FontAwesomeIconTextLabel lblShare = LayoutSettings.getFontAwesomeIconsLabel(style: LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
+            FontAwesomeIconTextLabel lblShare = LayoutSettings.getFontAwesomeIconsLabel(LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
             lblShare.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.Instance.ColorDetailText)));
             lblShare.Text = FontAwesome.FAShare;
             lblShare.VerticalTextAlignment = TextAlignment.Center;
@@ -226,7 +226,7 @@ namespace Gem2Go.views
             gridHeader.Children.Add(lblHeader, 0, 0);
             AutomationProperties.SetIsInAccessibleTree(lblHeader, false);
 
-            FontAwesomeIconTextLabel imgFont = LayoutSettings.getFontAwesomeIconsLabel(style: LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
+            FontAwesomeIconTextLabel imgFont = LayoutSettings.getFontAwesomeIconsLabel(LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
             imgFont.Text = FontAwesome.FAUsers;
             imgFont.VerticalTextAlignment = TextAlignment.Center;
             imgFont.CustomFontSize = lblHeader.CustomFontSize;
@@ -234,7 +234,7 @@ namespace Gem2Go.views
             gridHeader.Children.Add(imgFont, 1, 0);
             AutomationProperties.SetIsInAccessibleTree(imgFont, false);
 
-            FontAwesomeIconTextLabel imgFontExpander = LayoutSettings.getFontAwesomeIconsLabel(style: LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
+            FontAwesomeIconTextLabel imgFontExpander = LayoutSettings.getFontAwesomeIconsLabel(LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeSolidAction);
             imgFontExpander.Text = FontAwesome.FAChevronDown;
             imgFontExpander.VerticalTextAlignment = TextAlignment.Center;
             imgFontExpander.CustomFontSize = lblHeader.CustomFontSize;

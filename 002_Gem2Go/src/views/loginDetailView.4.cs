@@ -5,11 +5,10 @@ using FFImageLoading.Forms;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using gem2go.data.xml.elements;
 using Syncfusion.SfImageEditor.XForms;
 using Gem2Go;
 using Gem2Go.Contracts;
-using Gem2Go.Views;
+using Gem2Go.views;
 using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.Core;
 using Syncfusion.XForms.Expander;
@@ -29,18 +28,11 @@ using Syncfusion.SfImageEditor.XForms.Helper;
 using Xamarin.Forms.PancakeView;
 using RedCorners.Forms;
 using Xamarin.Essentials;
-using gem2go.data.DatabaseHandler;
-using Gem2Go.Api.TalberexMobileApi.DataModel;
-using Gem2Go.Api.TalberexMobileApi.DataModel.Result;
-using Gem2Go.Api.TalberexMobileApi.DataModel.Result.Data;
 
 namespace Gem2Go.views
 {
-    public class loginDetailView : MasterDetailView
+    public partial class loginDetailView : MasterDetailView
     {
-        private Gem2GoHttpConnection httpConnection;
-        private busyIndicatorView busyLoader;
-        private string userAgent;
         /// <summary>
         /// Builds the red, non-auto-hiding confirmation sheet for leaving the bonus programme. It
         /// has two half-width buttons: "Yes" performs the leave, and "No" switches back to the
@@ -156,7 +148,7 @@ namespace Gem2Go.views
                     }
                     else
                     {
-                        ShowMessageInfoSheet(AppResourceTexts.dlgErrCouldNotLoadData);
+                        ShowMessageInfoSheet(AppResourceTexts.dlgErrCouldNotLoadData, true, LoadBottomInfoSheetEventArgs.Status.Red);
                         // On failure the loader is cleared here because no reload follows to
                         // replace it.
                         busyLoader.setLoading(false);
@@ -164,7 +156,7 @@ namespace Gem2Go.views
                 }
                 catch (Exception ex)
                 {
-                    ShowMessageInfoSheet(AppResourceTexts.dlgErrCouldNotLoadData);
+                    ShowMessageInfoSheet(AppResourceTexts.dlgErrCouldNotLoadData, true, LoadBottomInfoSheetEventArgs.Status.Red);
                     busyLoader.setLoading(false);
                 }
             });
@@ -242,7 +234,7 @@ namespace Gem2Go.views
             tapB2.Tapped += (s, e) =>
             {
                 // An empty event-args instance means no info sheet accompanies the switch back.
-                OnSwitchContent?.Invoke(this, new LoadBottomInfoSheetEventArgs());
+                OnSwitchContent(this, new LoadBottomInfoSheetEventArgs());
             };
 
             var lblB2 = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelGemeindeStartTopUsed);
@@ -324,7 +316,7 @@ namespace Gem2Go.views
                     slChangeUserDataContent.IsVisible = true;
                     // The QR code and code grid start hidden and the text is cleared, so a failed
                     // or empty promotion request leaves nothing stale on screen.
-                    if (gRegisterReferral.IsVisible)
+                    if (slChangeUserDataContent.IsVisible)
                     {
                         gReferral.IsVisible = true;
                         qrCode.IsVisible = false;

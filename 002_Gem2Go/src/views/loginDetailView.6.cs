@@ -1,15 +1,12 @@
 using Xamarin.Forms;
-using Gem2Go.models;
-using Gem2Go.validators;
 
 using System;
 using System.Threading.Tasks;
-using Gem2Go.Helper;
-using Gem2Go.data.json;
+using gem2go.data.json;
 
 
 using System.Linq;
-using Gem2Go.data;
+using gem2go.data;
 
 namespace Gem2Go.views
 {
@@ -242,7 +239,7 @@ namespace Gem2Go.views
 									// The local login record and the connection share the new
 									// bonus status, so both are set before promotions are redeemed
 									// and the view reloads.
-									userLoging.BonusStatusTypId = (int)Tools.BonusStatusTypeId.StammkundenProfil;
+									userLoging.BonusStatusTypId = Gem2GoHttpConnection.BonusWeltUserStatuses.started;
 									gem2go.data.SqlDatabase.userLoginAdd(userLoging);
 
 									httpConnection.BonusStatusTypId = userLoging.BonusStatusTypId;

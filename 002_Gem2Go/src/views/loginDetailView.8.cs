@@ -1,6 +1,4 @@
 using FFImageLoading.Forms;
-using Gem2Go.Resources;
-using Gem2Go.Resources.Controls;
 using FFImageLoading.Transformations;
 using gem2go.data;
 using gem2go.data.json;
@@ -43,7 +41,7 @@ namespace Gem2Go.views
 			entryUserName.Margin = new Thickness(10, 0);
 			// The user name is only prefilled when the cached login has a session id; without one
 			// the field starts empty.
-			entryUserName.Text = (loginHandler.emailCache.SessionId != "" ? loginHandler.emailCache.UserName : "");
+			entryUserName.Text = ((SqlDatabase.userLoginGet(httpConnection.Gnr)?.SessionId ?? "") != "" ? SqlDatabase.userLoginGet(httpConnection.Gnr).UserName : "");
 			gTmp.Children.Add(entryUserName, 0, 1);
 
 			var entryPasswort = new TorreviaMaterialTextField(placeholder: AppResourceTexts.lblPassword, holderColor: ThemeColor.Instance, holderProperty: "ColorSecText", textColor: ThemeColor.Instance, textProperty: "ColorDetailText", isPassword: true);
@@ -210,27 +208,22 @@ namespace Gem2Go.views
 			{
 				Font = Font.SystemFontOfSize(Font.Default.FontSize * 0.8),
 				FontAttributes = FontAttributes.Bold,
-                TextColorProperty = ThemeColor.Instance,
                 TextColorPropertyName = "ColorDetailText",
                 Text = AppResourceTexts.UserlogViewTitle
 			};
 			var imgFont = new FontAwesomeIconTextLabel
 			{
-				FaTextProperty = FontAwesome.FAUser,
 				Font = Font.SystemFontOfSize(Font.Default.FontSize * 0.8),
 				VerticalOptions = LayoutOptions.Center,
 				Text = FontAwesome.FAUser,
 				HorizontalOptions = LayoutOptions.Start,
-				TextColorProperty = ThemeColor.Instance,
 				TextColorPropertyName = "ColorDetailText"
 			};
 			var imgFontExpander = new FontAwesomeIconTextLabel
 			{ 
-				FaTextProperty = FontAwesome.FAChevronDown,
 				Font = Font.SystemFontOfSize(Font.Default.FontSize * 1),
 				VerticalOptions = LayoutOptions.Center,
 				Text = FontAwesome.FAChevronDown,
-                TextColorProperty = ThemeColor.Instance,
                 TextColorPropertyName = "ColorDetailText"
 			};
 			var gridHeader = new Grid
@@ -385,7 +378,7 @@ namespace Gem2Go.views
             subControlB.HeadingSubColor = ThemeColor.Instance;
             subControlB.HeadingSubColorName = "ColorDetailText";
             // The combo is kept in a field so the save handler can read its selection.
-            comboAnredeChange = (ComboBoxArt)subControlB.Build();
+            comboAnredeChange = (FilterCombo)subControlB.Build();
             gTmp.Children.Add(comboAnredeChange, 0, 1);
 
             gTmp.Children.Add(entryVName, 0, 2);
@@ -595,27 +588,22 @@ namespace Gem2Go.views
 			{
 				Font = Font.SystemFontOfSize(Font.Default.FontSize * 0.8),
 				FontAttributes = FontAttributes.Bold,
-                TextColorProperty = ThemeColor.Instance,
                 TextColorPropertyName = "ColorDetailText",
                 Text = AppResourceTexts.lblUserDataClickHint + " " + AppResourceTexts.sprclicktoopen
 			};
 			var imgFont = new FontAwesomeIconTextLabel
 			{
-				FaTextProperty = FontAwesome.FAUser,
 				Font = Font.SystemFontOfSize(Font.Default.FontSize * 0.8),
 				VerticalOptions = LayoutOptions.Center,
 				Text = FontAwesome.FAUser,
 				HorizontalOptions = LayoutOptions.Start,
-				TextColorProperty = ThemeColor.Instance,
 				TextColorPropertyName = "ColorDetailText"
 			};
 			var imgFontExpander = new FontAwesomeIconTextLabel
 			{ 
-				FaTextProperty = FontAwesome.FAChevronDown,
 				Font = Font.SystemFontOfSize(Font.Default.FontSize * 1),
 				VerticalOptions = LayoutOptions.Center,
 				Text = FontAwesome.FAChevronDown,
-                TextColorProperty = ThemeColor.Instance,
                 TextColorPropertyName = "ColorDetailText",
                 AutomationId = "aufklappfeld_userdata"
 			};

@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using System.Windows.Input;
-using Gem2Go.controls.internalDialog;
 using Gem2Go.views;
 using Gem2Go.Api.TalberexMobileApi;
-using Gem2Go.Contracts.User;
 
 namespace Gem2Go.views
 {

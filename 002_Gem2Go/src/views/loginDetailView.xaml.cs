@@ -26,6 +26,7 @@ namespace Gem2Go.views
         busyIndicatorView         busyLoader;
 
         List<jsonBenutzer>       benutzerDaten = null;
+        List<jsonTextListItem>   teilnahmebedinungtext;
 
         string                   userAgent;
 
@@ -81,8 +82,8 @@ namespace Gem2Go.views
         TorreviaButton btnCancelJoinBonusWorld;
         TorreviaButton btnCancelBonusWorld;
         PushSwitch swJoinBonusProgram;
-        StackLayout slChangeUserPwd; 
-        StackLayout slChangeUserData;
+        View slChangeUserPwd; 
+        View slChangeUserData;
         FilterCombo comboAnredeChange;
 
         StackLayout slBonusPromotion;
@@ -144,7 +145,7 @@ namespace Gem2Go.views
                 loginText = httpConnection.getDataList<jsonTextListItem>("logintext").Result;
             }
 
-            List<jsonTextListItem> teilnahmebedinungtext = null;
+            teilnahmebedinungtext = null;
             
             // The participation terms are loaded only in the bonus world and only while the user
             // status is not "started".
@@ -155,7 +156,7 @@ namespace Gem2Go.views
 
             // The stored login for this municipality number decides the starting state. A non-null
             // user means the form opens in logged-in mode.
-            jsonBenutzer user = SqlDatabase.userLoginGet(httpConnection.Gnr);
+            gem2go.data.sql.userLoging user = SqlDatabase.userLoginGet(httpConnection.Gnr);
 
             // All view creation happens on the main thread, because Xamarin.Forms views must be
             // built and changed there.
@@ -222,7 +223,7 @@ namespace Gem2Go.views
                     BaseUrl = Gem2GoHttpConnection.AppWebLoginUri.ToString(),
                     RelativeUrl = "/de/anmeldung/logoutformJson",
                     IdParameter = "appid",
-                    IsBonusEnabled = Tools.IsBonusPlus,
+                    IsBonusEnabled = Tools.IsBonusWorld,
                     nohf = true,
                     Method = "POST",
                     ProvidState = true
@@ -439,8 +440,8 @@ namespace Gem2Go.views
                 
                 // Both editors are added hidden. ToggleForm makes them visible once the user is
                 // logged in.
-                slChangeUserData = createChangeUserOf();
-                slChangeUserPwd = createSetPwdOf();
+                slChangeUserData = createChangeUserDataView();
+                slChangeUserPwd = createChangePasswordView();
                 
                 detail.Children.Add(lblChangeCaption);
                 detail.Children.Add(slChangeUserData);
@@ -458,7 +459,7 @@ namespace Gem2Go.views
                 if (Tools.IsBonusWorld)
                 {
                     slBonusPromotion = LayoutSettings.getLayoutItem(LayoutSettings.LayoutItem.ViewDefaultWhiteBlock);
-                    slBonusPromotion.Children.Add(getPromotionEditor((APromotionHost)App.Current.MainPage, PromotionPlacement.LoginDetailFooter));
+                    slBonusPromotion.Children.Add(GetBonusPromotionView());
 
                     detail.Children.Add(slBonusPromotion);
                 }
@@ -466,10 +467,10 @@ namespace Gem2Go.views
                 detail.Children.Add(createFooter());    
 
                 // setze Views
-                data.detailContainerContent.Add(detail);
+                addContainer(ContainerType.Content, detail, autoColor: false);
                 // RunAfter runs after the detail content has been placed, so every field used by
                 // ToggleForm already exists.
-                data.RunAfter = () =>
+                Action RunAfter = () =>
                 {
                     if (user != null)
                     {
@@ -494,6 +495,7 @@ namespace Gem2Go.views
                         ShowPromotion = httpConnection.BonusweltUserStatus == Gem2GoHttpConnection.BonusWeltUserStatuses.withPromotion && slBonusPromotion != null;
                     }
                 };
+                RunAfter();
             });
         }
 
@@ -871,6 +873,51 @@ namespace Gem2Go.views
                     container.IsVisible = false;
                     container.TranslationX = -LayoutSettings.appContainerOutOfBounds;
                 }
+            }
+        }
+
+        private StackLayout createSplitter10()
+        {
+            return new StackLayout { HeightRequest = 10 * LayoutSettings.reduzeFaktor };
+        }
+
+        private StackLayout createSplitter20()
+        {
+            return new StackLayout { HeightRequest = 20 * LayoutSettings.reduzeFaktor };
+        }
+
+        /// <summary>
+        /// Room at the end of the page, as high as the bottom bar, so it does not cover the last
+        /// controls.
+        /// </summary>
+        private StackLayout createFooter()
+        {
+            return new StackLayout { HeightRequest = LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.TopBottomBar) };
+        }
+
+        /// <summary>
+        /// Plain labels take the app font (OpenSans; iOS by family, Android by file, as FilterCombo
+        /// names it) unless the resources already style them.
+        /// </summary>
+        private void applyGlobalFont(ResourceDictionary resources)
+        {
+            if (!resources.ContainsKey(typeof(Label).FullName))
+            {
+                string fontName = Device.RuntimePlatform == "iOS" ? "OpenSans" : "OpenSans-Regular-webfont.ttf";
+                Style style = new Style(typeof(Label));
+                style.Setters.Add(new Setter { Property = Label.FontFamilyProperty, Value = fontName });
+                resources.Add(style);
+            }
+        }
+
+        /// <summary>
+        /// A tap on the logged-in user scrolls to the promotion block.
+        /// </summary>
+        private async void TapGesture_Tapped(object sender, EventArgs e)
+        {
+            if (slBonusPromotion != null && scrollView != null)
+            {
+                await scrollView.ScrollToAsync(slBonusPromotion, ScrollToPosition.Start, true);
             }
         }
     }

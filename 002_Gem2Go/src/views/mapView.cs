@@ -65,7 +65,7 @@ namespace Gem2Go.views
             this.SchnitzeljagdStart = isSchnitzeljagdStart;
             this.Schnitzeljagd = isSchnitzeljagdMap;
             this.OnBarButtons(MainPage.BarButtons.None | MainPage.BarButtons.Back |
-                              (this.useForSearch ? MainPage.BarButtons.Search : MainPage.BarButtons.None), false);
+                              (this.useForSearch ? MainPage.BarButtons.ButtonSearch : MainPage.BarButtons.None), false);
             
             TapGestureRecognizer tap;
             // In offline mode the initial zoom is lower, the map type selector is hidden, and the
@@ -1843,7 +1843,7 @@ namespace Gem2Go.views
             this.alLegendOverlay.IsVisible = false;
             this.EnableDisableAccessibility(false);
             this.OnBarButtons(MainPage.BarButtons.None | MainPage.BarButtons.Back |
-                              (this.alSearchOverlay.IsVisible ? MainPage.BarButtons.SearchCancel : MainPage.BarButtons.Search),
+                              (this.alSearchOverlay.IsVisible ? MainPage.BarButtons.ButtonSearchActive : MainPage.BarButtons.ButtonSearch),
                 false);
 
             if (this.alSearchOverlay.IsVisible)

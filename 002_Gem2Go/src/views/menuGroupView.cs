@@ -30,9 +30,11 @@ namespace Gem2Go.views
         public int MenuGroupReihung { get; private set; }
 
         readonly gemeindeKonfig instanceConfig;
+        readonly Color fgColor;
         public menuGroupView(gemeindeKonfig instanceConfig, string groupName, int groupReihung, string groupColor, GroupMode mode)
         {
             this.instanceConfig = instanceConfig;
+            this.fgColor = instanceConfig.getColor(groupColor);
 
             var groupHead = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelMenuGroup);
 

@@ -4,9 +4,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Gem2Go.Contracts.Data;
-using static Gem2Go.Helpers.LayoutSettings;
-using Gem2Go.Helpers;
+using static Gem2Go.LayoutSettings;
 using gem2go.data;
 using gem2go.data.json;
 
@@ -28,7 +26,7 @@ namespace Gem2Go.views
         EntryRender entryEMail;
         EntryRender entryTelefon;
 
-        public mySettingsView(busyIndicatorView biv) : base(biv) { }
+        public mySettingsView(busyIndicatorView biv) : base() { }
 
         protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
         {
@@ -71,7 +69,7 @@ namespace Gem2Go.views
                                          out collectionViewStrasse,
                                          false,
                                          lbl.Text,
-                                         layoutLabel: LabelLayout.LabelFilterActionLarger);
+                                         lblLayout: LabelLayout.LabelFilterActionLarger);
                 gridLblMuell.Children.Add(lblMuellStrasse, 1, 0);
 
                 // The selection lists go onto the root layout, not into the settings stack. Only
@@ -97,7 +95,7 @@ namespace Gem2Go.views
                                          out collectionViewHnr,
                                          false,
                                          lbl.Text,
-                                         layoutLabel: LabelLayout.LabelFilterActionLarger);
+                                         lblLayout: LabelLayout.LabelFilterActionLarger);
                 gridLblMuell.Children.Add(lblMuellHnr, 1, 1);
                 alRootLayout.Children.Add(collectionViewHnr);
 

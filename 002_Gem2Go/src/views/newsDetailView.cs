@@ -193,7 +193,7 @@ namespace Gem2Go.views
 					}
 					else
 					{
-						if (!itemData.VorschauText.IsNullOrEmptyOrWhitespace()) html = itemData.VorschauText;
+						if (!string.IsNullOrWhiteSpace(itemData.VorschauText)) html = itemData.VorschauText;
 						// The link is HTML-encoded so quotes in the URL cannot break the href
 						// attribute.
 						html += "<p><a href='" + WebUtility.HtmlEncode(itemData.ExternalLink) + "'>" + AppResourceTexts.lblopenexternalinfo + "</a></p>";

@@ -1,4 +1,3 @@
-using Gem2Go.Api.TalberexMobileApi.Entities.Gem2Go;
 using Gem2Go.Contracts.Models;
 using gem2go.data;
 using gem2go.data.json;
@@ -60,7 +59,7 @@ namespace Gem2Go.views
                     if(allInteressen != null && allInteressen.Any())
                     {
                         // Keep only the interests that belong to this publisher.
-                        allInteressen = allInteressen.Where(w => w.gsonr == data.ListItems.onrAsInt && w.onrGnrAsInt ==data.ListItems.onrGnrAsInt).ToList();
+                        allInteressen = allInteressen.Where(w => w.gsonr == ((gelbeseiteItem)data.ListItems).onrAsInt && w.onrGnrAsInt ==((gelbeseiteItem)data.ListItems).onrGnrAsInt).ToList();
                     }
 
                     pushTags = SqlDatabase.gemeindePushList(Tools.instanceConfig.Gnr);
@@ -68,7 +67,7 @@ namespace Gem2Go.views
                     {
                         // Only push tags of this publisher without an HnrId count. They decide
                         // which interests start out preselected.
-                        pushTags = pushTags.Where(w => w.Onr == data.ListItems.onrAsInt && w.OnrGnr == data.ListItems.onrGnrAsInt && string.IsNullOrEmpty(w.HnrId)).ToList();
+                        pushTags = pushTags.Where(w => w.Onr == ((gelbeseiteItem)data.ListItems).onrAsInt && w.OnrGnr == ((gelbeseiteItem)data.ListItems).onrGnrAsInt && string.IsNullOrEmpty(w.HnrId)).ToList();
                     }
 
                     List<ListBoxHelper.ListBoxEntry> gmdFilter = null;

@@ -40,7 +40,7 @@ namespace Gem2Go.views
 
                 // An invisible line container, added with overExpand, keeps the spacing between
                 // image and text without drawing a separator.
-                addContainer(ContainerType.Line, new StackLayout() { IsVisible = false }, overExpand: true);
+                addContainer(ContainerType.Line, new StackLayout() { IsVisible = false });
 
                 var layout = new StackLayout();
                 var labelTitle = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelDetailHeaderTitle);

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using Gem2Go.Views;
+using Gem2Go.views;
 using FFImageLoading.Svg.Forms;
-using Gem2Go.Views.Controls;
 using Xamarin.Forms;
 namespace Gem2Go.views
 {
@@ -38,7 +37,7 @@ namespace Gem2Go.views
                     // whether any action bar item was added.
                     if (!string.IsNullOrEmpty(itemData.tel))
                     {
-                        addActionBarItem(MasterDetailView.ActionType.Telefon, new MasterDetailView.ContactData
+                        addActionBarItem(MasterDetailView.ActionType.Telefon, new ContactData
                         {
                             Telefon1 = itemData.tel,
                             Nachname = itemData.Title

@@ -2,11 +2,9 @@ using System.Collections.Generic;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using Gem2Go.Views;
+using Gem2Go.views;
 using FFImageLoading.Svg.Forms;
-using Gem2Go.Views.Controls;
 using Xamarin.Forms;
-using gem2go.data.DataClasses;
 using Xamarin.Essentials;
 
 namespace Gem2Go.views

@@ -1,10 +1,8 @@
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
-using Gem2Go.Views;
-using Gem2Go.Views.Controls;
+using Gem2Go.views;
 using Xamarin.Forms;
-using gem2go.data.DataClasses;
 using Xamarin.Essentials;
 
 namespace Gem2Go.views

@@ -8,7 +8,6 @@ using Syncfusion.XForms.ComboBox;
 using gem2go.data;
 using gem2go.data.sql;
 using gem2go.data.json;
-using Gem2Go.Contracts.Sharpnado;
 
 namespace Gem2Go.views
 {

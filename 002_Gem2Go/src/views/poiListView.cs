@@ -1,7 +1,4 @@
-using Gem2Go.CachedImage;
-using Gem2Go.controls;
-using Gem2Go.Helpers;
-using Gem2Go.resources;
+using static Gem2Go.CachedImage;
 using RedCorners.Forms;
 using Syncfusion.XForms.Shimmer;
 using System;
@@ -113,7 +110,7 @@ namespace Gem2Go.views
                                 // The "all" entry with value 0 comes first. Its index 0 is what
                                 // comboThemaFilter.SelectedIndex = 0 chooses later, and 0 is the
                                 // value the filters treat as "no topic filter".
-                                themenFilter.Add(new ListBoxHelper.ListBoxEntry() { Value = 0, Text = resources.AppResourceTexts.lblAlle });
+                                themenFilter.Add(new ListBoxHelper.ListBoxEntry() { Value = 0, Text = AppResourceTexts.lblAlle });
                                 foreach (var k in kat)
                                 {
                                     themenFilter.Add(new ListBoxHelper.ListBoxEntry() { Value = Convert.ToInt32(k.Key.katid), Text = k.Key.bez });
@@ -169,7 +166,7 @@ namespace Gem2Go.views
                         {
                             if (itm.Any(a => !double.IsNaN(a.Latitude)))
                             {
-                                if (App.CheckPermission(App.AppPermission.Location))
+                                if (App.CheckPermission(new[] { App.AppPermission.Location }))
                                 {
                                     // The argument false is passed as is. A null result means no
                                     // slider, and gpsLocation stays null, so nothing is filtered
@@ -421,7 +418,7 @@ namespace Gem2Go.views
                             if (kat != null && kat.Count() > 0)
                             {
                                 themenFilter = new List<ListBoxHelper.ListBoxEntry>();
-                                themenFilter.Add(new ListBoxHelper.ListBoxEntry() { Value = 0, Text = resources.AppResourceTexts.lblAlle });
+                                themenFilter.Add(new ListBoxHelper.ListBoxEntry() { Value = 0, Text = AppResourceTexts.lblAlle });
                                 foreach (var k in kat)
                                 {
                                     themenFilter.Add(new ListBoxHelper.ListBoxEntry() { Value = Convert.ToInt32(k.Key.katid), Text = k.Key.bez });
@@ -465,7 +462,7 @@ namespace Gem2Go.views
                             // Note the lower-case latitude. This is the JSON model, not poiItem.
                             if (itm.Any(a => !Double.IsNaN(a.latitude)))
                             {
-                                if (App.CheckPermission(App.AppPermission.Location))
+                                if (App.CheckPermission(new[] { App.AppPermission.Location }))
                                 {
                                     this.gpsLocation = App.GetGpsLocation(false);
                                     if (this.gpsLocation != null)

@@ -1,7 +1,6 @@
 using Syncfusion.XForms.TextInputLayout;
 using System.Collections.Generic;
 
-using Gem2Go.presenter;
 
 using Xamarin.Forms;
 using gem2go.data;

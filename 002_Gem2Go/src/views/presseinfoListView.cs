@@ -1,4 +1,3 @@
-using Gem2Go.presenter;
 
 using Syncfusion.XForms.TextInputLayout;
 

@@ -161,7 +161,7 @@ namespace Gem2Go.views
 
             Device.BeginInvokeOnMainThread(() =>
             {
-                OnBarButtons(MainPage.BarButtons.ButtonHome);
+                OnBarButtons(MainPage.BarButtons.ButtonHome, false);
             });
 
             List<pushInteressenItem> interessenPush = new List<pushInteressenItem>();

@@ -30,7 +30,7 @@ namespace Gem2Go.views
         protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
         {
             var startParam = (App.AppStartParameter)data.SourceItem;
-            int instanceId = startParam.InstanceId;
+            string instanceId = startParam.InstanceId;
 
             var quiz = connection.getDataList<gem2go.data.json.jsonQuiz>(data.Funktion.ToString(),
                                                                     new KeyValuePair<string, string>("detailonr", data.DetailOnr.ToString()),
@@ -143,7 +143,7 @@ namespace Gem2Go.views
                         }
                     };
                     addContainer(ContainerType.FormInput, btnWeiter);
-                    addContainer(ContainerType.FullWidth, slFragen, forceLayout: true);
+                    addContainer(ContainerType.FullWidth, slFragen);
                 });
             }
         }

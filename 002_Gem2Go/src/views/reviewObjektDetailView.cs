@@ -46,7 +46,7 @@ namespace Gem2Go.views {
                         ratings.Add (sqlItem);
                     }
                     Device.BeginInvokeOnMainThread (delegate {
-                        LoadStartElements (null, data.SourceItem.Title, null, showEditingButtonsRight: false, showHourZoom: false);
+                        LoadStartElements (null, data.SourceItem.Title, null);
                         // Device ids are compared in their escaped form because they are sent and
                         // stored escaped. If there are several own reviews, the newest by datum
                         // decides the form state.
@@ -56,7 +56,7 @@ namespace Gem2Go.views {
                         // The form is shown only when caching is off and the user has no own
                         // review, or their newest own review is not locked.
                         slForm.IsVisible = !HttpRequest.EnableCaching && (ownRating == null || (ownRating != null && !ownRating.locked));
-                        addContainer (ContainerType.FormInput, slForm, spaceBefore: true);
+                        addContainer (ContainerType.FormInput, slForm, useTopSpacing: true);
                         SfRating sfRating = new SfRating ();
                         sfRating.VerticalOptions = LayoutOptions.FillAndExpand;
                         sfRating.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -155,7 +155,7 @@ namespace Gem2Go.views {
                         };
                         // slReviews is added after the form container, so the reviews list appears
                         // below the form.
-                        addContainer (ContainerType.Content, slReviews, spaceBefore: true);
+                        addContainer (ContainerType.Content, slReviews, useTopSpacing: true);
                     });
                 }
             }

@@ -545,7 +545,7 @@ namespace Gem2Go.views
                 // inactive.
                 shimmer.SetBinding(SfShimmer.IsActiveProperty, "HasImage");
                 img.SetBinding(CachedImageFF.IsVisibleProperty, "HasImage");
-                img.SetBinding(CachedImageFF.CacheUrlSource, "Image", BindingMode.OneWay, converter: imageUrlConverter);
+                img.SetBinding(CachedImageFF.CacheUrlSource, "Image", BindingMode.OneWay, converter: ezf);
                 shimmer.SetBinding(CachedImageFF.IsVisibleProperty, "HasImage");
 
                 AbsoluteLayout.SetLayoutBounds(al, new Rectangle(0, .5f, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));

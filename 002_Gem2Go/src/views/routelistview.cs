@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using gem2go.data;
 using gem2go.data.sql;
-using Gem2Go.views.controls;
 using System.Linq;
 using gem2go.data.json;
 using Syncfusion.XForms.Shimmer;
@@ -443,7 +442,7 @@ namespace Gem2Go.views
 
                     // Only the caller-supplied route list switches on the map button and the map.
                     // Server-loaded category lists never do.
-                    OnBarButtons(MainPage.BarButtons.ButtonMap);
+                    OnBarButtons(MainPage.BarButtons.ButtonMap, true);
                     OnShowMap(true);
 
                 });

@@ -549,7 +549,7 @@ namespace Gem2Go.views
                 // image show neither.
                 shimmer.SetBinding(SfShimmer.IsActiveProperty, "HasImage");
                 img.SetBinding(Grid.IsVisibleProperty, "HasImage");
-                img.SetBinding(CachedImageFF.CacheUrlSource, "Image", BindingMode.OneWay, gem2go.ImageSourceConverter.Instance);
+                img.SetBinding(CachedImageFF.CacheUrlSource, "Image", BindingMode.OneWay, ezf);
                 shimmer.SetBinding(Grid.IsVisibleProperty, "HasImage");
 
                 // Centers the image block vertically in the row. Width and height of -1 let it

@@ -247,8 +247,8 @@ namespace Gem2Go.views
                     // wenn die noch im device als angefangen sind
                     //
                     List<schnitzeljagdUserPunkteItem> sjUserPoints = SqlDatabase.SchnitzelJagdList(connection.Gnr,
-                           SqlDatabase.getSetting<string>(Gem2GoFunktion.none, userSetting.SettingType.eMail, ""),
-                           SqlDatabase.getSetting<string>(Gem2GoFunktion.none, userSetting.SettingType.token, ""));
+                           SqlDatabase.getSetting<string>(0, userSetting.SettingType.eMail, ""),
+                           SqlDatabase.getSetting<string>(0, userSetting.SettingType.token, ""));
                     if (sjUserPoints != null)
                     {
                         //

@@ -87,7 +87,7 @@ namespace Gem2Go.views
                         // since setting SelectedIndices raises SelectionChanged.
                         comboSehenswuerdigkeitFilter = new FilterCombo(AppResourceTexts.lblGemeinde, false, true, AppResourceTexts.lblKeineAuswahl, null, true);
                         comboSehenswuerdigkeitFilter.ComboBoxSource = gmdFilter;
-                        addActionBarItem(ActionType.Filter, text: AppResourceTexts.lblFilter, views: new List<Xamarin.Forms.View> { comboSehenswuerdigkeitFilter });
+                        addActionBarItem(ActionType.Filter, sText: AppResourceTexts.lblFilter, filters: new List<Xamarin.Forms.View> { comboSehenswuerdigkeitFilter });
 
                         addActionsGrid(false);
 
@@ -119,7 +119,7 @@ namespace Gem2Go.views
                             OnShowMap(hasGeoLocation);
 
                             if (hasGeoLocation)
-                            { OnBarButtons(MainPage.BarButtons.ButtonMap); }
+                            { OnBarButtons(MainPage.BarButtons.ButtonMap, true); }
                             else
                             { OnBarButtonsRemove(MainPage.BarButtons.ButtonMap); }
                         };

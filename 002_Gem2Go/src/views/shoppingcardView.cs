@@ -5,9 +5,8 @@ using System.Net;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Gem2Go.data;
 using gem2go.data;
-using Gem2Go.Util;
+using gem2go.data;
 using Xamarin.Forms;
 using ZXing;
 
@@ -136,7 +135,7 @@ namespace Gem2Go.views
                     Cookie cookie = GetCookie().Result;
                     if (cookie != null)
                     {
-                        CheckCard("https://b2bpr.vaservices.eu/plb/PayLifeBalanceInquiry/j_security_check", true, cookie);
+                        CheckCard(Environment.GetEnvironmentVariable("GEM2GO_SERVER") + "/giftcard/plb/PayLifeBalanceInquiry/j_security_check", true, cookie);
                     }
                     else
                     {
@@ -164,7 +163,7 @@ namespace Gem2Go.views
                 HttpClient cookieClient = new HttpClient();
                 cookieClient.Timeout = new TimeSpan(0, 0, 15);
 
-                Uri uri = new Uri("https://b2bpr.vaservices.eu/plb/PayLifeBalanceInquiry/");
+                Uri uri = new Uri(Environment.GetEnvironmentVariable("GEM2GO_SERVER") + "/giftcard/plb/PayLifeBalanceInquiry/");
 
                 // Only the headers are needed, so the call returns without waiting for the body.
                 // Any failure or timeout after 15 seconds returns null.

@@ -36,7 +36,7 @@ namespace Gem2Go.views
             Device.BeginInvokeOnMainThread(() =>
             {
                 StackLayout stackLayout = new StackLayout();
-                addContainer(ContainerType.FormInput, stackLayout, fillParent: true, findScrollView: true);
+                addContainer(ContainerType.FormInput, stackLayout, true, true);
                 entryNickName = new EntryRender() { Placeholder = "" };
                 entryNickName.TextColor = Color.Black;
                 entryEmail = new EntryRender() { Placeholder = "user@mail.example" };

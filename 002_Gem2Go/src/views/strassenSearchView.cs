@@ -141,7 +141,7 @@ namespace Gem2Go.views
             // The root layout may only be changed on the main thread.
             Device.BeginInvokeOnMainThread(() =>
             {
-                LoadStartElements(targetHeadline: AppResourceTexts.lblStrasseWaehlen, logoSpace: true);
+                LoadStartElements(null, headerTitle: AppResourceTexts.lblStrasseWaehlen);
                 alRootLayout.Children.Add(gBody);
             });
         }

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
-using Gem2Go.controls;
 using gem2go.data;
-using Gem2Go.views.templates;
-using Gem2Go.views.tipps;
 using MvvmHelpers;
 using Xamarin.Forms;
 using static gem2go.data.Gem2GoHttpConnection;

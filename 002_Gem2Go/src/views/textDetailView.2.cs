@@ -29,7 +29,12 @@ namespace Gem2Go.views
             }
         }
 
-        private void addJsonContent(List<jsonTextListItem> text, string gnr)
+        private void OnShowDetail(object sender, ActionLoadEventArgs e)
+        {
+            addJsonContent((List<jsonTextListItem>)e.ActionList, _loaderData.DetailOnrGnr);
+        }
+
+        private void addJsonContent(List<jsonTextListItem> text, int gnr)
         {
             textItem item = new textItem();
             // Only the first list entry is read; an empty list throws here before anything is
@@ -45,5 +50,10 @@ namespace Gem2Go.views
                 this.addContainer(ContainerType.FullWidth, labelText, null, null, null);
             }
         }
-    }
+    
+        // A text detail has no tabs of its own to count.
+        private void calcCountOfTabs()
+        {
+        }
+}
 }

@@ -14,7 +14,7 @@ namespace Gem2Go.views
     /// Detail page that picks one of three sources for a single text entry and always hands the
     /// result to OnShowDetail on the main thread.
     /// </summary>
-    public class textDetailView : MasterDetailView
+    public partial class textDetailView : MasterDetailView
     {
         public textDetailView() : base() { }
 

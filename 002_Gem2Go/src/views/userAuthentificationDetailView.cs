@@ -13,6 +13,7 @@ using Syncfusion.XForms.ComboBox;
 using Syncfusion.XForms.Border;
 using gem2go.data;
 using gem2go.data.json;
+using static gem2go.data.sql.userSetting;
 
 namespace Gem2Go.views
 {

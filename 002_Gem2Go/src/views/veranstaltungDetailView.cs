@@ -12,7 +12,7 @@ using gem2go.data.json;
 using RedCorners.Forms;
 using System.Text;
 using Xamarin.Essentials;
-using static Gem2Go.MasterDetailView;
+using static Gem2Go.views.MasterDetailView;
 using Newtonsoft.Json;
 using System.Linq;
 
@@ -131,7 +131,7 @@ namespace Gem2Go.views
                     else if (!String.IsNullOrEmpty(itemData.AnmeldeUrl))
                         addActionBarItem(ActionType.VAAnmeldung, itemData.AnmeldeUrl);
                     if (!String.IsNullOrEmpty(itemData.Datei))
-                        addActionBarItem(ActionType.File, new FileData { FileUrl = itemData.Datei, FileSize = itemData.DateiSize, FileBez = itemData.DateiBez, FileExtension = itemData.DateiExtension }, label: AppResourceTexts.lblFile);
+                        addActionBarItem(ActionType.File, new FileData { FileUrl = itemData.Datei, FileSize = itemData.DateiSize, FileBez = itemData.DateiBez, FileExtension = itemData.DateiExtension }, sText: AppResourceTexts.lblFile);
                     
                     StackLayout veranstaltungAddresseSection = null;
                     var FirstDate = itemData.Dates.FirstOrDefault();
@@ -172,7 +172,7 @@ namespace Gem2Go.views
                     {
                         if (AddContainerLine) addContainer(ContainerType.Line, LayoutSettings.getLayoutLine());
                         AddContainerLine = true;
-                        WebViewRender webview = new WebViewRender(headerStyle: false, footerStyle: false, ReadMore: true) { HtmlBodyContent = itemData.Text, };
+                        WebViewRender webview = new WebViewRender(false, false, true) { HtmlBodyContent = itemData.Text, };
                         addContainer(ContainerType.FullWidth, webview);
                     }
                     // addContactBlock returns null when there is nothing to show, and that is why

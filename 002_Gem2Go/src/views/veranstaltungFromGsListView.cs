@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Gem2Go.Pages;
-using Gem2Go.Views;
+using Gem2Go.views;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;
@@ -211,7 +210,7 @@ namespace Gem2Go.views
                         List<View> actionGridViews = new List<View>();
                         if (gmdFilter != null)
                         {
-                            comboVaFilter = new FilterCombo(AppResourceTexts.lblGemeinde, initializeBase64Image: true);
+                            comboVaFilter = new FilterCombo(AppResourceTexts.lblGemeinde);
                             comboVaFilter.ComboBoxSource = gmdFilter;
                             actionGridViews.Add(comboVaFilter);
                         }
@@ -219,7 +218,7 @@ namespace Gem2Go.views
                         // Interessenfilter
                         if (interessenFilter != null)
                         {
-                            comboVAInteresseFilter = new FilterCombo(AppResourceTexts.lblInteresse, initializeBase64Image: true,fillEverything: true);
+                            comboVAInteresseFilter = new FilterCombo(AppResourceTexts.lblInteresse);
                             comboVAInteresseFilter.ComboBoxSource = interessenFilter;
                             actionGridViews.Add(comboVAInteresseFilter);
                         }

@@ -1,5 +1,3 @@
-using Gem2Go.logic;
-using Gem2Go.Localization;
 using gem2go.data;
 using gem2go.data.json;
 using gem2go.data.sql;

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
 using gem2go.data.sql;
-using Gem2Go.Controls;
-using static Gem2Go.Controls.TextLabel;
-using Gem2Go.Misc;
+using static Gem2Go.TextLabel;
 using gem2go.data.json;
 using Xamarin.Essentials;
 

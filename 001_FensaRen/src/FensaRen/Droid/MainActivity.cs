@@ -52,7 +52,7 @@ using XF.Material.Droid;
 
 namespace FensaRen.Droid
 {
-    [Activity(Label = "@string/app_name", MainLauncher = true, Icon = "@drawable/icon", Theme = "@style/MyTheme", LaunchMode = LaunchMode.SingleTop, HardwareAccelerated =true, ScreenOrientation = Android.Content.PM.ScreenOrientation.SensorPortrait, ResizeableActivity = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
+    [Activity(Label = "@string/app_name", MainLauncher = true, Icon = "@drawable/icon", Theme = "@style/MyTheme", LaunchMode = Android.Content.PM.LaunchMode.SingleTop, HardwareAccelerated =true, ScreenOrientation = Android.Content.PM.ScreenOrientation.SensorPortrait, ResizeableActivity = true, ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     [IntentFilter(new [] { Intent.ActionView }, DataScheme = "gem2go12it", Categories = new string[] { Intent.CategoryDefault, Intent.CategoryBrowsable } )]
     [IntentFilter(new [] { Intent.ActionView }, DataScheme = "gem2go12de", Categories = new string[] { Intent.CategoryDefault, Intent.CategoryBrowsable } )]
     public class MainActivity : FormsAppCompatActivity, ActivityCompat.IOnRequestPermissionsResultCallback {
@@ -402,7 +402,7 @@ namespace FensaRen.Droid
             // theme and the device id all come from it.
             var dbfn = Path.Combine(global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.Personal), "sqlite.db");
             SqlDatabase.openDatabase(dbfn, !File.Exists(dbfn));
-            kioskGnr = SqlDatabase.getSetting<int>(0, userSetting.SettingType.kioskGnr, 0);
+            kioskGnr = SqlDatabase.getSetting<int>(0, userSetting.SettingType.selectedKiosk, 0);
             // In kiosk mode the start is held for 7.5 seconds on the UI thread; delay stops
             // OnConfigurationChanged from overwriting layout sizes during that wait.
             if(kioskGnr > 0) {

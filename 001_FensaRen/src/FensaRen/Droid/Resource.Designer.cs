@@ -374,6 +374,8 @@ namespace FensaRen.Droid {
             
             public const int formfieldtextboxcursorcolor = 2131165372;
             
+            public const int gem2go_logo_img_96 = 2131165664;
+            
             public const int googleg_disabled_color_18 = 2131165373;
             
             public const int googleg_standard_color_18 = 2131165374;

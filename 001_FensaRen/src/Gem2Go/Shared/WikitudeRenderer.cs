@@ -9,6 +9,7 @@ using Android.Views;
 
 using Com.Wikitude.Architect;
 
+using Gem2Go;
 using Gem2Go.Shared;
 using Android.OS;
 

@@ -2,7 +2,7 @@ using Gem2Go.Api.TalberexMobileApi;
 using Gem2Go.Contracts.Api.AccessControl;
 using Gem2Go.Contracts.Models.Api.AccessControl;
 using Gem2Go.ViewModels.Navigation;
-using Gem2Go.views.FavoritenView;
+using static Gem2Go.views.FavoritenView;
 using MvvmHelpers;
 
 namespace Gem2Go.ViewModels.Base;

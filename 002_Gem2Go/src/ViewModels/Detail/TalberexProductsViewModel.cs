@@ -9,7 +9,6 @@ using Gem2Go.Contracts.Extensions;
 using Gem2Go.Contracts.Models.Api.AccessControl.Products;
 using Gem2Go.Contracts.ViewModels.Base;
 using Gem2Go.Contracts.ViewModels.Talberex.Detail;
-using Gem2Go.Models.Talberex;
 using Gem2Go.ViewModels.Base;
 using Gem2Go.views;
 using MvvmHelpers;

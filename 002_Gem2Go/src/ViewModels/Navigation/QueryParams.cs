@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using gem2go.data.sql;
-using gem2go.data.sql.enums;
 
 namespace Gem2Go.ViewModels.Navigation
 {

@@ -8,17 +8,17 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
-using ZenteRo.Contracts.Models;
-using ZenteRo.Contracts.Views;
+using Gem2Go.Contracts.Models;
+using Gem2Go.Contracts.Views;
 
-using static ZenteRo.views.LayoutSettings;
+using static Gem2Go.LayoutSettings;
 
-using static ZenteRo.views.Tools;
-using zentero.data;
-using zentero.data.sql;
+using static Gem2Go.Tools;
+using gem2go.data;
+using gem2go.data.sql;
 
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public partial class MainPage : ContentPage
     {
@@ -27,7 +27,7 @@ namespace ZenteRo.views
         /// top bar and menu first, then after a delay the start view, status bar and monthly push
         /// prompt.
         /// </summary>
-        public void PrepareStartView(FavoritenView.GemeindeSwitchMode mode, bool setPushGelesen, System.Action afterPrepareOnUiThread)
+        public void PrepareStartView(FavoritenView.GemeindeSwitchMode mode, bool setPushGelesen, System.Action afterPrepareOnUiThread, App.AppStartParameter Params = null, bool isPrepared = false)
         {
             AreaTagController areaTagController = new AreaTagController(this);
 
@@ -42,7 +42,7 @@ namespace ZenteRo.views
                 Logger.Log("Tools.instanceConfig (" + instanceHttpConnection.Gnr.ToString() + ") loading...");
                 if (mode == FavoritenView.GemeindeSwitchMode.Initialize || mode == FavoritenView.GemeindeSwitchMode.ReloadGemeinde)
                 {
-                    this.buildMenu();
+                    this.SetTopStandardView(Params);
                 }
 
                 areWaitUIThread2.Set();
@@ -70,7 +70,7 @@ namespace ZenteRo.views
                     // Gemeindekarte, and the plain start view is the fallback.
                     if (Tools.IsTalberexWorld)
                     {
-                        gsv = new ZenteRo.views.Xaml.Talberex.TalberexStartViewXaml(this.busyIndicator, this.TalberexApiInstance);
+                        gsv = new Gem2Go.views.Xaml.Talberex.TalberexStartViewXaml(this.busyIndicator, this.TalberexApiInstance);
                     }
                     else if (Tools.IsGemeindekarteWorld)
                     {
@@ -81,7 +81,7 @@ namespace ZenteRo.views
                         gsv = new GemeindeStartView();
                     }
                     gsv.MenuItemClicked += new System.EventHandler<MenuItemClickedEventArgs>(menuClicked);
-                    gsv.AreaItemClicked += new System.EventHandler(OnAreaItemClicked);
+                    gsv.AreaItemClicked += new System.EventHandler(MapButton_Tapped);
 
                     MainPageViewContainer vc = new MainPageViewContainer
                     {
@@ -111,7 +111,7 @@ namespace ZenteRo.views
                     // the first UI-thread step builds it only for Initialize and ReloadGemeinde.
                     if (!isPrepared)
                     {
-                        this.buildMenu();
+                        this.SetTopStandardView(Params);
                     }
                     Logger.Log("DBG: " + viewContainers.Count.ToString() + " (" + System.DateTime.Now.ToString() + ")");
 
@@ -300,7 +300,7 @@ namespace ZenteRo.views
         private void OnShowFileActionDialog(object sender, MasterDetailView.ActionLoadEventArgs ale) {
             // All platforms offer only a Download button, so the Open branch below is reached only
             // if the dialog returns Open on its own.
-            App.GetMessageBoxDialog(((MasterDetailView.FileData)ale.ActionValue).FileText, AppResourceTexts.fileActionDialogMessage, DeviceExtensions.OnPlatform<App.MessageBoxButtons>(App.MessageBoxButtons.Download, App.MessageBoxButtons.Download, App.MessageBoxButtons.Download), (sb, eb) => {
+            App.GetMessageBoxDialog(((MasterDetailView.FileData)ale.ActionValue).FileBez, AppResourceTexts.fileActionDialogMessage, DeviceExtensions.OnPlatform<App.MessageBoxButtons>(App.MessageBoxButtons.Download, App.MessageBoxButtons.Download, App.MessageBoxButtons.Download), (sb, eb) => {
                 if (eb.ButtonClicked == DeviceExtensions.OnPlatform<App.MessageBoxButtons>(App.MessageBoxButtons.Download, App.MessageBoxButtons.Download, App.MessageBoxButtons.Download)) {
                     App.GetUriLauncher(((MasterDetailView.FileData)ale.ActionValue).FileUrl);
                 }
@@ -316,7 +316,7 @@ namespace ZenteRo.views
         /// <param name="sender"></param>
         /// <param name="ale"></param>
         private void OnShowUrlActionDialog(object sender, MasterDetailView.ActionLoadEventArgs ale) {
-            App.GetMessageBoxDialog(((MasterDetailView.FileData)ale.ActionValue).FileText, AppResourceTexts.urlActionDialogMessage, DeviceExtensions.OnPlatform<App.MessageBoxButtons>(App.MessageBoxButtons.Yes | App.MessageBoxButtons.No, App.MessageBoxButtons.Yes | App.MessageBoxButtons.No, App.MessageBoxButtons.Cancel | App.MessageBoxButtons.Ok), (sb, eb) => {
+            App.GetMessageBoxDialog(((MasterDetailView.FileData)ale.ActionValue).FileBez, AppResourceTexts.urlActionDialogMessage, DeviceExtensions.OnPlatform<App.MessageBoxButtons>(App.MessageBoxButtons.Yes | App.MessageBoxButtons.No, App.MessageBoxButtons.Yes | App.MessageBoxButtons.No, App.MessageBoxButtons.Cancel | App.MessageBoxButtons.Ok), (sb, eb) => {
                 if (eb.ButtonClicked == DeviceExtensions.OnPlatform<App.MessageBoxButtons>(App.MessageBoxButtons.Yes, App.MessageBoxButtons.Yes, App.MessageBoxButtons.Ok)) {
                     App.GetUriLauncher(((MasterDetailView.FileData)ale.ActionValue).FileUrl);
                 }
@@ -459,7 +459,7 @@ namespace ZenteRo.views
                     if (!string.IsNullOrEmpty(ki.Funktion)) {
                         // Kiosk items whose function contains "newslist" open as news lists; every
                         // other function opens as events.
-                        MainPage_SwitchContent(s, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = ki.Funktion.Contains("newslist") ? ZenteRoHttpConnection.ZenteRoFunktion.Newslist : ZenteRoHttpConnection.ZenteRoFunktion.Event, SourceItemData = ki });
+                        MainPage_SwitchContent(s, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = ki.Funktion.Contains("newslist") ? Gem2GoHttpConnection.Gem2GoFunktion.Newslist : Gem2GoHttpConnection.Gem2GoFunktion.Event, SourceItemData = ki });
                     }
                 }
                 else if (this.kiosk != null && this.kiosk.exitScreensaverKachelId > 0 && this.instanceMenuItems != null) {
@@ -575,7 +575,7 @@ namespace ZenteRo.views
             cleanViewContainer(true);
 
             if ((App.ApplicationRunAs == App.AppRunAs.Valvolio) && (this.favoritenLayout != null)) {
-                int gtWorld = zentero.data.SqlDatabase.getSetting<int>(App.IndependentGnr, userSetting.SettingType.ConfigWorldGnr,-1);
+                int gtWorld = gem2go.data.SqlDatabase.getSetting<int>(App.IndependentGnr, userSetting.SettingType.ConfigWorldGnr,-1);
                 // Under Valvolio the stored world Gnr, -1 when unset, is added as favourite instead
                 // of the requested gnr.
                 this.favoritenLayout.appendFavorit(App.ApplicationRunAs == App.AppRunAs.Valvolio ? gtWorld : gnr);

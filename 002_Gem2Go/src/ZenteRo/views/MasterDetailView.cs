@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
-using zentero.data;
-using ZenteRo.Contracts;
-using ZenteRo.Module;
-using ZenteRo.utils;
+using gem2go.data;
+using Gem2Go.Contracts;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public abstract partial class MasterDetailView : ViewContainer
     {
@@ -45,7 +43,7 @@ namespace ZenteRo.views
                 // when tapped, which is the resized URL and not the raw image value.
                 imagetap.Tapped += (sender, e) =>
                 {
-                    OnSwitchContent(sender, new LoadContentEventArgs() { Target = ZenteRo.LoadContentEventArgs.SwitchTarget.FullscreenFotoView, SourceItemData = new zentero.data.sql.fotogalerieItem() { Foto = img.UrlSource } });
+                    OnSwitchContent(sender, new LoadContentEventArgs() { Target = Gem2Go.LoadContentEventArgs.SwitchTarget.FullscreenFotoView, SourceItemData = new gem2go.data.sql.fotogalerieItem() { Foto = img.UrlSource } });
                 };
                 img.GestureRecognizers.Add(imagetap);
 
@@ -308,7 +306,7 @@ namespace ZenteRo.views
                 // photo view rather than the browser.
                 if (value.ToLower().Contains("getimage.ashx") || value.ToLower().Contains("getremoteimage.ashx"))
                 {
-                    OnSwitchContent(this, new LoadContentEventArgs() { Target = ZenteRo.LoadContentEventArgs.SwitchTarget.FullscreenFotoView, SourceItemData = new zentero.data.sql.fotogalerieItem() { Foto = value } });
+                    OnSwitchContent(this, new LoadContentEventArgs() { Target = Gem2Go.LoadContentEventArgs.SwitchTarget.FullscreenFotoView, SourceItemData = new gem2go.data.sql.fotogalerieItem() { Foto = value } });
                 }
                 else if (value.ToLower().Contains("kundenprojekte-extra.zentero.example/kampagne/")) //Bonusprojekt im aktiven Bonusprojektzeitraum des bestehenden Projektes
                 {
@@ -328,7 +326,7 @@ namespace ZenteRo.views
         }
 
         protected void addActionBarItem(ActionType type
-                                        , object actionData
+                                        , object actionData = null
                                         , string sText = null
                                         , List<View> filters = null
                                         , string FAIcon = null
@@ -517,8 +515,8 @@ namespace ZenteRo.views
 
                                 // Each combo's label goes in the auto-width column and the picker
                                 // in the star column of the same line.
-                                gridFilterContainer.Children.Add(content: filterCbo.lbl, column: 0, row: row);
-                                gridFilterContainer.Children.Add(content: f, column: 1, row: row);
+                                gridFilterContainer.Children.Add(filterCbo.lbl, 0, row);
+                                gridFilterContainer.Children.Add(f, 1, row);
 
                                 row++;
                             }

@@ -3,10 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using zentero.data;
-using zentero.data.aufgaben;
-using zentero.data.json;
-using zentero.data.sql;
+using gem2go.data;
+using gem2go.data.json;
+using gem2go.data.sql;
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Forms.Xaml;
@@ -15,7 +14,7 @@ using ZXing.Net.Mobile.Forms;
 using System.Runtime.CompilerServices;
 
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
 	public class awardDetailView : MasterDetailView
 	{
@@ -50,7 +49,7 @@ namespace ZenteRo.views
                 OnSwitchContent(sender, new LoadContentEventArgs()
                 {
                     Target = LoadContentEventArgs.SwitchTarget.GenericView,
-                    TargetFunktion = ZenteRoHttpConnection.ZenteRoFunktion.awardDetails,
+                    TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.awardDetails,
                     KachelPosition = this._loaderData.KachelPosition,
 
                     SourceItemData = (awardItem)tapArgs.Parameter
@@ -65,7 +64,7 @@ namespace ZenteRo.views
         }
 
 
-        protected override void loadDetailData(ZenteRoHttpConnection connection, DetailLoadingData data)
+        protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
         {
 
 

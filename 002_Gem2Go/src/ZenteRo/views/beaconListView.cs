@@ -1,28 +1,25 @@
 using System;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
-using zentero.data;
-using zentero.data.json;
-using zentero.data.sql;
+using gem2go.data;
+using gem2go.data.json;
+using gem2go.data.sql;
 
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-using Common;
-using Common.Views;
-using Common.Resources;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public class beaconListView : MasterListView
     {
 
 
-        public ZenteRoHttpConnection connection;
+        public Gem2GoHttpConnection connection;
 
 
-        public ObservableCollection<zentero.data.sql.beaconItem> BeaconItems { get; set; }
+        public ObservableCollection<gem2go.data.sql.beaconItem> BeaconItems { get; set; }
 
 
         //---------------------------------------------------------------------------
@@ -33,7 +30,7 @@ namespace ZenteRo.views
             // scanner block rather than the list itself.
             ShowEmptyLabel = false;
 
-            BeaconItems = new ObservableCollection<zentero.data.sql.beaconItem>();
+            BeaconItems = new ObservableCollection<gem2go.data.sql.beaconItem>();
         }
 
 
@@ -46,10 +43,10 @@ namespace ZenteRo.views
 
 
         //---------------------------------------------------------------------------
-        protected override ZenteRoHttpConnection.ZenteRoFunktion ItemTappedFunction()
+        protected override Gem2GoHttpConnection.Gem2GoFunktion ItemTappedFunction()
         {
             // Tapping a beacon row calls no server function.
-            return ZenteRoHttpConnection.ZenteRoFunktion.NotUsed;
+            return Gem2GoHttpConnection.Gem2GoFunktion.NotUsed;
         }
 
 
@@ -166,7 +163,7 @@ namespace ZenteRo.views
 
 
         //---------------------------------------------------------------------------
-        protected override async void loadListData(ZenteRoHttpConnection connection, ListLoadingData data)
+        protected override async void loadListData(Gem2GoHttpConnection connection, ListLoadingData data)
         {
             // The connection is kept in the field because SetBeaconFoundAsync reports through it;
             // calling that method before any load would use a null connection.
@@ -190,7 +187,7 @@ namespace ZenteRo.views
 
                     foreach (var item in beaconlist)
                     {
-                        zentero.data.sql.beaconItem bi = new beaconItem();
+                        gem2go.data.sql.beaconItem bi = new beaconItem();
                         // Each JSON beacon is converted into a local beaconItem tied to the
                         // connection's Gnr.
                         bi.loadFromJson(connection.Gnr, true, item);
@@ -319,7 +316,7 @@ namespace ZenteRo.views
                     {
                         //-- Aktiviert oder Deaktiviert den BacgroundTask
                         var ph = App.CheckPermission(new App.AppPermission[] { App.AppPermission.Location }, true);
-                        zentero.data.Logger.Log.Invoke("LocationPermission = " + ph.ToString());
+                        gem2go.data.Logger.Log.Invoke("LocationPermission = " + ph.ToString());
                         // App.taskBeaconScanner is the single source of truth for the state:
                         // non-null means scanning runs, so the tap stops it, otherwise it tries to
                         // start.
@@ -333,7 +330,7 @@ namespace ZenteRo.views
                             // choice follows the action actually taken; the same setting is set
                             // true only when a start really happened.
                             App.StopBeaconScannerTask();
-                            zentero.data.SqlDatabase.setSetting<bool>(eDomain: zentero.data.sql.userSetting.SettingType.BackgroungTask_Beacon, value: false);
+                            gem2go.data.SqlDatabase.setSetting<bool>(eDomain: gem2go.data.sql.userSetting.SettingType.BackgroungTask_Beacon, value: false);
 
 
                         }
@@ -349,7 +346,7 @@ namespace ZenteRo.views
                                 // in loadListData, so the button only works after a list load has
                                 // set it.
                                 App.StartBeaconScannerTask(connection.Gnr);
-                                zentero.data.SqlDatabase.setSetting<bool>(eDomain: zentero.data.sql.userSetting.SettingType.BackgroungTask_Beacon, value: true);
+                                gem2go.data.SqlDatabase.setSetting<bool>(eDomain: gem2go.data.sql.userSetting.SettingType.BackgroungTask_Beacon, value: true);
 
 
                             }

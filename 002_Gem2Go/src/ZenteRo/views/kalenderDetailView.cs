@@ -4,13 +4,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using zentero.data;
-using zentero.data.json;
-using zentero.data.sql;
+using gem2go.data;
+using gem2go.data.json;
+using gem2go.data.sql;
 using Syncfusion.SfCalendar.XForms;
 using Xamarin.Forms;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     /// <summary>
     /// Detail page for one calendar entry. The layout is built from the first list item the server
@@ -44,7 +44,7 @@ namespace ZenteRo.views
 
 
 
-        protected override void loadDetailData(ZenteRoHttpConnection connection, MasterDetailView.DetailLoadingData data)
+        protected override void loadDetailData(Gem2GoHttpConnection connection, MasterDetailView.DetailLoadingData data)
         {
             // Waits synchronously for the list request. Only element 0 of the result is used. An
             // empty or null result leaves the page without content.
@@ -60,7 +60,7 @@ namespace ZenteRo.views
             bool pushDisabled = false;
             if (data.SourceItem != null)
             {
-                pushDisabled = data.SourceItem.PushSwitchStatus == zentero.data.sql.itemBase.SwitchStatus.Disabled;
+                pushDisabled = data.SourceItem.PushSwitchStatus == gem2go.data.sql.itemBase.SwitchStatus.Disabled;
             }
 
             if ((kalenderlist != null) && (kalenderlist.Count > 0))
@@ -73,7 +73,7 @@ namespace ZenteRo.views
                     itemData.loadFromJson(connection.Gnr, false, kalenderlist[0]);
                     if (pushDisabled)
                     {
-                        itemData.PushSwitchStatus = zentero.data.sql.itemBase.SwitchStatus.Disabled;
+                        itemData.PushSwitchStatus = gem2go.data.sql.itemBase.SwitchStatus.Disabled;
                     }
 
 
@@ -260,7 +260,7 @@ namespace ZenteRo.views
                         // range.
                         if (itemData.dates[0].dtVon.ToString("dd.MM.yyyy") == itemData.dates[itemData.dates.Count - 1].dtBis.ToString("dd.MM.yyyy"))
                         {
-                            addPushEventLine(pushTag, itemData.Title, null, TextDayLong((int)(itemData.dates[0].dtVon.DayOfWeek) + 1) + " " + itemData.dates[0].dtVon.ToString("dd.MM.yyyy"), itemData.bez, itemData.dates.ToArray(), (itemData.PushSwitchStatus == zentero.data.sql.itemBase.SwitchStatus.Disabled));
+                            addPushEventLine(pushTag, itemData.Title, null, TextDayLong((int)(itemData.dates[0].dtVon.DayOfWeek) + 1) + " " + itemData.dates[0].dtVon.ToString("dd.MM.yyyy"), itemData.bez, itemData.dates.ToArray(), (itemData.PushSwitchStatus == gem2go.data.sql.itemBase.SwitchStatus.Disabled));
                         }
                         else
                         {
@@ -306,7 +306,7 @@ namespace ZenteRo.views
                                 dateFromTo = dateFromTo + "\n" + AppResourceTexts.lblTeminAndFurther;
                             }
 
-                            addPushEventLine(pushTag, itemData.Title, null, dateFromTo, itemData.bez, itemData.dates.ToArray(), (itemData.PushSwitchStatus == zentero.data.sql.itemBase.SwitchStatus.Disabled));
+                            addPushEventLine(pushTag, itemData.Title, null, dateFromTo, itemData.bez, itemData.dates.ToArray(), (itemData.PushSwitchStatus == gem2go.data.sql.itemBase.SwitchStatus.Disabled));
                         }
                     }
 

@@ -1,21 +1,22 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using ZenteRo.Contracts;
-using zentero.data.json;
-using zentero.data.sql;
+using Gem2Go.Contracts;
+using gem2go.data.json;
+using gem2go.data.sql;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.BehaviorsPack;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public partial class loginDetailView : MasterDetailView
     {
         public delegate void SwitchGemeinde(int gnr, FavoritenView.GemeindeSwitchMode switchMode,
-            bool redirectToStartPage = false, LoadBottomInfoSheetEventArgs bottomInfoSheet = null);
+            bool navigateToFavoritenView = false, LoadBottomInfoSheetEventArgs bottomInfoSheet = null);
 
+#if false // older version of the class: needs fields it no longer has; unreferenced
         private void showUserData(userLoging user)
         {
             // Entry backgrounds are reset before the null check, so they change even when no user
@@ -170,5 +171,6 @@ namespace ZenteRo.views
                 busyLoader.setLoading(false);
             }
         }
+#endif
     }
 }

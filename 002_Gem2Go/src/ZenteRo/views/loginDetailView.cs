@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using PancakeView = Xamarin.Forms.PancakeView;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public partial class loginDetailView : MasterDetailView
     {

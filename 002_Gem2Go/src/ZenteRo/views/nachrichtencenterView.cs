@@ -1,12 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using zentero.data;
-using zentero.data.sql;
+using gem2go.data;
+using gem2go.data.sql;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public class nachrichtencenterView: MasterDetailView
     {
@@ -16,7 +16,7 @@ namespace ZenteRo.views
         
         private TorreviaListView lvArchiv;
 
-        private ZenteRoHttpConnection con;
+        private Gem2GoHttpConnection con;
         
         private double curWidth = LayoutSettings.appContainerWidth;
         
@@ -75,7 +75,7 @@ namespace ZenteRo.views
             }
         }
 
-        protected override void loadDetailData(ZenteRoHttpConnection connection, DetailLoadingData data)
+        protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
         {
             this.con = connection;
 
@@ -85,7 +85,7 @@ namespace ZenteRo.views
             // This blocks on .Result until the fetch finishes, so Tools.notifications is filled
             // before the UI below reads it. The second argument is true only when the view is
             // opened in the nachrichten function.
-            _ = Tools.GetNewNotifications(con, data.Funktion == ZenteRoHttpConnection.ZenteRoFunktion.nachrichten, true).Result;
+            _ = Tools.GetNewNotifications(con, data.Funktion == Gem2GoHttpConnection.Gem2GoFunktion.nachrichten, true).Result;
             // Everything from here builds views, so it runs on the main thread, after the blocking
             // fetch above has returned.
             Device.BeginInvokeOnMainThread((() =>
@@ -169,7 +169,7 @@ namespace ZenteRo.views
                 var containerTap = new TapGestureRecognizer();
                 containerTap.Tapped += (s, ev) =>
                 {
-                    OnSwitchContent(s, new LoadContentEventArgs{Target = LoadContentEventArgs.SwitchTarget.GenericView, SourceItemData = new menuItem(), TargetFunktion = ZenteRoHttpConnection.ZenteRoFunktion.nachrichtencenter});
+                    OnSwitchContent(s, new LoadContentEventArgs{Target = LoadContentEventArgs.SwitchTarget.GenericView, SourceItemData = new menuItem(), TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.nachrichtencenter});
                 };
                 slActionBar.GestureRecognizers.Add(containerTap);
                 slActionBar.Children.Add(grid);
@@ -405,7 +405,7 @@ namespace ZenteRo.views
                     // In the nachrichten function, tapping a card goes back to the menu. In every
                     // other function the entry is removed from the slider and marked read, then
                     // opened through DoSwitchContent.
-                    if (data.Funktion == ZenteRoHttpConnection.ZenteRoFunktion.nachrichten)
+                    if (data.Funktion == Gem2GoHttpConnection.Gem2GoFunktion.nachrichten)
                     {
                         var tap2 = new TapGestureRecognizer();
                         
@@ -500,7 +500,7 @@ namespace ZenteRo.views
 
                 addContainer(ContainerType.ListOnDetail, stackList,true,false);
 
-                OnBarButtons(MainPage.BarButtons.ButtonHome);
+                OnBarButtons(MainPage.BarButtons.ButtonHome, false);
             }));
             
             // Only the first onr in the comma-separated start parameter is used. The matching
@@ -615,7 +615,7 @@ namespace ZenteRo.views
                         });
                     }
                 } 
-                else if (selectedItem.KachelFunktion != (ZenteRoHttpConnection.ZenteRoFunktion) 0)
+                else if (selectedItem.KachelFunktion != (Gem2GoHttpConnection.Gem2GoFunktion) 0)
                 {
                     OnSwitchContent(sender, new LoadContentEventArgs
                     {
@@ -632,10 +632,10 @@ namespace ZenteRo.views
                     // The first onr argument is dropped (int.MinValue) for the infoTvProgramm
                     // function type, while the second still carries the onr. int.MinValue is the
                     // value that stands for no onr throughout.
-                    con.setPushGelesen(selectedItem.MsgId, (selectedItem.onrAsInt > 0 && selectedItem.Funktiontypid != (int) ZenteRoHttpConnection.ZenteRoFunktion.infoTvProgramm) ? selectedItem.onrAsInt : int.MinValue,  (selectedItem.onrAsInt > 0) ? selectedItem.onrAsInt : int.MinValue);
+                    con.setPushGelesen(selectedItem.MsgId, (selectedItem.onrAsInt > 0 && selectedItem.Funktiontypid != (int) Gem2GoHttpConnection.Gem2GoFunktion.infoTvProgramm) ? selectedItem.onrAsInt : int.MinValue,  (selectedItem.onrAsInt > 0) ? selectedItem.onrAsInt : int.MinValue);
                     selectedItem.Gelesen = true;
 
-                    ZenteRoBotBarController.SetBadge(false);
+                    Gem2GoBotBarController.SetBadge(false);
                 }
             }
         }
@@ -744,7 +744,7 @@ namespace ZenteRo.views
 
                         #endregion
 
-                        ZenteRoBotBarController.SetBadge(false);
+                        Gem2GoBotBarController.SetBadge(false);
 
                     }));
 
@@ -767,7 +767,7 @@ namespace ZenteRo.views
                         // Entries with no message id, onr 0 and an external link are news items.
                         // Dismissing one stores the current interface version so it is not shown
                         // again. If parsing fails, 0 is stored.
-                        int.TryParse(ZenteRoHttpConnection.IfVersion, out var maxIfVersion);
+                        int.TryParse(Gem2GoHttpConnection.IfVersion, out var maxIfVersion);
                         SqlDatabase.setSetting(0, userSetting.SettingType.NewsNotificationMaxIfVersion, maxIfVersion);
                     }
                     else if (gelesen)

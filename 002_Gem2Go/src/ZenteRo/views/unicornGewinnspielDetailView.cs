@@ -1,13 +1,12 @@
 using System;
 using System.Text.RegularExpressions;
-using ZenteRo.racerList;
 using Syncfusion.XForms.ImageEditor;
 using Syncfusion.XForms.Rotator;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
-using static ZenteRo.LoadContentEventArgs;
+using static Gem2Go.LoadContentEventArgs;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public class unicornGewinnspielDetailView : MasterDetailView
     {
@@ -27,7 +26,7 @@ namespace ZenteRo.views
         {
             return "Gewinnspiel";
         }
-        protected override void loadDetailData(zentero.data.ZenteRoHttpConnection connection, MasterDetailView.DetailLoadingData data)
+        protected override void loadDetailData(gem2go.data.Gem2GoHttpConnection connection, MasterDetailView.DetailLoadingData data)
         {
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -71,8 +70,8 @@ namespace ZenteRo.views
                             {
 
                                 Target = SwitchTarget.GenericView,
-                                TargetFunktion = zentero.data.ZenteRoHttpConnection.ZenteRoFunktion.bereichPage,
-                                SourceItemData = new zentero.data.sql.textItem() { Text = @"<h2><strong>Teilnahmebedingungen:</strong></h2>
+                                TargetFunktion = gem2go.data.Gem2GoHttpConnection.Gem2GoFunktion.bereichPage,
+                                SourceItemData = new gem2go.data.sql.textItem() { Text = @"<h2><strong>Teilnahmebedingungen:</strong></h2>
                                 <br>■ Die Teilnahme ist jeder natürlichen Person ab einem Mindestalter von 18 Jahren erlaubt und kostenlos. Teilnehmer unter 18 Jahren benötigen das Einverständnis der Erziehungsberechtigten. Automatisierte Gewinnspiel-Dienste sowie Gewinnspielvereine sind von der Teilnahme ausgeschlossen.
                                 <br>■ Die Gewinner werden nach dem Zufallsprinzip ermittelt und nach Ende des Gewinnspiels in einem eigenen Beitrag auf unserer Facebook-Seite (<a href='http://www.facebook.com/zentero'>www.facebook.com/zentero</a>) bekannt gegeben.
                                 <br>■ Der Gewinner wird nach Ende dieses Gewinnspiels von uns per E-Mail benachrichtigt. Antwortet der Gewinner nicht innerhalb der nächsten 24 Stunden auf unsere E-Mail wird ein neuer Gewinner ausgelost.
@@ -103,9 +102,9 @@ namespace ZenteRo.views
 
                 // The name field is prefilled from the stored settings but is never added to the
                 // layout, so only the e-mail is collected and sent.
-                entryName = new EntryRender() { Placeholder = "Max Mustermann", TextColor = Color.Black, Text = zentero.data.SqlDatabase.getSetting<string>(0, zentero.data.sql.userSetting.SettingType.name) };
+                entryName = new EntryRender() { Placeholder = "Max Mustermann", TextColor = Color.Black, Text = gem2go.data.SqlDatabase.getSetting<string>(0, gem2go.data.sql.userSetting.SettingType.name) };
                 // Prefilled with the stored address so a returning user can submit without typing.
-                entryEMail = new EntryRender() { Placeholder = "max@mustermann.example", TextColor = Color.Black, Text = zentero.data.SqlDatabase.getSetting<string>(0, zentero.data.sql.userSetting.SettingType.email) };
+                entryEMail = new EntryRender() { Placeholder = "max@mustermann.example", TextColor = Color.Black, Text = gem2go.data.SqlDatabase.getSetting<string>(0, gem2go.data.sql.userSetting.SettingType.email) };
 
                 TextLabel addLabel = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelDetailViewText);
 
@@ -146,7 +145,7 @@ namespace ZenteRo.views
                                     // Completion is recorded only when the server confirms the
                                     // entry; a false result or an exception leaves the setting
                                     // unchanged.
-                                    zentero.data.SqlDatabase.setSetting<bool>(0, zentero.data.sql.userSetting.SettingType.unicornGewinnspielComplete, true);
+                                    gem2go.data.SqlDatabase.setSetting<bool>(0, gem2go.data.sql.userSetting.SettingType.unicornGewinnspielComplete, true);
                                     // Navigation back happens before the dialog is shown, so the
                                     // dialog appears over the previous view rather than this form.
                                     OnGoBack(e);
@@ -174,7 +173,7 @@ namespace ZenteRo.views
                             }
                             catch (Exception ex)
                             {
-                                zentero.data.Logger.Log(ex.ToString());
+                                gem2go.data.Logger.Log(ex.ToString());
                                 App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.dlgErrCouldNotSaveAnfrage, App.MessageBoxButtons.Ok, null);
                             }
                             finally

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using zentero.data;
-using zentero.translations;
+using gem2go.data;
 using Syncfusion.XForms.ComboBox;
-using zentero.data.json;
-using ZenteRo.Contracts;
+using gem2go.data.json;
+using Gem2Go.Contracts;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public class wikitudeView : ViewContainer
     {
@@ -37,7 +36,7 @@ namespace ZenteRo.views
         /// Builds a fresh renderer on each call and replaces Content, so earlier pins and callbacks
         /// are dropped.
         /// </summary>
-        public void LoadDetailData(ZenteRoHttpConnection connection, List<mapViewDataPin> pins, WikitudeRender.PinClickCallback pinClick)
+        public void LoadDetailData(Gem2GoHttpConnection connection, List<mapViewDataPin> pins, WikitudeRender.PinClickCallback pinClick)
         {
             WikitudeRender wikitude = new WikitudeRender();
             // Only set when given, leaving the renderer's default click handling otherwise.

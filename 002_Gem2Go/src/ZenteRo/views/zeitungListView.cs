@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using zentero.data;
-using zentero.translations;
+using gem2go.data;
 using Syncfusion.XForms.ComboBox;
-using zentero.data.json;
-using zentero.data.sql;
+using gem2go.data.json;
+using gem2go.data.sql;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
     public class zeitungListView : MasterListView
     {
@@ -28,12 +27,12 @@ namespace ZenteRo.views
 			return base.OnBackButtonPressed();
 		}
 
-		protected override ZenteRoHttpConnection.ZenteRoFunktion ItemTappedFunction()
+		protected override Gem2GoHttpConnection.Gem2GoFunktion ItemTappedFunction()
 		{
-			return ZenteRoHttpConnection.ZenteRoFunktion.GetPressDetails;
+			return Gem2GoHttpConnection.Gem2GoFunktion.GetPressDetails;
 		}
 
-		protected override void loadListData(ZenteRoHttpConnection connection, ListLoadingData data)
+		protected override void loadListData(Gem2GoHttpConnection connection, ListLoadingData data)
 		{
 			var list = connection.getDataList<jsonZeitungListItem>(data.Funktion.ToString(),
 				new KeyValuePair<string, string>("kachelgid", data.KachelGuid.ToString()),
@@ -48,7 +47,7 @@ namespace ZenteRo.views
 				// is listed unfiltered.
 				if (App.IsShell(connection.Gnr) && list.Result != null && list.Result.Count > 0)
 				{
-					var filterList = list.Result.GroupBy(x => new j<int>(x.onrGnrAsInt));
+					var filterList = list.Result.GroupBy(x => new { x.onrGnrAsInt });
 					if (FavoritenView.gemeinden != null && filterList != null && filterList.Count() > 1)
 					{
 						var gemeinden = FavoritenView.gemeinden.Where(w => filterList != null && filterList.Any(a => a.Key.onrGnrAsInt.Equals(w.Gnr))).OrderBy(o => o.Name).ToList();

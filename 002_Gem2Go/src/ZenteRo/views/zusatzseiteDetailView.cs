@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using zentero.data;
-using zentero.data.json;
-using zentero.data.sql;
+using gem2go.data;
+using gem2go.data.json;
+using gem2go.data.sql;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
 	public class zusatzseiteDetailView : MasterDetailView
 	{
@@ -23,7 +23,7 @@ namespace ZenteRo.views
 			return true;
 		}
 
-		protected override void loadDetailData(ZenteRoHttpConnection connection, DetailLoadingData data)
+		protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
 		{
 			var list = connection.getDataList<jsonZusatzseiteListItem>(data.Funktion.ToString(),
 				new KeyValuePair<string, string>("detailonr", data.DetailOnr.ToString()),

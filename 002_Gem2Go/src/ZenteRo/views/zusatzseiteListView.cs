@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using zentero.data;
-using zentero.data.json;
-using zentero.data.sql;
+using gem2go.data;
+using gem2go.data.json;
+using gem2go.data.sql;
 
-namespace ZenteRo.views
+namespace Gem2Go.views
 {
 	public class zusatzseiteListView : MasterListView
 	{
@@ -24,12 +24,12 @@ namespace ZenteRo.views
 			return false;
 		}
 
-		protected override ZenteRoHttpConnection.ZenteRoFunktion ItemTappedFunction()
+		protected override Gem2GoHttpConnection.Gem2GoFunktion ItemTappedFunction()
 		{
-			return ZenteRoHttpConnection.ZenteRoFunktion.GetPressDetailToggelzusatzseite;
+			return Gem2GoHttpConnection.Gem2GoFunktion.GetPressDetailToggelzusatzseite;
 		}
 
-		protected override void loadListData(ZenteRoHttpConnection connection, ListLoadingData data)
+		protected override void loadListData(Gem2GoHttpConnection connection, ListLoadingData data)
 		{
 			var list = connection.getDataList<jsonZusatzseiteListItem>(data.Funktion.ToString(),
 				new KeyValuePair<string, string>("kachelgid", data.KachelGuid.ToString()),

@@ -80,7 +80,7 @@ namespace Gem2Go.views.Xaml.Talberex
             };
             shortCutStack.SetBinding(BindableLayout.ItemsSourceProperty, "ShortCutItems");
             Grid.SetRow(shortCutStack, 1);
-            BindableLayout.SetItemTemplate(shortCutStack, new DataTemplate(LoadShortCutItemTemplate));
+            BindableLayout.SetItemTemplate(shortCutStack, new DataTemplate(LoadShortcutTemplate));
             rootGrid.Children.Add(shortCutStack);
 
             Content = rootGrid;
@@ -237,7 +237,7 @@ namespace Gem2Go.views.Xaml.Talberex
             {
                 IndicatorView = IndicatorView,
                 HeightRequest = 85d,
-                ItemTemplate = new DataTemplate(LoadCapacityItemTemplate)
+                ItemTemplate = new DataTemplate(new CapacityTemplate(this).LoadDataTemplate)
             };
             capacityCarousel.SetBinding(ItemsView.ItemsSourceProperty, "CapacityItems");
             carouselStack.Children.Add(capacityCarousel);

@@ -5,15 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Gem2Go.views.Xaml.Talberex
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    
     public partial class TalberexDashboardView : ViewContainer
     {
-        public TalberexDashboardView()
-        {
-         this.Title = "Talberex Dashboard";
-        }
-
         private sealed class CapacityTemplate
         {
             private readonly TalberexDashboardView page;

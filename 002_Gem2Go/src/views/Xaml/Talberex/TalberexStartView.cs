@@ -2,15 +2,13 @@ using Gem2Go.Contracts.Models;
 using Gem2Go.Contracts.ViewModels.Talberex;
 using Gem2Go.Contracts.Views;
 using Gem2Go.ViewModels;
-using Gem2Go.views.Layouts;
 using MvvmHelpers;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using gem2go.data;
 using gem2go.data.sql;
-using static Gem2Go.Contracts.Models.ViewContainerStatic;
-using gem2go.data.Logger;
+using static gem2go.data.Logger;
 
 namespace Gem2Go.views.Xaml.Talberex
 {

@@ -8,6 +8,7 @@ namespace Gem2Go.views.Xaml.Talberex.Detail
 {
     public partial class TalberexTransactionsDetailView : MasterDetailView
     {
+        private EntryRender SearchBar;
         /// <summary>
         /// Builds the layout in code: four auto-height rows holding the period pickers, the search
         /// entry, the search button and the bookings list. The entry runs PerformSearchCommand on

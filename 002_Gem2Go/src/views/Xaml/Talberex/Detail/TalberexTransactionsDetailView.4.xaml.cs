@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Gem2Go.views.Xaml.Talberex.Detail
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TalberexTransactionsDetailView : MasterDetailView
     {
         /// <summary>
@@ -14,7 +13,12 @@ namespace Gem2Go.views.Xaml.Talberex.Detail
         /// LoadDataTemplate yields fresh controls; sharing one instance between two hosts would
         /// fail because a view can have only one parent.
         /// </summary>
-        public TalberexTransactionsDetailView()
+        private sealed class TransactionItemTemplate
+        {
+            public TalberexTransactionsDetailView root;
+            public object[] parentValues;
+            public System.Func<object> LoadDataTemplate;
+        public TransactionItemTemplate()
         {
             // Every binding below uses a plain property name with no Source, so it resolves
             // against whatever BindingContext the card inherits; the fields come from
@@ -231,6 +235,7 @@ namespace Gem2Go.views.Xaml.Talberex.Detail
         // adding a RowDefinition as well as the Row index, or the new child lands in an implicit
         // row.
         ;
+        }
         }
     }
 }

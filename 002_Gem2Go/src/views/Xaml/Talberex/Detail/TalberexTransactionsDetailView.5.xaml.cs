@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Gem2Go.views.Xaml.Talberex.Detail
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TalberexTransactionsDetailView : MasterDetailView
     {
         /// <summary>

@@ -1,0 +1,49 @@
+using SQLite;
+
+namespace gem2go.data.sql
+{
+    /// <summary>One stored setting: key Typ (a SettingType name, or a push setting of object Onr) per municipality Gnr (0 = global).</summary>
+    public class userSetting
+    {
+        public enum SettingType
+        {
+            ApiUserInitialized, AppFontSizeFaktor, AppLanguage, AppUserEmail, AppUserNickName, BLUECODE_FIRST_START,
+            BackgroungTask_Beacon, BlueCodeIntroShown, BluecodeDisabled, BonsWeltFilterGemeinde, BonusGewinnspielFilterGemeinde,
+            BonusPromotion, BonusPromotionId, BonusQrPromo, BonusQrPromotionId, CalendarId, ConfigWorldGnr, Date1,
+            DateTimeAppLogin, Daten_Aktualisierung_Letzten_Datenabgleich, DefaultFavoritenGemeinde, DefaultGemeindeFilterCode,
+            DesignMode, DeviceId, DistanceConfirmAsked, EmergoMobilePCardMode, EnableCacheReviews, EventGemeindeNr,
+            FavoritenFilterGemeinde, FavouritesLastChanged, FilterGemeinde, FilterGemeindeGnr, ForceGpsSearch,
+            Gem2GoAppDeviceID, Gem2GoAppDeviceIDUpdated, GemCloudTeilnehmerId, GemCloudTeilnehmerName, GemeindeID,
+            GemeindeNr, GemeindeProducts, GotItAR, GsnrMobileApiClientId, GsnrMobileApiClientRfid, GsnrMobileApiClientToken,
+            GsnrMobileApiClientTokenExpiryDate, GsnrMobileApiDeviceId, GsnrMobileApiDeviceName, Handle, HomeGnr, InfosRatingCriterias_CriteriaIds,
+            InfosRatingCriterias_CriteriaNames, InfosRatingCriterias_GroupIds, KalenderFilter, KioskGemeindeNummer,
+            LastGemeindeFilter, LastSchnitzelJagdMpass, LastSchnitzelJagdMuser, LastTypoID, LastUsedActiveGemeindeFilter,
+            LastUsedAnzeigeTypFilter, LastUsedCalendar, LastUsedGemeindeFilter, LastUsedGemeindeInList, LastUsedGnrForFav,
+            LastUsedKategorieFilter, LastUsedParentGemeindeFilter, LastUsedRubrikFilter, LastUsedZeitungFilter, LetzteGemeindeFilter,
+            ListGemeindeSelectedGnr, LocationNearestGemeinde, Map, MapStyleType, MapsAskForGpsPosition, MobileUpdateGemeindeList,
+            MyGemeinden_LaskUsedGnr, NNotificationSetting, NaechsteGemeinde, NewMessage, NewsNotificationMaxIfVersion,
+            OfflineMapDownload, OfflineMode, OverlayAnzeigen, OverlayListGemeindeSelectedGnr, OverlayRatingAnzeigen,
+            PreloadCacheAll, ProperrtyChosen, PushEnabled, PushQuestionAsked, RatingOverlayAktionCount,
+            RatingOverlayAutoShow, RatingOverlayResetCount, STEIDFORDETAILPUSH, SchnitzelJagdMaxEnd, SchnitzelJagdPunkte,
+            SendeNotificationSetting, ShellGnr, ShowBluecode, StreetListHnrOnr, StreetListOnr, TalberexAuthToken, TalberexClientId,
+            TalberexDeviceId, TalberexDeviceName, TalberexIsPCard, TalberexRfId, TalberexTokenExpiration, Talberex_AuthToken,
+            Text1, Text2, Theme, TrackingIOS144, TrakingFirstUse2401, UseCache, UserAuthAlter, UserAuthTyp, UserId,
+            UserSettingLastMapDownload, UserSettingOnrCustomKiosk, VereinUrl, appRatingEnabled, appRatingHistoryPageCounter,
+            appRatingHistoryRun, appRatingNextTimestamp, authSettingsAge, authSettingsGastTyp, authSettingsGender,
+            authSettingsValidated, dtLastCleaningQuestion, eMail, email, fontSkale, functionVersion, gem2go_gnr, gemeindeFavoriteLastOpen,
+            iDashDashboardOnrGnrWeather, initialGemeinde, isBeaconEnabled, kioskGnr, kioskStatus, lastFundamtUmkreis,
+            lastSelecteedNewsGemeinde, lastUsedGemeindeFilter, lastUsedGnr, lastVAFilter, letzteGemeindeIdFilter, letzteMitteilung,
+            mapType, meineGemeindeNr, name, newsListOnrGnr, profilAT, profileAnschrift, profileEmail, profileVorname,
+            ratingShowTimeStamp, selectedGemeinde, selectedKiosk, selectedUser, selectedUserSalt, token, ui_language,
+            unicornGewinnspielComplete, userRated, gemeindeCustomBackground, gemeindeAdministratoren, gemeindebeauftragte
+        }
+
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
+        [Indexed]
+        public int Gnr { get; set; }
+        public string Typ { get; set; }
+        public string Onr { get; set; }
+        public string Wert { get; set; }
+    }
+}

@@ -1,0 +1,136 @@
+// Stand-in for Android's main looper: the one UI queue that the phone pumps from its own thread
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public static class UiThread
+    {
+        static readonly object gate = new object();
+        static readonly Queue<Action> queue = new Queue<Action>();
+        static Thread thread;
+        static long lastPost;
+        static readonly List<long> delayed = new List<long>();
+
+        public static bool IsUiThread => Thread.CurrentThread == thread;
+
+        // Makes the calling thread the UI thread; await continuations there come back through the queue
+        public static void Attach()
+        {
+            thread = Thread.CurrentThread;
+            SynchronizationContext.SetSynchronizationContext(new UiSynchronizationContext());
+        }
+
+        internal static bool IsAttached => thread != null;
+
+        public static void Post(Action action)
+        {
+            lock (gate)
+            {
+                queue.Enqueue(action);
+                lastPost = Stopwatch.GetTimestamp();
+                Monitor.PulseAll(gate);
+            }
+        }
+
+        public static void PostDelayed(TimeSpan delay, Action action)
+        {
+            if (delay < TimeSpan.Zero)
+                delay = TimeSpan.Zero;
+            var due = Stopwatch.GetTimestamp() + (long)(delay.TotalSeconds * Stopwatch.Frequency);
+            lock (gate)
+                delayed.Add(due);
+            Timer timer = null;
+            timer = new Timer(_ =>
+            {
+                timer.Dispose();
+                lock (gate)
+                {
+                    delayed.Remove(due);
+                    queue.Enqueue(action);
+                    lastPost = Stopwatch.GetTimestamp();
+                    Monitor.PulseAll(gate);
+                }
+            });
+            timer.Change(delay, Timeout.InfiniteTimeSpan);
+        }
+
+        // Runs what is queued now (not what these actions post); returns how many ran
+        public static int RunPending()
+        {
+            int count;
+            lock (gate)
+                count = queue.Count;
+            for (var i = 0; i < count; i++)
+            {
+                Action action;
+                lock (gate)
+                    action = queue.Dequeue();
+                action();
+            }
+            return count;
+        }
+
+        // Runs the queue until nothing has been posted for quietMs and no timer is due within quietMs; false when the timeout came first
+        public static bool RunUntilIdle(TimeSpan timeout, int quietMs = 100)
+        {
+            var end = Stopwatch.GetTimestamp() + (long)(timeout.TotalSeconds * Stopwatch.Frequency);
+            var quiet = quietMs * Stopwatch.Frequency / 1000;
+            while (true)
+            {
+                RunPending();
+                lock (gate)
+                {
+                    if (queue.Count > 0)
+                        continue;
+                    var now = Stopwatch.GetTimestamp();
+                    var busyUntil = Math.Max(lastPost + quiet, delayed.Where(d => d <= now + quiet).DefaultIfEmpty(0).Max());
+                    if (now >= busyUntil)
+                        return true;
+                    if (now >= end)
+                        return false;
+                    var waitTicks = Math.Max(1, Math.Min(end, busyUntil) - now);
+                    Monitor.Wait(gate, TimeSpan.FromSeconds((double)waitTicks / Stopwatch.Frequency));
+                }
+            }
+        }
+
+        class UiSynchronizationContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => UiThread.Post(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (IsUiThread)
+                {
+                    d(state);
+                    return;
+                }
+                using (var done = new ManualResetEventSlim())
+                {
+                    Exception error = null;
+                    UiThread.Post(() =>
+                    {
+                        try
+                        {
+                            d(state);
+                        }
+                        catch (Exception ex)
+                        {
+                            error = ex;
+                        }
+                        done.Set();
+                    });
+                    done.Wait();
+                    if (error != null)
+                        throw error;
+                }
+            }
+
+            public override SynchronizationContext CreateCopy() => this;
+        }
+    }
+}

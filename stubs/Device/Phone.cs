@@ -1,0 +1,259 @@
+// Stand-in for the phone: plays Android's part, starts MainActivity and lets a person or a test use the app.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+namespace Device
+{
+    public class Phone
+    {
+        public readonly List<string> Printed = new List<string>();
+        public Action<string> Print;
+        public FensaRen.Droid.MainActivity Activity { get; private set; }
+        object dialog;
+        List<ScreenItem> shown = new List<ScreenItem>();
+
+        public Phone(string server, string home)
+        {
+            Environment.SetEnvironmentVariable("GEM2GO_SERVER", server);
+            Directory.CreateDirectory(home);
+            Environment.SetEnvironmentVariable("HOME", home);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
+            UiThread.Attach();
+            WebCalls.Watch();
+            Android.App.PhoneRecorder.Recorded += Say;
+            Xamarin.Essentials.Platform.ActionRequested += Say;
+            Xamarin.Essentials.Platform.PermissionRequested = permission => true;
+        }
+
+        void Say(string line)
+        {
+            Printed.Add(line);
+            Print?.Invoke(line);
+        }
+
+        // Android creates the launcher activity and runs its lifecycle on the UI thread.
+        public void Start()
+        {
+            Run(() =>
+            {
+                MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (p, a) => dialog = a);
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (p, a) => dialog = a);
+                MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (p, a) => dialog = a);
+                Activity = new FensaRen.Droid.MainActivity();
+                Activity.PerformCreate(null);
+                Activity.PerformStart();
+                Activity.PerformResume();
+            });
+            Wait();
+        }
+
+        // The thread that made the phone is its UI thread; a command runs there, then the UI queue is pumped.
+        static void Run(Action action)
+        {
+            action();
+            UiThread.RunPending();
+        }
+
+        // Settled: no web call is in flight and for a while nothing ran on the UI queue.
+        public void Wait()
+        {
+            var end = DateTime.UtcNow.AddSeconds(WaitSeconds);
+            var quietSince = DateTime.UtcNow;
+            while (DateTime.UtcNow < end)
+            {
+                if (UiThread.RunPending() > 0 || WebCalls.InFlight > 0)
+                    quietSince = DateTime.UtcNow;
+                else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(QuietMs))
+                    return;
+                System.Threading.Thread.Sleep(5);
+            }
+        }
+
+        public int QuietMs = 400;
+
+        public double WaitSeconds = 20;
+
+        Page ShownPage()
+        {
+            Page page = FormsAppCompatActivity.Current?.ShownPage;
+            while (true)
+            {
+                switch (page)
+                {
+                    case NavigationPage n when n.CurrentPage != null:
+                        page = n.CurrentPage;
+                        continue;
+                    case FlyoutPage f:
+                        page = f.IsPresented ? f.Flyout : f.Detail;
+                        continue;
+                    case TabbedPage t when t.CurrentPage != null:
+                        page = t.CurrentPage;
+                        continue;
+                    case CarouselPage c when c.CurrentPage != null:
+                        page = c.CurrentPage;
+                        continue;
+                }
+                return page;
+            }
+        }
+
+        public List<ScreenItem> Screen()
+        {
+            Run(() =>
+            {
+                if (dialog is AlertArguments a && a.Result.Task.IsCompleted || dialog is ActionSheetArguments s && s.Result.Task.IsCompleted || dialog is PromptArguments p && p.Result.Task.IsCompleted)
+                    dialog = null;
+                shown = Device.Screen.Read(ShownPage(), dialog ?? Android.App.Dialog.Showing.LastOrDefault());
+            });
+            return shown;
+        }
+
+        public string ScreenText()
+        {
+            var items = Screen();
+            return string.Join("\n", items.Select((x, i) => (i + 1) + " " + x.Text));
+        }
+
+        ScreenItem Find(string which)
+        {
+            if (shown.Count == 0)
+                Screen();
+            if (int.TryParse(which, out int n))
+                return n >= 1 && n <= shown.Count ? shown[n - 1] : null;
+            which = which.Trim('"');
+            return shown.FirstOrDefault(x => x.Text == which && x.Tap != null)
+                ?? shown.FirstOrDefault(x => x.Text.Contains(which) && x.Tap != null)
+                ?? shown.FirstOrDefault(x => x.Text.Contains(which));
+        }
+
+        public bool Tap(string which)
+        {
+            var item = Find(which);
+            if (item?.Tap == null)
+                return false;
+            Run(item.Tap);
+            Wait();
+            Screen();
+            return true;
+        }
+
+        public bool Type(string which, string text)
+        {
+            var item = Find(which);
+            if (item?.Type == null)
+                return false;
+            Run(() => item.Type(text));
+            Wait();
+            Screen();
+            return true;
+        }
+
+        public void Back()
+        {
+            Run(() => Activity.OnBackPressed());
+            Wait();
+        }
+
+        // An intent with data reaches the running SingleTop activity through OnNewIntent.
+        public void Open(string url)
+        {
+            Run(() =>
+            {
+                var intent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(url));
+                Activity.PerformNewIntent(intent);
+            });
+            Wait();
+        }
+
+        public void Push(Dictionary<string, string> data)
+        {
+            var message = new Firebase.Messaging.RemoteMessage.Builder("phone").SetMessageId(Guid.NewGuid().ToString());
+            foreach (var pair in data)
+                message.AddData(pair.Key, pair.Value);
+            Run(() => new FensaRen.Droid.FBMessagingService().OnMessageReceived(message.Build()));
+            Wait();
+        }
+
+        public void Gps(double lat, double lng)
+        {
+            var manager = (Android.Locations.LocationManager)Activity.GetSystemService(Android.Content.Context.LocationService);
+            Run(() => manager.SetTestProviderLocation(Android.Locations.LocationManager.GpsProvider, new Android.Locations.Location(Android.Locations.LocationManager.GpsProvider) { Latitude = lat, Longitude = lng }));
+            Wait();
+        }
+
+        // One command line, as a person types it; returns what the phone prints for it.
+        public string Execute(string line)
+        {
+            var parts = Split(line);
+            if (parts.Count == 0)
+                return "";
+            string arg(int i) => i < parts.Count ? parts[i] : "";
+            switch (parts[0])
+            {
+                case "screen":
+                    return ScreenText();
+                case "tap":
+                    return Tap(string.Join(" ", parts.Skip(1))) ? "" : "nothing to tap: " + arg(1);
+                case "type":
+                    return Type(arg(1), string.Join(" ", parts.Skip(2))) ? "" : "nothing to type in: " + arg(1);
+                case "back":
+                    Back();
+                    return "";
+                case "open":
+                    Open(arg(1));
+                    return "";
+                case "push":
+                    Push(parts.Skip(1).Select(p => p.Split(new[] { '=' }, 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : ""));
+                    return "";
+                case "gps":
+                    Gps(double.Parse(arg(1), CultureInfo.InvariantCulture), double.Parse(arg(2), CultureInfo.InvariantCulture));
+                    return "";
+                case "photo":
+                    bool answered = false;
+                    Run(() => answered = Activity.AnswerPhotoRequest(arg(1)));
+                    Wait();
+                    return answered ? "" : "no photo was asked for";
+                case "wait":
+                    Wait();
+                    return "";
+            }
+            return "unknown command: " + parts[0];
+        }
+
+        static List<string> Split(string line)
+        {
+            var parts = new List<string>();
+            var current = new System.Text.StringBuilder();
+            bool quoted = false, any = false;
+            foreach (char c in line.Trim())
+            {
+                if (c == '"')
+                {
+                    quoted = !quoted;
+                    any = true;
+                }
+                else if (c == ' ' && !quoted)
+                {
+                    if (any)
+                        parts.Add(current.ToString());
+                    current.Clear();
+                    any = false;
+                }
+                else
+                {
+                    current.Append(c);
+                    any = true;
+                }
+            }
+            if (any)
+                parts.Add(current.ToString());
+            return parts;
+        }
+    }
+}

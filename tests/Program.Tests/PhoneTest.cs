@@ -33,6 +33,15 @@ namespace Program.Tests
                 Tap("btnCancel");
         }
 
+        // Chooses the sample municipality on the first screen, as a person does: its home screen shows.
+        protected void ChooseMusterdorf()
+        {
+            AnswerGpsQuestion();
+            Tap("gemeindeHinzufuegen");
+            AnswerGpsQuestion();
+            Tap("Musterdorf");
+        }
+
         protected void Tap(string text) => Assert.True(Phone.Tap(text), "nothing to tap: " + text + "\n" + Screen());
 
         public void Dispose()

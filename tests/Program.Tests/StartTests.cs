@@ -8,6 +8,7 @@ namespace Program.Tests
         [Fact]
         public void FirstStartShowsTheChoiceOfMunicipality()
         {
+            AnswerGpsQuestion();
             Assert.Contains("gemeindeHinzufuegen", Screen());
         }
 

@@ -77,7 +77,7 @@ namespace gem2go.data.sql
         public int MenuesId { get; set; }
         public string Bez { get; set; }
         public string gruppeName { get; set; }
-        public string Category { get; set; }
+        public string Category { get; set; } = "";
         public string KachelIds { get; set; }
         public int IsGoto { get; set; }
         public int Reihung { get; set; }

@@ -16,15 +16,22 @@ namespace Device
         public Action<string> Print;
         public FensaRen.Droid.MainActivity Activity { get; private set; }
         object dialog;
+        // dialogs an earlier phone in this process left open are not this phone's
+        readonly HashSet<Android.App.Dialog> earlierDialogs = new HashSet<Android.App.Dialog>(Android.App.Dialog.Showing);
         List<ScreenItem> shown = new List<ScreenItem>();
 
         public Phone(string server, string home)
         {
             Environment.SetEnvironmentVariable("GEM2GO_SERVER", server);
+            home = Path.GetFullPath(home);
             Directory.CreateDirectory(home);
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
+            // an app's own folders exist on Android (.NET answers "" for a missing one)
+            foreach (var folder in new[] { Environment.SpecialFolder.Personal, Environment.SpecialFolder.ApplicationData, Environment.SpecialFolder.LocalApplicationData })
+                Environment.GetFolderPath(folder, Environment.SpecialFolderOption.Create);
             UiThread.Attach();
+            UiThread.NewGeneration();
             WebCalls.Watch();
             Android.App.PhoneRecorder.Recorded += Say;
             Xamarin.Essentials.Platform.ActionRequested += Say;
@@ -46,6 +53,11 @@ namespace Device
                 MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (p, a) => dialog = a);
                 MessagingCenter.Subscribe<Page, PromptArguments>(this, "Xamarin.SendPrompt", (p, a) => dialog = a);
                 Activity = new FensaRen.Droid.MainActivity();
+                // the phone's own calendar, which "add to calendar" offers
+                var calendar = new Android.Content.ContentValues();
+                calendar.Put("calendar_displayName", "Phone");
+                calendar.Put("visible", 1);
+                Activity.ContentResolver.Insert(Android.Provider.CalendarContract.Calendars.ContentUri, calendar);
                 Activity.PerformCreate(null);
                 Activity.PerformStart();
                 Activity.PerformResume();
@@ -60,14 +72,19 @@ namespace Device
             UiThread.RunPending();
         }
 
-        // Settled: no web call is in flight and for a while nothing ran on the UI queue.
+        // Settled: no web call is in flight and for a while nothing ran on the UI queue. A running timer's repeated
+        // ticks count as work only in the first seconds after the command (a countdown or debounce reacting to it).
         public void Wait()
         {
-            var end = DateTime.UtcNow.AddSeconds(WaitSeconds);
-            var quietSince = DateTime.UtcNow;
+            var start = DateTime.UtcNow;
+            var end = start.AddSeconds(WaitSeconds);
+            var quietSince = start;
+            long ticks = UiThread.RepeatedTicks;
             while (DateTime.UtcNow < end)
             {
-                if (UiThread.RunPending() > 0 || WebCalls.InFlight > 0)
+                bool ticked = UiThread.RepeatedTicks != ticks && DateTime.UtcNow - start < TimeSpan.FromSeconds(2);
+                ticks = UiThread.RepeatedTicks;
+                if (UiThread.RunPending() > 0 || WebCalls.InFlight > 0 || ticked)
                     quietSince = DateTime.UtcNow;
                 else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(QuietMs))
                     return;
@@ -75,7 +92,7 @@ namespace Device
             }
         }
 
-        public int QuietMs = 400;
+        public int QuietMs = 600;
 
         public double WaitSeconds = 20;
 
@@ -109,7 +126,7 @@ namespace Device
             {
                 if (dialog is AlertArguments a && a.Result.Task.IsCompleted || dialog is ActionSheetArguments s && s.Result.Task.IsCompleted || dialog is PromptArguments p && p.Result.Task.IsCompleted)
                     dialog = null;
-                shown = Device.Screen.Read(ShownPage(), dialog ?? Android.App.Dialog.Showing.LastOrDefault());
+                shown = Device.Screen.Read(ShownPage(), dialog ?? Android.App.Dialog.Showing.LastOrDefault(d => !earlierDialogs.Contains(d)));
             });
             return shown;
         }
@@ -127,7 +144,8 @@ namespace Device
             if (int.TryParse(which, out int n))
                 return n >= 1 && n <= shown.Count ? shown[n - 1] : null;
             which = which.Trim('"');
-            return shown.FirstOrDefault(x => x.Text == which && x.Tap != null)
+            // of several items with the same text, the one drawn last is on top (e.g. a menu over the home screen)
+            return shown.LastOrDefault(x => x.Text == which && x.Tap != null)
                 ?? shown.FirstOrDefault(x => x.Text.Contains(which) && x.Tap != null)
                 ?? shown.FirstOrDefault(x => x.Text.Contains(which));
         }
@@ -138,6 +156,17 @@ namespace Device
             if (item?.Tap == null)
                 return false;
             Run(item.Tap);
+            Wait();
+            Screen();
+            return true;
+        }
+
+        public bool Swipe(string which)
+        {
+            var item = Find(which);
+            if (item?.Swipe == null)
+                return false;
+            Run(item.Swipe);
             Wait();
             Screen();
             return true;
@@ -158,6 +187,7 @@ namespace Device
         {
             Run(() => Activity.OnBackPressed());
             Wait();
+            Screen();
         }
 
         // An intent with data reaches the running SingleTop activity through OnNewIntent.
@@ -169,6 +199,24 @@ namespace Device
                 Activity.PerformNewIntent(intent);
             });
             Wait();
+            Screen();
+        }
+
+        // A person switches to another app and back: Android pauses and stops the activity, then starts and resumes it.
+        public void Switch()
+        {
+            Run(() =>
+            {
+                Activity.PerformPause();
+                Activity.PerformStop();
+            });
+            Run(() =>
+            {
+                Activity.PerformStart();
+                Activity.PerformResume();
+            });
+            Wait();
+            Screen();
         }
 
         public void Push(Dictionary<string, string> data)
@@ -178,6 +226,29 @@ namespace Device
                 message.AddData(pair.Key, pair.Value);
             Run(() => new FensaRen.Droid.FBMessagingService().OnMessageReceived(message.Build()));
             Wait();
+        }
+
+        // A swipe moves the first scrollable view on the screen by most of its height, down or up.
+        public bool Scroll(bool up)
+        {
+            // a swipe over a blank stretch of a scroll view moves it too
+            var view = Screen().SelectMany(i => Parents(i.Element).OfType<ScrollView>()).Concat(Visible(ShownPage()).OfType<ScrollView>())
+                .FirstOrDefault(sv => sv.Height > 0 && (up ? sv.ScrollY > 0 : sv.ScrollY + sv.Height < sv.ContentSize.Height - 1));
+            if (view == null)
+                return false;
+            double y = Math.Max(0, Math.Min(view.ContentSize.Height - view.Height, view.ScrollY + (up ? -0.8 : 0.8) * view.Height));
+            Run(() => ((IScrollViewController)view).SetScrolledPosition(view.ScrollX, y));
+            Wait();
+            Screen();
+            return true;
+        }
+
+        static IEnumerable<Element> Visible(Element e) => e == null || e is VisualElement v && !v.IsVisible ? Enumerable.Empty<Element>() : new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Visible));
+
+        static IEnumerable<Element> Parents(Element e)
+        {
+            for (e = e?.Parent; e != null; e = e.Parent)
+                yield return e;
         }
 
         public void Gps(double lat, double lng)
@@ -200,6 +271,8 @@ namespace Device
                     return ScreenText();
                 case "tap":
                     return Tap(string.Join(" ", parts.Skip(1))) ? "" : "nothing to tap: " + arg(1);
+                case "swipe":
+                    return Swipe(string.Join(" ", parts.Skip(1))) ? "" : "nothing to swipe: " + arg(1);
                 case "type":
                     return Type(arg(1), string.Join(" ", parts.Skip(2))) ? "" : "nothing to type in: " + arg(1);
                 case "back":
@@ -219,11 +292,37 @@ namespace Device
                     Run(() => answered = Activity.AnswerPhotoRequest(arg(1)));
                     Wait();
                     return answered ? "" : "no photo was asked for";
+                case "scan":
+                    bool scanned = false;
+                    Run(() => scanned = Scan(ShownPage(), File.ReadAllBytes(arg(1))));
+                    Wait();
+                    Screen();
+                    return scanned ? "" : "no scanner shown or no code in the image";
+                case "switch":
+                    Switch();
+                    return "";
                 case "wait":
                     Wait();
                     return "";
+                case "scroll":
+                    return Scroll(arg(1) == "up") ? "" : "nothing to scroll";
             }
             return "unknown command: " + parts[0];
+        }
+
+        // The camera of a shown scanner sees the image: ZXing's view decodes it itself, the app's QrScanRender gets what its renderer decodes
+        static bool Scan(Element e, byte[] image)
+        {
+            if (e is VisualElement v && !v.IsVisible)
+                return false;
+            if (e is ZXing.Net.Mobile.Forms.ZXingScannerView z)
+                return z.ScanImage(image) != null;
+            if (e is Gem2Go.QrScanRender q)
+            {
+                var code = new ZXing.Net.Mobile.Forms.ZXingScannerView { IsScanning = true }.ScanImage(image);
+                return code != null && (q.ScanResultHandle(code) || true);
+            }
+            return ((IElementController)e).LogicalChildren.ToList().Any(c => Scan(c, image));
         }
 
         static List<string> Split(string line)

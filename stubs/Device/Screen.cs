@@ -14,6 +14,7 @@ namespace Device
         public Element Element;
         public Action Tap;
         public Action<string> Type;
+        public Action Swipe;
         public override string ToString() => Text;
     }
 
@@ -30,7 +31,26 @@ namespace Device
             }
             if (page != null)
                 Walk(page, items, 0);
+            foreach (var item in items)
+                item.Swipe = SwipeOf(item.Element);
             return items;
+        }
+
+        // A finger swipes a row leftwards, across most of the screen: the pan recognizer of the item or of the nearest view around it.
+        static Action SwipeOf(Element e)
+        {
+            for (; e != null; e = e.Parent)
+                if (e is View v && v.GestureRecognizers.OfType<PanGestureRecognizer>().Any())
+                    return () =>
+                    {
+                        foreach (var pan in v.GestureRecognizers.OfType<PanGestureRecognizer>().ToList())
+                        {
+                            pan.SendPanStarted(v, 1);
+                            pan.SendPan(v, -0.8 * Xamarin.Forms.Device.Info.ScaledScreenSize.Width, 0, 1);
+                            pan.SendPanCompleted(v, 1);
+                        }
+                    };
+            return null;
         }
 
         static void AddDialog(List<ScreenItem> items, object dialog)
@@ -118,14 +138,30 @@ namespace Device
                 case ItemsView iv:
                     WalkItems(iv, items, depth);
                     return;
+                case Gem2Go.MapViewRender map:
+                    // the map renderer draws the pins as markers; a marker tap calls PinClick
+                    foreach (var pin in map.pinData ?? new List<Gem2Go.mapViewDataPin>())
+                        items.Add(new ScreenItem { Text = "[pin] " + pin.PinTitle, Element = map, Tap = () => map.PinClick?.Invoke(map, pin.ClickActionData) });
+                    return;
                 case TableView tv:
                     foreach (var section in tv.Root)
                         foreach (var cell in section)
                             WalkCell(cell, items, depth, null);
                     return;
             }
-            foreach (var child in ((IElementController)e).LogicalChildren.ToList())
-                Walk(child, items, depth + 1);
+            var children = ((IElementController)e).LogicalChildren.ToList();
+            for (int i = 0; i < children.Count; i++)
+                if (!children.Skip(i + 1).Any(later => Covers(later, children[i])))
+                    Walk(children[i], items, depth + 1);
+        }
+
+        // A later sibling is drawn above: when it is opaque and wholly over a view, that view is not seen.
+        static bool Covers(Element later, Element e)
+        {
+            if (!(later is VisualElement top) || !(e is VisualElement v) || !(e.Parent is Layout) || !Shown(top) || top.Opacity < 1 || top.BackgroundColor.A < 1 || top.Width <= 0 || top.Height <= 0)
+                return false;
+            double tx = top.X + top.TranslationX, ty = top.Y + top.TranslationY, vx = v.X + v.TranslationX, vy = v.Y + v.TranslationY;
+            return tx <= vx && ty <= vy && tx + top.Width >= vx + v.Width && ty + top.Height >= vy + v.Height;
         }
 
         static void WalkList(ListView lv, List<ScreenItem> items, int depth)
@@ -167,25 +203,38 @@ namespace Device
         {
             if (iv.ItemsSource == null)
                 return;
-            foreach (var item in iv.ItemsSource.Cast<object>().ToList())
-            {
-                var template = iv.ItemTemplate is DataTemplateSelector sel ? sel.SelectTemplate(item, iv) : iv.ItemTemplate;
-                View view;
-                if (!made.TryGetValue(item, out view))
+            bool grouped = iv is GroupableItemsView g && g.IsGrouped;
+            foreach (var entry in iv.ItemsSource.Cast<object>().ToList())
+                if (grouped && entry is IEnumerable group)
                 {
-                    view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
-                    view.BindingContext = item;
-                    view.Parent = iv;
-                    made.Add(item, view);
+                    WalkItem(iv, ((GroupableItemsView)iv).GroupHeaderTemplate, group, false, items, depth);
+                    foreach (var item in group.Cast<object>().ToList())
+                        WalkItem(iv, iv.ItemTemplate, item, true, items, depth);
                 }
-                Action tap = null;
-                if (iv is SelectableItemsView s && s.SelectionMode != SelectionMode.None)
-                    tap = () => s.SelectedItem = item;
-                int first = items.Count;
-                Walk(view, items, depth + 1);
-                for (int i = first; i < items.Count; i++)
-                    items[i].Tap ??= tap;
+                else
+                    WalkItem(iv, iv.ItemTemplate, entry, true, items, depth);
+        }
+
+        static void WalkItem(ItemsView iv, DataTemplate itemTemplate, object item, bool selectable, List<ScreenItem> items, int depth)
+        {
+            if (itemTemplate == null && !selectable)
+                return;
+            var template = itemTemplate is DataTemplateSelector sel ? sel.SelectTemplate(item, iv) : itemTemplate;
+            View view;
+            if (!made.TryGetValue(item, out view))
+            {
+                view = template?.CreateContent() as View ?? new Label { Text = item?.ToString() };
+                view.BindingContext = item;
+                view.Parent = iv;
+                made.Add(item, view);
             }
+            Action tap = null;
+            if (selectable && iv is SelectableItemsView s && s.SelectionMode != SelectionMode.None)
+                tap = () => s.SelectedItem = item;
+            int first = items.Count;
+            Walk(view, items, depth + 1);
+            for (int i = first; i < items.Count; i++)
+                items[i].Tap ??= tap;
         }
 
         static void WalkCell(Cell cell, List<ScreenItem> items, int depth, Action tap)

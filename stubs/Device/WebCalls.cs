@@ -18,6 +18,9 @@ namespace Device
                 if (listener.Name == "HttpHandlerDiagnosticListener")
                     listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
                     {
+                        // calls of an app started earlier in this process are not waited for
+                        if (Xamarin.Forms.Platform.Android.UiThread.Origin != Xamarin.Forms.Platform.Android.UiThread.Generation)
+                            return;
                         if (e.Key == "System.Net.Http.HttpRequestOut.Start")
                             Interlocked.Increment(ref inFlight);
                         else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")

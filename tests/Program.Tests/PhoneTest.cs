@@ -19,6 +19,9 @@ namespace Program.Tests
 
         protected Phone StartPhone()
         {
+            // a started process has the app's statics fresh: the world and the offline switch of an earlier phone are gone
+            Gem2Go.Tools.eWorlds = Gem2Go.Tools.Worlds.Default;
+            gem2go.data.HttpRequest.EnableOfflineMode = false;
             var p = new Phone(ServerUrl, Home);
             p.Start();
             return p;
@@ -41,6 +44,9 @@ namespace Program.Tests
             AnswerGpsQuestion();
             Tap("Musterdorf");
         }
+
+        // Where the same text stands more than once, a tap by text hits the one on top; this taps the first one.
+        protected void TapFirst(string text) => Tap((Phone.Screen().FindIndex(i => i.Text == text) + 1).ToString());
 
         protected void Tap(string text) => Assert.True(Phone.Tap(text), "nothing to tap: " + text + "\n" + Screen());
 

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 namespace Program.Tests
@@ -22,6 +24,167 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("Musterdorf", screen);
             Assert.Contains("Beispielstadt", screen);
+        }
+
+        // Jobs 2, 4, 5: choosing a municipality loads it and shows its home screen, the favourites no longer.
+        [Fact]
+        public void ChoosingAMunicipalityShowsItsHomeScreen()
+        {
+            ChooseMusterdorf();
+            var screen = Screen();
+            Assert.Contains("Willkommen in Musterdorf", screen);
+            Assert.Contains("-2°C / 3°C", screen);
+            Assert.DoesNotContain("gemeindeHinzufuegen", screen);
+        }
+
+        // Job 3 (keep): a chosen municipality is still a favourite on the next start.
+        [Fact]
+        public void AChosenMunicipalityStaysAFavourite()
+        {
+            ChooseMusterdorf();
+            var again = StartPhone();
+            Assert.Contains("Musterdorf", again.ScreenText());
+            Assert.True(again.Tap("Musterdorf"));
+            Assert.Contains("Willkommen in Musterdorf", again.ScreenText());
+        }
+
+        // Job 3 (remove): swiping a favourite away and confirming removes it, also for the next start.
+        [Fact]
+        public void ASwipedAwayFavouriteIsRemoved()
+        {
+            ChooseMusterdorf();
+            Phone.Back();
+            Assert.True(Phone.Swipe("Musterdorf"), Screen());
+            Assert.Contains("dlgRemoveFavorite", Screen());
+            Tap("btnOk");
+            Assert.DoesNotContain(Phone.Screen(), i => i.Text == "Musterdorf");
+            Assert.DoesNotContain(StartPhone().Screen(), i => i.Text == "Musterdorf");
+        }
+
+        // Job 5: the home screen shows the most-used tiles by name; a tile opens its list.
+        [Fact]
+        public void AHomeScreenTileOpensItsList()
+        {
+            ChooseMusterdorf();
+            Tap("Veranstaltungen");
+            Assert.Contains("Adventmarkt am Hauptplatz", Screen());
+        }
+
+        // Job 8: a tile of the bonus world's funktion reloads the municipality in the bonus world.
+        [Fact]
+        public void ABonusWorldTileSwitchesTheWorld()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("Zur Bonuswelt");
+            Assert.Contains("lblBonusHierAnmelden", Screen());
+        }
+
+        // Job 6: the bar's menu icon opens the side menu; a tile opens its list, a row its detail.
+        [Fact]
+        public void AMenuTileOpensItsListAndARowItsDetail()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Assert.Contains("Rathaus & Politik", Screen());
+            Tap("Glossar");
+            Assert.Contains("Meldezettel", Screen());
+            Tap("Bauhof");
+            Assert.Contains("Betrieb der Gemeinde für Straßen und Grünflächen.", Screen());
+        }
+
+        // Job 7: back steps from the detail to its list, the home icon returns to the home screen.
+        [Fact]
+        public void BackAndHomeLeadBack()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("Glossar");
+            Tap("Bauhof");
+            Phone.Back();
+            Assert.Contains("Meldezettel", Screen());
+            Tap("[icon f015]");
+            var screen = Screen();
+            Assert.Contains("Willkommen in Musterdorf", screen);
+            Assert.DoesNotContain("Meldezettel", screen);
+        }
+
+        // Jobs 9, 10: the settings page offers the languages; Italian reloads the municipality in Italian.
+        [Fact]
+        public void ChangingTheLanguageReloadsTheMunicipality()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("lblHdrEinstellungen");
+            Assert.Contains("lblDatenschutz", Screen());
+            Tap("lblSprachenVerw");
+            Tap("Italiano");
+            Assert.Contains("Benvenuti a Musterdorf", Screen());
+        }
+
+        // The chosen language is kept in the database: MainActivity started again on it still uses it.
+        [Fact]
+        public void TheChosenLanguageIsKeptAcrossARestart()
+        {
+            ChangingTheLanguageReloadsTheMunicipality();
+            var again = StartPhone();
+            Assert.True(again.Tap("Musterdorf"));
+            Assert.Contains("Benvenuti a Musterdorf", again.ScreenText());
+        }
+
+        // Job 17: an external link opens the municipality and the content it names.
+        [Fact]
+        public void AnExternalLinkOpensTheGlossary()
+        {
+            AnswerGpsQuestion();
+            Phone.Open("gem2go12de://home?gnr=12345&category=GlossarListView");
+            var screen = Screen();
+            Assert.Contains("Bauhof", screen);
+            Assert.Contains("Meldezettel", screen);
+        }
+
+        // Job 18: a search hit carries a gem2go link inside the app; tapping it opens the linked article.
+        [Fact]
+        public void ASearchHitOpensItsLinkedContent()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("Suche");
+            Assert.True(Phone.Type("searchInList", "Spielplatz"));
+            Tap("Neuer Spielplatz im Ortszentrum");
+            Assert.Contains("Der Spielplatz beim Gemeindeamt ist ab sofort geöffnet.", Screen());
+        }
+
+        // Job 15: a push is shown as a notification; its link opens the content.
+        [Fact]
+        public void APushIsNotifiedAndItsLinkOpensTheContent()
+        {
+            ChooseMusterdorf();
+            Phone.Push(new Dictionary<string, string> { { "alert", "Neu im Glossar" }, { "link", "home?gnr=12345&category=GlossarListView" } });
+            Assert.Contains(Phone.Printed, l => l.StartsWith("notification:") && l.Contains("Neu im Glossar"));
+            Phone.Open("gem2go12de://home?gnr=12345&category=GlossarListView&startType=Push");
+            Assert.Contains("Meldezettel", Screen());
+        }
+
+        // Job 17: a second link while the first one's content shows opens its own content.
+        [Fact]
+        public void ASecondLinkOpensItsContentToo()
+        {
+            AnswerGpsQuestion();
+            Phone.Open("gem2go12de://home?gnr=12345&category=GlossarListView");
+            Phone.Open("gem2go12de://home?gnr=12345&category=VAList");
+            Assert.Contains("Adventmarkt am Hauptplatz", Screen());
+        }
+
+        // A link to a municipality the server does not know shows the connection error, then the first screen.
+        [Fact]
+        public void ALinkToAnUnknownMunicipalityShowsAnError()
+        {
+            AnswerGpsQuestion();
+            Phone.Open("gem2go12de://home?gnr=99999&category=GlossarListView");
+            Assert.Contains("lblServerConnectionError", Screen());
+            Tap("btnOk");
+            Assert.Contains("gemeindeHinzufuegen", Screen());
         }
     }
 }

@@ -1017,11 +1017,11 @@ namespace Gem2Go
 
         /// <summary>
         /// A form button in the action bar colours (TorreviaButton has no other style); the id
-        /// becomes its AutomationId.
+        /// becomes its AutomationId and, as a resource name, its text.
         /// </summary>
         public static TorreviaButton getLayoutButton(ButtonLayout mode, string automationId = null)
         {
-            return new TorreviaButton(null) { AutomationId = automationId };
+            return new TorreviaButton(automationId) { AutomationId = automationId };
         }
 
         public enum FormInputLayout { InputLoginUsername, InputLoginPassword }

@@ -50,6 +50,13 @@ namespace Gem2Go
             {
                 sheetContent = value;
                 sheet.Content = value;
+                // Only a shown sheet is laid out, and the caller opens it once its content has a height:
+                // new content waits below the screen until OpenSheet.
+                if (value != null && !IsVisible)
+                {
+                    sheet.TranslationY = 10000;
+                    IsVisible = true;
+                }
             }
         }
 

@@ -25,10 +25,10 @@ namespace gem2go.data
             amtstafel, amtstafelSolnorenDetail, amtstafelSolnorenList, amtsweg, AnfrageView, DateiView, TypoList, AnfrageEinleitungView,
             DatenschutzView, AnfrageList, anfrageDetail, DetilViewArchiv, DetilViewAusschreibung, beschluesseSolnorenDetail,
             bildnachweis, bonusWeltCoupon, bonusWeltFavoriten, bonusWelt, eGetBonusWalletCouponDetail, eGetBonusWalletBelegDetail,
-            qrcode, bonuswelt, gettabeleitfilialen, bonusStempelpasEinloesungBestaetigt, bonusStempelpassAngenommen,
-            gelbeSeiten, bonusStempelpassEinloesung, bonusweltIPArtikelList, itemDetail, bonusUnternehmenDetail, bonusCouponList,
+            qrcode, bonuswelt, gettabeleitfilialen, bonusStempelpasEinloesungBestaetigt, bonusStempelpassAngenommen = BonusWeltUserStatuses.started,
+            gelbeSeiten = bonusStempelpasEinloesungBestaetigt + 2, bonusStempelpassEinloesung, bonusweltIPArtikelList, itemDetail, bonusUnternehmenDetail, bonusCouponList,
             bonusCoupon, bonusStempelpasslist, bonusStempelpass, bonusHighlight, news, newsDetail, eventList, veranstaltungDetail,
-            veranstaltung, undefined, gutscheindetail4, gsbranchendetail, nachricht, kacheltexteditor, faqdetail, b30_ohg_person_detail,
+            veranstaltung, gutscheindetail4, gsbranchendetail, nachricht, kacheltexteditor, faqdetail, b30_ohg_person_detail,
             b49_foerderung_detail, b208_formular_item, GETJSONFOTOGALERIEDETAIL, personjson, fundamt_detail, getItemSuchePerson,
             getItemGebuehr, getItemSuche, Kalender, KalenderDetail, NewsListe, Veranstaltung, VeranstaltungDetails,
             GetVereinPushSubscription, News, HtmlLink, nsc_gelbe_seiten_detail, bonusshop_rabatt_detail, gemetz_details,
@@ -102,9 +102,10 @@ namespace gem2go.data
             thmKacheloffrierte_detail, HTMLLinkKioskQr, restViewVeranstaltung, restGetVeranstaltungsListeFromGS, VERORDNUN_SHOW_DETAIL,
             VIDEO_SHOW_DETAIL, getWahlDetail, wahlpageItemSelect, PCARDLIST, loadObjekt, loadPerson, loadZustaendigkeitDetail,
             DetailWirtschaftsInfo, awardDetails, bereichPage, Event, GetPressDetails, GetPressDetailToggelzusatzseite,
-            infoTvProgramm, nachrichten, nachrichtencenter, Newslist, NotUsed,
+            infoTvProgramm, nachrichten, nachrichtencenter, Newslist, NotUsed, talberexwelt, gemeindekarte,
             FUNKTION_ZEITUNG = 8, FUNKTION_VERANSTALTUNG = 11, FUNKTION_KIRCHENVERANSTALTUNG = 12, FUNKTION_NACHRICHT = 14, FUNKTION_KIRCHENNACHRICHT = 16,
-            FUNKTION_AMTSTAFEL = 66, FUNKTION_OCTOPUS = 99, FUNKTION_KIRCHENZEITUNG = 159, GUTSCHEINE_GUTSCHEIN = 190, STEMPELKARTE_STEMPELKARTE = 211
+            FUNKTION_AMTSTAFEL = 66, FUNKTION_OCTOPUS = 99, FUNKTION_KIRCHENZEITUNG = 159, GUTSCHEINE_GUTSCHEIN = 190, STEMPELKARTE_STEMPELKARTE = 211,
+            undefined = none
         }
     }
 }

@@ -1145,7 +1145,7 @@ namespace Gem2Go.views
 					#endregion
 
 					#region Barrierefreiheitserklärung aufrufen
-					else if (lcd.Target == LoadContentEventArgs.SwitchTarget.BarriereFreiheitsDokument)
+					else if (lcd.Target == LoadContentEventArgs.SwitchTarget.BarriereFreiheitsDokument || lcd.TargetFunktion == Gem2GoFunktion.BarriereFreiheitsDetail)
 					{
 						keepMenuOnStack = true;
 
@@ -1362,6 +1362,7 @@ namespace Gem2Go.views
 								break;
 
 							// Veranstaltung Detail (Detail2)
+							case Gem2GoFunktion.DetailsPageTermineContent:
 							case Gem2GoFunktion.VADetail:
 								masterDetailView = new veranstaltungDetailEventsView(busyIndicator);
 								break;
@@ -1371,6 +1372,7 @@ namespace Gem2Go.views
 									break;
 
 							#region reviewObjekt
+							case Gem2GoFunktion.DetailsPageBewertungenContent:
 							case Gem2GoFunktion.ReviewObjekt:
 								masterDetailView = new reviewObjektDetailView(busyIndicator);
 
@@ -1476,6 +1478,7 @@ namespace Gem2Go.views
 								}
 
 							case Gem2GoFunktion.AnfrageListe:
+							case Gem2GoFunktion.AnfrageList:
 								{
 									masterListView = new anfrageListView();
 									break;
@@ -1734,6 +1737,7 @@ namespace Gem2Go.views
 								masterListView = new amtlicherTerminListView();
 								break;
 
+							case Gem2GoFunktion.amtlicherTermin:
 							case Gem2GoFunktion.DetailGremien:
 								masterDetailView = new amtlicherTerminDetailView();
 								break;

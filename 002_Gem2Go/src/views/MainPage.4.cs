@@ -493,7 +493,7 @@ namespace Gem2Go.views
                 }
                 busyIndicator.setLoading(false);
                 busyIndicator.UpdateTextLabel();
-            }, null, forceNewList);
+            }, null, ForceNewList: forceNewList);
         }
 
         void LoadBarriereFreiheitsView()

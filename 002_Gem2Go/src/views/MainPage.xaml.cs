@@ -395,6 +395,8 @@ namespace Gem2Go.views
                         busyIndicator.setIntro();
                         Log.Invoke("fav startParameterGiven: " + startParameterGiven.ToString());
                         favoritenLayout.LoadListData(!startParameterGiven, (param != null && (param.isPush || !String.IsNullOrEmpty(param.InstanceId))));
+                        if (!startParameterGiven)
+                            isUrlLoading = false;
                     }
                     else
                     {
@@ -454,6 +456,7 @@ namespace Gem2Go.views
                                 TargetFunktion = mi.KachelFunktion,
                                 SourceItemData = mi
                             });
+                            isUrlLoading = false;
                         }, param);
                     }
                 }
@@ -472,6 +475,7 @@ namespace Gem2Go.views
                             TargetFunktion = param.Funktion,
                             SourceItemData = param
                         });
+                        isUrlLoading = false;
 
                     }, param);
                 }
@@ -489,6 +493,7 @@ namespace Gem2Go.views
                         TargetFunktion = param.Funktion,
                         SourceItemData = param
                     });
+                    isUrlLoading = false;
                 }, param);
             }
         }
@@ -915,8 +920,8 @@ namespace Gem2Go.views
 
                             // A container already showing this Gnr is reused first, then one with
                             // Gnr 0, else a new container is added.
-                            var pageExistsFav = viewContainers.FirstOrDefault(x => ((ViewContainer)x.Content).activeGnr == gnr);
-                            var pageExists = viewContainers.FirstOrDefault(x => ((ViewContainer)x.Content).activeGnr == 0);
+                            var pageExistsFav = viewContainers.FirstOrDefault(x => (x.Content as ViewContainer)?.activeGnr == gnr);
+                            var pageExists = viewContainers.FirstOrDefault(x => (x.Content as ViewContainer)?.activeGnr == 0);
                             MainPageViewContainer vcGemeindeLogin = null;
 
                             if (pageExistsFav != null)

@@ -900,9 +900,8 @@ namespace Gem2Go.views
 
                     itemLayout.Children.Add(itemLabelTop);
                     itemLayout.Children.Add(itemLabel);
-                    // Only None skips the tile; a defined type outside the image branch would
-                    // leave image1Cell null here.
-                    if (eImageType != eListImageTyp.None)
+                    // Only the image types above build the tile.
+                    if (image1Cell != null)
                     {
                         itemLayout.Children.Add(image1Cell);
                     }

@@ -258,9 +258,11 @@ namespace Gem2Go.views
                 slPwdForgotton.Padding = new Thickness(5, 10);
 
                 btn = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormAusfuehren, "BTN_LOGIN");
+                btn.Clicked += btnLogin_Click;
                 btnGrid.Children.Add(btn, 0, 0);
 
                 btnPwdForgotten = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormChancel, "BTN_PWD_FORGOTTEN");
+                btnPwdForgotten.Clicked += SwitchMode;
                 slPwdForgotton.Children.Add(btnPwdForgotten);
 
                 btnNewUser = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormChancel, "BTN_NEW_USER");
@@ -304,7 +306,8 @@ namespace Gem2Go.views
                 {
                     StackLayout slBonusText = LayoutSettings.getLayoutItem(LayoutSettings.LayoutItem.ViewTeilnahmebedingung);
 
-                    foreach (var item in teilnahmebedinungtext)
+                    // The terms are loaded only for users who have not joined yet.
+                    foreach (var item in teilnahmebedinungtext ?? new List<jsonTextListItem>())
                     {
                         slBonusText.Children.Add(LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelViewText, item.Value));
                     }
@@ -316,6 +319,7 @@ namespace Gem2Go.views
                 }
 
                 btnJoinBonusWorld = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormAusfuehren);
+                btnJoinBonusWorld.Clicked += JhBonusOption;
 
                 // The join button's caption depends on the bonus status. A user whose status is
                 // "started" sees the join text; everyone else sees the accept-and-participate
@@ -330,6 +334,7 @@ namespace Gem2Go.views
                 }
 
                 btnCancelJoinBonusWorld = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormAusfuehren);
+                btnCancelJoinBonusWorld.Clicked += JhBonusOptionCancel;
 
                 btnCancelBonusWorld = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormChancel);
                 btnCancelBonusWorld.IsVisible = false;
@@ -341,6 +346,7 @@ namespace Gem2Go.views
                 detail.Children.Add(createSplitter20());
 
                 btnLogout = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormAusfuehren, "BTN_LOGOUT");
+                btnLogout.Clicked += btnLogout_Click;
 
                 lblLoggedInUser = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelViewLabel);
                 lblLoggedInUser.HorizontalTextAlignment = TextAlignment.Center;

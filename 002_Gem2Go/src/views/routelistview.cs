@@ -41,7 +41,7 @@ namespace Gem2Go.views
         /// </summary>
         protected override void loadListData(Gem2GoHttpConnection connection, ListLoadingData data)
         {
-            if (data.ListItems == null)
+            if (!(data.ListItems is List<routesListListItem>))
             {
                 // Without caller-supplied items, the categories are fetched from the server.
                 // .Result blocks this method until the request completes.
@@ -466,7 +466,7 @@ namespace Gem2Go.views
         {
             // Route items supplied by a caller open the route presentation. The top-level category
             // function and server-loaded categories open a further route list.
-            if (_loaderData.Funktion != Gem2GoHttpConnection.Gem2GoFunktion.getKategorieRoutenListeLayer0 && _loaderData.ListItems != null)
+            if (_loaderData.Funktion != Gem2GoHttpConnection.Gem2GoFunktion.getKategorieRoutenListeLayer0 && _loaderData.ListItems is List<routesListListItem>)
             {
                 return Gem2GoHttpConnection.Gem2GoFunktion.neueRouteWithPraesentation;
             }

@@ -50,7 +50,9 @@ namespace Xamarin.Forms.Headless
         protected override void EnableTimer()
         {
             timer?.Dispose();
-            timer = new Timer(_ =>
+            // one ticker serves every start of the app in this process: its frames belong to none of them
+            using (ExecutionContext.SuppressFlow())
+                timer = new Timer(_ =>
             {
                 if (Interlocked.Exchange(ref framePending, 1) == 0)
                     UiThread.Post(() =>
@@ -122,11 +124,13 @@ namespace Xamarin.Forms.Headless
 
         public void OpenUriAction(Uri uri) => global::Android.App.Application.Context.StartActivity(new global::Android.Content.Intent(global::Android.Content.Intent.ActionView, global::Android.Net.Uri.Parse(uri.OriginalString)));
 
-        public void StartTimer(TimeSpan interval, Func<bool> callback) => UiThread.PostDelayed(interval, () =>
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => Tick(interval, callback, 0);
+
+        static void Tick(TimeSpan interval, Func<bool> callback, int ticks) => UiThread.PostDelayed(interval, () =>
         {
             if (callback())
-                StartTimer(interval, callback);
-        });
+                Tick(interval, callback, ticks + 1);
+        }, ticks > 0);
 
         public void QuitApplication() => FormsAppCompatActivity.Current?.Finish();
 

@@ -18,14 +18,25 @@ namespace Xamarin.Forms.Headless
             application.NavigationProxy.Inner = this;
             Enable(application);
             application.DescendantAdded += (s, e) => Enable(e.Element);
+            application.DescendantRemoved += (s, e) =>
+            {
+                foreach (var v in e.Element.Descendants().Prepend(e.Element).OfType<VisualElement>())
+                    v.ClearValue(RendererProperty);
+            };
         }
+
+        // Android's platform sets each element's attached "Renderer" when it gets one, and clears it when the renderer goes
+        static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(object), typeof(Screen), null);
 
         // What a renderer does for each element: the element may now measure and lay out
         static void Enable(Element element)
         {
             foreach (var e in element.Descendants().Prepend(element))
                 if (e is VisualElement visual)
+                {
                     visual.IsPlatformEnabled = true;
+                    visual.SetValue(RendererProperty, visual);
+                }
         }
 
         static void LayOut(Page page)

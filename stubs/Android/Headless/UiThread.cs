@@ -10,12 +10,25 @@ namespace Xamarin.Forms.Platform.Android
     public static class UiThread
     {
         static readonly object gate = new object();
-        static readonly Queue<Action> queue = new Queue<Action>();
+        static readonly Queue<(int from, Action action, bool periodic)> queue = new Queue<(int, Action, bool)>();
         static Thread thread;
         static long lastPost;
         static readonly List<long> delayed = new List<long>();
 
         public static bool IsUiThread => Thread.CurrentThread == thread;
+
+        // Which start of the app a piece of work comes from: it flows with the work (await, Task.Run, timers), so what an
+        // app started before the current one posts is dropped, as when Android ends the old process.
+        static readonly AsyncLocal<int> origin = new AsyncLocal<int>();
+        public static int Generation { get; private set; }
+        public static long RepeatedTicks { get; private set; }
+        public static int Origin => origin.Value;
+
+        public static void NewGeneration()
+        {
+            lock (gate)
+                origin.Value = ++Generation;
+        }
 
         // Makes the calling thread the UI thread; await continuations there come back through the queue
         public static void Attach()
@@ -28,15 +41,17 @@ namespace Xamarin.Forms.Platform.Android
 
         public static void Post(Action action)
         {
+            int from = origin.Value;
             lock (gate)
             {
-                queue.Enqueue(action);
+                queue.Enqueue((from, action, false));
                 lastPost = Stopwatch.GetTimestamp();
                 Monitor.PulseAll(gate);
             }
         }
 
-        public static void PostDelayed(TimeSpan delay, Action action)
+        // periodic: a repeated tick of a running timer, which is not counted as work by RunPending
+        public static void PostDelayed(TimeSpan delay, Action action, bool periodic = false)
         {
             if (delay < TimeSpan.Zero)
                 delay = TimeSpan.Zero;
@@ -44,13 +59,14 @@ namespace Xamarin.Forms.Platform.Android
             lock (gate)
                 delayed.Add(due);
             Timer timer = null;
+            int from = origin.Value;
             timer = new Timer(_ =>
             {
                 timer.Dispose();
                 lock (gate)
                 {
                     delayed.Remove(due);
-                    queue.Enqueue(action);
+                    queue.Enqueue((from, action, periodic));
                     lastPost = Stopwatch.GetTimestamp();
                     Monitor.PulseAll(gate);
                 }
@@ -58,20 +74,26 @@ namespace Xamarin.Forms.Platform.Android
             timer.Change(delay, Timeout.InfiniteTimeSpan);
         }
 
-        // Runs what is queued now (not what these actions post); returns how many ran
+        // Runs what is queued now (not what these actions post, nor what an earlier start of the app posted); returns how many ran, repeated timer ticks left out
         public static int RunPending()
         {
-            int count;
+            int count, ran = 0;
             lock (gate)
                 count = queue.Count;
             for (var i = 0; i < count; i++)
             {
-                Action action;
+                (int from, Action action, bool periodic) item;
                 lock (gate)
-                    action = queue.Dequeue();
-                action();
+                    item = queue.Dequeue();
+                if (item.from != 0 && item.from != Generation)
+                    continue;
+                item.action();
+                if (!item.periodic)
+                    ran++;
+                else
+                    RepeatedTicks++;
             }
-            return count;
+            return ran;
         }
 
         // Runs the queue until nothing has been posted for quietMs and no timer is due within quietMs; false when the timeout came first

@@ -90,6 +90,9 @@ namespace Gem2Go.views
                         ParkPosition = MainPageViewContainer.ViewParking.Visible
                     };
                     addViewContainer(vc);
+                    // the favourites below the start view are parked, as cleanViewContainer parks them
+                    if (viewContainers[0].ContentType == MainPageViewContainer.ViewContentType.FavoritenLayout && viewContainers[0].ParkPosition == MainPageViewContainer.ViewParking.Visible)
+                        viewContainers[0].viewMove(MainPageViewContainer.ViewParking.Left, true, false);
                     // With LoadGemeindeNoForeground the container is added but not moved into
                     // view, and the busy indicator is left as it is.
                     if (mode != FavoritenView.GemeindeSwitchMode.LoadGemeindeNoForeground)

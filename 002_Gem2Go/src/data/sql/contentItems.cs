@@ -345,12 +345,16 @@ namespace gem2go.data.sql
     public class awardItem : itemBase
     {
         public bool reached { get; set; }
-        public string foto { get; set; }
-        public string text { get; set; }
+        // foto, text and bez are the base's Foto, Text and Bez (SQLite names are case-insensitive)
+        [Ignore]
+        public string foto { get { return Foto; } set { Foto = value; } }
+        [Ignore]
+        public string text { get { return Text; } set { Text = value; } }
         public string info { get; set; }
         public int routesonr { get; set; }
         public int punkte { get; set; }
-        public string bez { get; set; }
+        [Ignore]
+        public string bez { get { return Bez; } set { Bez = value; } }
     }
 
     public class zusatzseiteItem : itemBase

@@ -90,7 +90,7 @@ namespace gem2go.data.sql
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }
-        public bool HasGnr { get; set; }
+        public bool HasGnr { get { return Gnr > 0; } }
         public int Gnr { get; set; }
         public string Name { get; set; }
         public bool HasApp { get; set; }

@@ -68,6 +68,11 @@ namespace gem2go.data.sql
 
         public string Title { get { return _title ?? getTitle(); } set { _title = value; } }
         [Ignore]
+        public string Name { get { return Title; } }
+        // the item itself, for the views' bindings to "Item" (tap parameters, PushSwitch.Item)
+        [Ignore, Newtonsoft.Json.JsonIgnore]
+        public itemBase Item { get { return this; } }
+        [Ignore]
         public string SubTitle { get { return _subTitle ?? getSubTitle(); } set { _subTitle = value; } }
         [Ignore]
         public string Image { get { return _image ?? getImage() ?? _defaultImage; } set { _image = value; } }

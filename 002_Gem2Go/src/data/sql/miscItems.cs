@@ -73,6 +73,16 @@ namespace gem2go.data.sql
     {
         public string Bezeichnung { get; set; }
         public bool HasApp { get; set; }
+
+        protected override string getTitle()
+        {
+            return Bezeichnung;
+        }
+
+        protected override string getSubTitle()
+        {
+            return Text;
+        }
     }
 
     public class localImageItem

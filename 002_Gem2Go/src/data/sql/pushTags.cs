@@ -24,6 +24,8 @@ namespace gem2go.data.sql
         public Color BorderColor { get; set; }
         public string HeaderInfo { get; set; }
         public string ExternalLink { get; set; }
+        [Ignore]
+        public bool UnGelesen { get { return !Gelesen; } }
 
         public void loadMenuItem(newMenuItem item)
         {

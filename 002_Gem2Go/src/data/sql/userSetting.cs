@@ -25,8 +25,7 @@ namespace gem2go.data.sql
             OfflineMapDownload, OfflineMode, OverlayAnzeigen, OverlayListGemeindeSelectedGnr, OverlayRatingAnzeigen,
             PreloadCacheAll, ProperrtyChosen, PushEnabled, PushQuestionAsked, RatingOverlayAktionCount,
             RatingOverlayAutoShow, RatingOverlayResetCount, STEIDFORDETAILPUSH, SchnitzelJagdMaxEnd, SchnitzelJagdPunkte,
-            SendeNotificationSetting, ShellGnr, ShowBluecode, StreetListHnrOnr, StreetListOnr, TalberexAuthToken, TalberexClientId,
-            TalberexDeviceId, TalberexDeviceName, TalberexIsPCard, TalberexRfId, TalberexTokenExpiration, Talberex_AuthToken,
+            SendeNotificationSetting, ShellGnr, ShowBluecode, StreetListHnrOnr, StreetListOnr,
             Text1, Text2, Theme, TrackingIOS144, TrakingFirstUse2401, UseCache, UserAuthAlter, UserAuthTyp, UserId,
             UserSettingLastMapDownload, UserSettingOnrCustomKiosk, VereinUrl, appRatingEnabled, appRatingHistoryPageCounter,
             appRatingHistoryRun, appRatingNextTimestamp, authSettingsAge, authSettingsGastTyp, authSettingsGender,
@@ -35,7 +34,11 @@ namespace gem2go.data.sql
             lastSelecteedNewsGemeinde, lastUsedGemeindeFilter, lastUsedGnr, lastVAFilter, letzteGemeindeIdFilter, letzteMitteilung,
             mapType, meineGemeindeNr, name, newsListOnrGnr, profilAT, profileAnschrift, profileEmail, profileVorname,
             ratingShowTimeStamp, selectedGemeinde, selectedKiosk, selectedUser, selectedUserSalt, token, ui_language,
-            unicornGewinnspielComplete, userRated, gemeindeCustomBackground, gemeindeAdministratoren, gemeindebeauftragte
+            unicornGewinnspielComplete, userRated, gemeindeCustomBackground, gemeindeAdministratoren, gemeindebeauftragte,
+            // The Talberex sign-in is written under these names and read under the Gsnr/Emergo ones: one setting each
+            TalberexAuthToken = GsnrMobileApiClientToken, Talberex_AuthToken = GsnrMobileApiClientToken, TalberexClientId = GsnrMobileApiClientId,
+            TalberexDeviceId = GsnrMobileApiDeviceId, TalberexDeviceName = GsnrMobileApiDeviceName, TalberexIsPCard = EmergoMobilePCardMode,
+            TalberexRfId = GsnrMobileApiClientRfid, TalberexTokenExpiration = GsnrMobileApiClientTokenExpiryDate
         }
 
         [PrimaryKey, AutoIncrement]

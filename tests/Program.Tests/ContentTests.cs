@@ -1,0 +1,141 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    // Jobs 21, 22, 27-31, 52, 53: the municipality's content, opened from the side menu after choosing Musterdorf.
+    public class ContentTests : PhoneTest
+    {
+        string OpenTile(string tile)
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap(tile);
+            return Screen();
+        }
+
+        // The search view's 100 ms debounce timer keeps the phone from ever settling, so it waits less.
+        void OpenSearch()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Phone.WaitSeconds = 3;
+            Tap("Suche");
+        }
+
+        // Job 21
+        [Fact]
+        public void SearchFindsNewsAndOpensIt()
+        {
+            OpenSearch();
+            Assert.True(Phone.Type("searchInList", "Spielplatz"));
+            Assert.DoesNotContain("Adventmarkt am Hauptplatz", Screen());
+            Tap("Neuer Spielplatz im Ortszentrum");
+            Assert.Contains("Der Spielplatz beim Gemeindeamt ist ab sofort geöffnet.", Screen());
+            // leaving the search stops its timer, which would outlive this phone
+            Phone.Back();
+            Phone.Back();
+        }
+
+        // Job 22
+        [Fact]
+        public void MapShowsThePlacesAroundMyPosition()
+        {
+            Phone.Gps(48.21, 14.29);
+            OpenTile("Karte");
+            Tap("btnOk");
+            var screen = Screen();
+            Assert.Contains("[pin] Gemeindeamt", screen);
+            Assert.Contains("[pin] Recyclinghof", screen);
+        }
+
+        // Job 27
+        [Fact]
+        public void ImprintShowsTheMunicipalitysText() => Assert.Contains("Marktgemeinde Musterdorf, Hauptplatz 1", OpenTile("Impressum"));
+
+        // Job 28
+        [Fact]
+        public void FaqImageCreditsAndPrivacyTextAreShown()
+        {
+            OpenTile("Häufige Fragen");
+            Tap("Wann hat das Gemeindeamt geöffnet?");
+            Assert.Contains("Montag bis Freitag von 8 bis 12 Uhr.", Screen());
+            Tap("[icon f0c9]");
+            Tap("Bildnachweis");
+            Assert.Contains("Hauptplatz im Winter", Screen());
+            Tap("[icon f0c9]");
+            Tap("Datenschutz");
+            Tap("Musterdorf");
+            Assert.Contains("Marktgemeinde Musterdorf, Hauptplatz 1", Screen());
+        }
+
+        // Job 29
+        [Fact]
+        public void NewsArticleShowsItsText()
+        {
+            OpenTile("Aktuelles");
+            Tap("Winterdienst: Bitte Gehsteige räumen");
+            Assert.Contains("Anrainer räumen Gehsteige zwischen 6 und 22 Uhr.", Screen());
+        }
+
+        // Job 30
+        [Fact]
+        public void EventOpensItsDetail()
+        {
+            OpenTile("Veranstaltungen");
+            Tap("Adventmarkt am Hauptplatz");
+            Assert.Contains("Punsch, Kekse und Musik.", Screen());
+        }
+
+        // Job 31
+        [Fact]
+        public void WasteCalendarShowsTheNextPickup()
+        {
+            OpenTile("Müllkalender");
+            Tap("Restmüll");
+            var screen = Screen();
+            Assert.Contains("08.01.2027", screen);
+            Assert.Contains("Tonnen bis 6 Uhr bereitstellen.", screen);
+        }
+
+        // Job 52: on the phone a list screen and its detail show the title and text of records from the server.
+        [Fact]
+        public void GlossaryListAndDetailFromTheDeepLink()
+        {
+            AnswerGpsQuestion();
+            Phone.Open("gem2go12de://home?gnr=12345&category=GlossarListView");
+            var screen = Screen();
+            Assert.Contains("Bauhof", screen);
+            Assert.Contains("Meldezettel", screen);
+            Tap("Bauhof");
+            Assert.Contains("Betrieb der Gemeinde für Straßen und Grünflächen.", Screen());
+        }
+
+        // Job 53
+        [Fact]
+        public void WebPageTileShowsTheMunicipalitysPage() => Assert.Contains("[web] https://musterdorf.example", OpenTile("Webseite"));
+
+        // The search sends the typed text to the server, which answers only matching records.
+        [Fact]
+        public void SearchWithoutMatchListsNothing()
+        {
+            OpenSearch();
+            Assert.True(Phone.Type("searchInList", "Schwimmbad"));
+            var screen = Screen();
+            Assert.DoesNotContain("Neuer Spielplatz im Ortszentrum", screen);
+            Assert.DoesNotContain("Adventmarkt am Hauptplatz", screen);
+            Phone.Back();
+        }
+
+        // The radius search keeps only the places near the phone's position.
+        [Fact]
+        public void RadiusSearchLeavesOutFarPlaces()
+        {
+            Phone.Gps(47.0, 10.0);
+            OpenTile("Karte");
+            Tap("btnOk");
+            var screen = Screen();
+            Assert.Contains("[pin] lblMyPosition", screen);
+            Assert.DoesNotContain("[pin] Gemeindeamt", screen);
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using Plugin.NFC;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class PlatformTests : PhoneTest, System.IDisposable
+    {
+        // A tile of the side menu, tapped on Musterdorf's home screen.
+        void OpenTile(string title)
+        {
+            ChooseMusterdorf();
+            Tap("f0c9");
+            Tap(title);
+        }
+
+        void SignInToTalberex(string rfid)
+        {
+            OpenTile("Recyclinghof Info");
+            Tap("Manuelle Eingabe");
+            Assert.True(Phone.Type("(Kundennummer)", "12"));
+            Assert.True(Phone.Type("(RFID)", rfid));
+            Tap("Registrieren");
+        }
+
+        // What the camera sees: a QR code of the text as a binary PGM image.
+        string QrImage(string text)
+        {
+            var matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 200, 200);
+            var image = Encoding.ASCII.GetBytes("P5\n" + matrix.Width + " " + matrix.Height + "\n255\n").ToList();
+            for (int y = 0; y < matrix.Height; y++)
+                for (int x = 0; x < matrix.Width; x++)
+                    image.Add(matrix[x, y] ? (byte)0 : (byte)255);
+            var file = Path.Combine(Home, "qr.pgm");
+            File.WriteAllBytes(file, image.ToArray());
+            return file;
+        }
+
+        // Job 72: the recycling-centre world signs in with the card number and shows the card and the capacity.
+        [Fact]
+        public void TalberexSignInShowsCardAndCapacity()
+        {
+            SignInToTalberex("0815");
+            var screen = Screen();
+            Assert.Contains("Haushaltskarte Berger", screen);
+            Assert.Contains("Recyclinghof Musterdorf", screen);
+            Assert.Contains("(28 Plätze frei)", screen);
+        }
+
+        // Job 73: after sign-in the products can be searched; deliveries and the profile come from the API.
+        [Fact]
+        public void TalberexProductsTransactionsAndProfile()
+        {
+            SignInToTalberex("0815");
+            Tap("f0c9");
+            Tap("Produkte");
+            Assert.Contains("Sperrmüll", Screen());
+            Assert.True(Phone.Type("(Produktsuche", "Grün"));
+            var screen = Screen();
+            Assert.Contains("Grünschnitt", screen);
+            Assert.DoesNotContain("Sperrmüll", screen);
+            Tap("f0c9");
+            Tap("Anlieferungen");
+            Assert.Contains("9001", Screen());
+            Tap("f0c9");
+            Tap("Profil");
+            Assert.Contains("Hauptplatz 1", Screen());
+        }
+
+        // A card that is not in the data is not signed in.
+        [Fact]
+        public void TalberexRefusesAnUnknownCard()
+        {
+            SignInToTalberex("9999");
+            var screen = Screen();
+            Assert.Contains("Registrieren", screen);
+            Assert.DoesNotContain("Tagnummer:", screen);
+        }
+
+        // The sign-in is kept: after a restart the dashboard opens without asking for the card.
+        [Fact]
+        public void TalberexSignInIsKeptAcrossARestart()
+        {
+            SignInToTalberex("0815");
+            EndProcess();
+            var again = StartPhone();
+            if (again.ScreenText().Contains("dlgTextGpsDistance"))
+                again.Tap("btnCancel");
+            Assert.True(again.Tap("Musterdorf"));
+            Assert.True(again.Tap("f0c9"));
+            Assert.True(again.Tap("Recyclinghof Info"));
+            var screen = again.ScreenText();
+            Assert.Contains("Haushaltskarte Berger", screen);
+            Assert.DoesNotContain("Manuelle Eingabe", screen);
+        }
+
+        // Job 70: the gift-card balance comes from the balance host.
+        [Fact]
+        public void GiftCardShowsTheBalance()
+        {
+            OpenTile("Einkaufsgutschein");
+            Assert.True(Phone.Type("()", "5012345678"));
+            Assert.True(Phone.Type("()", "1234"));
+            Tap("lblGuthabenabfragen");
+            Assert.Contains("€37,50", Screen());
+        }
+
+        // A wrong control number shows the card error instead of a balance.
+        [Fact]
+        public void GiftCardWithAWrongControlNumberShowsTheError()
+        {
+            OpenTile("Einkaufsgutschein");
+            Assert.True(Phone.Type("()", "5012345678"));
+            Assert.True(Phone.Type("()", "9999"));
+            Tap("lblGuthabenabfragen");
+            var screen = Screen();
+            Assert.Contains("lblSteyrerCardErr", screen);
+            Assert.DoesNotContain("€", screen);
+        }
+
+        // Jobs 24 and 75: a scanned vCard is saved as a contact on the phone.
+        [Fact]
+        public void ScannedBusinessCardIsSavedAsContact()
+        {
+            OpenTile("QR-Scanner");
+            Assert.Equal("", Phone.Execute("scan " + QrImage("BEGIN:VCARD\nVERSION:3.0\nN:Berger;Anna;;;\nTEL;TYPE=CELL:+43 660 1234567\nEND:VCARD")));
+            Tap("btnYes");
+            Tap("btnYes");
+            Assert.Contains("contact saved: Anna Berger", Phone.Printed);
+        }
+
+        // Job 75: a scanned event goes to the calendar, a scanned web address to the browser.
+        [Fact]
+        public void ScannedEventAndLinkUseCalendarAndBrowser()
+        {
+            OpenTile("QR-Scanner");
+            Phone.Execute("scan " + QrImage("BEGIN:VEVENT\nSUMMARY:Flohmarkt\nDTSTART:20270110T090000\nDTEND:20270110T120000\nEND:VEVENT"));
+            Tap("btnYes");
+            Assert.Contains("calendar saved: Flohmarkt", Phone.Printed);
+            Tap("f0c9");
+            Tap("QR-Scanner");
+            Phone.Execute("scan " + QrImage("https://musterdorf.example/abfall"));
+            Assert.Contains("browser: https://musterdorf.example/abfall", Phone.Printed);
+        }
+
+        // Job 75: the municipal office's phone number and e-mail address open the dialer and the mail app.
+        [Fact]
+        public void OfficeContactOpensDialerAndMail()
+        {
+            OpenTile("Gemeindeamt");
+            Tap("contactBlockTelefon");
+            Tap("contactBlockEMail");
+            Assert.Contains("dialer: +4372001000", Phone.Printed);
+            Assert.Contains("mail: gemeinde@musterdorf.example", Phone.Printed);
+        }
+
+        // Job 74: the municipal-card world reads an NFC tag and shows its text.
+        [Fact]
+        public void GemeindekarteShowsTheTextOfAnNfcTag()
+        {
+            OpenTile("Gemeindekarte");
+            Assert.Contains("NFC aktiv", Screen());
+            Assert.True(CrossNFC.Current.DeliverTag(new TagInfo(new byte[] { 4, 7, 1, 1 }) { Records = new[] { new NFCNdefRecord { Message = "Tür Bauhof offen" } } }));
+            Phone.Wait();
+            Assert.Contains("Tür Bauhof offen", Screen());
+        }
+
+        // Job 60: the contest entry is sent and thanked for.
+        [Fact]
+        public void UnicornContestEntryIsSent()
+        {
+            OpenTile("Gewinnspiel");
+            Assert.True(Phone.Scroll(false));
+            Assert.True(Phone.Type("(max@mustermann.example)", "anna@musterdorf.example"));
+            Tap("frmSend");
+            Assert.Contains("Danke für deine Teilnahme", Screen());
+        }
+
+        // Job 25: the accessibility statement comes from the server.
+        [Fact]
+        public void AccessibilityStatementIsShown()
+        {
+            OpenTile("Barrierefreiheit");
+            Assert.Contains("Diese App ist teilweise barrierefrei.", Screen());
+        }
+
+        // The app's process ends: its views lose their renderers (so their tasks stop), and the next start finds the
+        // default world and no dialog; the tests share one process.
+        static void EndProcess()
+        {
+            if (Xamarin.Forms.Application.Current != null)
+                Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.ContentPage();
+            Gem2Go.Tools.eWorlds = Gem2Go.Tools.Worlds.Default;
+            foreach (var dialog in Android.App.Dialog.Showing)
+                dialog.Dismiss();
+        }
+
+        public new void Dispose()
+        {
+            EndProcess();
+            base.Dispose();
+        }
+    }
+}

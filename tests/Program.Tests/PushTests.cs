@@ -1,0 +1,58 @@
+using System.Linq;
+using System.Net.Http;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class PushTests : PhoneTest
+    {
+        void OpenMenuTile(string title)
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap(title);
+        }
+
+        // What the server stored for a call; empty when it got none.
+        string ServerTable(string name)
+        {
+            using (var client = new HttpClient())
+            {
+                var answer = client.GetAsync(ServerUrl + "/" + name).Result;
+                return answer.IsSuccessStatusCode ? answer.Content.ReadAsStringAsync().Result : "";
+            }
+        }
+
+        // Job 14: after "yes" the standard push tags reach the server once the app has been in the background.
+        [Fact]
+        public void OptInSendsStandardPushesAfterSwitchingBack()
+        {
+            OpenMenuTile("Push aktivieren");
+            Tap("btnYes");
+            Assert.Equal("", ServerTable("setpush"));
+            Phone.Switch();
+            var stored = ServerTable("setpush");
+            Assert.Contains("00000000-0000-4000-8000-000000000001", stored);
+            Assert.Contains("00000000-0000-4000-8000-000000000005", stored);
+        }
+
+        // Declining subscribes to none of the tiles.
+        [Fact]
+        public void DecliningSendsNoPushTags()
+        {
+            OpenMenuTile("Push aktivieren");
+            Tap("btnNo");
+            Phone.Switch();
+            Assert.DoesNotContain("00000000-0000-4000-8000-000000000001", ServerTable("setpush"));
+        }
+
+        // Job 16: a message tapped in the list is marked read.
+        [Fact]
+        public void MessageCentreMarksAMessageRead()
+        {
+            OpenMenuTile("Nachrichtencenter");
+            Tap("Wasserabschaltung am Montag");
+            Assert.Contains("3c9a1d20-0000-4000-8000-000000000002", ServerTable("setpushgelesen"));
+        }
+    }
+}

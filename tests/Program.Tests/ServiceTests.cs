@@ -1,0 +1,195 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class ServiceTests : PhoneTest
+    {
+        void OpenTile(string funktion)
+        {
+            ChooseMusterdorf();
+            Phone.Open("gem2go12de://home?gnr=12345&category=" + funktion);
+        }
+
+        string ServerTable(string name)
+        {
+            using (var client = new HttpClient())
+                return client.GetStringAsync(ServerUrl + "/" + name).Result;
+        }
+
+        // Job 55: a request with photo and location is sent and then shows in the list of own requests.
+        [Fact]
+        public void SubmittedRequestShowsInOwnRequests()
+        {
+            OpenTile("AnfrageNeu");
+            var photo = Path.Combine(Home, "foto.png");
+            File.WriteAllBytes(photo, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAgAAAAGCAIAAABxZ0isAAAAEUlEQVR4nGNocFDAihgGUgIAYUoqARogppwAAAAASUVORK5CYII="));
+            Phone.Scroll(false);
+            Assert.True(Phone.Type("(phName)", "Anna Berger"));
+            Assert.True(Phone.Type("(phEmail)", "anna@example.org"));
+            Phone.Scroll(false);
+            Assert.True(Phone.Type("(frmBetreffPh)", "Schlagloch am Talweg"));
+            Assert.True(Phone.Type("[editor]", "Tiefes Schlagloch vor Haus 3"));
+            Phone.Scroll(false);
+            Tap("btnCamera");
+            Assert.Equal("", Phone.Execute("photo " + photo));
+            Phone.Gps(48.21, 14.29);
+            Tap("btnGetPosition");
+            Phone.Scroll(false);
+            Tap("frmSend");
+            Tap("btnYes");
+            var screen = Screen();
+            Assert.Contains("Schlagloch am Talweg", screen);
+            Assert.DoesNotContain("Straßenlaterne defekt", screen);
+            Assert.Contains("photo requested: camera", Phone.Printed);
+            Assert.Contains("\"latitude\":\"48.21\"", ServerTable("AnfrageView"));
+        }
+
+        // Job 54: the actions of a detail reach the phone's dialer, mail, contacts and share.
+        [Fact]
+        public void DetailActionsReachThePhone()
+        {
+            OpenTile("GemeindeInfos");
+            Tap("[icon f095]");
+            Tap("[icon f0e0]");
+            Tap("[icon f4fe]");
+            Tap("btnYes");
+            Tap("[icon f1e0]");
+            Assert.Contains("dialer: +4372001000", Phone.Printed);
+            Assert.Contains("mail: gemeinde@musterdorf.example", Phone.Printed);
+            Assert.Contains(Phone.Printed, l => l.StartsWith("contact saved: Marktgemeindeamt"));
+            Assert.Contains(Phone.Printed, l => l.StartsWith("share "));
+        }
+
+        // Job 47: an issue of the newspaper opens as its file.
+        [Fact]
+        public void NewspaperIssueOpensItsFile()
+        {
+            OpenTile("ListBeitrag");
+            Tap("Gemeindezeitung Dezember 2026");
+            Tap("btnYes");
+            Assert.Contains(Phone.Printed, l => l.Contains("dateien/zeitung-2026-12.pdf"));
+        }
+
+        // Job 47: a press release shows its text.
+        [Fact]
+        public void PressReleaseShowsItsText()
+        {
+            OpenTile("ListPresseAktuellesTxt");
+            Tap("Bürgerservice länger geöffnet");
+            Assert.Contains("Freitag nachmittags", Screen());
+        }
+
+        // Job 48: a job offer shows its teaser and opens its web page.
+        [Fact]
+        public void JobOfferOpensItsWebPage()
+        {
+            OpenTile("ListJobs");
+            Tap("Kindergartenpädagogin (m/w/d)");
+            Assert.Contains("Teilzeit ab Februar.", Screen());
+            Tap("[icon f0ac]");
+            Assert.Contains(Phone.Printed, l => l.Contains("https://musterdorf.example/jobs/1"));
+        }
+
+        // Job 49: an election shows its results per list.
+        [Fact]
+        public void ElectionShowsItsResults()
+        {
+            OpenTile("ListWahlterminSOLNOREN");
+            Tap("Gemeinderatswahl 2025");
+            var screen = Screen();
+            Assert.Contains("Liste Musterdorf", screen);
+            Assert.Contains("700 (56,5)", screen);
+        }
+
+        // Job 50: a vote is sent to the server, then the results show.
+        [Fact]
+        public void VoteIsStoredThenResultsShow()
+        {
+            OpenTile("ListTelevoting");
+            Tap("Wie soll der neue Dorfplatz heißen?");
+            Phone.Scroll(false);
+            Tap("Lindenplatz");
+            Tap("lblTvVote");
+            var screen = Screen();
+            Assert.Contains("Danke für Ihre Stimme.", screen);
+            Assert.Contains("63%", screen);
+            Assert.Contains("\"onrs\":\"11\"", ServerTable("settelevoting"));
+        }
+
+        // Job 51: the municipality's info card and the weather forecast come from the server.
+        [Fact]
+        public void MunicipalityInfoShowsAddress()
+        {
+            OpenTile("GemeindeInfos");
+            Assert.Contains("Hauptplatz 1", Screen());
+        }
+
+        [Fact]
+        public void WeatherShowsForecast()
+        {
+            OpenTile("WetterView");
+            var screen = Screen();
+            Assert.Contains("Heute", screen);
+            Assert.Contains("-4°", screen);
+            Assert.Contains("10 km/h", screen);
+            Assert.DoesNotContain("km/h km/h", screen);
+        }
+
+        // Job 16: the message centre lists the municipality's messages.
+        [Fact]
+        public void MessageCentreListsMessages()
+        {
+            OpenTile("Nachrichtencenter");
+            Assert.Contains("Die Sitzung beginnt am 18.12.2026 um 19 Uhr.", Screen());
+        }
+
+        // Job 11: a chosen font size is kept across a restart.
+        [Fact]
+        public void FontSizeIsKeptAcrossRestart()
+        {
+            OpenTile("Appsettings");
+            Tap("lblFontNormal");
+            Tap("lblFontBig");
+            var again = StartPhone();
+            again.Open("gem2go12de://home?gnr=12345&category=Appsettings");
+            Assert.Contains("lblFontBig", again.ScreenText());
+        }
+
+        // Job 20: with the offline mode on, the next start says so.
+        [Fact]
+        public void OfflineModeIsAnnouncedAtNextStart()
+        {
+            OpenTile("Offline");
+            TapFirst("[icon f0c8]");
+            var again = StartPhone();
+            Assert.Contains("lblOfflineModeEnabled", again.ScreenText());
+            again.Tap("btnOk");
+            // the next test's phone starts as a new process would, online
+            gem2go.data.HttpRequest.EnableOfflineMode = false;
+        }
+
+        // A list whose server answer fails shows no entries instead of failing.
+        [Fact]
+        public void ListWithoutServerDataShowsNoEntries()
+        {
+            OpenTile("ListImmobilien");
+            Assert.Contains("lblNoEntries", Screen());
+        }
+
+        // A request with the required fields empty is not sent.
+        [Fact]
+        public void IncompleteRequestIsNotSent()
+        {
+            OpenTile("AnfrageNeu");
+            for (int i = 0; i < 4; i++)
+                Phone.Scroll(false);
+            Tap("frmSend");
+            Assert.DoesNotContain("dlgSucAnfrageSentGetPush", Screen());
+            Assert.DoesNotContain("sprachid", ServerTable("AnfrageView"));
+        }
+    }
+}

@@ -1,0 +1,174 @@
+using Xunit;
+
+namespace Program.Tests
+{
+    // Jobs 32-46: the town-hall and tourism tiles, each opened by its deep link after choosing Musterdorf.
+    public class TownHallTests : PhoneTest
+    {
+        string OpenTile(string funktion)
+        {
+            ChooseMusterdorf();
+            Phone.Open("gem2go12de://home?gnr=12345&category=" + funktion);
+            return Screen();
+        }
+
+        // Job 32
+        [Fact]
+        public void NoticeBoardListsTheNotices() => Assert.Contains("Kundmachung Gemeinderatssitzung", OpenTile("ListOffiziellTafel"));
+
+        // Job 33
+        [Fact]
+        public void CommitteeDatesAreListed() => Assert.Contains("Sitzung des Gemeinderates", OpenTile("ListKategorieGremien"));
+
+        // Job 34
+        [Fact]
+        public void CouncilCommitteesAndOfficialsAreListed()
+        {
+            Assert.Contains("Gemeinderat", OpenTile("ListGremien"));
+            Tap("[icon f0c9]");
+            Tap("Gemeindeführung");
+            Assert.Contains("Bürgermeisterin", Screen());
+        }
+
+        // Job 35
+        [Fact]
+        public void PersonCardCallsAndMails()
+        {
+            OpenTile("ListPersonen");
+            Tap("Mag. Maria Leitner");
+            Tap("[icon f095]");
+            Tap("[icon f0e0]");
+            Assert.Contains("dialer: +4372001000", Phone.Printed);
+            Assert.Contains("mail: buergermeisterin@musterdorf.example", Phone.Printed);
+        }
+
+        // Job 36
+        [Fact]
+        public void DepartmentsAreListed() => Assert.Contains("Bauamt", OpenTile("ListVeranstaltung"));
+
+        // Job 37
+        [Fact]
+        public void OfficeHoursAreShown() => Assert.Contains("Bürgerservice", OpenTile("Sprechzeiten"));
+
+        // Job 38
+        [Fact]
+        public void FeesAreListed() => Assert.Contains("Kanalbenützungsgebühr", OpenTile("ListGebuehren"));
+
+        // Job 39
+        [Fact]
+        public void RegulationsAreListed() => Assert.Contains("Hundehalteverordnung", OpenTile("ListVerordnungen"));
+
+        // Job 40
+        [Fact]
+        public void ProceduresAreListed() => Assert.Contains("Hauptwohnsitz anmelden", OpenTile("AmtswegeListeAll"));
+
+        // Job 41
+        [Fact]
+        public void EmergencyNumberIsCalled()
+        {
+            OpenTile("ListNotruf");
+            Tap("Feuerwehr");
+            Tap("[icon f095]");
+            Assert.Contains("dialer: 122", Phone.Printed);
+        }
+
+        // Job 42
+        [Fact]
+        public void DirectoryListsTheEntries() => Assert.Contains("Bäckerei Kornblume", OpenTile("GelbeSeiten"));
+
+        // Job 43
+        [Fact]
+        public void SightsAreListed() => Assert.Contains("Pfarrkirche St. Martin", OpenTile("ListSehenswuerdigkeiten"));
+
+        // Job 45
+        [Fact]
+        public void PhotoGalleriesAreListed() => Assert.Contains("Dorffest 2026", OpenTile("ListFotogalerie"));
+
+        // Job 46
+        [Fact]
+        public void FilesAreListed() => Assert.Contains("Abfuhrplan 2027", OpenTile("ListDateien"));
+
+        // Job 33: a committee date opens with its date and place.
+        [Fact]
+        public void CommitteeDateShowsItsDetails()
+        {
+            OpenTile("ListKategorieGremien");
+            Tap("Sitzung des Gemeinderates");
+            Assert.Contains("lblOrt: Sitzungssaal", Screen());
+        }
+
+        // Job 36: a department and a municipal company open their pages.
+        [Fact]
+        public void DepartmentAndCompanyShowTheirPages()
+        {
+            OpenTile("ListVeranstaltung");
+            Tap("Bauamt");
+            Assert.Contains("Bauverfahren und Baubewilligungen", Screen());
+            Phone.Open("gem2go12de://home?gnr=12345&category=ListStellenangeboteUnternehmen");
+            Tap("Wasserwerk Musterdorf");
+            Assert.Contains("Trinkwasserversorgung", Screen());
+        }
+
+        // Job 38: a subsidy opens its description.
+        [Fact]
+        public void SubsidyShowsItsDescription()
+        {
+            OpenTile("ListFoerderung");
+            Tap("Förderung Photovoltaik");
+            Assert.Contains("Zuschuss 300 Euro je Anlage", Screen());
+        }
+
+        // Job 43: a POI and a route open from their categories.
+        [Fact]
+        public void PoiAndRouteOpenFromTheirCategories()
+        {
+            OpenTile("POIFromSOLNOREN");
+            Tap("Aussichtspunkte");
+            Tap("Aussichtswarte Kogelberg");
+            Assert.Contains("Rundblick über das Tal", Screen());
+            Phone.Open("gem2go12de://home?gnr=12345&category=ListRoutenAll");
+            Tap("Wanderwege");
+            Tap("Rundweg Mühlbach");
+            Assert.Contains("Leichte Wanderung am Bach", Screen());
+        }
+
+        // Job 44: a POI rating is stored by the server and shows when the rating page is opened again.
+        [Fact]
+        public void PoiRatingIsStoredAndShownAgain()
+        {
+            OpenTile("POIFromSOLNOREN");
+            Tap("Aussichtspunkte");
+            Tap("Aussichtswarte Kogelberg");
+            Tap("[icon f005]");
+            TapFirst("☆");
+            Assert.True(Phone.Type("[editor]", "Schöner Ausblick"));
+            Tap("frmSend");
+            Tap("btnYes");
+            Tap("btnOk");
+            Phone.Back();
+            Assert.DoesNotContain("Schöner Ausblick", Screen());
+            Tap("[icon f005]");
+            Assert.Contains("Schöner Ausblick", Screen());
+            Assert.Contains("[icon f005 f005]", Screen());
+        }
+
+        // Jobs 28 and 45: a gallery photo opens full screen.
+        [Fact]
+        public void GalleryPhotoOpensFullScreen()
+        {
+            OpenTile("ListFotogalerie");
+            Tap("Dorffest 2026");
+            Tap("festzug_klein.jpg");
+            Assert.Contains("bilder/festzug.jpg", Screen());
+        }
+
+        // A tile the server has no data for opens empty and the app stays usable.
+        [Fact]
+        public void TileWithoutServerDataOpensEmpty()
+        {
+            var screen = OpenTile("ListBeschluesseSOLNOREN");
+            Assert.Contains("Willkommen in Musterdorf", screen);
+            Assert.DoesNotContain("Kundmachung", screen);
+        }
+    }
+}

@@ -142,18 +142,6 @@ namespace Program.Tests
             Assert.Contains("lblBonusScanCode", Screen());
         }
 
-        string QrImage(string text)
-        {
-            var matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 200, 200);
-            var image = Encoding.ASCII.GetBytes("P5\n" + matrix.Width + " " + matrix.Height + "\n255\n").ToList();
-            for (int y = 0; y < matrix.Height; y++)
-                for (int x = 0; x < matrix.Width; x++)
-                    image.Add(matrix[x, y] ? (byte)0 : (byte)255);
-            var file = Path.Combine(Home, "qr.pgm");
-            File.WriteAllBytes(file, image.ToArray());
-            return file;
-        }
-
         // Job 61: the signed-in user opens the own data, changes the phone number and saves it.
         [Fact]
         public void TheUserEditsTheOwnData()

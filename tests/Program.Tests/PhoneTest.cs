@@ -48,6 +48,19 @@ namespace Program.Tests
         // Where the same text stands more than once, a tap by text hits the one on top; this taps the first one.
         protected void TapFirst(string text) => Tap((Phone.Screen().FindIndex(i => i.Text == text) + 1).ToString());
 
+        // What the camera sees: a QR code of the text as a binary PGM image.
+        protected string QrImage(string text)
+        {
+            var matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 200, 200);
+            var image = System.Text.Encoding.ASCII.GetBytes("P5\n" + matrix.Width + " " + matrix.Height + "\n255\n").ToList();
+            for (int y = 0; y < matrix.Height; y++)
+                for (int x = 0; x < matrix.Width; x++)
+                    image.Add(matrix[x, y] ? (byte)0 : (byte)255);
+            var file = Path.Combine(Home, "qr.pgm");
+            File.WriteAllBytes(file, image.ToArray());
+            return file;
+        }
+
         protected void Tap(string text) => Assert.True(Phone.Tap(text), "nothing to tap: " + text + "\n" + Screen());
 
         public void Dispose()

@@ -25,19 +25,6 @@ namespace Program.Tests
             Tap("Registrieren");
         }
 
-        // What the camera sees: a QR code of the text as a binary PGM image.
-        string QrImage(string text)
-        {
-            var matrix = new ZXing.QrCode.QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 200, 200);
-            var image = Encoding.ASCII.GetBytes("P5\n" + matrix.Width + " " + matrix.Height + "\n255\n").ToList();
-            for (int y = 0; y < matrix.Height; y++)
-                for (int x = 0; x < matrix.Width; x++)
-                    image.Add(matrix[x, y] ? (byte)0 : (byte)255);
-            var file = Path.Combine(Home, "qr.pgm");
-            File.WriteAllBytes(file, image.ToArray());
-            return file;
-        }
-
         // Job 72: the recycling-centre world signs in with the card number and shows the card and the capacity.
         [Fact]
         public void TalberexSignInShowsCardAndCapacity()

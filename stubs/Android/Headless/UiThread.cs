@@ -12,8 +12,6 @@ namespace Xamarin.Forms.Platform.Android
         static readonly object gate = new object();
         static readonly Queue<(int from, Action action, bool periodic)> queue = new Queue<(int, Action, bool)>();
         static Thread thread;
-        static long lastPost;
-        static readonly List<long> delayed = new List<long>();
 
         public static bool IsUiThread => Thread.CurrentThread == thread;
 
@@ -45,7 +43,6 @@ namespace Xamarin.Forms.Platform.Android
             lock (gate)
             {
                 queue.Enqueue((from, action, false));
-                lastPost = Stopwatch.GetTimestamp();
                 Monitor.PulseAll(gate);
             }
         }
@@ -55,9 +52,6 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (delay < TimeSpan.Zero)
                 delay = TimeSpan.Zero;
-            var due = Stopwatch.GetTimestamp() + (long)(delay.TotalSeconds * Stopwatch.Frequency);
-            lock (gate)
-                delayed.Add(due);
             Timer timer = null;
             int from = origin.Value;
             timer = new Timer(_ =>
@@ -65,9 +59,7 @@ namespace Xamarin.Forms.Platform.Android
                 timer.Dispose();
                 lock (gate)
                 {
-                    delayed.Remove(due);
                     queue.Enqueue((from, action, periodic));
-                    lastPost = Stopwatch.GetTimestamp();
                     Monitor.PulseAll(gate);
                 }
             });
@@ -94,30 +86,6 @@ namespace Xamarin.Forms.Platform.Android
                     RepeatedTicks++;
             }
             return ran;
-        }
-
-        // Runs the queue until nothing has been posted for quietMs and no timer is due within quietMs; false when the timeout came first
-        public static bool RunUntilIdle(TimeSpan timeout, int quietMs = 100)
-        {
-            var end = Stopwatch.GetTimestamp() + (long)(timeout.TotalSeconds * Stopwatch.Frequency);
-            var quiet = quietMs * Stopwatch.Frequency / 1000;
-            while (true)
-            {
-                RunPending();
-                lock (gate)
-                {
-                    if (queue.Count > 0)
-                        continue;
-                    var now = Stopwatch.GetTimestamp();
-                    var busyUntil = Math.Max(lastPost + quiet, delayed.Where(d => d <= now + quiet).DefaultIfEmpty(0).Max());
-                    if (now >= busyUntil)
-                        return true;
-                    if (now >= end)
-                        return false;
-                    var waitTicks = Math.Max(1, Math.Min(end, busyUntil) - now);
-                    Monitor.Wait(gate, TimeSpan.FromSeconds((double)waitTicks / Stopwatch.Frequency));
-                }
-            }
         }
 
         class UiSynchronizationContext : SynchronizationContext

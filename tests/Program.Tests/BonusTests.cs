@@ -108,12 +108,16 @@ namespace Program.Tests
             Assert.Contains("[icon f0c9]", screen);
         }
 
-        // Job 64: the bonus coupons of the partners are listed.
+        // Job 64: the bonus coupons of the partners are listed; a coupon opens its detail with the points it needs.
         [Fact]
-        public void TheBonusCouponsAreListed()
+        public void TheBonusCouponsAreListedAndOpen()
         {
             OpenTile("Gutscheine");
-            Assert.Contains("5 € Gutschein Bäckerei Kornblume", Screen());
+            Tap("5 € Gutschein Bäckerei Kornblume");
+            var screen = Screen();
+            Assert.Contains("lblBonusPunkte 50 (0 lblPunkteGesammelt)", screen);
+            Assert.Contains("lblBonusNichtGenuegendPunkte", screen);
+            Assert.Contains("[web] Ab 20 € Einkauf.", screen);
         }
 
         // Job 65: without a session the wallet shows nobody's receipts.

@@ -48,9 +48,16 @@ namespace Program.Tests
             Assert.Contains("[pin] Recyclinghof", screen);
         }
 
-        // Job 27
+        // Job 27: the imprint tile shows the municipality's imprint, the settings' "about" the app's own.
         [Fact]
-        public void ImprintShowsTheMunicipalitysText() => Assert.Contains("Marktgemeinde Musterdorf, Hauptplatz 1", OpenTile("Impressum"));
+        public void ImprintAndAboutAreShown()
+        {
+            Assert.Contains("Marktgemeinde Musterdorf, Hauptplatz 1", OpenTile("Impressum"));
+            Tap("[icon f0c9]");
+            Tap("lblHdrEinstellungen");
+            Tap("lblAbout");
+            Assert.Contains("[web] txtImpressum", Screen());
+        }
 
         // Job 28
         [Fact]

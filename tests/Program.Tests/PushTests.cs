@@ -46,6 +46,22 @@ namespace Program.Tests
             Assert.DoesNotContain("00000000-0000-4000-8000-000000000001", ServerTable("setpush"));
         }
 
+        // Job 13: the settings' "manage pushes" lists the topics; a topic switched on reaches the server with the push tags.
+        [Fact]
+        public void ATopicSwitchedOnInThePushSettingsIsSent()
+        {
+            OpenMenuTile("[icon f39b]");
+            Tap("lblPushVerwalten");
+            var rows = Phone.Screen();
+            Assert.Contains(rows, i => i.Text == "Kultur");
+            // a topic's switch stands right after its name
+            Tap((rows.FindIndex(i => i.Text == "Aktuelles") + 2).ToString());
+            Phone.Switch();
+            var stored = ServerTable("setpush");
+            Assert.Contains("00000000-0000-4000-8000-000000000001", stored);
+            Assert.DoesNotContain("00000000-0000-4000-8000-000000000005", stored);
+        }
+
         // Job 16: a message tapped in the list is marked read.
         [Fact]
         public void MessageCentreMarksAMessageRead()

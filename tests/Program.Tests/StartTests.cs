@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace Program.Tests
@@ -93,6 +96,47 @@ namespace Program.Tests
             Assert.Contains("Betrieb der Gemeinde für Straßen und Grünflächen.", Screen());
         }
 
+        // Job 6: while a tile's list loads, the busy indicator shows over the page; it goes when the list is there.
+        [Fact]
+        public void TheBusyIndicatorShowsWhileAListLoads()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            // a slow network: every answer waits at the HttpClient until the test lets it through
+            var answers = new ManualResetEventSlim();
+            var held = new List<IDisposable>();
+            using (DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(l =>
+            {
+                if (l.Name == "HttpHandlerDiagnosticListener")
+                    held.Add(l.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                            answers.Wait();
+                    })));
+            })))
+            {
+                Phone.WaitSeconds = 2;
+                Tap("Glossar");
+                Assert.Contains("lblWait", Screen());
+                answers.Set();
+                held.ForEach(h => h.Dispose());
+            }
+            Phone.WaitSeconds = 20;
+            Phone.Wait();
+            var screen = Screen();
+            Assert.Contains("Meldezettel", screen);
+            Assert.DoesNotContain("lblWait", screen);
+        }
+
+        class Observer<T> : IObserver<T>
+        {
+            readonly Action<T> next;
+            public Observer(Action<T> next) => this.next = next;
+            public void OnNext(T value) => next(value);
+            public void OnError(Exception error) { }
+            public void OnCompleted() { }
+        }
+
         // Job 7: back steps from the detail to its list, the home icon returns to the home screen.
         [Fact]
         public void BackAndHomeLeadBack()
@@ -107,6 +151,17 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("Willkommen in Musterdorf", screen);
             Assert.DoesNotContain("Meldezettel", screen);
+        }
+
+        // Job 26: the settings' "rate" opens the app's page in the store.
+        [Fact]
+        public void RatingOpensTheStore()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("lblHdrEinstellungen");
+            Tap("lblBewerten");
+            Assert.Contains("view: market://details?id=fensaren.droid", Phone.Printed);
         }
 
         // Jobs 9, 10: the settings page offers the languages; Italian reloads the municipality in Italian.

@@ -94,7 +94,7 @@ namespace gem2go.data
             neueRouteWithPraesentation, getRoutenList, GetPoiData, GetSchnitzeljagdDetail, GetRouteData, StartSchnitzeljagdDetail,
             GetSchnitzeljagdStart, spappgetschnitzeljadg, spwebgetgeneric, spappgspoimap, kalenderListKtOrt, kalenderListItemKtOrt,
             vaListKtOrt, veranstatltungListItem, htmllinkitem, sehenswuerdigkeitItem, newsKategorieItem, sehenswuerdigkeit,
-            PushVerwalten, BonusScanner, Unknown, BonusRegistrierkasseScanner, UserAppSettings, OfflineModeSettings,
+            BonusScanner, Unknown, BonusRegistrierkasseScanner, UserAppSettings, OfflineModeSettings,
             Bildnachweis, LoginActivation, FAQ, APP_SITZUNGSPROTOKOLL_DETAIL, APP_SN_LOGIN_SUCCESS, NONE, SprechzeitenDetails,
             setPushStrassen, getAdresssuche, getAdresssucheObjekteJA, getPushNachrichtenLayout, Televoting, dl_gem2gomasterdata,
             contact, settings, thmWerbeangebote_liste, thmWerbeangebote_detail, thmServiceeinrichtungen_liste, thmServiceeinrichtungen_detail,
@@ -105,7 +105,9 @@ namespace gem2go.data
             infoTvProgramm, nachrichten, nachrichtencenter, Newslist, NotUsed, talberexwelt, gemeindekarte,
             FUNKTION_ZEITUNG = 8, FUNKTION_VERANSTALTUNG = 11, FUNKTION_KIRCHENVERANSTALTUNG = 12, FUNKTION_NACHRICHT = 14, FUNKTION_KIRCHENNACHRICHT = 16,
             FUNKTION_AMTSTAFEL = 66, FUNKTION_OCTOPUS = 99, FUNKTION_KIRCHENZEITUNG = 159, GUTSCHEINE_GUTSCHEIN = 190, STEMPELKARTE_STEMPELKARTE = 211,
-            undefined = none
+            undefined = none,
+            // the settings' "manage pushes" opens the push list's full list
+            PushVerwalten = gemeindepushlist
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Gem2Go.views
 
         protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
         {
-            List<jsonBonusCouponlist> coupons = connection.getDataList<jsonBonusCouponlist>(Gem2GoHttpConnection.Gem2GoFunktion.bonuswelt.ToString(),
+            List<jsonBonusCouponlist> coupons = connection.getDataList<jsonBonusCouponlist>(data.Funktion.ToString(),
                 new KeyValuePair<string, string>("detailonr", data.DetailOnr.ToString()),
                 new KeyValuePair<string, string>("onrgnr", data.DetailOnrGnr.ToString())).Result;
             if (coupons == null || coupons.Count == 0)

@@ -286,6 +286,8 @@ namespace Device
                     return "[date] " + dp.Date.ToString("yyyy-MM-dd");
                 case WebView wv:
                     return "[web] " + WebText(wv.Source);
+                case Gem2Go.VideoViewRender video:
+                    return "[video] " + video.FileSource;
                 case Image img:
                     return img.Source == null ? null : "[image] " + Source(img.Source);
             }

@@ -162,6 +162,17 @@ namespace Program.Tests
             Assert.Contains("bilder/festzug.jpg", Screen());
         }
 
+        // Job 45: a video opens with its player and its text.
+        [Fact]
+        public void AVideoOpensWithItsPlayer()
+        {
+            OpenTile("ListVideo");
+            Tap("Rundflug über Musterdorf");
+            var screen = Screen();
+            Assert.Contains("[video] https://video.musterdorf.example/rundflug.mp4", screen);
+            Assert.Contains("[web] Die Gemeinde von oben.", screen);
+        }
+
         // A tile the server has no data for opens empty and the app stays usable.
         [Fact]
         public void TileWithoutServerDataOpensEmpty()

@@ -58,8 +58,9 @@ namespace Gem2Go.views
             BonusUnternehmen,
             VAAnmeldung,
             Text,
-            AddToCalendar,
-            RemoveFromCalendar
+            // a date's reminder switch hands its push tag on like any push switch
+            AddToCalendar = PushTagAdd,
+            RemoveFromCalendar = PushTagDel
         };
         protected enum ContactBlockVerwendung { Kontakt, Vorstand, Ansprechperson };
         /// <summary>

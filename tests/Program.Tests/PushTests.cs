@@ -62,7 +62,7 @@ namespace Program.Tests
             Assert.DoesNotContain("00000000-0000-4000-8000-000000000005", stored);
         }
 
-        // Job 30: the reminder switch of an event's date sets a reminder the day before; it reaches the server with the push tags.
+        // Job 30: the reminder switch of an event's date sets a reminder the day before (at the hour of now); it reaches the server with the push tags.
         [Fact]
         public void AnEventDateReminderIsSent()
         {
@@ -70,7 +70,7 @@ namespace Program.Tests
             Tap("Adventmarkt am Hauptplatz");
             Tap("[icon f073]");
             Tap("[icon f0c8]");
-            Assert.Contains("lblReminder: lblPushDateOneDay 21:00", Screen());
+            Assert.Contains("lblReminder: lblPushDateOneDay", Screen());
             Phone.Switch();
             Assert.Contains("Adventmarkt am Hauptplatz", ServerTable("setpush"));
         }

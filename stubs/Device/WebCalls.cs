@@ -32,14 +32,15 @@ namespace Device
         public static void Watch()
         {
         }
+    }
 
-        class Observer<T> : IObserver<T>
-        {
-            readonly Action<T> next;
-            public Observer(Action<T> next) => this.next = next;
-            public void OnNext(T value) => next(value);
-            public void OnError(Exception error) { }
-            public void OnCompleted() { }
-        }
+    // Hands each value to an action (what the diagnostic events are read with).
+    public class Observer<T> : IObserver<T>
+    {
+        readonly Action<T> next;
+        public Observer(Action<T> next) => this.next = next;
+        public void OnNext(T value) => next(value);
+        public void OnError(Exception error) { }
+        public void OnCompleted() { }
     }
 }

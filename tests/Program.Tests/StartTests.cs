@@ -105,10 +105,10 @@ namespace Program.Tests
             // a slow network: every answer waits at the HttpClient until the test lets it through
             var answers = new ManualResetEventSlim();
             var held = new List<IDisposable>();
-            using (DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(l =>
+            using (DiagnosticListener.AllListeners.Subscribe(new Device.Observer<DiagnosticListener>(l =>
             {
                 if (l.Name == "HttpHandlerDiagnosticListener")
-                    held.Add(l.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    held.Add(l.Subscribe(new Device.Observer<KeyValuePair<string, object>>(e =>
                     {
                         if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
                             answers.Wait();
@@ -126,15 +126,6 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("Meldezettel", screen);
             Assert.DoesNotContain("lblWait", screen);
-        }
-
-        class Observer<T> : IObserver<T>
-        {
-            readonly Action<T> next;
-            public Observer(Action<T> next) => this.next = next;
-            public void OnNext(T value) => next(value);
-            public void OnError(Exception error) { }
-            public void OnCompleted() { }
         }
 
         // Job 7: back steps from the detail to its list, the home icon returns to the home screen.

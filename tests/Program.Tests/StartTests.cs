@@ -83,6 +83,19 @@ namespace Program.Tests
             Assert.Contains("lblBonusHierAnmelden", Screen());
         }
 
+        // Job 8: after the world switch the favourites stay below the world; back leads to them, and a link still opens its content.
+        [Fact]
+        public void AfterAWorldSwitchBackAndLinksWork()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("Zur Bonuswelt");
+            Phone.Back();
+            Assert.Contains("gemeindeHinzufuegen", Screen());
+            Phone.Open("gem2go12de://home?gnr=12345&category=GlossarListView");
+            Assert.Contains("Meldezettel", Screen());
+        }
+
         // Job 6: the bar's menu icon opens the side menu; a tile opens its list, a row its detail.
         [Fact]
         public void AMenuTileOpensItsListAndARowItsDetail()

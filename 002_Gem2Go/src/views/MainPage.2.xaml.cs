@@ -1268,7 +1268,7 @@ namespace Gem2Go.views
 
 								// Removal runs backwards so the indices of the remaining
 								// containers stay valid while items are removed.
-								for (int i = viewContainers.Count - 1; i >= 0; i--)
+								for (int i = viewContainers.Count - 1; i > 0; i--)
 								{
 									removeViewContainer(viewContainers[i]);
 								}

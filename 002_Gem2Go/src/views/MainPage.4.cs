@@ -514,9 +514,9 @@ namespace Gem2Go.views
                 MenuController.LoadBarriereFreiheitsView();
 
             ReloadLayout(true);
-            // Clears the entire stack apart from its first entry, menu and settings included, once
-            // the layout has been rebuilt.
-            cleanViewContainer(false);
+            // Clears the stack above its first entry once the layout has been rebuilt; the start
+            // view stays, so a switched world shows above the favourites.
+            cleanViewContainer(true);
             if (gsv != null)
             {
                 gsv.StopTasks();

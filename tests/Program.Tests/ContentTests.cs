@@ -36,6 +36,18 @@ namespace Program.Tests
             Phone.Back();
         }
 
+        // Job 21: a hit whose link is a campaign web address opens the page inside the app.
+        [Fact]
+        public void SearchHitWithAWebLinkOpensThePage()
+        {
+            OpenSearch();
+            Assert.True(Phone.Type("searchInList", "Gewinnspiel"));
+            Tap("Gewinnspiel zum Ortsfest");
+            Assert.Contains("[web] https://kundenprojekte-extra.campaign-host.example/kampagne/ortsfest/index.html", Screen());
+            Phone.Back();
+            Phone.Back();
+        }
+
         // Job 22
         [Fact]
         public void MapShowsThePlacesAroundMyPosition()

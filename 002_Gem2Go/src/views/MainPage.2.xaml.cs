@@ -1402,7 +1402,7 @@ namespace Gem2Go.views
 								{
 									sender = searchListView;
 
-									OpenContentFromUrl(loadContentByUrlArgs, searchListView);
+									MainPage_SwitchContent(sender, new LoadContentByUrlEventArgs { Url = loadContentByUrlArgs });
 								};
 
 								Tools.piwikTracker.trackAction("v1?view=textSearch", AppResourceTexts.lblSuche, null);

@@ -60,6 +60,17 @@ namespace Program.Tests
             Assert.Contains("[pin] Recyclinghof", screen);
         }
 
+        // Job 22: a pin without a link stays on the map when tapped.
+        [Fact]
+        public void APinWithoutALinkKeepsTheMap()
+        {
+            Phone.Gps(48.21, 14.29);
+            OpenTile("Karte");
+            Tap("btnCancel");
+            Tap("[pin] Recyclinghof");
+            Assert.Contains("[pin] Gemeindeamt", Screen());
+        }
+
         // Job 27: the imprint tile shows the municipality's imprint, the settings' "about" the app's own.
         [Fact]
         public void ImprintAndAboutAreShown()

@@ -98,6 +98,22 @@ namespace Program.Tests
             Assert.Contains("Marktgemeinde Musterdorf, Hauptplatz 1", Screen());
         }
 
+        // Job 28: the privacy page of a favourite that has no privacy text opens empty.
+        [Fact]
+        public void PrivacyPageOfAMunicipalityWithoutTextOpens()
+        {
+            AnswerGpsQuestion();
+            Tap("gemeindeHinzufuegen");
+            AnswerGpsQuestion();
+            Tap("Beispielstadt");
+            Phone.Back();
+            OpenTile("Datenschutz");
+            Tap("Beispielstadt");
+            var screen = Screen();
+            Assert.Contains("Datenschutz", screen);
+            Assert.DoesNotContain("Beispielstadt", screen);
+        }
+
         // Job 29
         [Fact]
         public void NewsArticleShowsItsText()

@@ -29,16 +29,17 @@ namespace Gem2Go.views
             }
         }
 
+        // A municipality without a text answers an empty list: the detail then stays empty.
         private void OnShowDetail(object sender, ActionLoadEventArgs e)
         {
-            addJsonContent((List<jsonTextListItem>)e.ActionList, _loaderData.DetailOnrGnr);
+            if (((List<jsonTextListItem>)e.ActionList)?.Count > 0)
+                addJsonContent((List<jsonTextListItem>)e.ActionList, _loaderData.DetailOnrGnr);
         }
 
         private void addJsonContent(List<jsonTextListItem> text, int gnr)
         {
             textItem item = new textItem();
-            // Only the first list entry is read; an empty list throws here before anything is
-            // loaded, and a null list throws as well.
+            // Only the first list entry is read; OnShowDetail hands on only a list with entries.
             item.loadFromJson(gnr, false, text[0]);
             this.LoadStartElements(null, item.Title, null, false, false, true, false, null);
             if (!string.IsNullOrEmpty(item.Text))

@@ -118,6 +118,15 @@ namespace Program.Tests
             Assert.Contains("Zuschuss 300 Euro je Anlage", Screen());
         }
 
+        // Job 38: a fee without contact persons opens its detail.
+        [Fact]
+        public void FeeWithoutPersonsShowsItsText()
+        {
+            OpenTile("ListGebuehren");
+            Tap("Kanalbenützungsgebühr");
+            Assert.Contains("[web] 2,10 Euro je Kubikmeter", Screen());
+        }
+
         // Job 43: a POI and a route open from their categories.
         [Fact]
         public void PoiAndRouteOpenFromTheirCategories()

@@ -142,7 +142,7 @@ namespace gem2go.data.sql
         public string zusatzeuroincl { get; set; }
         public string euroinclusiveText { get; set; }
         public string text { get; set; }
-        public List<personItem> personen { get; set; }
+        public List<personItem> personen { get; set; } = new List<personItem>();
     }
 
     public class dateiItem : itemBase

@@ -94,6 +94,14 @@ namespace Program.Tests
             Assert.Contains(Phone.Printed, l => l.Contains("https://musterdorf.example/jobs/1"));
         }
 
+        // Job 48: the lost and found lists the offices of its first category.
+        [Fact]
+        public void LostAndFoundListsItsOffices()
+        {
+            OpenTile("ListFundamt");
+            Assert.Contains("Fundbüro Gemeindeamt Musterdorf", Screen());
+        }
+
         // Job 49: an election shows its results per list.
         [Fact]
         public void ElectionShowsItsResults()

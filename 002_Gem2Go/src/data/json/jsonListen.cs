@@ -89,7 +89,7 @@ namespace gem2go.data.json
 
     public class jsonFundamtTyp : jsonTyp
     {
-        public int vorgaengertypid { get; set; }
+        public int vorgaengertypid { get; set; } = int.MinValue;
     }
 
     public class jsonFundamtUmkreis : jsonTyp { }

@@ -102,6 +102,19 @@ namespace Program.Tests
             Assert.Contains("Fundbüro Gemeindeamt Musterdorf", Screen());
         }
 
+        // Job 56: "yes" reports the missing traffic info to the server once; a second report is refused.
+        [Fact]
+        public void TrafficInfoIsReportedOnce()
+        {
+            OpenTile("VerkehrNotAvailable");
+            Tap("[icon f058]");
+            Assert.Contains("dlgSucNotAvailable", Screen());
+            Assert.Contains("\"gnr\":\"12345\"", ServerTable("setnotavailable"));
+            Tap("btnOk");
+            Tap("[icon f058]");
+            Assert.Contains("dlgSucNotPossible", Screen());
+        }
+
         // Job 49: an election shows its results per list.
         [Fact]
         public void ElectionShowsItsResults()

@@ -165,6 +165,10 @@ namespace Gem2Go.views
                             break;
                         case ActionBarItem.ActionBarItemTarget.Notavailable:
                             tgr.Tapped += async (object sender1, EventArgs e1) =>
+#endif
+        // Brought back from OnActionButtonClicked above: the "yes" of notavailableDetailView (the Verkehrsinfo)
+        // sends the report once per municipality; a second one is refused.
+        EventHandler NotavailableTapped => async (object sender1, EventArgs e1) =>
                             {
                                 // The key holds the community number it was written for. For Gnr
                                 // 4711 the key "notavailable_4711" stores 4711. The int.MinValue
@@ -195,6 +199,7 @@ namespace Gem2Go.views
                                 actionValue.Add("gemeinde", Tools.instanceConfig.MobileName);
                                 App.LogEvent("moreMessage", actionValue);
                             };
+#if false // the rest of OnActionButtonClicked, as above
                             break;
                         case ActionBarItem.ActionBarItemTarget.Setting:
                             if (_loaderData.HasMoreActions)

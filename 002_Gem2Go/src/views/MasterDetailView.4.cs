@@ -997,6 +997,11 @@ namespace Gem2Go.views
                         await DisplayAlert(AppResourceTexts.lblBuchungstornierungBestätigung, AppResourceTexts.lblBuchungstornierungNo, AppResourceTexts.lblOk);
                     };
                 }
+                else if (data.actionType == ActionType.NotAvaliableYes && !(data.actionData is BuchungsItem))
+                {
+                    // without a booking the "yes" is the Verkehrsinfo's report
+                    tgr.Tapped += NotavailableTapped;
+                }
                 else if(data.actionType == ActionType.NotAvaliableYes)
                 {
                     tgr.Tapped += async (s, e) =>

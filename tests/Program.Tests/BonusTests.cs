@@ -129,6 +129,16 @@ namespace Program.Tests
             Assert.DoesNotContain("Einkauf 12.12.2026", screen);
         }
 
+        // Job 65: signed in, the wallet lists the user's receipts.
+        [Fact]
+        public void TheWalletListsTheReceiptsWhenSignedIn()
+        {
+            LogIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Guthaben");
+            Assert.Contains("Einkauf 12.12.2026", Screen());
+        }
+
         // Job 66: the partner companies are listed.
         [Fact]
         public void ThePartnerCompaniesAreListed()

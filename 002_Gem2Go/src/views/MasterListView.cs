@@ -675,10 +675,10 @@ namespace Gem2Go.views
                             {
                                 new RowDefinition
                                 {
-                                    // The top row is 2.2 times the item label's requested height,
-                                    // for example 22 for a requested height of 10; it reserves
-                                    // room for the icon beside the title.
-                                    Height = new GridLength(itemLabel.HeightRequest * 2.2, GridUnitType.Absolute)
+                                    // The top row is 2.2 times the item label's font size, for
+                                    // example 22 for a font size of 10; it reserves room for the
+                                    // icon beside the title.
+                                    Height = new GridLength(itemLabel.CustomFontSize * 2.2, GridUnitType.Absolute)
                                 },
                                 new RowDefinition
                                 {
@@ -837,7 +837,7 @@ namespace Gem2Go.views
                             },
                                 RowDefinitions = new RowDefinitionCollection
                             {
-                                new RowDefinition{Height = new GridLength(itemLabel.HeightRequest*2.2, GridUnitType.Absolute)},
+                                new RowDefinition{Height = new GridLength(itemLabel.CustomFontSize*2.2, GridUnitType.Absolute)},
                                 new RowDefinition{Height = new GridLength(1, GridUnitType.Auto)}
                             }
                             };

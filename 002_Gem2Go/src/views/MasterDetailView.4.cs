@@ -1007,8 +1007,8 @@ namespace Gem2Go.views
                     tgr.Tapped += async (s, e) =>
                     {
                         gem2go.data.Gem2GoHttpConnection gem2GoWeb = new gem2go.data.Gem2GoHttpConnection();
-                        // The booking number is sent as the only value. The cast to BuchungsItem
-                        // throws for any other action data.
+                        // The booking number is sent as the only value; other action data takes
+                        // the Verkehrsinfo branch above.
                         gem2GoWeb.postValuesAsync(
                             gem2go.data.Gem2GoHttpConnection.Gem2GoFunktion.BuchungenStornieren, 
                             new string[1] { ((BuchungsItem)data.actionData).AGnr.ToString() }, 

@@ -114,7 +114,7 @@ namespace gem2go.data
 
         static string toText(object value)
         {
-            return value is DateTime date ? date.ToString("o", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
+            return value == null ? null : value is DateTime date ? date.ToString("o", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         static T fromText<T>(string text, T defaultValue)

@@ -1,4 +1,3 @@
-using Gem2Go.Api.iOS;
 using RedCorners.Forms;
 using System;
 using System.Collections.Generic;
@@ -10,8 +9,6 @@ using ZXing.Net.Mobile.Forms;
 using Sharpnado.Shadows;
 using Syncfusion.SfRating.XForms;
 using FFImageLoading.Transformations;
-using Gem2Go.Messages;
-using Gem2Go.Contracts.Data;
 using Newtonsoft.Json;
 using Gem2Go.Api;
 using System.Xml.Serialization;
@@ -19,7 +16,6 @@ using MvvmHelpers;
 using Gem2Go.Api.TalberexMobileApi;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
-using Gem2Go.Api.TalberexMobileApi.class_6__get_LBKarteDetail;
 using static Gem2Go.App;
 using Xamarin.Forms.PancakeView;
 using Xamarin.Essentials;
@@ -34,6 +30,7 @@ namespace Gem2Go.views
     /// </summary>
     public partial class loginDetailView : MasterDetailView
     {
+#if false
         /// <summary>
         /// Shared guard for the page's tap handlers, so a transition is not started while another
         /// is still running.
@@ -178,11 +175,20 @@ namespace Gem2Go.views
 
             entryUserName = new TorreviaMaterialTextField { Placeholder = AppResourceTexts.frmUserName };
             entryPasswort = new TorreviaMaterialTextField { Placeholder = AppResourceTexts.frmPassword, InputType = MaterialTextFieldInputType.Password };
+#else
+        /// <summary>
+        /// The register and password-reset forms with their buttons, which loadDetailData adds to its page.
+        /// </summary>
+        void addRegisterForms(StackLayout slContent)
+        {
+#endif
             entryPasswortBestaetigen = new TorreviaMaterialTextField { Placeholder = AppResourceTexts.btnConfirmPassword, InputType = MaterialTextFieldInputType.Password };
+#if false
             frameUserName = GetFormInput(entryUserName, true);
             slContent.Children.Add(frameUserName);
             framePasswort = GetFormInput(entryPasswort, true);
             slContent.Children.Add(framePasswort);
+#endif
             framePasswortBestaetigen = GetFormInput(entryPasswortBestaetigen, true);
             // The confirm field stays hidden until a flow that needs it makes it visible.
             setIsVisible(framePasswortBestaetigen, false);
@@ -374,6 +380,7 @@ namespace Gem2Go.views
             btnWeiter = new TorreviaButton(AppResourceTexts.lblWeiter);
             btnAbsenden = new TorreviaButton(AppResourceTexts.frmSend);
             btnBack = new TorreviaButton(AppResourceTexts.lblZurueck);
+#if false
             // With action bar items, this page is a modal and Back closes it. Without them, the
             // login buttons return and the sub-forms hide.
             btnBack.Clicked += (s, e) => {
@@ -401,8 +408,12 @@ namespace Gem2Go.views
                     Navigation.PopModalAsync();
                 }
             };
+#else
+            btnBack.Clicked += RegTapped;
+#endif
             
             setIsVisible(btnWeiter, false);
+#if false
             // Which submission runs depends on the visible grid. The registration grid is checked
             // first, and only a successful SendNewUser resets the grids and hides the bonus panel.
             btnAbsenden.Clicked += async (s, e) =>
@@ -429,9 +440,16 @@ namespace Gem2Go.views
 
                 isAnimating = false;
             };
+#else
+            btnAbsenden.Clicked += btnForgotPasswordSend_Click;
+#endif
+#if false
             // Continue reuses openForm, so it follows the same bonus panel choice as the join
             // button.
             btnWeiter.Clicked += async (s, e) => await openForm();
+#else
+            btnWeiter.Clicked += PasswortSubmit;
+#endif
             
             gridBtnSubmit = new Grid { ColumnDefinitions = new ColumnDefinitionCollection { new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) }, new ColumnDefinition { Width = new GridLength(0.5, GridUnitType.Star) } }, ColumnSpacing = 10 };
             setIsVisible(gridBtnSubmit, false);
@@ -444,6 +462,7 @@ namespace Gem2Go.views
 
             slContent.Children.Add(gNewUser);
 
+#if false
             if (Tools.IsBonusWorld)
             {
                 // join bonus program
@@ -526,9 +545,11 @@ namespace Gem2Go.views
 
                 slContent.Children.Add(slJoinBonusProgram);
             }
+#endif
 
             slContent.Children.Add(gPwdForgottenUser);
             slContent.Children.Add(gridBtnSubmit);
+#if false
 
             // remove user
             btnLogout = new TorreviaButton(AppResourceTexts.frmLogout);
@@ -713,6 +734,7 @@ namespace Gem2Go.views
                 var blockedInfoSheet = getUserBlockedBottomInfoSheet(true);
                 OnSwitchContent(this, blockedInfoSheet);
             }
+#endif
         }
     }
 }

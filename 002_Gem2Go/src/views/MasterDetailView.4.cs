@@ -859,18 +859,15 @@ namespace Gem2Go.views
                 {
                     tgr.Tapped += async (s, e) =>
                     {
-                        gem2go.data.Gem2GoHttpConnection gem2GoWeb = new gem2go.data.Gem2GoHttpConnection();
-                        gem2GoWeb.postValuesAsync(
-                            gem2go.data.Gem2GoHttpConnection.Gem2GoFunktion.EinstellungenBonuswelten,
-                            data.Noti,
-                            data.IsAktiv ? "0" : "1",
-                            true.ToString());
+                        // The company's favourite is stored for the signed-in user, as MasterDetailView.11 does.
+                        var stored = connection.setBonusFavorit(_loaderData.DetailOnr, _loaderData.DetailOnrGnr, !data.IsAktiv);
 
                         // The busy indicator is switched on before awaiting the result and off
-                        // right after it returns. An exception in deleteFirst would skip the
+                        // right after it returns. An exception in setBonusFavorit would skip the
                         // second Post and leave the indicator on.
                         OnSwitchContent(this, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "true" });
-                        var info = await gem2GoWeb.deleteFirst<Gem2GoFullActionResult>();
+                        var info = new Gem2GoFullActionResult { TypeResult = await stored ? Gem2GoHttpConnection.Gem2GoActionResult.Success : Gem2GoHttpConnection.Gem2GoActionResult.Failed,
+                            Msg = data.IsAktiv ? AppResourceTexts.lblBonusFavoritCouponUnternehmenEntfernt : AppResourceTexts.lblBonusFavoritCouponUnternehmen };
                         OnSwitchContent(this, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "false" });
                         switch (info.TypeResult)
                         {

@@ -318,7 +318,7 @@ namespace Gem2Go.views
                     // or empty promotion request leaves nothing stale on screen.
                     if (slChangeUserDataContent.IsVisible)
                     {
-                        gReferral.IsVisible = true;
+                        setIsVisible(gReferral, true);
                         qrCode.IsVisible = false;
                         gMyReferalCodeMain.IsVisible = false;
                         lblReferralIntro.HorizontalTextAlignment = TextAlignment.Center;
@@ -339,7 +339,7 @@ namespace Gem2Go.views
                                 qrCode.BarcodeValue = httpConnection.getMyPromotion()
                                     .Promotion.FirstOrDefault()?.FullName;
                                 qrCode.IsVisible = true;
-                                gMyReferalCodeMain.IsVisible = true;
+                                setIsVisible(gMyReferalCodeMain, true);
                                 lblReferralIntro.HorizontalTextAlignment = TextAlignment.Center;
                                 lblReferralIntro.Text = AppResourceTexts.lblClear;
                                 // The label shows both captions separated by a slash, followed by

@@ -266,6 +266,7 @@ namespace Gem2Go.views
                 slPwdForgotton.Children.Add(btnPwdForgotten);
 
                 btnNewUser = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormChancel, "BTN_NEW_USER");
+                btnNewUser.Clicked += btnForgotPassword_Click;
                 btnGrid.Children.Add(btnNewUser, 1, 0);
 
                 btnLogout = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormAusfuehren, "BTN_LOGOUT");
@@ -438,6 +439,7 @@ namespace Gem2Go.views
 
                 detail.Children.Add(vslPwdForgotton);
                 detail.Children.Add(createSplitter20());
+                addRegisterForms(detail);
 
                 lblLoggedInUser.Text = "";
 
@@ -465,7 +467,10 @@ namespace Gem2Go.views
                 if (Tools.IsBonusWorld)
                 {
                     slBonusPromotion = LayoutSettings.getLayoutItem(LayoutSettings.LayoutItem.ViewDefaultWhiteBlock);
-                    slBonusPromotion.Children.Add(GetBonusPromotionView());
+                    StackLayout promotionView = GetBonusPromotionView();
+                    slBonusPromotion.Children.Add(promotionView);
+                    // The promotion view hides itself; it shows once the user's promotions are there.
+                    httpConnection.getMyPromotions().ContinueWith(t => { if (t.Result != null && t.Result.Count > 0) Device.BeginInvokeOnMainThread(() => setIsVisible(promotionView, true)); });
 
                     detail.Children.Add(slBonusPromotion);
                 }

@@ -131,7 +131,8 @@ namespace gem2go.data.sql
         public string PraemieBez { get; set; }
         public DateTime Transaktionstarted { get; set; }
         public int FahrgastOnr { get; set; }
-        public DateTime TransaktionstartedLocalDate { get; set; }
+        [Ignore]
+        public DateTime TransaktionstartedLocalDate { get { return Transaktionstarted; } }
     }
 
     public class bonusWalletItem : itemBase

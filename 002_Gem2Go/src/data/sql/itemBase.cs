@@ -13,8 +13,8 @@ namespace gem2go.data.sql
     {
         public enum SwitchStatus
         {
-            active = 0, Off = 0, OFF = 0, off = 0, SwitchOff = 0, aus = 0, Inactive = 0, status2 = 0, NoSwitch = 0, NotSet = 0,
-            unactive = 1, On = 1, ON = 1, on = 1, SwitchOn = 1, an = 1, Active = 1, status1 = 1, Valid = 1,
+            active = 0, Off = 0, OFF = 0, off = 0, SwitchOff = 0, aus = 0, Inactive = 0, status2 = 0, NoSwitch = 0,
+            unactive = 1, On = 1, ON = 1, on = 1, SwitchOn = 1, an = 1, Active = 1, status1 = 1, Valid = 1, NotSet = 1,
             passive = 2, Disabled = 2, SwitchUnknown = 2,
             BOTH = 3
         }

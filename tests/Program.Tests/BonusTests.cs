@@ -21,10 +21,10 @@ namespace Program.Tests
             Tap(tile);
         }
 
-        // Scrolls down until the text shows.
-        void ScrollTo(string text)
+        // Scrolls down (or up) until the text shows.
+        void ScrollTo(string text, bool up = false)
         {
-            while (!Screen().Contains(text) && Phone.Scroll(false))
+            while (!Screen().Contains(text) && Phone.Scroll(up))
             {
             }
             Assert.Contains(text, Screen());
@@ -33,6 +33,12 @@ namespace Program.Tests
         void LogIn(string user, string password)
         {
             OpenTile("Mein Konto");
+            SignIn(user, password);
+        }
+
+        // Signs in on the open account page.
+        void SignIn(string user, string password)
+        {
             ScrollTo("BTN_LOGIN");
             Assert.True(Phone.Type("(frmUserName)", user));
             Assert.True(Phone.Type("(frmPassword)", password));
@@ -215,6 +221,136 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("Lena Berger", screen);
             Assert.Contains("Einzelfahrt", screen);
+        }
+
+        // Job 61: a new user registers (a bad e-mail is refused first) and then signs in.
+        [Fact]
+        public void ANewUserRegistersAndSignsIn()
+        {
+            OpenTile("Mein Konto");
+            ScrollTo("BTN_NEW_USER");
+            Tap("BTN_NEW_USER");
+            Assert.True(Phone.Type("(frmUserName)", "lena"));
+            Assert.True(Phone.Type("(frmPassword)", "Lena1234"));
+            Assert.True(Phone.Type("(btnConfirmPassword)", "Lena1234"));
+            ScrollTo("lblWeiter");
+            Tap("lblWeiter");
+            ScrollTo("(frmEMail)", true);
+            Assert.True(Phone.Type("(frmEMail)", "lena-at-example"));
+            Assert.True(Phone.Type("(frmVorname)", "Lena"));
+            Assert.True(Phone.Type("(frmNachname)", "Berger"));
+            ScrollTo("frmSend");
+            Tap("frmSend");
+            Assert.Contains("FRMERROREMAIL", Screen());
+            ScrollTo("lena-at-example", true);
+            Assert.True(Phone.Type("lena-at-example", "lena@example.org"));
+            ScrollTo("frmSend");
+            Tap("frmSend");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            SignIn("lena", "Lena1234");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            ScrollTo("BTN_LOGOUT");
+            Assert.DoesNotContain("BTN_LOGIN", Screen());
+        }
+
+        // Job 61: "forgot password" sends the user name with the control number and says where the password went.
+        [Fact]
+        public void AForgottenPasswordIsSent()
+        {
+            OpenTile("Mein Konto");
+            ScrollTo("BTN_PWD_FORGOTTEN");
+            Tap("BTN_PWD_FORGOTTEN");
+            Assert.True(Phone.Type("(lblUserNameOrEmail)", "anna"));
+            var items = Phone.Screen();
+            Assert.True(Phone.Type("(lblKontrollnummer)", items[items.FindIndex(i => i.Text == "frmControlNumberInput") + 1].Text));
+            ScrollTo("frmSend");
+            Tap("frmSend");
+            Assert.Contains("EIN NEUES PASSWORT WURDE AN ANNA@EXAMPLE.ORG GESENDET", Screen());
+        }
+
+        // Job 61: a signed-in user who has not joined ticks the terms and joins the programme.
+        [Fact]
+        public void AUserJoinsWithTheTermsTicked()
+        {
+            LogIn("karl", "Talweg9");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            Tap("[icon f0c8]");
+            Tap("frmBonusAcceptAndParticipate");
+            Assert.Contains("LBLBONUSMITMACHENSUCCESS", Screen());
+        }
+
+        // Job 61: in the bonus world a member sees the own promotion code and redeems a friend's code.
+        [Fact]
+        public void AMemberSeesThePromotionAndRedeemsACode()
+        {
+            LogIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Bonuswelt");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            ScrollTo("lblBonusFreundeWerben");
+            Tap("lblBonusFreundeWerben");
+            ScrollTo("lblPromotionCode/lblReferralCode: ANNA-7");
+            Assert.True(Phone.Type("(lblBonusEinladungsCode)", "KARL-3"));
+            Tap("lblBonusEinloesen");
+            Assert.Contains("EINLADUNGSCODE EINGELÖST", Screen());
+        }
+
+        // Jobs 64 and 65: in the bonus world a member's points show in the status bar and the coupon detail.
+        [Fact]
+        public void AMembersPointsShow()
+        {
+            LogIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Bonuswelt");
+            Assert.Contains("120 lblBonusCoinsGesammelt", Screen());
+            Tap("[icon f0c9]");
+            Tap("Gutscheine");
+            Tap("5 € Gutschein Bäckerei Kornblume");
+            Assert.Contains("lblBonusPunkte 50 (120 lblPunkteGesammelt)", Screen());
+        }
+
+        // Job 66: a signed-in user stars a partner company; a note says it is a favourite.
+        [Fact]
+        public void APartnerCompanyIsStarred()
+        {
+            LogIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Partnerbetriebe");
+            Tap("Bäckerei Kornblume");
+            Tap("[icon f005]");
+            Assert.Contains("lblBonusFavoritCouponUnternehmen", Screen());
+        }
+
+        // Job 69: a ride started on the passenger card shows today as its start.
+        [Fact]
+        public void ARideShowsItsStart()
+        {
+            LogIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Meine Karte");
+            Tap("Einzelfahrt");
+            Tap("lblTransStart");
+            Assert.Contains(System.DateTime.Now.ToString("dd.MM.yyyy"), Screen());
+        }
+
+        // Job 73: signing out of Talberex with "yes" leads back to the card registration.
+        [Fact]
+        public void TalberexSignsOut()
+        {
+            OpenTile("Recyclinghof Info");
+            Tap("Manuelle Eingabe");
+            Assert.True(Phone.Type("(Kundennummer)", "12"));
+            Assert.True(Phone.Type("(RFID)", "0815"));
+            Tap("Registrieren");
+            Tap("[icon f0c9]");
+            Tap("Profil");
+            Tap("Logout");
+            Tap("btnYes");
+            Assert.Contains("Manuelle Eingabe", Screen());
         }
     }
 }

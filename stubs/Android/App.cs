@@ -367,10 +367,47 @@ namespace Android.App
                 showing.Add(this);
         }
 
+        public event EventHandler DismissEvent;
+
         public void Dismiss()
         {
             lock (showing)
                 showing.Remove(this);
+            DismissEvent?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    // The date dialog: it shows a date, which a person may change; OK hands it on, Cancel closes the dialog
+    public class DatePickerDialog : Dialog
+    {
+        readonly EventHandler<DateSetEventArgs> callBack;
+
+        public DatePickerDialog(Context context, EventHandler<DateSetEventArgs> callBack, int year, int monthOfYear, int dayOfMonth)
+        {
+            this.callBack = callBack;
+            UpdateDate(year, monthOfYear, dayOfMonth);
+        }
+
+        public DateTime Date { get; private set; }
+
+        public void UpdateDate(int year, int monthOfYear, int dayOfMonth) => Date = new DateTime(year, monthOfYear + 1, dayOfMonth);
+
+        public void Ok()
+        {
+            Dismiss();
+            callBack?.Invoke(this, new DateSetEventArgs(Date));
+        }
+
+        public void Cancel() => Dismiss();
+
+        public class DateSetEventArgs : EventArgs
+        {
+            public DateSetEventArgs(DateTime date)
+            {
+                Date = date;
+            }
+
+            public DateTime Date { get; }
         }
     }
 }

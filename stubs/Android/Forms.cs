@@ -22,6 +22,7 @@ namespace Xamarin.Forms
             Context = activity;
 #pragma warning restore CS0618
             Headless.HeadlessPlatform.Init();
+            Internals.Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
         }
     }
@@ -70,7 +71,7 @@ namespace Xamarin.Forms.Platform.Android
             this.application = application ?? throw new ArgumentNullException(nameof(application));
             Application.SetCurrentApplication(application);
             Current = this;
-            screen = new Headless.Screen(application);
+            screen = new Headless.Screen(application, this);
             application.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
@@ -117,7 +118,30 @@ namespace Xamarin.Forms.Platform.Android
         public TElement NewElement { get; }
     }
 
-    public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup where TElement : VisualElement
+    public interface IVisualElementRenderer : IDisposable
+    {
+        void SetElement(VisualElement element);
+    }
+
+    // The platform gives an element the renderer exported for its type, and keeps it in the element's attached "Renderer"
+    public static class Platform
+    {
+        public static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(object), typeof(Platform), null);
+
+        public static IVisualElementRenderer GetRenderer(VisualElement bindable) => bindable.GetValue(RendererProperty) as IVisualElementRenderer;
+
+        public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
+        {
+            var type = Internals.Registrar.Registered.GetHandlerTypeForObject(element);
+            if (type == null || !typeof(IVisualElementRenderer).IsAssignableFrom(type))
+                return null;
+            var renderer = (IVisualElementRenderer)Activator.CreateInstance(type, context);
+            renderer.SetElement(element);
+            return renderer;
+        }
+    }
+
+    public abstract class VisualElementRenderer<TElement> : global::Android.Views.ViewGroup, IVisualElementRenderer where TElement : VisualElement
     {
         protected VisualElementRenderer(Context context) : base(context)
         {

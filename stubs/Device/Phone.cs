@@ -258,6 +258,42 @@ namespace Device
             Wait();
         }
 
+        // A card held to the phone: an NFC tag with one text record; its serial number is the card's RFID
+        public bool Nfc(string text, long rfid)
+        {
+            var serial = BitConverter.GetBytes(rfid).Reverse().SkipWhile(b => b == 0).Reverse().ToArray();
+            bool read = false;
+            Run(() => read = Plugin.NFC.CrossNFC.Current.DeliverTag(new Plugin.NFC.TagInfo(serial) { Records = new[] { new Plugin.NFC.NFCNdefRecord { Message = text } } }));
+            Wait();
+            Screen();
+            return read;
+        }
+
+        // The phone stays for six seconds near an Eddystone beacon with that instance id (12 hex digits), about that
+        // many metres away: each second the scanner hears its UID frame, sent at -20 dBm calibrated power
+        public void Beacon(string id, double metres)
+        {
+            const sbyte power = -20;
+            var frame = new byte[18];
+            frame[1] = unchecked((byte)power);
+            for (int i = 0; i < 6; i++)
+                frame[12 + i] = Convert.ToByte(id.Substring(2 * i, 2), 16);
+            int rssi = (int)Math.Round(power - 41 - 20 * Math.Log10(metres));
+            var eddystone = Android.OS.ParcelUuid.FromString("0000feaa-0000-1000-8000-00805f9b34fb");
+            for (int second = 0; second < 6; second++)
+            {
+                Android.Bluetooth.LE.BluetoothLeScanner.Advertise("beacon-" + id, rssi, eddystone, frame);
+                var next = DateTime.UtcNow.AddSeconds(1);
+                while (DateTime.UtcNow < next)
+                {
+                    UiThread.RunPending();
+                    System.Threading.Thread.Sleep(5);
+                }
+            }
+            Wait();
+            Screen();
+        }
+
         // One command line, as a person types it; returns what the phone prints for it.
         public string Execute(string line)
         {
@@ -300,6 +336,11 @@ namespace Device
                     return scanned ? "" : "no scanner shown or no code in the image";
                 case "switch":
                     Switch();
+                    return "";
+                case "nfc":
+                    return Nfc(arg(1), parts.Count > 2 ? long.Parse(arg(2)) : 1) ? "" : "no app reads NFC tags now";
+                case "beacon":
+                    Beacon(arg(1), double.Parse(arg(2), CultureInfo.InvariantCulture));
                     return "";
                 case "wait":
                     Wait();

@@ -74,6 +74,12 @@ namespace Device
                     foreach (var b in d.Buttons)
                         items.Add(new ScreenItem { Text = "[button] " + b.text, Tap = () => d.Click(b.which) });
                     break;
+                case Android.App.DatePickerDialog d:
+                    items.Add(new ScreenItem { Text = "dialog: date" });
+                    items.Add(new ScreenItem { Text = "[date] " + d.Date.ToString("yyyy-MM-dd"), Type = t => { var date = DateTime.Parse(t); d.UpdateDate(date.Year, date.Month - 1, date.Day); } });
+                    items.Add(new ScreenItem { Text = "[button] OK", Tap = d.Ok });
+                    items.Add(new ScreenItem { Text = "[button] Cancel", Tap = d.Cancel });
+                    break;
                 case PromptArguments p:
                     string answer = p.InitialValue;
                     items.Add(new ScreenItem { Text = "dialog: " + p.Title + " - " + p.Message });
@@ -142,6 +148,14 @@ namespace Device
                     // the map renderer draws the pins as markers; a marker tap calls PinClick
                     foreach (var pin in map.pinData ?? new List<Gem2Go.mapViewDataPin>())
                         items.Add(new ScreenItem { Text = "[pin] " + pin.PinTitle, Element = map, Tap = () => map.PinClick?.Invoke(map, pin.ClickActionData) });
+                    return;
+                case View v when (Xamarin.Forms.Platform.Android.Platform.GetRenderer(v) as Xamarin.Forms.Platform.Android.ViewRenderer<View, Android.Views.View>)?.Control is Com.Wikitude.Architect.ArchitectView ar:
+                    // the AR camera shows the points the app assigned as markers; a tap on one picks it
+                    for (int i = 0; ar.IsResumed && i < ar.Markers.Count; i++)
+                    {
+                        int marker = i;
+                        items.Add(new ScreenItem { Text = "[marker] " + ar.Markers[i], Element = v, Tap = () => ar.SelectMarker(marker) });
+                    }
                     return;
                 case TableView tv:
                     foreach (var section in tv.Root)
@@ -343,6 +357,11 @@ namespace Device
                     return () => cb.IsChecked = !cb.IsChecked;
                 case Picker p:
                     return () => { if (p.Items.Count > 0) p.SelectedIndex = (p.SelectedIndex + 1) % p.Items.Count; };
+                case DatePicker dp:
+                    return () => dp.Focus();
+                case InputView iv:
+                    // a finger on a text field gives it the focus
+                    return () => iv.Focus();
             }
             if (e is View v)
             {

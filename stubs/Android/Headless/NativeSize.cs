@@ -92,6 +92,8 @@ namespace Xamarin.Forms.Headless
                     size = imageButton.Source == null ? new Size(0, 0) : new Size(48, 48);
                     break;
                 case WebView _:
+                    // Android's web view fills the width it is given, and a layout short of room may shrink it to 40 x 40
+                    return new SizeRequest(Fit(Fill(widthConstraint, heightConstraint, 640), widthConstraint, heightConstraint), new Size(40, 40));
                 case ItemsView _:
                 case ListView _:
                 case TableView _:

@@ -9,33 +9,44 @@ namespace Xamarin.Forms.Headless
     public class Screen : INavigation
     {
         readonly Application application;
+        readonly global::Android.Content.Context context;
         readonly List<Page> modals = new List<Page>();
         Page shown;
 
-        public Screen(Application application)
+        public Screen(Application application, global::Android.Content.Context context)
         {
             this.application = application;
+            this.context = context;
             application.NavigationProxy.Inner = this;
             Enable(application);
             application.DescendantAdded += (s, e) => Enable(e.Element);
             application.DescendantRemoved += (s, e) =>
             {
                 foreach (var v in e.Element.Descendants().Prepend(e.Element).OfType<VisualElement>())
+                {
+                    Platform.Android.Platform.GetRenderer(v)?.Dispose();
+                    v.FocusChangeRequested -= Focus.Requested;
                     v.ClearValue(RendererProperty);
+                }
             };
         }
 
         // Android's platform sets each element's attached "Renderer" when it gets one, and clears it when the renderer goes
-        static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(object), typeof(Screen), null);
+        static readonly BindableProperty RendererProperty = Platform.Android.Platform.RendererProperty;
 
-        // What a renderer does for each element: the element may now measure and lay out
-        static void Enable(Element element)
+        // What a renderer does for each element: the element may now measure and lay out; a type with an exported
+        // renderer gets one
+        void Enable(Element element)
         {
             foreach (var e in element.Descendants().Prepend(element))
                 if (e is VisualElement visual)
                 {
                     visual.IsPlatformEnabled = true;
-                    visual.SetValue(RendererProperty, visual);
+                    if (visual.GetValue(RendererProperty) == null)
+                    {
+                        visual.FocusChangeRequested += Focus.Requested;
+                        visual.SetValue(RendererProperty, (object)Platform.Android.Platform.CreateRendererWithContext(visual, context) ?? visual);
+                    }
                 }
         }
 

@@ -11,7 +11,17 @@ namespace gem2go.data.json
     public class jsonArchivListItem : jsonDataItem { }
     public class jsonAusschreibungListItem : jsonDataItem { }
     public class jsonBarrierefreiheit : jsonDataItem { }
-    public class jsonBeacon : jsonDataItem { }
+    public class jsonBeacon : jsonDataItem
+    {
+        public int objektlink { get; set; }
+        public string objekttyp { get; set; }
+
+        public string buildObjektlinkUrl()
+        {
+            // a beacon's link is opened as a deep link (gem2go://...), which names its municipality
+            return "detailview?gnr=" + onrgnr + "&category=" + objekttyp + "&onr=" + objektlink + "&onrgnr=" + onrgnr;
+        }
+    }
     public class jsonFavoritObjekt : jsonDataItem { }
     public class jsonFoerderungListItem : jsonDataItem { }
     public class jsonGebuehrListItem : jsonDataItem { }

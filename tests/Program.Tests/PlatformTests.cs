@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using System.Text;
-using Plugin.NFC;
 using Xunit;
 
 namespace Program.Tests
@@ -143,15 +142,35 @@ namespace Program.Tests
             Assert.Contains("mail: gemeinde@musterdorf.example", Phone.Printed);
         }
 
-        // Job 74: the municipal-card world reads an NFC tag and shows its text.
+        // Job 74: the municipal-card world reads an NFC tag held to the phone and shows its text.
         [Fact]
         public void GemeindekarteShowsTheTextOfAnNfcTag()
         {
             OpenTile("Gemeindekarte");
             Assert.Contains("NFC aktiv", Screen());
-            Assert.True(CrossNFC.Current.DeliverTag(new TagInfo(new byte[] { 4, 7, 1, 1 }) { Records = new[] { new NFCNdefRecord { Message = "Tür Bauhof offen" } } }));
-            Phone.Wait();
+            Assert.Equal("", Phone.Execute("nfc \"Tür Bauhof offen\""));
             Assert.Contains("Tür Bauhof offen", Screen());
+        }
+
+        // Job 59: a beacon in range opens the content it links to.
+        [Fact]
+        public void BeaconInRangeOpensItsLink()
+        {
+            OpenTile("Beacons");
+            Tap("lblSnStart");
+            Assert.Equal("", Phone.Execute("beacon 0a1b2c3d4e5f 2"));
+            Assert.Contains("Neuer Spielplatz im Ortszentrum", Screen());
+        }
+
+        // Job 23: the AR view shows the map's pins as markers; a picked one opens its content.
+        [Fact]
+        public void ArViewOpensThePickedPin()
+        {
+            OpenTile("Karte");
+            Tap("btnCancel");
+            Tap("f06e");
+            Tap("[marker] Gemeindeamt");
+            Assert.Contains("Gemeindeamt Musterdorf", Screen());
         }
 
         // Job 60: the contest entry is sent and thanked for.
@@ -180,6 +199,8 @@ namespace Program.Tests
             if (Xamarin.Forms.Application.Current != null)
                 Xamarin.Forms.Application.Current.MainPage = new Xamarin.Forms.ContentPage();
             Gem2Go.Tools.eWorlds = Gem2Go.Tools.Worlds.Default;
+            if (Gem2Go.App.taskBeaconScanner != null)
+                Gem2Go.App.StopBeaconScannerTask();
             foreach (var dialog in Android.App.Dialog.Showing)
                 dialog.Dismiss();
         }

@@ -172,6 +172,32 @@ namespace Program.Tests
             gem2go.data.HttpRequest.EnableOfflineMode = false;
         }
 
+        // Job 62: the town-hall registration is sent with the birth date chosen in the phone's date dialog.
+        [Fact]
+        public void TownHallRegistrationIsSentWithTheBirthDate()
+        {
+            OpenTile("DigitalesRathausCheck");
+            Phone.Scroll(false);
+            foreach (var field in new[] { "frmVorname=Anna", "frmNachname=Berger", "lblKundennummer=4711", "frmEMail=anna@musterdorf.example", "frmPlz=4321", "frmOrt=Musterdorf", "frmStrasse=Hauptplatz", "frmHnr=1" })
+                Assert.True(Phone.Type("(" + field.Split('=')[0] + ")", field.Split('=')[1]));
+            Tap("(lblGeburtsdatum)");
+            Assert.True(Phone.Type("[date]", "1980-05-17"));
+            Tap("OK");
+            // down the form: both confirmations ticked, the shown control number typed
+            do
+            {
+                while (Phone.Tap("[icon f0c8]"))
+                {
+                }
+                var shown = Phone.Screen();
+                int code = shown.FindIndex(i => i.Text == "frmControlNumberInput") + 1;
+                if (code > 0)
+                    Phone.Type("(lblKontrollnummer)", shown[code].Text);
+            } while (!Screen().Contains("frmSend") && Phone.Scroll(false));
+            Tap("frmSend");
+            Assert.Contains("\"gebdatum\":\"1980-05-17\"", ServerTable("registerhpc"));
+        }
+
         // A list whose server answer fails shows no entries instead of failing.
         [Fact]
         public void ListWithoutServerDataShowsNoEntries()

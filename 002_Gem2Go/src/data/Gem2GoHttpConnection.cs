@@ -30,7 +30,7 @@ namespace gem2go.data
 
         // Bonus world status ids of the server (BonusStatusTypId).
         public static class BonusweltUserStatusTyp { public const int nichtAngemeldet = 0, kundenkarteKey = BonusWeltUserStatuses.started; }
-        public static class BonusWeltUserStatuses { public const int someone = 3900, started = 3901, withPromotion = 3902; }
+        public static class BonusWeltUserStatuses { public const int withPromotion = 3900, someone = 3901, started = 3902; }
         public static class BonusWeltUserStatus { public const int isBanned = 3903, isSuspended = 3904; }
 
         public class PromotionItem

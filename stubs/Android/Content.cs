@@ -262,8 +262,12 @@ namespace Android.Content
     {
         internal static readonly ContentResolver Instance = new ContentResolver();
 
-        readonly Dictionary<string, List<Dictionary<string, object>>> tables = new Dictionary<string, List<Dictionary<string, object>>>();
-        long nextId = 1;
+        // the phone has one visible calendar of its own
+        readonly Dictionary<string, List<Dictionary<string, object>>> tables = new Dictionary<string, List<Dictionary<string, object>>>
+        {
+            ["com.android.calendar/calendars"] = new List<Dictionary<string, object>> { new Dictionary<string, object> { ["_id"] = 1L, ["calendar_displayName"] = "Kalender", ["visible"] = 1 } }
+        };
+        long nextId = 2;
 
         static (string table, string id) Target(Android.Net.Uri uri)
         {
@@ -282,6 +286,13 @@ namespace Android.Content
         }
 
         static string Text(object value) => Convert.ToString(value, CultureInfo.InvariantCulture);
+
+        // a calendar entry as the phone's calendar shows it: title and start (all-day entries keep the local date in UTC milliseconds)
+        static string Entry(Dictionary<string, object> row)
+        {
+            var start = DateTimeOffset.FromUnixTimeMilliseconds(Convert.ToInt64(row.GetValueOrDefault("dtstart") ?? 0L));
+            return Text(row.GetValueOrDefault("title")) + ", " + (Text(row.GetValueOrDefault("allDay")) == "1" ? start.UtcDateTime.ToString("dd.MM.yyyy") : start.LocalDateTime.ToString("dd.MM.yyyy HH:mm"));
+        }
 
         static Func<Dictionary<string, object>, bool> Filter(string id, string selection, string[] selectionArgs)
         {
@@ -328,7 +339,7 @@ namespace Android.Content
                 Table(table).Add(row);
             }
             if (table == "com.android.calendar/events")
-                PhoneRecorder.Record("calendar saved: " + Text(row.GetValueOrDefault("title")));
+                PhoneRecorder.Record("calendar saved: " + Entry(row));
             return Android.Net.Uri.Parse("content://" + table + "/" + Text(row["_id"]));
         }
 
@@ -345,7 +356,7 @@ namespace Android.Content
             }
             if (table == "com.android.calendar/events")
                 foreach (var row in rows)
-                    PhoneRecorder.Record("calendar saved: " + Text(row.GetValueOrDefault("title")));
+                    PhoneRecorder.Record("calendar saved: " + Entry(row));
             return rows.Count;
         }
 

@@ -386,7 +386,7 @@ namespace Gem2Go.views
                         {
 							if (App.KioskGnr == 0)
 							{
-								addActionBarItem(ActionType.Share);
+								addActionBarItem(ActionType.Share, getShareLink());
 								addActionsGrid(true);
 							}
                         }

@@ -1075,14 +1075,7 @@ namespace Gem2Go.views
 
                     tgr.Tapped += (s, e) =>
                     {
-                        gem2go.views.generics.CalenderPopupView clanderPopupView = new gem2go.views.generics.CalenderPopupView(data.Noti);
-                     
-
-                        // The popup is pushed through h.Post, not directly from the tap handler.
-                        Device.BeginInvokeOnMainThread(async () =>
-                        {
-                            await PopupNavigation.Instance.PushAsync(clanderPopupView);
-                        });
+                        SaveCalendar(this, ((CalendarButton)data.actionData).action);
 
                     };
                 }

@@ -68,7 +68,8 @@ namespace FFImageLoading.Forms
                     await ImageService.Instance.LoadUrlAsync(uri.Uri.AbsoluteUri, CacheDuration);
                     break;
                 case FileImageSource file:
-                    if (!File.Exists(file.File))
+                    // a file name without a folder is the app's packaged art, beside the program
+                    if (!File.Exists(Path.Combine(AppContext.BaseDirectory, file.File)))
                         throw new FileNotFoundException(file.File);
                     break;
                 case StreamImageSource stream:

@@ -16,6 +16,11 @@ namespace gem2go.data.sql
         public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
         public string ExternalLink { get; set; }
+
+        protected override string getSubTitle()
+        {
+            return Datum > DateTime.MinValue && !string.IsNullOrEmpty(SubTitleFormat) ? SubTitleFormat + " " + Datum.ToString("dd.MM.yyyy") : null;
+        }
     }
 
     public class veranstaltungItem : itemBase
@@ -79,7 +84,13 @@ namespace gem2go.data.sql
         public string Bezeichnung { get; set; }
         public string Piwikortname { get; set; }
         public string RssLink { get; set; }
+        public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
+
+        protected override string getSubTitle()
+        {
+            return Datum > DateTime.MinValue && !string.IsNullOrEmpty(SubTitleFormat) ? SubTitleFormat + " " + Datum.ToString("dd.MM.yyyy") : null;
+        }
     }
 
     public class kalenderItem : itemBase
@@ -123,7 +134,13 @@ namespace gem2go.data.sql
         public string Bezeichnung { get; set; }
         public List<itemBase> Typolist { get; set; }
         public string KurzText { get; set; }
+        public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
+
+        protected override string getSubTitle()
+        {
+            return Datum > DateTime.MinValue && !string.IsNullOrEmpty(SubTitleFormat) ? SubTitleFormat + " " + Datum.ToString("dd.MM.yyyy") : null;
+        }
     }
 
     public class gebuehrItem : itemBase

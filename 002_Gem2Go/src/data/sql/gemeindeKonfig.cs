@@ -103,6 +103,7 @@ namespace gem2go.data.sql
         public string NachbarnDb { get { return string.Join(";", nachbarn ?? new List<int>()); } set { nachbarn = (value ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList(); } }
         public double Width { get; set; }
         public bool IsPro { get; set; }
+        public bool IsLight { get { return Gnr > 0 && !HasApp && !HasAmtswege && !HasMapfinder; } }
         public double CustomFontSize { get; set; }
     }
 

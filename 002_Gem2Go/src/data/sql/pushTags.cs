@@ -27,6 +27,11 @@ namespace gem2go.data.sql
         [Ignore]
         public bool UnGelesen { get { return !Gelesen; } }
 
+        protected override string getTitle()
+        {
+            return Bez ?? Bezeichnung;
+        }
+
         public void loadMenuItem(newMenuItem item)
         {
             Gnr = item.Gnr;
@@ -42,7 +47,8 @@ namespace gem2go.data.sql
 
     public class pushItem : itemBase
     {
-        public string bez { get; set; }
+        [Ignore]
+        public string bez { get { return Bez; } set { Bez = value; } }
         public int standardTypoOnr { get; set; }
         public Guid kachelGid { get; set; }
         public string gruppenName { get; set; }

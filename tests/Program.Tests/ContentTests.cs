@@ -75,11 +75,11 @@ namespace Program.Tests
             Assert.Contains("Marktgemeinde Musterdorf, Hauptplatz 1", Screen());
         }
 
-        // Job 29
+        // Job 29: a row shows when the article was published; the article shows its text.
         [Fact]
         public void NewsArticleShowsItsText()
         {
-            OpenTile("Aktuelles");
+            Assert.Contains("lblNewsPublished 05.12.2026", OpenTile("Aktuelles"));
             Tap("Winterdienst: Bitte Gehsteige räumen");
             Assert.Contains("Anrainer räumen Gehsteige zwischen 6 und 22 Uhr.", Screen());
         }
@@ -102,6 +102,24 @@ namespace Program.Tests
             var screen = Screen();
             Assert.Contains("08.01.2027", screen);
             Assert.Contains("Tonnen bis 6 Uhr bereitstellen.", screen);
+        }
+
+        // Jobs 30, 31: the calendar icon of an event and of a waste pickup saves the date in the phone's calendar.
+        [Fact]
+        public void EventAndPickupAreSavedInTheCalendar()
+        {
+            OpenTile("Veranstaltungen");
+            Tap("Adventmarkt am Hauptplatz");
+            Tap("[icon f073]");
+            Tap("[icon f271]");
+            Tap("btnOk");
+            Tap("[icon f0c9]");
+            Tap("Müllkalender");
+            Tap("Restmüll");
+            Tap("[icon f271]");
+            Tap("btnOk");
+            Assert.Contains("calendar saved: Adventmarkt am Hauptplatz, 19.12.2026 14:00", Phone.Printed);
+            Assert.Contains("calendar saved: Restmüll, 08.01.2027", Phone.Printed);
         }
 
         // Job 52: on the phone a list screen and its detail show the title and text of records from the server.

@@ -125,7 +125,7 @@ namespace Program.Tests
             OpenTile("QR-Scanner");
             Phone.Execute("scan " + QrImage("BEGIN:VEVENT\nSUMMARY:Flohmarkt\nDTSTART:20270110T090000\nDTEND:20270110T120000\nEND:VEVENT"));
             Tap("btnYes");
-            Assert.Contains("calendar saved: Flohmarkt", Phone.Printed);
+            Assert.Contains("calendar saved: Flohmarkt, 10.01.2027 09:00", Phone.Printed);
             Tap("f0c9");
             Tap("QR-Scanner");
             Phone.Execute("scan " + QrImage("https://musterdorf.example/abfall"));

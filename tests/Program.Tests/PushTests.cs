@@ -53,6 +53,7 @@ namespace Program.Tests
             OpenMenuTile("[icon f39b]");
             Tap("lblPushVerwalten");
             var rows = Phone.Screen();
+            Assert.Contains(rows, i => i.Text == "Sport");
             Assert.Contains(rows, i => i.Text == "Kultur");
             // a topic's switch stands right after its name
             Tap((rows.FindIndex(i => i.Text == "Aktuelles") + 2).ToString());
@@ -73,6 +74,14 @@ namespace Program.Tests
             Assert.Contains("lblReminder: lblPushDateOneDay", Screen());
             Phone.Switch();
             Assert.Contains("Adventmarkt am Hauptplatz", ServerTable("setpush"));
+        }
+
+        // Job 16: the messages tile lists every message by its name.
+        [Fact]
+        public void MessagesAreListedByName()
+        {
+            OpenMenuTile("Mitteilungen");
+            Assert.Contains("Christbaumsammlung", Screen());
         }
 
         // Job 16: a message tapped in the list is marked read.

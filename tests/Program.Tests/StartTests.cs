@@ -40,6 +40,17 @@ namespace Program.Tests
             Assert.DoesNotContain("gemeindeHinzufuegen", screen);
         }
 
+        // Job 2: a favourite with the app shows the pro badge and not the lite one.
+        [Fact]
+        public void AFavouriteShowsOnlyItsOwnBadge()
+        {
+            ChooseMusterdorf();
+            Phone.Back();
+            var screen = Screen();
+            Assert.Contains("[image] proSign.png", screen);
+            Assert.DoesNotContain("liteSign.png", screen);
+        }
+
         // Job 3 (keep): a chosen municipality is still a favourite on the next start.
         [Fact]
         public void AChosenMunicipalityStaysAFavourite()

@@ -12,9 +12,14 @@ namespace Program.Tests
             return Screen();
         }
 
-        // Job 32
+        // Job 32: each notice with the day it was posted.
         [Fact]
-        public void NoticeBoardListsTheNotices() => Assert.Contains("Kundmachung Gemeinderatssitzung", OpenTile("ListOffiziellTafel"));
+        public void NoticeBoardListsTheNotices()
+        {
+            var screen = OpenTile("ListOffiziellTafel");
+            Assert.Contains("Kundmachung Gemeinderatssitzung", screen);
+            Assert.Contains("lblAmtstafelAushangVom 09.12.2026", screen);
+        }
 
         // Job 33
         [Fact]

@@ -247,7 +247,8 @@ namespace Xamarin.Essentials
     {
         public static Task RequestAsync(ShareTextRequest request)
         {
-            Platform.Request("share " + request.Title + " | " + request.Subject + " | " + request.Text);
+            // on one line, as the phone prints each thing Android does
+            Platform.Request("share " + request.Title + " | " + request.Subject + " | " + request.Text?.Replace("\n", " "));
             return Task.CompletedTask;
         }
     }

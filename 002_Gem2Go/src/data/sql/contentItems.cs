@@ -16,11 +16,8 @@ namespace gem2go.data.sql
         public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
         public string ExternalLink { get; set; }
-
-        protected override string getSubTitle()
-        {
-            return Datum > DateTime.MinValue && !string.IsNullOrEmpty(SubTitleFormat) ? SubTitleFormat + " " + Datum.ToString("dd.MM.yyyy") : null;
-        }
+        [Ignore]
+        public override string DictionaryValueText { get { return base.DictionaryValueText ?? datumText(SubTitleFormat, Datum); } set { base.DictionaryValueText = value; } }
     }
 
     public class veranstaltungItem : itemBase
@@ -86,11 +83,8 @@ namespace gem2go.data.sql
         public string RssLink { get; set; }
         public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
-
-        protected override string getSubTitle()
-        {
-            return Datum > DateTime.MinValue && !string.IsNullOrEmpty(SubTitleFormat) ? SubTitleFormat + " " + Datum.ToString("dd.MM.yyyy") : null;
-        }
+        [Ignore]
+        public override string DictionaryValueText { get { return base.DictionaryValueText ?? datumText(SubTitleFormat, Datum); } set { base.DictionaryValueText = value; } }
     }
 
     public class kalenderItem : itemBase
@@ -136,11 +130,8 @@ namespace gem2go.data.sql
         public string KurzText { get; set; }
         public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
-
-        protected override string getSubTitle()
-        {
-            return Datum > DateTime.MinValue && !string.IsNullOrEmpty(SubTitleFormat) ? SubTitleFormat + " " + Datum.ToString("dd.MM.yyyy") : null;
-        }
+        [Ignore]
+        public override string DictionaryValueText { get { return base.DictionaryValueText ?? datumText(SubTitleFormat, Datum); } set { base.DictionaryValueText = value; } }
     }
 
     public class gebuehrItem : itemBase

@@ -47,7 +47,7 @@ namespace gem2go.data.sql
         [Ignore]
         public string ContentImageText { get; set; }
         [Ignore]
-        public string DictionaryValueText { get; set; }
+        public virtual string DictionaryValueText { get; set; }
         [Ignore]
         public string HideDataItemNameText { get; set; }
         [Ignore]
@@ -147,6 +147,12 @@ namespace gem2go.data.sql
         public Color getColor(string color)
         {
             return string.IsNullOrEmpty(color) ? Color.Transparent : Color.FromHex(color);
+        }
+
+        // a list row's date line: the list's label (SubTitleFormat) and the record's date
+        protected static string datumText(string format, DateTime datum)
+        {
+            return datum > DateTime.MinValue && !string.IsNullOrEmpty(format) ? format + " " + datum.ToString("dd.MM.yyyy") : null;
         }
 
         protected static int toInt(string value)

@@ -16,6 +16,8 @@ namespace gem2go.data.sql
         public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
         public string ExternalLink { get; set; }
+        [Ignore]
+        public override string DictionaryValueText { get { return base.DictionaryValueText ?? datumText(SubTitleFormat, Datum); } set { base.DictionaryValueText = value; } }
     }
 
     public class veranstaltungItem : itemBase
@@ -79,7 +81,10 @@ namespace gem2go.data.sql
         public string Bezeichnung { get; set; }
         public string Piwikortname { get; set; }
         public string RssLink { get; set; }
+        public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
+        [Ignore]
+        public override string DictionaryValueText { get { return base.DictionaryValueText ?? datumText(SubTitleFormat, Datum); } set { base.DictionaryValueText = value; } }
     }
 
     public class kalenderItem : itemBase
@@ -123,7 +128,10 @@ namespace gem2go.data.sql
         public string Bezeichnung { get; set; }
         public List<itemBase> Typolist { get; set; }
         public string KurzText { get; set; }
+        public DateTime Datum { get; set; }
         public string SubTitleFormat { get; set; }
+        [Ignore]
+        public override string DictionaryValueText { get { return base.DictionaryValueText ?? datumText(SubTitleFormat, Datum); } set { base.DictionaryValueText = value; } }
     }
 
     public class gebuehrItem : itemBase

@@ -50,8 +50,8 @@ namespace Gem2Go
             BarriereFreiheitsView,
             BarriereFreiheitsDokument,
             ReloadStatusBar,
-            DoNothing, Back, Busy, LogIn, More, Bonus, Unternehmen, DefaultSettings, ClearAll, Welcome, QRActionSheet,
-            Menu = MenuView
+            DoNothing, Back, Busy, LogIn, More, Bonus, Unternehmen, DefaultSettings, ClearAll, Welcome,
+            Menu = MenuView, QRActionSheet = QrScanner
         }
 
         /// <summary>

@@ -185,9 +185,8 @@ namespace Gem2Go
                 // Reset before parsing so a failed link leaves it false; it is set true only on a
                 // successful return.
                 App.autoSwitched = false;
-                // gnr is required: a missing match gives an empty group, TryParse fails and the
-                // loop breaks to return null. onr and onrgnr are optional but must be numeric when
-                // present.
+                // gnr, onr and onrgnr are optional but must be numeric when present; a link without
+                // gnr (a list campaign) leaves Gnr 0 for the caller's fallback.
                 reGnr = Regex.Match(url, @"[\?&]gnr=(\d+)"); reOnr = Regex.Match(url, @"[\?&]onr=(\d+)"); reOnrGnr = Regex.Match(url, @"onrgnr=(\d+)");
                 // onrs captures a comma-separated number list as raw text, e.g. "12,34,56", and is
                 // not split here.
@@ -209,7 +208,7 @@ namespace Gem2Go
                 bqrpId = Regex.Match(url, @"bonusqrpromotionid=([^&?]+)");
                 // Any present but malformed numeric, Guid or bool parameter aborts the whole link,
                 // not just that field.
-                if (!int.TryParse(reGnr.Groups[1].Value, out Gnr) || (reOnr.Success && !int.TryParse(reOnr.Groups[1].Value, out Onr)) || (reOnrGnr.Success && !int.TryParse(reOnrGnr.Groups[1].Value, out OnrGnr)))
+                if ((reGnr.Success && !int.TryParse(reGnr.Groups[1].Value, out Gnr)) || (reOnr.Success && !int.TryParse(reOnr.Groups[1].Value, out Onr)) || (reOnrGnr.Success && !int.TryParse(reOnrGnr.Groups[1].Value, out OnrGnr)))
                 {
                     break;
                 }

@@ -81,7 +81,7 @@ namespace gem2go.data
             Infoportal, UrlAwareObjektkarte, MenuKalender, MenuTerminFilter, MenuSamvInformation, MenuStadtplan, MenuOtherMapLayer,
             MenuImageLayer, MenuVeranstaltungsHinweis, MenuVeranstaltungsPanel, MenuVeranstaltungsartenFilter, MenuMusicRoom,
             MenuQR, MenuNfc, MenuRadioStream, WidgetPins, Bonus, More, HauptebeneMehrOptionsView, BonusUnternehmen,
-            ProfilSN, LoginSN, DetailsPageBewertungenContent, BonusEinstellungenFirmenanlegen, NachrichtendienstBenachrichtigungContent,
+            ProfilSN, LoginSN, DetailsPageBewertungenContent, BonusEinstellungenFirmenanlegen,
             BonusEinstellungenBonusVerein, Map, SchnitzeljagdProfil, SchnitzeljagdReset, PoiDetails, SchnitzeljagdBestenliste,
             DetailsPageTermineContent, SchnitzeljagdVideoFinish, SchnitzeljagdRaetsel, Default, SchnitzeljagdVideoPlay,
             EinstellungenBonuswelten, DetailsPage, BuchungenStornieren, INFO, ConfigKomponente, BonusWeltInfo, BonusLadeFilterAbo,
@@ -102,12 +102,12 @@ namespace gem2go.data
             thmKacheloffrierte_detail, HTMLLinkKioskQr, restViewVeranstaltung, restGetVeranstaltungsListeFromGS, VERORDNUN_SHOW_DETAIL,
             VIDEO_SHOW_DETAIL, getWahlDetail, wahlpageItemSelect, PCARDLIST, loadObjekt, loadPerson, loadZustaendigkeitDetail,
             DetailWirtschaftsInfo, awardDetails, bereichPage, Event, GetPressDetails, GetPressDetailToggelzusatzseite,
-            infoTvProgramm, nachrichten, nachrichtencenter, Newslist, NotUsed, talberexwelt, gemeindekarte,
+            infoTvProgramm, nachrichten, Newslist, NotUsed, talberexwelt, gemeindekarte,
             FUNKTION_ZEITUNG = 8, FUNKTION_VERANSTALTUNG = 11, FUNKTION_KIRCHENVERANSTALTUNG = 12, FUNKTION_NACHRICHT = 14, FUNKTION_KIRCHENNACHRICHT = 16,
             FUNKTION_AMTSTAFEL = 66, FUNKTION_OCTOPUS = 99, FUNKTION_KIRCHENZEITUNG = 159, GUTSCHEINE_GUTSCHEIN = 190, STEMPELKARTE_STEMPELKARTE = 211,
             undefined = none,
-            // the settings' "manage pushes" opens the push list's full list
-            PushVerwalten = gemeindepushlist
+            // the settings' "manage pushes", the message centre's push bar and a club's or company's bell open the push list's full list
+            PushVerwalten = gemeindepushlist, nachrichtencenter = gemeindepushlist, NachrichtendienstBenachrichtigungContent = gemeindepushlist
         }
     }
 }

@@ -1358,6 +1358,7 @@ namespace Gem2Go.views
 							// Impressum
 							case Gem2GoFunktion.kacheltexteditor:
 							case Gem2GoFunktion.Impressum:
+							case Gem2GoFunktion.spwebgetgeneric:
 								masterDetailView = new textDetailView();
 								break;
 
@@ -1436,7 +1437,7 @@ namespace Gem2Go.views
 
 								masterDetailView = new appsettingsDetailView(busyIndicator);
 								((appsettingsDetailView)masterDetailView).OnReloadMenu += Menu_ReloadPageNeeded;
-								((appsettingsDetailView)masterDetailView).Refresh += (s, ev) => ReloadLayout(true);
+								((appsettingsDetailView)masterDetailView).Refresh += (s, ev) => { ReloadLayout(true); busyIndicator.setLoading(false); };
 								((appsettingsDetailView)masterDetailView).OnEnableBlueCode += (s, eF) => OnBlueCodeSwitched(s, eF, logParam);
 								break;
 								#endregion
@@ -1501,6 +1502,7 @@ namespace Gem2Go.views
                             #region News
                             case Gem2GoFunktion.NewsListSOLNOREN:
                             case Gem2GoFunktion.GlobalAktuellesListe:
+                            case Gem2GoFunktion.FUNKTION_NACHRICHT:
 								{
 									masterListView = new newsListView();
 									if (lcd.TargetFunktion == Gem2GoFunktion.NewsListSOLNOREN)
@@ -1512,12 +1514,14 @@ namespace Gem2Go.views
 								}
 
 							case Gem2GoFunktion.NewsListSub:
+							case Gem2GoFunktion.NewsListe:
 								masterListView = new newsFromGsListView();
 								break;
 
 							case Gem2GoFunktion.getNewsDetail:
 							case Gem2GoFunktion.newsdetail:
 							case Gem2GoFunktion.GlobalAktuellesDetail:
+							case Gem2GoFunktion.News:
 								{
 									masterDetailView = new newsDetailView();
 									break;
@@ -1539,6 +1543,7 @@ namespace Gem2Go.views
 							#region Veranstaltung
 							case Gem2GoFunktion.VAList:
 							case Gem2GoFunktion.VAListSOLNOREN:
+							case Gem2GoFunktion.FUNKTION_VERANSTALTUNG:
 								masterListView = new veranstaltungListView();
 								if (lcd.TargetFunktion == Gem2GoFunktion.VAList)
 								{
@@ -1576,6 +1581,7 @@ namespace Gem2Go.views
 
 							case Gem2GoFunktion.getPersonDetails:
 							case Gem2GoFunktion.personjson:
+							case Gem2GoFunktion.detailPerson:
 							case Gem2GoFunktion.DetailPersonen:
 								masterDetailView = new personDetailView();
 								break;
@@ -1853,6 +1859,7 @@ namespace Gem2Go.views
 
 							//from Favoriten and calc overview
 							case Gem2GoFunktion.ListTonnen:
+							case Gem2GoFunktion.Muellkalender:
 								masterListView = new kalenderListView(busyIndicator);
 								busyIndicatorRelease = true;
 								logParam.Add("gemeinde", instanceConfig.MobileName);
@@ -1960,6 +1967,7 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.Poi_Item:
 							case Gem2GoFunktion.Poi_Kat_Item:
 							case Gem2GoFunktion.POIDetailView:
+							case Gem2GoFunktion.GetPoiData:
 								if (lcd.SourceItemData != null && lcd.SourceItemData is poiKat)
 								{
 									masterListView = new poiListView();
@@ -2060,6 +2068,7 @@ namespace Gem2Go.views
 							// Beacons
 							#region Beacon
 							case Gem2GoFunktion.ListBeacon:
+							case Gem2GoFunktion.BEACONVLIST:
 								masterListView = new beaconListView();
 								// Subscribe für Listenranking
 								App.subscribeForBeacon((beaconListView)masterListView);
@@ -2085,6 +2094,7 @@ namespace Gem2Go.views
 
 							#region Awards
 							case Gem2GoFunktion.AwardsMenu:
+							case Gem2GoFunktion.awardDetails:
 
 								masterDetailView = new awardDetailView();
 								break;
@@ -2351,6 +2361,7 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.bonusWeltCoupon:
 							case Gem2GoFunktion.eGetBonusWalletCouponDetail:
 							case Gem2GoFunktion.DigitalesRathausDetail:
+							case Gem2GoFunktion.bonusCoupon:
 								masterDetailView = new bonusweltCouponDetailView(busyIndicator, wvrUA.UserAgentData);
 								break;
 
@@ -2370,6 +2381,8 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.bonusweltIPArtikelList:
 							case Gem2GoFunktion.BonusStempelpassRedeem:
 							case Gem2GoFunktion.BonusStempelpassProgress:
+							case Gem2GoFunktion.bonusStempelpass:
+							case Gem2GoFunktion.bonusStempelpassEinloesung:
 								masterDetailView = new bonusweltStempelpassDetailView(busyIndicator, wvrUA.UserAgentData);
 								break;
 

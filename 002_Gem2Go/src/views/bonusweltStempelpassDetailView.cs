@@ -82,7 +82,9 @@ namespace Gem2Go.views
             }
 
             // Funktion is overwritten here, so the request below and the data later handed to
-            // showLoadedPage both carry bonuswelt, even after a QR code start.
+            // showLoadedPage both carry bonuswelt, even after a QR code start; a redemption is
+            // remembered first and cashed once the card is shown.
+            var einloesen = data.Funktion == Gem2GoHttpConnection.Gem2GoFunktion.bonusStempelpassEinloesung;
             data.Funktion = Gem2GoHttpConnection.Gem2GoFunktion.bonuswelt;
             var bonusStempelpassTask = connection.getDataList<jsonBonusStempelpasslist>(data.Funktion.ToString(),
                         new KeyValuePair<string, string>("detailonr", data.DetailOnr.ToString()),
@@ -189,6 +191,8 @@ namespace Gem2Go.views
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     showLoadedPage(data, connection, isFavorit != null, bonusStempelpass);
+                    if (einloesen)
+                        _ = CashStempelpass(connection);
                 });
             }
         }

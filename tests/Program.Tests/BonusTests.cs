@@ -216,5 +216,74 @@ namespace Program.Tests
             Assert.Contains("Lena Berger", screen);
             Assert.Contains("Einzelfahrt", screen);
         }
+    
+
+        // Job 57: the treasure hunt's "?" shows its help, and a point of the route opens its page.
+        [Fact]
+        public void TheTreasureHuntHelpAndAPointOpen()
+        {
+            OpenTile("Schnitzeljagd");
+            Tap("[icon f128]");
+            Assert.Contains("jede Station bringt Punkte", Screen());
+            Phone.Back();
+            Tap("Dorfrallye");
+            Phone.Scroll(false);
+            Tap("Pfarrkirche");
+            Assert.DoesNotContain("Dorfbrunnen", Screen());
+        }
+
+        // Job 58: an award opens with its text.
+        [Fact]
+        public void AnAwardOpens()
+        {
+            OpenTile("Auszeichnungen");
+            Tap("[icon f00d]");
+            Tap("CachedImageFF");
+            Assert.Contains("Erste Station gefunden.", Screen());
+        }
+
+        // Job 59: with the beacon scanner on, coming back to the app offers the beacon list; "yes" opens it.
+        [Fact]
+        public void TheResumePromptOpensTheBeaconList()
+        {
+            OpenTile("Beacons");
+            Tap("lblSnStart");
+            Tap("[icon f015]");
+            Phone.Switch();
+            Tap("btnYes");
+            Assert.Contains("lblSnStop", Screen());
+            Tap("lblSnStop");
+        }
+
+        // Job 66: a partner company's coupon and stamp card open, its bell the push settings.
+        [Fact]
+        public void APartnerCompanysCouponStampCardAndBellOpen()
+        {
+            OpenTile("Partnerbetriebe");
+            Tap("Bäckerei Kornblume");
+            Tap("5 € Gutschein Bäckerei Kornblume");
+            Assert.Contains("lblBonusPunkte 50", Screen());
+            Phone.Back();
+            Tap("Kaffee-Stempelpass");
+            Assert.Contains("Jeder 10. Kaffee gratis.", Screen());
+            Phone.Back();
+            Tap("[icon f0f3]");
+            Assert.Contains("lblPushVerwaltenHeader", Screen());
+        }
+
+        // Job 67: redeeming a full stamp card reaches the server.
+        [Fact]
+        public void AFullStampCardIsRedeemed()
+        {
+            LogIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Bonuswelt");
+            Tap("[icon f0c9]");
+            Tap("Stempelpässe");
+            Tap("Brot-Stempelpass");
+            Tap("lblBonusStempelpassEinloesen");
+            using (var client = new System.Net.Http.HttpClient())
+                Assert.True(client.GetStringAsync(ServerUrl + "/setcashstempelpass?sessionid=s-anna").Result.Contains("\"onr\":\"3\""), Screen());
+        }
     }
 }

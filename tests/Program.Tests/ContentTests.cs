@@ -144,5 +144,17 @@ namespace Program.Tests
             Assert.Contains("[pin] lblMyPosition", screen);
             Assert.DoesNotContain("[pin] Gemeindeamt", screen);
         }
+    
+
+        // Job 31: the waste calendar's street choice offers the streets.
+        [Fact]
+        public void WasteCalendarOffersTheStreetChoice()
+        {
+            ChooseMusterdorf();
+            Phone.Open("gem2go12de://home?gnr=12345&category=Muellkalender");
+            var screen = Screen();
+            Assert.Contains("lblStrasse", screen);
+            Assert.Contains("Hauptplatz", screen);
+        }
     }
 }

@@ -189,5 +189,19 @@ namespace Program.Tests
             EndProcess();
             base.Dispose();
         }
+    
+
+        // Job 75: dark mode chosen in the app settings is applied at the next start.
+        [Fact]
+        public void DarkModeIsKeptAcrossARestart()
+        {
+            ChooseMusterdorf();
+            Phone.Open("gem2go12de://home?gnr=12345&category=Appsettings");
+            Tap("lblDesignModeAutomatic");
+            Tap("lblDesignModeDunkel");
+            Gem2Go.ThemeColor.Instance.ChangeMode(Gem2Go.ThemeColor.ThemeMode.Light, true, false);
+            StartPhone();
+            Assert.Equal(Gem2Go.ThemeColor.ThemeMode.Dark, Gem2Go.ThemeColor.Instance.eThemeMode);
+        }
     }
 }

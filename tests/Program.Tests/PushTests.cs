@@ -83,5 +83,28 @@ namespace Program.Tests
             Tap("Wasserabschaltung am Montag");
             Assert.Contains("3c9a1d20-0000-4000-8000-000000000002", ServerTable("setpushgelesen"));
         }
+    
+
+        // Job 14: after "yes" the tile leads on to the push settings.
+        [Fact]
+        public void OptInLeadsOnToThePushSettings()
+        {
+            OpenMenuTile("Push aktivieren");
+            Tap("btnYes");
+            Assert.Contains("lblPushVerwaltenHeader", Screen());
+        }
+
+        // Job 16: the message centre's push bar opens the push settings; a notification opens with its text.
+        [Fact]
+        public void MessageCentrePushBarAndANotificationOpen()
+        {
+            OpenMenuTile("Nachrichtencenter");
+            Tap("lblPushVerwalten");
+            Assert.Contains("lblPushVerwaltenHeader", Screen());
+            Tap("[icon f0c9]");
+            Tap("Mitteilungen");
+            Tap("Wasserabschaltung am Montag");
+            Assert.Contains("Von 8 bis 12 Uhr gibt es kein Wasser.", Screen());
+        }
     }
 }

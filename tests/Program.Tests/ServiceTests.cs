@@ -191,5 +191,16 @@ namespace Program.Tests
             Assert.DoesNotContain("dlgSucAnfrageSentGetPush", Screen());
             Assert.DoesNotContain("sprachid", ServerTable("AnfrageView"));
         }
+    
+
+        // Job 11: after a font-size change the busy indicator goes again.
+        [Fact]
+        public void TheBusyIndicatorGoesAfterAFontSizeChange()
+        {
+            OpenTile("Appsettings");
+            Tap("lblFontNormal");
+            Tap("lblFontBig");
+            Assert.DoesNotContain("lblWait", Screen());
+        }
     }
 }

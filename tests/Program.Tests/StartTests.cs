@@ -232,5 +232,47 @@ namespace Program.Tests
             Tap("btnOk");
             Assert.Contains("gemeindeHinzufuegen", Screen());
         }
+    
+
+        // Job 10: the settings' QR entry opens the scanner.
+        [Fact]
+        public void TheSettingsQrEntryOpensTheScanner()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("lblHdrEinstellungen");
+            Tap("lblQrScanner");
+            Phone.Execute("scan " + QrImage("https://musterdorf.example/abfall"));
+            Assert.Contains("browser: https://musterdorf.example/abfall", Phone.Printed);
+        }
+
+        // Job 17: a list-campaign link without gnr opens its content in the last favourite.
+        [Fact]
+        public void AListCampaignLinkWithoutGnrOpensInTheLastFavourite()
+        {
+            ChooseMusterdorf();
+            Phone.Open("gem2go12de://home?islistcampain=true&category=GlossarListView");
+            Assert.Contains("Meldezettel", Screen());
+        }
+
+        // Job 26: after enough starts the rating overlay shows on the way back; "later" keeps it away.
+        [Fact]
+        public void TheRatingOverlayShowsOnceAndLaterKeepsItAway()
+        {
+            ChooseMusterdorf();
+            for (int i = 0; i < 3; i++)
+                StartPhone();
+            var phone = StartPhone();
+            phone.Tap("Musterdorf");
+            for (int i = 0; i < 2; i++)
+            {
+                phone.Tap("Veranstaltungen");
+                phone.Back();
+            }
+            Assert.True(phone.Tap("lblRatingLater"), phone.ScreenText());
+            phone.Tap("Veranstaltungen");
+            phone.Back();
+            Assert.DoesNotContain("lblRatingLater", phone.ScreenText());
+        }
     }
 }

@@ -181,5 +181,39 @@ namespace Program.Tests
             Assert.Contains("Willkommen in Musterdorf", screen);
             Assert.DoesNotContain("Kundmachung", screen);
         }
+    
+
+        // Job 34: a committee member opens the person card.
+        [Fact]
+        public void ACommitteeMemberOpensThePersonCard()
+        {
+            OpenTile("ListGremien");
+            Tap("Gemeinderat");
+            Phone.Scroll(false);
+            Tap("Maria Leitner");
+            Assert.Contains("[icon f095]", Screen());
+        }
+
+        // Job 42: a club's news opens, "more" lists them; the home screen's news and dates tiles open their lists.
+        [Fact]
+        public void AClubsNewsAndTheTeaserTilesOpen()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("Betriebe & Vereine");
+            Tap("Musikkapelle Musterdorf");
+            Tap("btnNo");
+            Tap("Probe für das Frühjahrskonzert");
+            Assert.Contains("Die Musikkapelle probt jeden Freitag im Musikheim.", Screen());
+            Phone.Back();
+            Tap("lblMehr");
+            Assert.Contains("lblNews", Screen());
+            Tap("[icon f0c9]");
+            Tap("Nachrichten");
+            Assert.Contains("Winterdienst: Bitte Gehsteige räumen", Screen());
+            Tap("[icon f0c9]");
+            Tap("Termine");
+            Assert.Contains("Neujahrskonzert", Screen());
+        }
     }
 }

@@ -2321,6 +2321,12 @@ namespace Gem2Go.views
 
 							#region Pushservice
 							case Gem2GoFunktion.EnablePushService:
+								// Once the answer was yes, the tile leads on to the push settings.
+								if (SqlDatabase.getSetting<bool>(0, userSetting.SettingType.PushEnabled, false))
+								{
+									lcd.TargetFunktion = Gem2GoFunktion.PushVerwalten;
+									goto case Gem2GoFunktion.PushVerwalten;
+								}
 								{
 									GetMessageBoxDialog(AppResourceTexts.pushMsgBoxTitle, string.Format(AppResourceTexts.pushSvcGemeinde, Tools.instanceConfig.HeaderTitle),
 									DeviceExtensions.OnPlatform(MessageBoxButtons.Yes | MessageBoxButtons.No,

@@ -866,7 +866,7 @@ namespace Gem2Go
 
         /// <summary>
         /// Switches the current world when a function targets a world the instance supports and
-        /// that is not already active. startinstance leaves the bonus world for the default one.
+        /// that is not already active. startinstance leaves any other world for the default one.
         /// bonwewebview never enters the bonus world.
         /// </summary>
         public static bool RedirectToWorld(gem2go.data.Gem2GoHttpConnection.Gem2GoFunktion funktion)
@@ -887,7 +887,7 @@ namespace Gem2Go
                 ret = true;
                 eWorlds = Worlds.Gemeindekarte;
             }
-            else if (IsBonusWorld && funktion == Gem2GoHttpConnection.Gem2GoFunktion.startinstance && instanceConfig.HasBonusWelt)
+            else if (eWorlds != Worlds.Default && funktion == Gem2GoHttpConnection.Gem2GoFunktion.startinstance)
             {
                 ret = true;
                 eWorlds = Worlds.Default;

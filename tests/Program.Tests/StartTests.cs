@@ -83,6 +83,20 @@ namespace Program.Tests
             Assert.Contains("lblBonusHierAnmelden", Screen());
         }
 
+        // Job 8: a world's menu holds its own tiles; its tile back leads to the municipality's tiles again.
+        [Fact]
+        public void AWorldShowsItsOwnTilesAndATileLeadsBack()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("Recyclinghof Info");
+            Tap("[icon f0c9]");
+            Assert.DoesNotContain("Glossar", Screen());
+            Tap("Zur Gemeinde");
+            Tap("[icon f0c9]");
+            Assert.Contains("Glossar", Screen());
+        }
+
         // Job 6: the bar's menu icon opens the side menu; a tile opens its list, a row its detail.
         [Fact]
         public void AMenuTileOpensItsListAndARowItsDetail()

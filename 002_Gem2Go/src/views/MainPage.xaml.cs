@@ -911,8 +911,28 @@ namespace Gem2Go.views
                         }
 
                         Tools.instanceConfig = new GemeindeData(App.IndependentGnr).GetGmdKonfig(gnr, ForceNewList).Result;
-                        instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeGetList(gnr);
-                        instanceMenuItems = SqlDatabase.gemeindeKachelGetList(gnr);
+                        // The tile set follows the world, as PrepareNewGemeinde chooses it.
+                        if (Tools.IsBonusWorld && Tools.instanceConfig.HasBonusWelt)
+                        {
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeBonusGetList(gnr).ToList();
+                            instanceMenuItems = SqlDatabase.gemeindeKachelBonusGetList(gnr).Cast<menuItem>().ToList();
+                        }
+                        else if (Tools.IsTalberexWorld && Tools.instanceConfig.HasTalberexWelt)
+                        {
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeTalberexGetList(gnr).ToList();
+                            instanceMenuItems = SqlDatabase.gemeindeKachelTalberexGetList(gnr).ToList();
+                        }
+                        else if (Tools.IsGemeindekarteWorld && Tools.instanceConfig.HasGemeindekarte)
+                        {
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeGemeindekarteGetList(gnr).ToList();
+                            instanceMenuItems = SqlDatabase.gemeindeKachelGemeindekarteGetList(gnr).ToList();
+                        }
+                        else
+                        {
+                            Tools.eWorlds = Tools.Worlds.Default;
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeGetList(gnr);
+                            instanceMenuItems = SqlDatabase.gemeindeKachelGetList(gnr).Where(x => !x.HideInOtherWorlds).ToList();
+                        }
 
                         Device.BeginInvokeOnMainThread(delegate
                         {

@@ -172,6 +172,27 @@ namespace Program.Tests
             gem2go.data.HttpRequest.EnableOfflineMode = false;
         }
 
+        // Job 20: a list downloaded for offline use and its detail show from the cache when the server is gone.
+        [Fact]
+        public void DownloadedListShowsOfflineWithoutServer()
+        {
+            OpenTile("Offline");
+            Tap("lblDownloadStart");
+            Tap("btnOk");
+            TapFirst("[icon f0c8]");
+            gem2go.data.HttpRequest.EnableOfflineMode = false;
+            var offline = new Device.Phone("http://127.0.0.1:9", Home);
+            offline.Start();
+            offline.Tap("btnOk");
+            offline.Tap("Musterdorf");
+            offline.Tap("[icon f0c9]");
+            offline.Tap("Gemeindenews");
+            Assert.Contains("Winterdienst: Bitte Gehsteige räumen", offline.ScreenText());
+            offline.Tap("Neuer Spielplatz im Ortszentrum");
+            Assert.Contains("Der Spielplatz beim Gemeindeamt ist ab sofort geöffnet.", offline.ScreenText());
+            gem2go.data.HttpRequest.EnableOfflineMode = false;
+        }
+
         // A list whose server answer fails shows no entries instead of failing.
         [Fact]
         public void ListWithoutServerDataShowsNoEntries()

@@ -175,9 +175,8 @@ namespace gem2go.data
         {
             string url = root + "/" + funktion + "?" + string.Join("&", args.Select(a => a.Key + "=" + Uri.EscapeDataString(a.Value ?? "")));
             bool useCache = (HttpRequest.EnableCaching || HttpRequest.EnableOfflineMode || ForceCaching) && FileInfo.NativeFile != null;
-            string cacheFile = useCache ? "json_" + Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(url))) : null;
+            string cacheFile = useCache ? "json_" + Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(url.Substring(root.Length)))) : null;
             string json = HttpRequest.EnableOfflineMode ? null : await send(url, null);
-            connected = json != null;
             if (cacheFile != null && json != null)
             {
                 using (var fs = FileInfo.NativeFile(FileInfo.StreamMode.Write, cacheFile, int.MinValue).FileStream)
@@ -193,6 +192,7 @@ namespace gem2go.data
                     json = fs == null ? null : new StreamReader(fs).ReadToEnd();
                 }
             }
+            connected = json != null;
             return json;
         }
 

@@ -1501,6 +1501,7 @@ namespace Gem2Go.views
                             #region News
                             case Gem2GoFunktion.NewsListSOLNOREN:
                             case Gem2GoFunktion.GlobalAktuellesListe:
+                            case Gem2GoFunktion.newslist:
 								{
 									masterListView = new newsListView();
 									if (lcd.TargetFunktion == Gem2GoFunktion.NewsListSOLNOREN)

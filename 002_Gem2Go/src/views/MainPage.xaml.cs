@@ -568,6 +568,7 @@ namespace Gem2Go.views
         {
             if (SqlDatabase.getSetting(0, userSetting.SettingType.OfflineMode, false))
             {
+                HttpRequest.EnableOfflineMode = true;
                 Device.BeginInvokeOnMainThread(() => {
 
                     App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.lblOfflineModeEnabled, App.MessageBoxButtons.Ok, null);

@@ -143,6 +143,19 @@ namespace Program.Tests
             Assert.Contains("mail: gemeinde@musterdorf.example", Phone.Printed);
         }
 
+        // Job 19: a kiosk link registers the player; after the idle time the playlist's line shows, and a tap on it opens the exit tile.
+        [Fact]
+        public void KioskShowsItsPlaylistWhenIdleAndATapOpensTheExitTile()
+        {
+            AnswerGpsQuestion();
+            Phone.Open("gem2go12de://home?kioskgnr=12345&playerId=P1&bez=Halle");
+            System.Threading.Thread.Sleep(20000);
+            Phone.Wait();
+            Assert.Contains("spielplatz.jpg", Screen());
+            Tap("[tap] AbsoluteLayout");
+            Assert.Contains("Winterdienst: Bitte Gehsteige räumen", Screen());
+        }
+
         // Job 74: the municipal-card world reads an NFC tag and shows its text.
         [Fact]
         public void GemeindekarteShowsTheTextOfAnNfcTag()

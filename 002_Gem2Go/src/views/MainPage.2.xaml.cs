@@ -707,17 +707,6 @@ namespace Gem2Go.views
 						}
 
 						rootGrid.Children.Add(newDetail);
-
-						if (lcfg != null && lcfg.IsIdleTimerSlideshow)
-						{
-							// The slideshow modal can only be pushed after the detail page exists,
-							// so the push is queued on the main thread instead of being awaited
-							// here.
-							Device.BeginInvokeOnMainThread(async () =>
-							{
-								await Navigation.PushModalAsync(fotoView.SlideshowViewCallback(sender, null), false);
-							});
-						}
 						return;
 					}
 					#endregion
@@ -749,12 +738,6 @@ namespace Gem2Go.views
 						}
 
 						rootGrid.Children.Add(newDetail);
-
-						// The kiosk view always starts straight into the slideshow.
-						Device.BeginInvokeOnMainThread(async () =>
-						{
-							await Navigation.PushModalAsync(fotoView.SlideshowViewCallback(sender, null), false);
-						});
 						return;
 					}
 					#endregion

@@ -939,6 +939,15 @@ namespace Gem2Go.views
                         {
                             Log.Invoke("Case: OnGemeindeSwitch CreateList");
 
+                            // As PrepareNewGemeinde does, a switch takes what covers the main layout (a kiosk view or
+                            // slideshow) off the root grid, except on the first load and a reload.
+                            if (mode != FavoritenView.GemeindeSwitchMode.FirstLoadGemeinde && mode != FavoritenView.GemeindeSwitchMode.ReloadGemeinde)
+                            {
+                                foreach (var overlay in rootGrid.Children.Where(x => x != mainLayout && x != Menu).ToList())
+                                    rootGrid.Children.Remove(overlay);
+                                mainLayout.Opacity = 1;
+                            }
+
                             // A container already showing this Gnr is reused first, then one with
                             // Gnr 0, else a new container is added.
                             var pageExistsFav = viewContainers.FirstOrDefault(x => (x.Content as ViewContainer)?.activeGnr == gnr);

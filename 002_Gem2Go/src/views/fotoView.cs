@@ -491,11 +491,5 @@ namespace Gem2Go.views
         private void CurImage_OnFotoZoomed( object sender, bool zoomedIn )
 		{
 		}
-	
-		// The slideshow a kiosk or idle timer shows: a page with a slideshow photo view of the shown municipality.
-		public static Page SlideshowViewCallback(object sender, EventArgs e)
-		{
-			return new ContentPage { Content = new fotoView((Application.Current?.MainPage as MainPage)?.instanceHttpConnection, true) };
-		}
 }
 }

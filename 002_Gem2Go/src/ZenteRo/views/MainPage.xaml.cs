@@ -235,6 +235,7 @@ namespace Gem2Go.views
 
                     // Area tags are initialised in the background after the start view exists.
                     Task.Factory.StartNew(areaTagController.InitAsync);
+                    this.ResumeAfterPrepare();
 
                     if (afterPrepareOnUiThread != null)
                     {

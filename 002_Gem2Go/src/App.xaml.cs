@@ -163,7 +163,7 @@ namespace Gem2Go
                     }
                     else
                     {
-                        // A kiosk link without playerId always resets the stored kiosk status to
+                        // A kiosk link without playerId always resets the stored kiosk number to
                         // 0.
                         SqlDatabase.setSetting(0, SettingType.UserSettingOnrCustomKiosk, 0);
                     }

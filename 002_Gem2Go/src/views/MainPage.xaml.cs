@@ -568,6 +568,7 @@ namespace Gem2Go.views
         {
             if (SqlDatabase.getSetting(0, userSetting.SettingType.OfflineMode, false))
             {
+                HttpRequest.EnableOfflineMode = true;
                 Device.BeginInvokeOnMainThread(() => {
 
                     App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.lblOfflineModeEnabled, App.MessageBoxButtons.Ok, null);
@@ -911,12 +912,41 @@ namespace Gem2Go.views
                         }
 
                         Tools.instanceConfig = new GemeindeData(App.IndependentGnr).GetGmdKonfig(gnr, ForceNewList).Result;
-                        instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeGetList(gnr);
-                        instanceMenuItems = SqlDatabase.gemeindeKachelGetList(gnr);
+                        // The tile set follows the world, as PrepareNewGemeinde chooses it.
+                        if (Tools.IsBonusWorld && Tools.instanceConfig.HasBonusWelt)
+                        {
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeBonusGetList(gnr).ToList();
+                            instanceMenuItems = SqlDatabase.gemeindeKachelBonusGetList(gnr).Cast<menuItem>().ToList();
+                        }
+                        else if (Tools.IsTalberexWorld && Tools.instanceConfig.HasTalberexWelt)
+                        {
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeTalberexGetList(gnr).ToList();
+                            instanceMenuItems = SqlDatabase.gemeindeKachelTalberexGetList(gnr).ToList();
+                        }
+                        else if (Tools.IsGemeindekarteWorld && Tools.instanceConfig.HasGemeindekarte)
+                        {
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeGemeindekarteGetList(gnr).ToList();
+                            instanceMenuItems = SqlDatabase.gemeindeKachelGemeindekarteGetList(gnr).ToList();
+                        }
+                        else
+                        {
+                            Tools.eWorlds = Tools.Worlds.Default;
+                            instanceMenuGroups = SqlDatabase.gemeindeKachelGruppeGetList(gnr);
+                            instanceMenuItems = SqlDatabase.gemeindeKachelGetList(gnr).Where(x => !x.HideInOtherWorlds).ToList();
+                        }
 
                         Device.BeginInvokeOnMainThread(delegate
                         {
                             Log.Invoke("Case: OnGemeindeSwitch CreateList");
+
+                            // As PrepareNewGemeinde does, a switch takes what covers the main layout (a kiosk view or
+                            // slideshow) off the root grid, except on the first load and a reload.
+                            if (mode != FavoritenView.GemeindeSwitchMode.FirstLoadGemeinde && mode != FavoritenView.GemeindeSwitchMode.ReloadGemeinde)
+                            {
+                                foreach (var overlay in rootGrid.Children.Where(x => x != mainLayout && x != Menu).ToList())
+                                    rootGrid.Children.Remove(overlay);
+                                mainLayout.Opacity = 1;
+                            }
 
                             // A container already showing this Gnr is reused first, then one with
                             // Gnr 0, else a new container is added.

@@ -222,6 +222,7 @@ namespace Program.Tests
             Phone.Back();
             Tap("lblMehr");
             Assert.Contains("lblNews", Screen());
+            Assert.Contains("Ausflug nach Salzburg", Screen());
             Tap("[icon f0c9]");
             Tap("Nachrichten");
             Assert.Contains("Winterdienst: Bitte Gehsteige räumen", Screen());

@@ -137,14 +137,20 @@ namespace Program.Tests
             Assert.Contains("Bäckerei Kornblume", Screen());
         }
 
-        // Job 67: a stamp card opens with its scan action.
+        // Job 67: in the bonus world a stamp card opens with its text and its stamps.
         [Fact]
         public void AStampCardOpens()
         {
-            OpenTile("Stempelpässe");
+            OpenTile("Zur Bonuswelt");
+            Tap("[icon f0c9]");
+            Tap("Stempelpässe");
             Tap("Kaffee-Stempelpass");
-            Assert.Contains("lblBonusScanCode", Screen());
+            Assert.Contains("Jeder 10. Kaffee gratis.", Screen());
         }
+
+        // The stamps of the shown card in the colour of collected ones.
+        int CollectedStamps() => Phone.Screen().Count(i => i.Text == "[icon f5bf]" && i.Element is Xamarin.Forms.Label l
+            && l.TextColor == Gem2Go.ThemeColor.Instance.ColorBonusWeltMainDetailTextColor && l.Parent is Xamarin.Forms.Frame);
 
         // Job 61: the signed-in user opens the own data, changes the phone number and saves it.
         [Fact]
@@ -195,6 +201,10 @@ namespace Program.Tests
             Tap("lblBonusStempelpassSammeln");
             Assert.Equal("", Phone.Execute("scan " + QrImage("https://musterdorf.example/qr/7")));
             Assert.Contains("STEMPEL GESAMMELT", Screen());
+            Tap("[icon f0c9]");
+            Tap("Stempelpässe");
+            Tap("Kaffee-Stempelpass");
+            Assert.Equal(4, CollectedStamps());
         }
 
         // Job 68: the bonus info lists its questions.

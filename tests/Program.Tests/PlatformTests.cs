@@ -56,12 +56,15 @@ namespace Program.Tests
             Assert.Contains("Hauptplatz 1", Screen());
         }
 
-        // A card that is not in the data is not signed in.
+        // A card that is not in the data is not signed in; the refusal's message shows.
         [Fact]
         public void TalberexRefusesAnUnknownCard()
         {
             SignInToTalberex("9999");
             var screen = Screen();
+            Assert.Contains("Karte oder Kundennummer unbekannt", screen);
+            Tap("[button] btnOk");
+            screen = Screen();
             Assert.Contains("Registrieren", screen);
             Assert.DoesNotContain("Tagnummer:", screen);
         }

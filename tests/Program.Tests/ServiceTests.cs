@@ -105,7 +105,7 @@ namespace Program.Tests
             Assert.Contains("700 (56,5)", screen);
         }
 
-        // Job 50: a vote is sent to the server, then the results show.
+        // Job 50: a vote is sent to the server, then the results show it counted (3 of 4 votes with the stored ones).
         [Fact]
         public void VoteIsStoredThenResultsShow()
         {
@@ -116,7 +116,7 @@ namespace Program.Tests
             Tap("lblTvVote");
             var screen = Screen();
             Assert.Contains("Danke für Ihre Stimme.", screen);
-            Assert.Contains("63%", screen);
+            Assert.Contains("75%", screen);
             Assert.Contains("\"onrs\":\"11\"", ServerTable("settelevoting"));
         }
 

@@ -79,6 +79,18 @@ namespace Server
                 if (request.Cookies["JSESSIONID"] == null)
                     context.Response.AppendCookie(new Cookie("JSESSIONID", Guid.NewGuid().ToString("N"), "/"));
                 string path = request.Url.AbsolutePath.Trim('/');
+                // A file of the data other than a table (dateien/x.pdf) answers as itself.
+                var file = Path.Combine(dataDir, Uri.UnescapeDataString(path));
+                if (Path.HasExtension(path) && !path.EndsWith(".json", StringComparison.OrdinalIgnoreCase) && File.Exists(file))
+                {
+                    var content = File.ReadAllBytes(file);
+                    context.Response.ContentType = path.EndsWith(".pdf", StringComparison.OrdinalIgnoreCase) ? "application/pdf" : path.EndsWith(".png", StringComparison.OrdinalIgnoreCase) ? "image/png" : "image/jpeg";
+                    context.Response.ContentLength64 = content.Length;
+                    if (request.HttpMethod != "HEAD")
+                        context.Response.OutputStream.Write(content, 0, content.Length);
+                    context.Response.Close();
+                    return;
+                }
                 JToken answer;
                 int status = 200;
                 lock (tables)
@@ -125,8 +137,20 @@ namespace Server
         // "settelevoting.onrs"}}) sets the field of every record or part of one that has it to the number of stored
         // records whose field lists its onr; "ranges" ({"from": "dateTime"}) keeps the parts of a record whose field is
         // on or after the parameter "from" (on or before for "until"). A check (strict) selects nothing by an empty value.
+        // "params" ({"news": {"detailonr": "gsonr"}}) lets a read's parameter select by another field; an empty name
+        // drops it (it names the asker, not the records).
         JToken Read(string name, System.Collections.Specialized.NameValueCollection parameters, bool strict = false)
         {
+            if (config["params"]?[name] is JObject renamed)
+            {
+                parameters = new System.Collections.Specialized.NameValueCollection(parameters);
+                foreach (var rename in renamed.Properties().Where(p => parameters[p.Name] != null))
+                {
+                    if (rename.Value.ToString() != "")
+                        parameters[rename.Value.ToString()] = parameters[rename.Name];
+                    parameters.Remove(rename.Name);
+                }
+            }
             var tableName = config["tables"]?[name]?.ToString() ?? name;
             var table = Table(tableName);
             if (table == null)

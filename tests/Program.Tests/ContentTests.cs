@@ -72,7 +72,7 @@ namespace Program.Tests
             Tap("[icon f0c9]");
             Tap("Datenschutz");
             Tap("Musterdorf");
-            Assert.Contains("Marktgemeinde Musterdorf, Hauptplatz 1", Screen());
+            Assert.Contains("Datenschutz: Die Marktgemeinde Musterdorf verarbeitet", Screen());
         }
 
         // Job 29

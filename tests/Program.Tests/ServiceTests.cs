@@ -64,14 +64,14 @@ namespace Program.Tests
             Assert.Contains(Phone.Printed, l => l.StartsWith("share "));
         }
 
-        // Job 47: an issue of the newspaper opens as its file.
+        // Job 47: an issue of the newspaper opens as its file, a PDF in the app's viewer.
         [Fact]
         public void NewspaperIssueOpensItsFile()
         {
             OpenTile("ListBeitrag");
             Tap("Gemeindezeitung Dezember 2026");
-            Tap("btnYes");
-            Assert.Contains(Phone.Printed, l => l.Contains("dateien/zeitung-2026-12.pdf"));
+            Tap("[button] btnOeffnen");
+            Assert.Contains("PDF 1 / 1", Screen());
         }
 
         // Job 47: a press release shows its text.

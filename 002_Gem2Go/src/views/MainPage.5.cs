@@ -61,11 +61,9 @@ namespace Gem2Go.views
                             gem2go.data.sql.itemBase sourceItemData = null;
                             gem2go.data.sql.dateiItem target = new gem2go.data.sql.dateiItem();
 
-                            // For Web actions the ActionValue is cast to string, so a Web action
-                            // must carry its URL as a string even when it was classified as a PDF.
-                            // Other actions must carry FileData, and that FileData's Item becomes
-                            // the SenderItem.
-                            if (ale.TypeOfAction == MasterDetailView.ActionType.Web)
+                            // A plain URL (a Web action, or a file whose Open choice handed on its
+                            // URL) becomes the file; a FileData's Item becomes the SenderItem.
+                            if (ale.TypeOfAction == MasterDetailView.ActionType.Web || ale.ActionValue is string)
                             {
                                 target = new gem2go.data.sql.dateiItem
                                 {

@@ -177,7 +177,7 @@ namespace Program.Tests
             Assert.Contains("Finde alle Stationen rund um den Hauptplatz.", Screen());
         }
 
-        // Job 66: tapping a partner company opens its page with its news.
+        // Job 66: tapping a partner company opens its page with its own news, not the municipality's.
         [Fact]
         public void APartnerCompanyOpens()
         {
@@ -185,7 +185,8 @@ namespace Program.Tests
             Tap("Bäckerei Kornblume");
             var screen = Screen();
             Assert.Contains("lblBonusBeschreibung", screen);
-            Assert.Contains("Neuer Spielplatz im Ortszentrum", screen);
+            Assert.Contains("Bäckerei Kornblume: Weihnachtsstollen sind da", screen);
+            Assert.DoesNotContain("Neuer Spielplatz im Ortszentrum", screen);
         }
 
         // Job 67: in the bonus world a signed-in member scans a stamp's QR code and collects it.

@@ -176,7 +176,7 @@ namespace Program.Tests
         [Fact]
         public void ListWithoutServerDataShowsNoEntries()
         {
-            OpenTile("ListImmobilien");
+            OpenTile("ListMeinInserate");
             Assert.Contains("lblNoEntries", Screen());
         }
 

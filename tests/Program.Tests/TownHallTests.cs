@@ -132,7 +132,7 @@ namespace Program.Tests
             Assert.Contains("Leichte Wanderung am Bach", Screen());
         }
 
-        // Job 44: a POI rating is stored by the server and shows when the rating page is opened again.
+        // Job 44: a POI rating is stored by the server and shows with its date when the rating page is opened again; the form does not come back.
         [Fact]
         public void PoiRatingIsStoredAndShownAgain()
         {
@@ -148,8 +148,11 @@ namespace Program.Tests
             Phone.Back();
             Assert.DoesNotContain("Schöner Ausblick", Screen());
             Tap("[icon f005]");
-            Assert.Contains("Schöner Ausblick", Screen());
-            Assert.Contains("[icon f005 f005]", Screen());
+            var screen = Screen();
+            Assert.Contains("Schöner Ausblick", screen);
+            Assert.Contains("[icon f005 f005]", screen);
+            Assert.Contains("(" + System.DateTime.Now.ToString("dd.MM.yyyy") + ")", screen);
+            Assert.DoesNotContain("frmSend", screen);
         }
 
         // Jobs 28 and 45: a gallery photo opens full screen.

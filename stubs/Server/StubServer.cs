@@ -211,7 +211,7 @@ namespace Server
         // HTTP status, "answer": the body); "requires" ({"setkioskplayer": "gemeindeliste"}) stores a write only when
         // its parameters select a record of that table; "steps" ({"table", "field", "add", "limit"}) adds to the
         // field of the selected record up to the record's limit, or without "add" sets a field that reached its
-        // limit back to 0, else refuses. A value "$now" in "adds" is the time of the write, "$onr" the stored record's onr.
+        // limit back to 0, else refuses ("full" names a field that says whether the limit is reached). A value "$now" in "adds" is the time of the write, "$onr" the stored record's onr.
         JToken Write(string name, System.Collections.Specialized.NameValueCollection parameters, ref int status)
         {
             var refusal = config["refusals"]?[name];
@@ -232,6 +232,8 @@ namespace Server
                     known.Clear();
                 else
                     counter.Value = step["add"] != null ? value : 0;
+                if (step["full"] != null && known.Count > 0)
+                    counted[step["full"].ToString()] = (int)counter.Value >= limit;
             }
             if (check != null && (known == null || known.Count == 0))
                 return refused;

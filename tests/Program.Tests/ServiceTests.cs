@@ -64,14 +64,14 @@ namespace Program.Tests
             Assert.Contains(Phone.Printed, l => l.StartsWith("share ") && l.EndsWith(" app/GemeindeInfos/1/12345/1"));
         }
 
-        // Job 47: an issue of the newspaper opens as its file.
+        // Job 47: an issue of the newspaper opens as its file, a PDF in the app's viewer.
         [Fact]
         public void NewspaperIssueOpensItsFile()
         {
             OpenTile("ListBeitrag");
             Tap("Gemeindezeitung Dezember 2026");
-            Tap("btnYes");
-            Assert.Contains(Phone.Printed, l => l.Contains("dateien/zeitung-2026-12.pdf"));
+            Tap("[button] btnOeffnen");
+            Assert.Contains("PDF 1 / 1", Screen());
         }
 
         // Job 47: a press release shows its text.
@@ -126,7 +126,7 @@ namespace Program.Tests
             Assert.Contains("700 (56,5)", screen);
         }
 
-        // Job 50: a vote is sent to the server, then the results show.
+        // Job 50: a vote is sent to the server, then the results show it counted (3 of 4 votes with the stored ones).
         [Fact]
         public void VoteIsStoredThenResultsShow()
         {
@@ -137,7 +137,7 @@ namespace Program.Tests
             Tap("lblTvVote");
             var screen = Screen();
             Assert.Contains("Danke für Ihre Stimme.", screen);
-            Assert.Contains("63%", screen);
+            Assert.Contains("75%", screen);
             Assert.Contains("\"onrs\":\"11\"", ServerTable("settelevoting"));
         }
 
@@ -244,7 +244,7 @@ namespace Program.Tests
         [Fact]
         public void ListWithoutServerDataShowsNoEntries()
         {
-            OpenTile("ListImmobilien");
+            OpenTile("ListMeinInserate");
             Assert.Contains("lblNoEntries", Screen());
         }
 

@@ -146,6 +146,15 @@ namespace Program.Tests
             Assert.Contains("Leichte Wanderung am Bach", Screen());
         }
 
+        // Job 43: a theme category opens with its POIs.
+        [Fact]
+        public void ThemeCategoryOpensWithItsPois()
+        {
+            OpenTile("ListThemen");
+            Tap("Familie & Freizeit");
+            Assert.Contains("Spielplatz Ortszentrum", Screen());
+        }
+
         // Job 44: a POI rating is stored by the server and shows with its date when the rating page is opened again; the form does not come back.
         [Fact]
         public void PoiRatingIsStoredAndShownAgain()

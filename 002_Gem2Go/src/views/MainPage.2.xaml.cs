@@ -1952,6 +1952,7 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.Poi_Kat_Item:
 							case Gem2GoFunktion.POIDetailView:
 							case Gem2GoFunktion.GetPoiData:
+							case Gem2GoFunktion.poiSpeisen_beschreibung:
 								if (lcd.SourceItemData != null && lcd.SourceItemData is poiKat)
 								{
 									masterListView = new poiListView();
@@ -1973,6 +1974,7 @@ namespace Gem2Go.views
 
 							case Gem2GoFunktion.neueRouteWithPraesentation:
 							case Gem2GoFunktion.DetailRoutenAll:
+							case Gem2GoFunktion.locWegbeschreibung:
 								masterDetailView = new routeDetailView();
 								break;
 							#endregion

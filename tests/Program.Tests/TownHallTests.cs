@@ -146,13 +146,14 @@ namespace Program.Tests
             Assert.Contains("Leichte Wanderung am Bach", Screen());
         }
 
-        // Job 43: a theme category opens with its POIs.
+        // Job 43: a theme category opens with its POIs, and a POI there opens its page.
         [Fact]
         public void ThemeCategoryOpensWithItsPois()
         {
             OpenTile("ListThemen");
             Tap("Familie & Freizeit");
-            Assert.Contains("Spielplatz Ortszentrum", Screen());
+            Tap("Spielplatz Ortszentrum");
+            Assert.Contains("[web] Beim Gemeindeamt", Screen());
         }
 
         // Job 44: a POI rating is stored by the server and shows with its date when the rating page is opened again; the form does not come back.

@@ -1952,6 +1952,7 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.Poi_Kat_Item:
 							case Gem2GoFunktion.POIDetailView:
 							case Gem2GoFunktion.GetPoiData:
+							case Gem2GoFunktion.poiDetail:
 							case Gem2GoFunktion.poiSpeisen_beschreibung:
 								if (lcd.SourceItemData != null && lcd.SourceItemData is poiKat)
 								{

@@ -19,9 +19,10 @@ namespace Program.Tests
 
         protected Phone StartPhone()
         {
-            // a started process has the app's statics fresh: the world and the offline switch of an earlier phone are gone
+            // a started process has the app's statics fresh: the world, the offline and the cache switch of an earlier phone are gone
             Gem2Go.Tools.eWorlds = Gem2Go.Tools.Worlds.Default;
             gem2go.data.HttpRequest.EnableOfflineMode = false;
+            gem2go.data.HttpRequest.EnableCaching = true;
             var p = new Phone(ServerUrl, Home);
             p.Start();
             return p;

@@ -150,11 +150,11 @@ namespace Gem2Go
                             if (status != null && status.Count > 0)
                             {
                                 // Only a positive status is stored and restarts the idle timeout.
-                                // A zero or empty reply keeps whatever kiosk number was saved
+                                // A zero or empty reply keeps whatever kioskStatus was saved
                                 // before.
                                 if (status[0].status > 0)
                                 {
-                                    SqlDatabase.setSetting(0, SettingType.UserSettingOnrCustomKiosk, status[0].status);
+                                    SqlDatabase.setSetting(0, SettingType.kioskStatus, status[0].status);
                                     if (_mainPage != null)
                                         _mainPage.ResetIdleTimeout();
                                 }
@@ -163,9 +163,9 @@ namespace Gem2Go
                     }
                     else
                     {
-                        // A kiosk link without playerId always resets the stored kiosk number to
+                        // A kiosk link without playerId always resets the stored kiosk status to
                         // 0.
-                        SqlDatabase.setSetting(0, SettingType.UserSettingOnrCustomKiosk, 0);
+                        SqlDatabase.setSetting(0, SettingType.kioskStatus, 0);
                     }
                 }
             }

@@ -30,13 +30,15 @@ namespace gem2go.data.sql
             UserSettingLastMapDownload, UserSettingOnrCustomKiosk, VereinUrl, appRatingHistoryPageCounter,
             authSettingsAge, authSettingsGastTyp, authSettingsGender,
             authSettingsValidated, dtLastCleaningQuestion, eMail, email, fontSkale, functionVersion, gem2go_gnr, gemeindeFavoriteLastOpen,
-            iDashDashboardOnrGnrWeather, initialGemeinde, isBeaconEnabled, kioskGnr, kioskStatus, lastFundamtUmkreis,
+            iDashDashboardOnrGnrWeather, initialGemeinde, isBeaconEnabled, kioskGnr, lastFundamtUmkreis,
             lastSelecteedNewsGemeinde, lastUsedGemeindeFilter, lastUsedGnr, lastVAFilter, letzteGemeindeIdFilter, letzteMitteilung,
             mapType, meineGemeindeNr, name, newsListOnrGnr, profilAT, profileAnschrift, profileEmail, profileVorname,
             ratingShowTimeStamp, selectedGemeinde, selectedKiosk, selectedUser, selectedUserSalt, token, ui_language,
             unicornGewinnspielComplete, userRated, gemeindeCustomBackground, gemeindeAdministratoren, gemeindebeauftragte,
             // The rating overlay's starts, "later" and "rate", and the theme of the app settings, are read under these names
             appRatingHistoryRun = RatingOverlayAktionCount, appRatingNextTimestamp = ratingShowTimeStamp, appRatingEnabled = userRated, Theme = DesignMode,
+            // the kiosk player's number that setKioskPlayer answers is read as the custom kiosk's
+            kioskStatus = UserSettingOnrCustomKiosk,
             // The Talberex sign-in is written under these names and read under the Gsnr/Emergo ones: one setting each
             TalberexAuthToken = GsnrMobileApiClientToken, Talberex_AuthToken = GsnrMobileApiClientToken, TalberexClientId = GsnrMobileApiClientId,
             TalberexDeviceId = GsnrMobileApiDeviceId, TalberexDeviceName = GsnrMobileApiDeviceName, TalberexIsPCard = EmergoMobilePCardMode,

@@ -121,6 +121,19 @@ namespace Program.Tests
             Assert.Contains("Glossar", Screen());
         }
 
+        // Jobs 4, 8: a scanned link into another municipality keeps the favourites below; a later link opens.
+        [Fact]
+        public void AScannedLinkToAnotherMunicipalityKeepsLaterLinksWorking()
+        {
+            ChooseMusterdorf();
+            Tap("[icon f0c9]");
+            Tap("lblHdrEinstellungen");
+            Tap("lblQrScanner");
+            Phone.Execute("scan " + QrImage("gem2go://home?gnr=12346&category=GlossarListView"));
+            Phone.Open("gem2go12de://home?gnr=12345&category=VAList");
+            Assert.Contains("Adventmarkt am Hauptplatz", Screen());
+        }
+
         // Job 6: the bar's menu icon opens the side menu; a tile opens its list, a row its detail.
         [Fact]
         public void AMenuTileOpensItsListAndARowItsDetail()

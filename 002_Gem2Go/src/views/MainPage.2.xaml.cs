@@ -3055,7 +3055,7 @@ namespace Gem2Go.views
 
 								// Removal runs backwards for the same reason as the world redirect
 								// above.
-								for (int i = viewContainers.Count - 1; i >= 0; i--)
+								for (int i = viewContainers.Count - 1; i > 0; i--)
 								{
 									removeViewContainer(viewContainers[i]);
 								}

@@ -189,6 +189,17 @@ namespace Program.Tests
             Assert.Contains("Gemeindeamt Musterdorf", Screen());
         }
 
+        // Job 23: a marker without a link does nothing; the AR view stays.
+        [Fact]
+        public void ArMarkerWithoutALinkKeepsTheView()
+        {
+            OpenTile("Karte");
+            Tap("btnCancel");
+            Tap("f06e");
+            Tap("[marker] Recyclinghof");
+            Assert.Contains("[marker] Gemeindeamt", Screen());
+        }
+
         // Job 60: the contest entry is sent and thanked for.
         [Fact]
         public void UnicornContestEntryIsSent()

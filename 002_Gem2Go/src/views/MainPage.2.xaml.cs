@@ -877,7 +877,7 @@ namespace Gem2Go.views
 
 						map.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 
-						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback((s, ev) => !(ev is LoadContentByUrlEventArgs pinUrl && string.IsNullOrEmpty(pinUrl.Url)) && HandleMapClickAction(s, ev, map, sender)), true);
+						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback((s, ev) => HandleMapClickAction(s, ev, map, sender)), true);
 						return;
 					}
 
@@ -943,7 +943,7 @@ namespace Gem2Go.views
 						map.SetBarButtons += new ViewContainer.BarButtonDelegate(SetBarButtons);
 						map.ContentLoaded += (s, ev) => { Content_Loaded(s, ev); };
 
-						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback((s, ev) => !(ev is LoadContentByUrlEventArgs pinUrl && string.IsNullOrEmpty(pinUrl.Url)) && HandleMapClickAction(s, ev, map, sender)), true);
+						map.LoadDetailData(lcd.MapData, new MapViewRender.PinClickCallback((s, ev) => HandleMapClickAction(s, ev, map, sender)), true);
 						// The bar buttons are restored only after the map starts loading, because
 						// the map has just subscribed to SetBarButtons.
 						map.RestoreBarButtons();

@@ -424,6 +424,10 @@ namespace Gem2Go.views
 
         private static LoadContentEventArgs CreateLoadContentFromUrl(string url)
         {
+            // A map pin or AR marker without a link opens nothing: MainPage_SwitchContent ignores null.
+            if (string.IsNullOrEmpty(url))
+                return null;
+
             App.AppStartParameter startParameter = Tools.GetStartParameter(string.Concat("gem2go://", url));
             // The string fields are filled from the parsed numbers so consumers that read onr or
             // onrgnr as text see the same values.

@@ -63,6 +63,19 @@ namespace Program.Tests
             Assert.DoesNotContain("00000000-0000-4000-8000-000000000005", stored);
         }
 
+        // Job 13: a topic switched on shows as on when the push settings open again.
+        [Fact]
+        public void ATopicSwitchedOnStaysOnWhenReopened()
+        {
+            OpenMenuTile("[icon f39b]");
+            Tap("lblPushVerwalten");
+            Tap((Phone.Screen().FindIndex(i => i.Text == "Aktuelles") + 2).ToString());
+            Phone.Back();
+            Tap("lblPushVerwalten");
+            var rows = Phone.Screen();
+            Assert.Equal("[icon f14a]", rows[rows.FindIndex(i => i.Text == "Aktuelles") + 1].Text);
+        }
+
         // Job 30: the reminder switch of an event's date sets a reminder the day before (at the hour of now); it reaches the server with the push tags.
         [Fact]
         public void AnEventDateReminderIsSent()

@@ -94,7 +94,8 @@ namespace gem2go.data.sql
         public DateTime ObjektAktionsDatum { get; set; }
         public Guid KachelGid { get; set; }
         public DateTime PushDate { get; set; }
-        public int DataRecordId { get; set; }
+        // The stored record's id, so a stored tag shows as switched on; 0 while not stored.
+        public int DataRecordId { get { return Id; } }
     }
 
     public class pushmsg

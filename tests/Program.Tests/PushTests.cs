@@ -76,6 +76,22 @@ namespace Program.Tests
             Assert.Equal("[icon f14a]", rows[rows.FindIndex(i => i.Text == "Aktuelles") + 1].Text);
         }
 
+        // Job 13: a street picked in the street search shows in the push settings, and its push reaches the server.
+        [Fact]
+        public void AStreetPickedInTheSearchShowsAndIsSent()
+        {
+            OpenMenuTile("[icon f39b]");
+            Tap("lblPushVerwalten");
+            Tap("lblStrasseWaehlen");
+            Assert.True(Phone.Type("searchInList", "Mühl"));
+            Tap("Mühlbachweg (Restmüll)");
+            var screen = Screen();
+            Assert.Contains("nachrichtendienstStrasse", screen);
+            Assert.Contains("Mühlbachweg (Restmüll)", screen);
+            Phone.Switch();
+            Assert.Contains("Mühlbachweg", ServerTable("setpush"));
+        }
+
         // Job 30: the reminder switch of an event's date sets a reminder the day before (at the hour of now); it reaches the server with the push tags.
         [Fact]
         public void AnEventDateReminderIsSent()

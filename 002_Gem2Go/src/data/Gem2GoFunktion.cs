@@ -96,7 +96,8 @@ namespace gem2go.data
             vaListKtOrt, veranstatltungListItem, htmllinkitem, sehenswuerdigkeitItem, newsKategorieItem, sehenswuerdigkeit,
             BonusScanner, Unknown, BonusRegistrierkasseScanner, UserAppSettings, OfflineModeSettings,
             Bildnachweis, LoginActivation, FAQ, APP_SITZUNGSPROTOKOLL_DETAIL, APP_SN_LOGIN_SUCCESS, NONE, SprechzeitenDetails,
-            setPushStrassen, getAdresssuche, getAdresssucheObjekteJA, getPushNachrichtenLayout, Televoting, dl_gem2gomasterdata,
+            // 137: the push list of one street (pushListView), which a street picked in the street search opens
+            setPushStrassen, getAdresssuche, getAdresssucheObjekteJA, getPushNachrichtenLayout = 137, Televoting = getAdresssucheObjekteJA + 2, dl_gem2gomasterdata,
             contact, settings, thmWerbeangebote_liste, thmWerbeangebote_detail, thmServiceeinrichtungen_liste, thmServiceeinrichtungen_detail,
             thmVeranstaltungen_liste, thmVeranstaltungen_detail, locWegbeschreibung, poiSpeisen_beschreibung, link,
             thmKacheloffrierte_detail, HTMLLinkKioskQr, restViewVeranstaltung, restGetVeranstaltungsListeFromGS, VERORDNUN_SHOW_DETAIL,

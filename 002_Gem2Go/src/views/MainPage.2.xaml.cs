@@ -1398,6 +1398,7 @@ namespace Gem2Go.views
 							case Gem2GoFunktion.PushListeVoeDetail:
 							case Gem2GoFunktion.PushListeVklDetail:
 							case Gem2GoFunktion.PushListeVotDetail:
+							case Gem2GoFunktion.getPushNachrichtenLayout:
 								keepMenuOnStack = false;
 								masterDetailView = new pushListView(busyIndicator, lcd.SourceItemData is pushStrassenSaveItem ? (pushStrassenSaveItem)lcd.SourceItemData : null);
 								((pushListView)masterDetailView).PushesChanged += (funktion, add, totalCount) => { };
@@ -2103,6 +2104,8 @@ namespace Gem2Go.views
 							#region StrassenSuche
 							case Gem2GoFunktion.StrassenSucheVonNach:
 							case Gem2GoFunktion.StrassenSucheStandort:
+							case Gem2GoFunktion.muellkalenderstrassendetail:
+							case Gem2GoFunktion.muellkalenderstrassendetailhausnummer:
 								masterDetailView = new strassenSearchView(busyIndicator);
 								break;
 							#endregion

@@ -107,7 +107,11 @@ namespace Syncfusion.XForms.ComboBox
                 if (selectedIndex != value)
                 {
                     selectedIndex = value;
-                    Changed();
+                    // only a set that selects an item raises SelectionChanged; -1 selects none
+                    if (value >= 0)
+                        Changed();
+                    else
+                        Render();
                 }
             }
         }

@@ -126,6 +126,17 @@ namespace Program.Tests
             Assert.Contains("700 (56,5)", screen);
         }
 
+        // Job 49: an election lists its polling districts by name; a district opens its own result.
+        [Fact]
+        public void ADistrictOpensItsResult()
+        {
+            OpenTile("ListWahlterminSOLNOREN");
+            Tap("Gemeinderatswahl 2025");
+            Tap("Sprengel 2 – Gemeindeamt");
+            Phone.Scroll(false);
+            Assert.Contains("320 (54,2)", Screen());
+        }
+
         // Job 50: a vote is sent to the server, then the results show it counted (3 of 4 votes with the stored ones).
         [Fact]
         public void VoteIsStoredThenResultsShow()

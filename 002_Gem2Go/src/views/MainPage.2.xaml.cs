@@ -2178,6 +2178,7 @@ namespace Gem2Go.views
 
 							#region Wahlsprengel
 							case Gem2GoFunktion.DetailWaehlerverzeichnis:
+							case Gem2GoFunktion.getWahlDetail:
 								masterDetailView = new sprengelDetailView();
 								break;
 							#endregion

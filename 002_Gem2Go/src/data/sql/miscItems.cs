@@ -166,6 +166,8 @@ namespace gem2go.data.sql
     public class sprengelItem : itemBase
     {
         public int WahlOnr { get; set; }
+        // the district's name (bez), which the election's district rows bind to
+        public string Bezeichnung { get { return Bez; } }
     }
 
     public class wahlErgebnissItem : itemBase

@@ -135,7 +135,9 @@ namespace Server
         // only a read that names it; a "private" table (users, cards) is read only through a check or another name;
         // a "single" table answers its first selected record alone. "counts" ({"ListTelevoting": {"Anzahl":
         // "settelevoting.onrs"}}) sets the field of every record or part of one that has it to the number of stored
-        // records whose field lists its onr; "ranges" ({"from": "dateTime"}) keeps the parts of a record whose field is
+        // records whose field lists its onr; "found" ({"ListSchnitzeljagd": {"userpunkte": {"table": "setschnitzeljagdgeraetepoi",
+        // "field": "poionr", "value": "punkte", "by": "deviceid"}}}) sets it to the part's "value" when the asker (see Own) stored a
+        // record whose "field" is the part's onr, else to 0; "ranges" ({"from": "dateTime"}) keeps the parts of a record whose field is
         // on or after the parameter "from" (on or before for "until"). A check (strict) selects nothing by an empty value.
         // "params" ({"news": {"detailonr": "gsonr"}}) lets a read's parameter select by another field; an empty name
         // drops it (it names the asker, not the records).
@@ -164,6 +166,13 @@ namespace Server
                 var stored = Table(source[0]) ?? new JArray();
                 foreach (var part in records.SelectMany(r => r.DescendantsAndSelf().OfType<JObject>()).Where(o => Field(o, count.Name) != null).ToList())
                     part[Field(part, count.Name).Name] = stored.Children<JObject>().Count(r => (Field(r, source[1])?.Value.ToString() ?? "").Split(',').Contains(Field(part, "onr")?.Value.ToString()));
+            }
+            foreach (var found in (config["found"]?[tableName] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+            {
+                var stored = Table(found.Value["table"].ToString()) ?? new JArray();
+                foreach (var part in records.SelectMany(r => r.DescendantsAndSelf().OfType<JObject>()).Where(o => Field(o, found.Name) != null).ToList())
+                    part[Field(part, found.Name).Name] = stored.Children<JObject>().Any(r => Field(r, found.Value["field"].ToString())?.Value.ToString() == Field(part, "onr")?.Value.ToString()
+                        && Own(r, found.Value, parameters)) ? Field(part, found.Value["value"].ToString())?.Value ?? 0 : 0;
             }
             var ranges = (config["ranges"]?[tableName] as JObject)?.Properties().Where(p => DateTime.TryParse(parameters[p.Name], out _)).ToList();
             if (ranges != null && ranges.Count > 0)
@@ -200,6 +209,10 @@ namespace Server
             return value.Split(',').Any(v => string.Equals(field.Value.ToString(), v.Trim(), StringComparison.OrdinalIgnoreCase));
         }
 
+        // A stored record is the asker's when the request's parameters that "by" names select it (one the request leaves out selects any).
+        static bool Own(JObject record, JToken rule, System.Collections.Specialized.NameValueCollection parameters) =>
+            (rule["by"]?.ToString().Split(',') ?? new string[0]).All(k => Selects(record, k, parameters[k]));
+
         static JProperty Field(JObject record, string name) => record.Properties().FirstOrDefault(p => string.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
 
         // A write is stored in the table that server.json names for it ("writes": {"setAnfrage": "AnfrageListe"}),
@@ -212,6 +225,8 @@ namespace Server
         // its parameters select a record of that table; "steps" ({"table", "field", "add", "limit"}) adds to the
         // field of the selected record up to the record's limit, or without "add" sets a field that reached its
         // limit back to 0, else refuses ("full" names a field that says whether the limit is reached). A value "$now" in "adds" is the time of the write, "$onr" the stored record's onr.
+        // "clears" ({"resetschnitzeljagd": {"table": "setschnitzeljagdgeraetepoi", "field": "poionr", "of": "GetRouteData", "by": "deviceid"}})
+        // removes the asker's stored records of "table" whose "field" is the onr of a part of the records of "of" that the write selects.
         JToken Write(string name, System.Collections.Specialized.NameValueCollection parameters, ref int status)
         {
             var refusal = config["refusals"]?[name];
@@ -240,6 +255,12 @@ namespace Server
             status = 200;
             if (config["checks"]?[name] != null)
                 return known[0];
+            if (config["clears"]?[name] is JObject clear)
+            {
+                var onrs = ((Read(clear["of"].ToString(), parameters) as JArray) ?? new JArray()).Children<JObject>().SelectMany(r => r.Descendants().OfType<JObject>()).Select(o => Field(o, "onr")?.Value.ToString()).ToList();
+                foreach (var r in (Table(clear["table"].ToString()) ?? new JArray()).Children<JObject>().Where(r => onrs.Contains(Field(r, clear["field"].ToString())?.Value.ToString()) && Own(r, clear, parameters)).ToList())
+                    r.Remove();
+            }
             var tableName = config["writes"]?[name]?.ToString() ?? name;
             var table = Table(tableName);
             if (table == null)

@@ -381,12 +381,31 @@ namespace Gem2Go
         /// tracked, in reihung order, one point at a time. Otherwise every active, unsent, non-quiz
         /// point counts in any order.
         /// </summary>
-        public static void StartSchnitzelJagdTask(int Gnr, int schnitzeljagdOnr = int.MinValue)
+        public static void StartSchnitzelJagdTask(int Gnr, int schnitzeljagdOnr = int.MinValue, List<jsonRouteListItem> routes = null)
         {
             // ScannerGnr is shared with the beacon scanner. Starting either task overwrites the
             // value the other uses.
             SchnitzeljagdOnr = schnitzeljagdOnr;
             ScannerGnr = Gnr;
+            // The started hunt's stations from the view's route answer, one row each, before the
+            // loop reads them; a row already stored stays as it is.
+            string user = SqlDatabase.getSetting(0, SettingType.selectedUserSalt, ""), userId = SqlDatabase.getSetting(0, SettingType.selectedUser, "");
+            var storedItems = SqlDatabase.SchnitzelJagdList(Gnr, user, userId);
+            foreach (jsonRouteListItem route in routes ?? new List<jsonRouteListItem>())
+            {
+                foreach (jsonPoiListItem poi in (route.pois ?? new List<jsonPoiListItem>()).Where(p => !storedItems.Any(a => a.onr == route.onr && a.poiOnr == p.onrAsInt)))
+                {
+                    schnitzeljagdUserPunkteItem item = new schnitzeljagdUserPunkteItem();
+                    item.loadFromJson(Gnr, true, poi);
+                    item.Gnr = Gnr;
+                    item.onr = route.onr;
+                    item.poiOnr = poi.onrAsInt;
+                    item.User = user;
+                    item.UserId = userId;
+                    item.aktiv = true;
+                    SqlDatabase.SchnitzelJagdUpdate(item);
+                }
+            }
             cts = new CancellationTokenSource();
             if (Device.RuntimePlatform == "iOS")
             {

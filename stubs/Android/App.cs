@@ -335,7 +335,9 @@ namespace Android.App
                 return channels.TryGetValue(channelId, out var channel) ? channel : null;
         }
 
-        public void Notify(int id, Notification notification) => PhoneRecorder.Record("notification: " + notification.Title + " - " + notification.Text);
+        // A notification that opens a link shows it, so a person can open it as a tap would.
+        public void Notify(int id, Notification notification) => PhoneRecorder.Record("notification: " + notification.Title + " - " + notification.Text
+            + (notification.ContentIntent?.Intent?.Data != null ? " -> " + notification.ContentIntent.Intent.Data : ""));
     }
 
     public class Dialog : Java.Lang.Object

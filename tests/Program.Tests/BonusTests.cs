@@ -388,6 +388,26 @@ namespace Program.Tests
             Assert.DoesNotContain("Dorfbrunnen", Screen());
         }
 
+        // Jobs 57 and 58: at a station of the started hunt a notification links to it; opened, its points count in the awards and the list.
+        [Fact]
+        public void AStationFoundOnTheHuntCountsItsPoints()
+        {
+            OpenTile("Schnitzeljagd");
+            Phone.Gps(48.2108, 14.2899);
+            Tap("lblSnStart");
+            for (int i = 0; i < 50 && !Phone.Printed.Any(l => l.Contains("lblSnPush")); i++)
+                Phone.Wait();
+            Phone.Open(Phone.Printed.Last(l => l.Contains("lblSnPush")).Split(" -> ")[1]);
+            Assert.Contains("Station 1 der Dorfrallye", Screen());
+            Tap("[icon f0c9]");
+            Tap("Auszeichnungen");
+            Assert.Contains("10 lblPunkte", Screen());
+            Tap("[icon f0c9]");
+            Tap("Schnitzeljagd");
+            Assert.Contains("10/30", Screen());
+            Tap("lblSnStop");
+        }
+
         // Job 58: an award opens with its text.
         [Fact]
         public void AnAwardOpens()

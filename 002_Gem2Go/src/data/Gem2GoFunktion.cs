@@ -107,7 +107,9 @@ namespace gem2go.data
             FUNKTION_AMTSTAFEL = 66, FUNKTION_OCTOPUS = 99, FUNKTION_KIRCHENZEITUNG = 159, GUTSCHEINE_GUTSCHEIN = 190, STEMPELKARTE_STEMPELKARTE = 211,
             undefined = none,
             // the settings' "manage pushes", the message centre's push bar and a club's or company's bell open the push list's full list
-            PushVerwalten = gemeindepushlist, nachrichtencenter = gemeindepushlist, NachrichtendienstBenachrichtigungContent = gemeindepushlist
+            PushVerwalten = gemeindepushlist, nachrichtencenter = gemeindepushlist, NachrichtendienstBenachrichtigungContent = gemeindepushlist,
+            // a treasure hunt's link to a found station (detailview?category=poi) opens the POI page
+            poi = POIDetailView
         }
     }
 }

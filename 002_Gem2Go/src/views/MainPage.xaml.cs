@@ -491,6 +491,7 @@ namespace Gem2Go.views
                     {
                         Target = LoadContentEventArgs.SwitchTarget.GenericView,
                         TargetFunktion = param.Funktion,
+                        Schnitzeljagd = param.Schnitzeljagd,
                         SourceItemData = param
                     });
                     isUrlLoading = false;

@@ -316,7 +316,7 @@ namespace Gem2Go.views
                                 textstartbtn.Text = AppResourceTexts.lblSnStop;
                                 // Once tracking starts, the page switches to the map of all points
                                 // of interest of these routes.
-                                App.StartSchnitzelJagdTask(connection.Gnr, int.MinValue);
+                                App.StartSchnitzelJagdTask(connection.Gnr, int.MinValue, sjlist[0].routes);
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     OnSwitchContent(sender, new LoadContentEventArgs

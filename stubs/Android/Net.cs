@@ -184,9 +184,17 @@ namespace Android.Provider
         public static class Secure
         {
             public const string AndroidId = "android_id";
-            static readonly string androidId = Guid.NewGuid().ToString("N").Substring(0, 16);
 
-            public static string GetString(ContentResolver resolver, string name) => name == AndroidId ? androidId : null;
+            // The phone's id is made at its first start and kept with its files, as Android keeps it across restarts
+            public static string GetString(ContentResolver resolver, string name)
+            {
+                if (name != AndroidId)
+                    return null;
+                var file = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), ".android_id");
+                if (!System.IO.File.Exists(file))
+                    System.IO.File.WriteAllText(file, Guid.NewGuid().ToString("N").Substring(0, 16));
+                return System.IO.File.ReadAllText(file);
+            }
         }
 
         public static class Global

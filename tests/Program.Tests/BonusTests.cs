@@ -438,8 +438,7 @@ namespace Program.Tests
             Tap("Stempelpässe");
             Tap("Brot-Stempelpass");
             Tap("lblBonusStempelpassEinloesen");
-            using (var client = new System.Net.Http.HttpClient())
-                Assert.True(client.GetStringAsync(ServerUrl + "/setcashstempelpass?sessionid=s-anna").Result.Contains("\"onr\":\"3\""), Screen());
+            Assert.Contains("\"onr\":\"3\"", ServerTable("setcashstempelpass?sessionid=s-anna"));
         }
     }
 }

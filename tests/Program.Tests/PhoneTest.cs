@@ -17,18 +17,31 @@ namespace Program.Tests
 
         protected Phone Phone => phone ??= StartPhone();
 
-        protected Phone StartPhone()
+        protected Phone StartPhone(string home = null)
         {
             // a started process has the app's statics fresh: the world, the offline and the cache switch of an earlier phone are gone
             Gem2Go.Tools.eWorlds = Gem2Go.Tools.Worlds.Default;
             gem2go.data.HttpRequest.EnableOfflineMode = false;
             gem2go.data.HttpRequest.EnableCaching = true;
-            var p = new Phone(ServerUrl, Home);
+            var p = new Phone(ServerUrl, home ?? Home);
             p.Start();
             return p;
         }
 
+        // Another phone, with files of its own, takes this one's place.
+        protected void UseAnotherPhone() => phone = StartPhone(Path.Combine(Home, "another"));
+
         protected string Screen() => Phone.ScreenText();
+
+        // What the server stored for a call; empty when it got none.
+        protected string ServerTable(string name)
+        {
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                var answer = client.GetAsync(ServerUrl + "/" + name).Result;
+                return answer.IsSuccessStatusCode ? answer.Content.ReadAsStringAsync().Result : "";
+            }
+        }
 
         // The first start may ask whether to add the nearest municipality by GPS; the tests answer no.
         protected void AnswerGpsQuestion()

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Net.Http;
 using Xunit;
 
 namespace Program.Tests
@@ -11,16 +10,6 @@ namespace Program.Tests
             ChooseMusterdorf();
             Tap("[icon f0c9]");
             Tap(title);
-        }
-
-        // What the server stored for a call; empty when it got none.
-        string ServerTable(string name)
-        {
-            using (var client = new HttpClient())
-            {
-                var answer = client.GetAsync(ServerUrl + "/" + name).Result;
-                return answer.IsSuccessStatusCode ? answer.Content.ReadAsStringAsync().Result : "";
-            }
         }
 
         // Job 14: after "yes" the standard push tags reach the server once the app has been in the background.

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using Xunit;
 
 namespace Program.Tests
@@ -12,12 +11,6 @@ namespace Program.Tests
         {
             ChooseMusterdorf();
             Phone.Open("gem2go12de://home?gnr=12345&category=" + funktion);
-        }
-
-        string ServerTable(string name)
-        {
-            using (var client = new HttpClient())
-                return client.GetStringAsync(ServerUrl + "/" + name).Result;
         }
 
         // Job 55: a request with photo and location is sent and then shows in the list of own requests.
@@ -130,15 +123,30 @@ namespace Program.Tests
         [Fact]
         public void VoteIsStoredThenResultsShow()
         {
+            VoteForLindenplatz();
+            var screen = Screen();
+            Assert.Contains("Danke für Ihre Stimme.", screen);
+            Assert.Contains("75%", screen);
+            Assert.Contains("\"onrs\":\"11\"", ServerTable("settelevoting"));
+        }
+
+        void VoteForLindenplatz()
+        {
             OpenTile("ListTelevoting");
             Tap("Wie soll der neue Dorfplatz heißen?");
             Phone.Scroll(false);
             Tap("Lindenplatz");
             Tap("lblTvVote");
-            var screen = Screen();
-            Assert.Contains("Danke für Ihre Stimme.", screen);
-            Assert.Contains("75%", screen);
-            Assert.Contains("\"onrs\":\"11\"", ServerTable("settelevoting"));
+        }
+
+        // Each phone is a device of its own (its id kept with its files): another phone's vote counts beside the first one's (4 of 5).
+        [Fact]
+        public void AnotherPhonesVoteCountsBesideTheFirst()
+        {
+            VoteForLindenplatz();
+            UseAnotherPhone();
+            VoteForLindenplatz();
+            Assert.Contains("80%", Screen());
         }
 
         // Job 51: the municipality's info card and the weather forecast come from the server.

@@ -1,11 +1,13 @@
 // Stand-in for the app's web services (content server, Talberex access API, gift-card balance): answers from data/.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json.Linq;
@@ -138,7 +140,9 @@ namespace Server
         // records whose field lists its onr; "ranges" ({"from": "dateTime"}) keeps the parts of a record whose field is
         // on or after the parameter "from" (on or before for "until"). A check (strict) selects nothing by an empty value.
         // "params" ({"news": {"detailonr": "gsonr"}}) lets a read's parameter select by another field; an empty name
-        // drops it (it names the asker, not the records).
+        // drops it (it names the asker, not the records). "joins" ({"users": {"bonusStatusTypId": "getbenutzer.onr"}}) gives a
+        // record the field of the record of another table with the same value of the named field; a list field gets all
+        // such records added ({"GussaListeNeu": {"walletbeleg": "setsendrechnung.sessionid"}}).
         JToken Read(string name, System.Collections.Specialized.NameValueCollection parameters, bool strict = false)
         {
             if (config["params"]?[name] is JObject renamed)
@@ -164,6 +168,19 @@ namespace Server
                 var stored = Table(source[0]) ?? new JArray();
                 foreach (var part in records.SelectMany(r => r.DescendantsAndSelf().OfType<JObject>()).Where(o => Field(o, count.Name) != null).ToList())
                     part[Field(part, count.Name).Name] = stored.Children<JObject>().Count(r => (Field(r, source[1])?.Value.ToString() ?? "").Split(',').Contains(Field(part, "onr")?.Value.ToString()));
+            }
+            foreach (var join in (config["joins"]?[tableName] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+            {
+                var source = join.Value.ToString().Split('.');
+                records = records.Select(r => (JObject)r.DeepClone()).ToList();
+                foreach (var record in records)
+                {
+                    var joined = Table(source[0])?.Children<JObject>().Where(r => string.Equals(Field(r, source[1])?.Value.ToString(), Field(record, source[1])?.Value.ToString(), StringComparison.OrdinalIgnoreCase)).ToList();
+                    if (Field(record, join.Name)?.Value is JArray list)
+                        joined?.ForEach(r => list.Add(r));
+                    else if (joined?.FirstOrDefault() is JObject first && Field(first, join.Name) != null)
+                        record[join.Name] = Field(first, join.Name).Value;
+                }
             }
             var ranges = (config["ranges"]?[tableName] as JObject)?.Properties().Where(p => DateTime.TryParse(parameters[p.Name], out _)).ToList();
             if (ranges != null && ranges.Count > 0)
@@ -205,19 +222,49 @@ namespace Server
         // A write is stored in the table that server.json names for it ("writes": {"setAnfrage": "AnfrageListe"}),
         // or in a table of its own name, and shows in later reads ("renames" gives a sent name the field name the
         // reads use; "adds" the fields the server sets on a stored write, such as an accepted status; "keys" names
-        // the fields, comma-separated, by which a write updates an older record). Writes
+        // the fields, comma-separated, by which a write updates an older record; "deletes" names the parameter by
+        // which it removes that record instead, and is refused when there is none). Writes
         // that server.json marks as "checks" ({"login": "users"}) answer only with a record of that table that
-        // their parameters select, else null. "refusals" gives what a refused write answers instead ("status": the
-        // HTTP status, "answer": the body); "requires" ({"setkioskplayer": "gemeindeliste"}) stores a write only when
-        // its parameters select a record of that table; "steps" ({"table", "field", "add", "limit"}) adds to the
-        // field of the selected record up to the record's limit, or without "add" sets a field that reached its
-        // limit back to 0, else refuses ("full" names a field that says whether the limit is reached). A value "$now" in "adds" is the time of the write, "$onr" the stored record's onr.
+        // their parameters select (or with their "adds", filled from it), else null. "refusals" gives what a refused
+        // write answers instead ("status": the HTTP status, "answer": the body); "requires" ({"setkioskplayer":
+        // "gemeindeliste"}) stores a write only when its parameters select a record of that table, or, for each
+        // "table.field,field" it lists (space-separated), when a record of that table has the write's values of those
+        // fields ("getbenutzer.sessionid": a signed-in user's write); "unique" ({"registeruser": "username"}) refuses
+        // a write whose values of those fields a stored record of its table has already; "patterns" ({"setsendrechnung":
+        // {"qrtext": regex}}) refuses a write whose parameter the pattern does not match and stores the pattern's named
+        // groups as fields (a group matched several times, such as a receipt's amounts, the whole part of their sum);
+        // "steps" ({"table", "field", "add", "limit"}) adds to the field of the selected record ("add": a number, or the
+        // name of a field of the write) up to the record's limit, or without "add" sets a field that reached its limit
+        // back to 0, else refuses ("full" names a field that says whether the limit is reached); with "by" and "values"
+        // it sets the field to the value of the write's parameter "by" in "values" (setjoinbonusprogram: the app sets
+        // its flag "join" to leave the programme, loginDetailView.4). A value "$now" in "adds" is the
+        // time of the write, "$field" in a text that field of the record ("$onr" the stored record's onr).
         JToken Write(string name, System.Collections.Specialized.NameValueCollection parameters, ref int status)
         {
             var refusal = config["refusals"]?[name];
             status = (int?)refusal?["status"] ?? 200;
             JToken refused = refusal?["answer"] ?? JValue.CreateNull();
-            var check = config["checks"]?[name]?.ToString() ?? config["requires"]?[name]?.ToString();
+            var tableName = config["writes"]?[name]?.ToString() ?? name;
+            var table = Table(tableName);
+            var record = new JObject();
+            foreach (var key in parameters.AllKeys.Where(k => k != null))
+                record[config["renames"]?[name]?[key]?.ToString() ?? key] = parameters[key];
+            foreach (var pattern in (config["patterns"]?[name] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+            {
+                var match = Regex.Match(parameters[pattern.Name] ?? "", pattern.Value.ToString());
+                if (!match.Success)
+                    return refused;
+                foreach (var group in match.Groups.Cast<Group>().Where(g => g.Success && !char.IsDigit(g.Name[0])))
+                    record[group.Name] = group.Captures.Count < 2 ? group.Value
+                        : (int)Math.Floor(group.Captures.Sum(c => decimal.Parse(c.Value.Replace(',', '.'), CultureInfo.InvariantCulture)));
+            }
+            var keys = config["keys"]?[name]?.ToString().Split(',');
+            var old = keys == null ? null : table?.Children<JObject>().FirstOrDefault(r => keys.All(k => record[k] != null && string.Equals(Field(r, k)?.Value.ToString(), record[k]?.ToString(), StringComparison.OrdinalIgnoreCase)));
+            var deleting = bool.TryParse(parameters[config["deletes"]?[name]?.ToString() ?? ""], out var delete) && delete;
+            var required = config["requires"]?[name]?.ToString().Split(' ') ?? new string[0];
+            if ((deleting && old == null) || required.Any(r => r.Contains('.') && !Holds(r, record)) || (config["unique"]?[name] != null && Holds(tableName + "." + config["unique"][name], record)))
+                return refused;
+            var check = config["checks"]?[name]?.ToString() ?? required.FirstOrDefault(r => !r.Contains('.'));
             var step = config["steps"]?[name];
             if (step != null)
                 check = step["table"].ToString();
@@ -226,12 +273,13 @@ namespace Server
             {
                 var counted = Table(config["tables"]?[check]?.ToString() ?? check).Children<JObject>().First(r => JToken.DeepEquals(r, known[0]));
                 var counter = Field(counted, step["field"].ToString());
-                var limit = (int?)Field(counted, step["limit"].ToString())?.Value ?? 0;
-                var value = (int)counter.Value + ((int?)step["add"] ?? 0);
-                if (step["add"] != null ? value > limit : value < limit)
+                var limit = (int?)Field(counted, step["limit"]?.ToString() ?? "")?.Value ?? int.MaxValue;
+                var value = (int)counter.Value + ((int?)(step["add"]?.Type == JTokenType.String ? record[step["add"].ToString()] : step["add"]) ?? 0);
+                var set = step["values"]?[parameters[step["by"]?.ToString() ?? ""] ?? ""];
+                if (step["values"] != null ? set == null : step["add"] != null ? value > limit : value < limit)
                     known.Clear();
                 else
-                    counter.Value = step["add"] != null ? value : 0;
+                    counter.Value = set ?? (step["add"] != null ? value : 0);
                 if (step["full"] != null && known.Count > 0)
                     counted[step["full"].ToString()] = (int)counter.Value >= limit;
             }
@@ -239,32 +287,34 @@ namespace Server
                 return refused;
             status = 200;
             if (config["checks"]?[name] != null)
-                return known[0];
-            var tableName = config["writes"]?[name]?.ToString() ?? name;
-            var table = Table(tableName);
+                return config["adds"]?[name] is JObject answer ? new JObject(answer.Properties().Select(p => new JProperty(p.Name, Fill(p.Value, (JObject)known[0])))) : known[0];
             if (table == null)
                 tables[tableName] = table = new JArray();
-            var record = new JObject();
-            foreach (var key in parameters.AllKeys.Where(k => k != null))
-                record[config["renames"]?[name]?[key]?.ToString() ?? key] = parameters[key];
+            record["onr"] = record["onr"] ?? old?["onr"] ?? (table.Children<JObject>().Select(r => int.TryParse((string)r["onr"], out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1);
             foreach (var field in (config["adds"]?[name] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
-                record[field.Name] = field.Value.ToString() == "$now" ? DateTime.Now.ToString("s") : field.Value;
-            var keys = config["keys"]?[name]?.ToString().Split(',');
-            var old = keys == null ? null : table.Children<JObject>().FirstOrDefault(r => keys.All(k => record[k] != null && string.Equals(Field(r, k)?.Value.ToString(), record[k]?.ToString(), StringComparison.OrdinalIgnoreCase)));
-            if (old != null)
-            {
+                record[field.Name] = Fill(field.Value, record);
+            if (old != null && deleting)
+                old.Remove();
+            else if (old != null)
                 foreach (var field in record.Properties())
                 {
                     Field(old, field.Name)?.Remove();
                     old[field.Name] = field.Value;
                 }
-                return old;
-            }
-            record["onr"] = record["onr"] ?? (table.Children<JObject>().Select(r => int.TryParse((string)r["onr"], out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1);
-            foreach (var field in record.Properties().Where(p => p.Value.ToString() == "$onr").ToList())
-                field.Value = record["onr"].ToString();
-            table.Add(record);
-            return record;
+            else
+                table.Add(record);
+            return old ?? record;
         }
+
+        // "table.field,field" holds when a record of the table has each named field equal to the write's (non-empty) value of it.
+        bool Holds(string rule, JObject values)
+        {
+            var parts = rule.Split('.');
+            return Table(config["tables"]?[parts[0]]?.ToString() ?? parts[0])?.Children<JObject>().Any(r => parts[1].Split(',')
+                .All(f => !string.IsNullOrEmpty(values[f]?.ToString()) && string.Equals(Field(r, f)?.Value.ToString(), values[f].ToString(), StringComparison.OrdinalIgnoreCase))) == true;
+        }
+
+        static JToken Fill(JToken value, JObject record) => value.Type != JTokenType.String ? value : value.ToString() == "$now" ? DateTime.Now.ToString("s")
+            : Regex.Replace(value.ToString(), @"\$(\w+)", m => Field(record, m.Groups[1].Value)?.Value.ToString() ?? m.Value);
     }
 }

@@ -45,6 +45,36 @@ namespace Program.Tests
             Tap("BTN_LOGIN");
         }
 
+        // Fills the new-user form of the open account page and sends it.
+        void Register(string user, string email)
+        {
+            ScrollTo("BTN_NEW_USER");
+            Tap("BTN_NEW_USER");
+            Assert.True(Phone.Type("(frmUserName)", user));
+            Assert.True(Phone.Type("(frmPassword)", "Lena1234"));
+            Assert.True(Phone.Type("(btnConfirmPassword)", "Lena1234"));
+            ScrollTo("lblWeiter");
+            Tap("lblWeiter");
+            ScrollTo("(frmEMail)", true);
+            Assert.True(Phone.Type("(frmEMail)", email));
+            Assert.True(Phone.Type("(frmVorname)", "Lena"));
+            Assert.True(Phone.Type("(frmNachname)", "Berger"));
+            ScrollTo("frmSend");
+            Tap("frmSend");
+        }
+
+        // "Forgot password" on the open account page, with the user name and the control number it shows.
+        void AskForANewPassword(string user)
+        {
+            ScrollTo("BTN_PWD_FORGOTTEN");
+            Tap("BTN_PWD_FORGOTTEN");
+            Assert.True(Phone.Type("(lblUserNameOrEmail)", user));
+            var items = Phone.Screen();
+            Assert.True(Phone.Type("(lblKontrollnummer)", items[items.FindIndex(i => i.Text == "frmControlNumberInput") + 1].Text));
+            ScrollTo("frmSend");
+            Tap("frmSend");
+        }
+
         // Job 61: a user of the data signs in; the account page then offers the user's data and the log-out.
         [Fact]
         public void AUserOfTheDataSignsInAndOut()
@@ -249,19 +279,7 @@ namespace Program.Tests
         public void ANewUserRegistersAndSignsIn()
         {
             OpenTile("Mein Konto");
-            ScrollTo("BTN_NEW_USER");
-            Tap("BTN_NEW_USER");
-            Assert.True(Phone.Type("(frmUserName)", "lena"));
-            Assert.True(Phone.Type("(frmPassword)", "Lena1234"));
-            Assert.True(Phone.Type("(btnConfirmPassword)", "Lena1234"));
-            ScrollTo("lblWeiter");
-            Tap("lblWeiter");
-            ScrollTo("(frmEMail)", true);
-            Assert.True(Phone.Type("(frmEMail)", "lena-at-example"));
-            Assert.True(Phone.Type("(frmVorname)", "Lena"));
-            Assert.True(Phone.Type("(frmNachname)", "Berger"));
-            ScrollTo("frmSend");
-            Tap("frmSend");
+            Register("lena", "lena-at-example");
             Assert.Contains("FRMERROREMAIL", Screen());
             ScrollTo("lena-at-example", true);
             Assert.True(Phone.Type("lena-at-example", "lena@example.org"));
@@ -281,17 +299,33 @@ namespace Program.Tests
         public void AForgottenPasswordIsSent()
         {
             OpenTile("Mein Konto");
-            ScrollTo("BTN_PWD_FORGOTTEN");
-            Tap("BTN_PWD_FORGOTTEN");
-            Assert.True(Phone.Type("(lblUserNameOrEmail)", "anna"));
-            var items = Phone.Screen();
-            Assert.True(Phone.Type("(lblKontrollnummer)", items[items.FindIndex(i => i.Text == "frmControlNumberInput") + 1].Text));
-            ScrollTo("frmSend");
-            Tap("frmSend");
+            AskForANewPassword("anna");
             Assert.Contains("EIN NEUES PASSWORT WURDE AN ANNA@EXAMPLE.ORG GESENDET", Screen());
         }
 
-        // Job 61: a signed-in user who has not joined ticks the terms and joins the programme.
+        // Job 61: a user registered on the phone can ask for a new password.
+        [Fact]
+        public void ARegisteredUserGetsANewPassword()
+        {
+            OpenTile("Mein Konto");
+            Register("lena", "lena@example.org");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            AskForANewPassword("lena");
+            Assert.Contains("EIN NEUES PASSWORT WURDE AN LENA@EXAMPLE.ORG GESENDET", Screen());
+        }
+
+        // Job 61: a user name that is taken is refused.
+        [Fact]
+        public void ATakenUserNameIsRefused()
+        {
+            OpenTile("Mein Konto");
+            Register("anna", "anna@example.org");
+            Assert.Contains("ERRUSEREXISTS", Screen());
+        }
+
+        // Job 61: a signed-in user who has not joined ticks the terms and joins the programme; signed out and in
+        // again, the user is a member whom the bonus world no longer asks to join.
         [Fact]
         public void AUserJoinsWithTheTermsTicked()
         {
@@ -301,23 +335,37 @@ namespace Program.Tests
             Tap("[icon f0c8]");
             Tap("frmBonusAcceptAndParticipate");
             Assert.Contains("LBLBONUSMITMACHENSUCCESS", Screen());
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            ScrollTo("BTN_LOGOUT");
+            Tap("BTN_LOGOUT");
+            Tap("LBLJA");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            SignIn("karl", "Talweg9");
+            Tap("[icon f0c9]");
+            Tap("Zur Bonuswelt");
+            Assert.DoesNotContain("lblBonusHierMitmachen", Screen());
         }
 
-        // Job 61: in the bonus world a member sees the own promotion code and redeems a friend's code.
+        // Job 61: in the bonus world a member sees the own promotion code and redeems a friend's code, which is then taken.
         [Fact]
         public void AMemberSeesThePromotionAndRedeemsACode()
         {
             LogIn("anna", "Muster123");
             Tap("[icon f0c9]");
             Tap("Bonuswelt");
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            ScrollTo("lblBonusFreundeWerben");
-            Tap("lblBonusFreundeWerben");
-            ScrollTo("lblPromotionCode/lblReferralCode: ANNA-7");
-            Assert.True(Phone.Type("(lblBonusEinladungsCode)", "KARL-3"));
-            Tap("lblBonusEinloesen");
-            Assert.Contains("EINLADUNGSCODE EINGELÖST", Screen());
+            foreach (var answer in new[] { "EINLADUNGSCODE EINGELÖST", "EINLADUNGSCODE UNGÜLTIG" })
+            {
+                Tap("[icon f0c9]");
+                Tap("Mein Konto");
+                ScrollTo("lblBonusFreundeWerben");
+                Tap("lblBonusFreundeWerben");
+                ScrollTo("lblPromotionCode/lblReferralCode: ANNA-7");
+                Assert.True(Phone.Type("(lblBonusEinladungsCode)", "KARL-3"));
+                Tap("lblBonusEinloesen");
+                Assert.Contains(answer, Screen());
+            }
         }
 
         // Jobs 64 and 65: in the bonus world a member's points show in the status bar and the coupon detail.
@@ -344,6 +392,38 @@ namespace Program.Tests
             Tap("Bäckerei Kornblume");
             Tap("[icon f005]");
             Assert.Contains("lblBonusFavoritCouponUnternehmen", Screen());
+            Assert.Contains("\"onr\":\"1\"", ServerTable("bonusweltuserfavoriten?sessionid=s-anna"));
+        }
+
+        // Job 66: signed out, a star is refused and no favourite note shows.
+        [Fact]
+        public void ASignedOutStarIsRefused()
+        {
+            OpenTile("Partnerbetriebe");
+            Tap("Bäckerei Kornblume");
+            Tap("[icon f005]");
+            Assert.DoesNotContain("lblBonusFavoritCouponUnternehmen", Screen());
+        }
+
+        // Job 68: a member's till receipt is credited once: it shows in the wallet and its euros are added as points.
+        [Fact]
+        public void ATillReceiptIsCreditedOnce()
+        {
+            LogIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Bonuswelt");
+            Tap("[icon f0c9]");
+            Tap("Rechnung scannen");
+            var receipt = QrImage("_R1-AT1_KASSE-01_4711_2026-12-14T10:15:00_10,00_2,60_0,00_0,00_0,00_U1pFV0E=_5a1b2c_c2lnMA==_c2lnbmF0dXJl");
+            Assert.Equal("", Phone.Execute("scan " + receipt));
+            Assert.Contains("12 PUNKTE GUTGESCHRIEBEN", Screen());
+            Assert.Equal("", Phone.Execute("scan " + receipt));
+            Assert.Contains("KEIN KASSENBELEG ODER SCHON EINGEREICHT", Screen());
+            Tap("[icon f0c9]");
+            Tap("Guthaben");
+            var screen = Screen();
+            Assert.Contains("Einkauf 14.12.2026", screen);
+            Assert.Contains("132 lblBonusCoinsGesammelt", screen);
         }
 
         // Job 69: a ride started on the passenger card shows today as its start.

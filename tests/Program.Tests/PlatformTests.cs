@@ -158,6 +158,18 @@ namespace Program.Tests
             Assert.Contains("Winterdienst: Bitte Gehsteige räumen", Screen());
         }
 
+        // Job 19: a second kiosk player gets a number of its own, under which its heartbeat goes out.
+        [Fact]
+        public void ASecondKioskPlayerGetsItsOwnNumber()
+        {
+            AnswerGpsQuestion();
+            Phone.Open("gem2go12de://home?kioskgnr=12345&playerId=P1&bez=Halle");
+            UseAnotherPhone();
+            AnswerGpsQuestion();
+            Phone.Open("gem2go12de://home?kioskgnr=12345&playerId=P2&bez=Foyer");
+            Assert.Equal(2, gem2go.data.SqlDatabase.getSetting<int>(0, gem2go.data.sql.userSetting.SettingType.UserSettingOnrCustomKiosk, 0));
+        }
+
         // Job 74: the municipal-card world reads an NFC tag held to the phone and shows its text.
         [Fact]
         public void GemeindekarteShowsTheTextOfAnNfcTag()

@@ -12,6 +12,20 @@ namespace Program.Tests
             return Screen();
         }
 
+        // Rates the viewpoint on its review page with two stars and a text.
+        void RateTheViewpoint(string text)
+        {
+            OpenTile("POIFromSOLNOREN");
+            Tap("Aussichtspunkte");
+            Tap("Aussichtswarte Kogelberg");
+            Tap("[icon f005]");
+            TapFirst("☆");
+            Assert.True(Phone.Type("[editor]", text));
+            Tap("frmSend");
+            Tap("btnYes");
+            Tap("btnOk");
+        }
+
         // Job 32: each notice with the day it was posted.
         [Fact]
         public void NoticeBoardListsTheNotices()
@@ -160,15 +174,7 @@ namespace Program.Tests
         [Fact]
         public void PoiRatingIsStoredAndShownAgain()
         {
-            OpenTile("POIFromSOLNOREN");
-            Tap("Aussichtspunkte");
-            Tap("Aussichtswarte Kogelberg");
-            Tap("[icon f005]");
-            TapFirst("☆");
-            Assert.True(Phone.Type("[editor]", "Schöner Ausblick"));
-            Tap("frmSend");
-            Tap("btnYes");
-            Tap("btnOk");
+            RateTheViewpoint("Schöner Ausblick");
             Phone.Back();
             Assert.DoesNotContain("Schöner Ausblick", Screen());
             Tap("[icon f005]");
@@ -177,6 +183,23 @@ namespace Program.Tests
             Assert.Contains("[icon f005 f005]", screen);
             Assert.Contains("(" + System.DateTime.Now.ToString("dd.MM.yyyy") + ")", screen);
             Assert.DoesNotContain("frmSend", screen);
+        }
+
+        // Job 44: another phone sees the review; its own review, deleted, is gone and the form is back.
+        [Fact]
+        public void AReviewShowsOnAnotherPhoneAndADeletedOneIsGone()
+        {
+            RateTheViewpoint("Schöner Ausblick");
+            UseAnotherPhone();
+            RateTheViewpoint("Zu windig");
+            Tap("[icon f057]");
+            Tap("btnYes");
+            Tap("btnOk");
+            Phone.Back();
+            Tap("[icon f005]");
+            var screen = Screen();
+            Assert.Contains("Schöner Ausblick", screen);
+            Assert.Contains("frmSend", screen);
         }
 
         // Jobs 28 and 45: a gallery photo opens full screen.

@@ -867,7 +867,7 @@ namespace Gem2Go.views
                         // second Post and leave the indicator on.
                         OnSwitchContent(this, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "true" });
                         var info = new Gem2GoFullActionResult { TypeResult = await stored ? Gem2GoHttpConnection.Gem2GoActionResult.Success : Gem2GoHttpConnection.Gem2GoActionResult.Failed,
-                            Msg = data.IsAktiv ? AppResourceTexts.lblBonusFavoritCouponUnternehmenEntfernt : AppResourceTexts.lblBonusFavoritCouponUnternehmen };
+                            Msg = !stored.Result ? AppResourceTexts.dlgErrCouldNotLoadData : data.IsAktiv ? AppResourceTexts.lblBonusFavoritCouponUnternehmenEntfernt : AppResourceTexts.lblBonusFavoritCouponUnternehmen };
                         OnSwitchContent(this, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.Busy, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.Default, Value = "false" });
                         switch (info.TypeResult)
                         {

@@ -243,5 +243,24 @@ namespace Program.Tests
             Tap("Termine");
             Assert.Contains("Neujahrskonzert", Screen());
         }
+
+        // Job 42: Gastronomie lists only restaurants; an entry shows its address, the club's push section only its own topic, each club news its text.
+        [Fact]
+        public void DirectoryShowsRestaurantsAddressesTopicsAndClubNews()
+        {
+            var screen = OpenTile("ListGaststaetten");
+            Assert.Contains("Gasthof Zur Linde", screen);
+            Assert.DoesNotContain("Bäckerei Kornblume", screen);
+            Phone.Open("gem2go12de://home?gnr=12345&category=GelbeSeiten");
+            Tap("Musikkapelle Musterdorf");
+            Tap("btnNo");
+            Assert.Contains("Schulgasse 5", Screen());
+            Tap("[icon f0f3]");
+            Assert.Single(Phone.Screen(), i => i.Text == "Musik");
+            Phone.Back();
+            Tap("lblMehr");
+            Tap("Ausflug nach Salzburg");
+            Assert.Contains("Der Vereinsausflug führt heuer nach Salzburg.", Screen());
+        }
     }
 }

@@ -244,6 +244,18 @@ namespace Program.Tests
             Assert.Contains("Neujahrskonzert", Screen());
         }
 
+        // Job 42: a club's news with a photo shows it and opens (the photo's TwoWay binding once aborted the app).
+        [Fact]
+        public void AClubNewsWithAPhotoShowsItAndOpens()
+        {
+            OpenTile("GelbeSeiten");
+            Tap("Musikkapelle Musterdorf");
+            Tap("btnNo");
+            Assert.Contains("bilder/dorffest.jpg", Screen());
+            Tap("Konzert zum Dorffest");
+            Assert.Contains("Beim Dorffest spielt die Musikkapelle am Hauptplatz.", Screen());
+        }
+
         // Job 42: Gastronomie lists only restaurants; an entry shows its address, the club's push section only its own topic, each club news its text.
         [Fact]
         public void DirectoryShowsRestaurantsAddressesTopicsAndClubNews()

@@ -74,8 +74,9 @@ namespace gem2go.data.sql
         public itemBase Item { get { return this; } }
         [Ignore]
         public string SubTitle { get { return _subTitle ?? getSubTitle(); } set { _subTitle = value; } }
+        // not public: Forms writes a TwoWay binding back to a public setter, and the image converters convert no value back
         [Ignore]
-        public string Image { get { return _image ?? getImage() ?? _defaultImage; } set { _image = value; } }
+        public string Image { get { return _image ?? getImage() ?? _defaultImage; } internal set { _image = value; } }
         public string ImageSource { get { return Image; } }
         public bool HasImage { get { return !string.IsNullOrEmpty(Image); } }
         public bool FAHasImage { get { return !string.IsNullOrEmpty(FAImage); } }

@@ -49,6 +49,11 @@ namespace Program.Tests
             Assert.DoesNotContain("Sperrmüll", screen);
             Tap("f0c9");
             Tap("Anlieferungen");
+            // the deliveries since December 2026, the start chosen in the date dialog
+            Tap("[date]");
+            Assert.True(Phone.Type("[date]", "2026-12-01"));
+            Tap("OK");
+            Tap("Suchen");
             Assert.Contains("9001", Screen());
             Tap("f0c9");
             Tap("Profil");

@@ -190,16 +190,44 @@ namespace Device
             Screen();
         }
 
-        // An intent with data reaches the running SingleTop activity through OnNewIntent.
+        // An intent with data reaches the running SingleTop activity through OnNewIntent. A web address opens in the
+        // browser: where its page forwards to another address (a shared link to the app's own), the browser opens that.
         public void Open(string url)
         {
-            Run(() =>
+            bool web = url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase);
+            if (web)
             {
-                var intent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(url));
-                Activity.PerformNewIntent(intent);
-            });
+                Say("browser: " + url);
+                url = Forwarded(url);
+            }
+            if (url != null)
+                Run(() =>
+                {
+                    var intent = new Android.Content.Intent(Android.Content.Intent.ActionView, Android.Net.Uri.Parse(url));
+                    if (web)
+                        Activity.StartActivity(intent);
+                    else
+                        Activity.PerformNewIntent(intent);
+                });
             Wait();
             Screen();
+        }
+
+        // The address a web page forwards to (a redirect), or null.
+        static string Forwarded(string url)
+        {
+            using (var browser = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false }))
+            {
+                try
+                {
+                    var page = browser.GetAsync(url).Result;
+                    return (int)page.StatusCode / 100 == 3 ? page.Headers.Location?.ToString() : null;
+                }
+                catch (AggregateException)
+                {
+                    return null;
+                }
+            }
         }
 
         // A person switches to another app and back: Android pauses and stops the activity, then starts and resumes it.

@@ -91,6 +91,16 @@ namespace Server
                     context.Response.Close();
                     return;
                 }
+                // A shared link is a web page that forwards a phone to the app's own link: server.json "links" names its
+                // first path part and the link, whose {n} is the n-th part ("app/VADetail/2/12345/1": {1} is VADetail).
+                var parts = path.Split('/');
+                var link = request.HttpMethod == "GET" ? config["links"]?[parts[0]]?.ToString() : null;
+                if (link != null)
+                {
+                    context.Response.Redirect(string.Format(link, (object[])parts));
+                    context.Response.Close();
+                    return;
+                }
                 JToken answer;
                 int status = 200;
                 lock (tables)

@@ -123,6 +123,22 @@ namespace Program.Tests
             Assert.Contains("Anrainer räumen Gehsteige zwischen 6 und 22 Uhr.", Screen());
         }
 
+        // Jobs 29, 54: a shared article is a link to the server's page, which opens the article in the app again.
+        [Fact]
+        public void ASharedArticleLinkOpensTheArticle()
+        {
+            OpenTile("Aktuelles");
+            Tap("Winterdienst: Bitte Gehsteige räumen");
+            Tap("[icon f1e0]");
+            var link = Phone.Printed.FindLast(l => l.StartsWith("share "));
+            link = link.Substring(link.LastIndexOf(' ') + 1);
+            Assert.StartsWith(ServerUrl + "/app/", link);
+            Phone.Back();
+            Phone.Back();
+            Phone.Open(link);
+            Assert.Contains("Anrainer räumen Gehsteige zwischen 6 und 22 Uhr.", Screen());
+        }
+
         // Job 30
         [Fact]
         public void EventOpensItsDetail()

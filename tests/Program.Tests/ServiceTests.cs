@@ -61,7 +61,7 @@ namespace Program.Tests
             Assert.Contains("dialer: +4372001000", Phone.Printed);
             Assert.Contains("mail: gemeinde@musterdorf.example", Phone.Printed);
             Assert.Contains(Phone.Printed, l => l.StartsWith("contact saved: Marktgemeindeamt"));
-            Assert.Contains(Phone.Printed, l => l.StartsWith("share ") && l.EndsWith(" app/GemeindeInfos/1/12345/1"));
+            Assert.Contains(Phone.Printed, l => l.StartsWith("share ") && l.EndsWith(" " + ServerUrl + "/app/GemeindeInfos/1/12345/1"));
         }
 
         // Job 47: an issue of the newspaper opens as its file, a PDF in the app's viewer.

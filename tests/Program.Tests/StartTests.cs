@@ -121,6 +121,19 @@ namespace Program.Tests
             Assert.Contains("Glossar", Screen());
         }
 
+        // Job 4: another municipality shows its own title and tiles, and a tile opens.
+        [Fact]
+        public void AnotherMunicipalityShowsItsOwnTiles()
+        {
+            AnswerGpsQuestion();
+            Tap("gemeindeHinzufuegen");
+            AnswerGpsQuestion();
+            Tap("Beispielstadt");
+            Assert.Contains("Willkommen in Beispielstadt", Screen());
+            Tap("Stadtamt");
+            Assert.Contains("Rathausplatz 3", Screen());
+        }
+
         // Job 6: the bar's menu icon opens the side menu; a tile opens its list, a row its detail.
         [Fact]
         public void AMenuTileOpensItsListAndARowItsDetail()

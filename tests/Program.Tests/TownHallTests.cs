@@ -35,6 +35,15 @@ namespace Program.Tests
             Assert.Contains("Bürgermeisterin", Screen());
         }
 
+        // Job 34: the minutes show the day of their meeting.
+        [Fact]
+        public void MinutesShowTheirDate()
+        {
+            OpenTile("ListSitzungsprotokoll");
+            Tap("Protokoll Gemeinderat November 2026");
+            Assert.Contains("lblDatum: 26.11.2026", Screen());
+        }
+
         // Job 35
         [Fact]
         public void PersonCardCallsAndMails()

@@ -60,6 +60,17 @@ namespace Program.Tests
             Assert.Contains("Hauptplatz 1", Screen());
         }
 
+        // Job 72: a card held to the phone fills in its tag's serial number; with the customer number it signs in.
+        [Fact]
+        public void TalberexSignsInWithTheTagOfACard()
+        {
+            OpenTile("Recyclinghof Info");
+            Assert.True(Phone.Nfc("", 2864434397));
+            Assert.True(Phone.Type("(Kundennummer)", "12"));
+            Tap("Registrieren");
+            Assert.Contains("Haushaltskarte Berger", Screen());
+        }
+
         // A card that is not in the data is not signed in; the refusal's message shows.
         [Fact]
         public void TalberexRefusesAnUnknownCard()

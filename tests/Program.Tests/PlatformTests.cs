@@ -49,10 +49,26 @@ namespace Program.Tests
             Assert.DoesNotContain("Sperrmüll", screen);
             Tap("f0c9");
             Tap("Anlieferungen");
+            // the deliveries since December 2026, the start chosen in the date dialog
+            Tap("[date]");
+            Assert.True(Phone.Type("[date]", "2026-12-01"));
+            Tap("OK");
+            Tap("Suchen");
             Assert.Contains("9001", Screen());
             Tap("f0c9");
             Tap("Profil");
             Assert.Contains("Hauptplatz 1", Screen());
+        }
+
+        // Job 72: a card held to the phone fills in its tag's serial number; with the customer number it signs in.
+        [Fact]
+        public void TalberexSignsInWithTheTagOfACard()
+        {
+            OpenTile("Recyclinghof Info");
+            Assert.True(Phone.Nfc("", 2864434397));
+            Assert.True(Phone.Type("(Kundennummer)", "12"));
+            Tap("Registrieren");
+            Assert.Contains("Haushaltskarte Berger", Screen());
         }
 
         // A card that is not in the data is not signed in; the refusal's message shows.

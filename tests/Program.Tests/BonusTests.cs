@@ -388,16 +388,23 @@ namespace Program.Tests
             Assert.DoesNotContain("Dorfbrunnen", Screen());
         }
 
+        // Waits for the hunt's notification number count (a station found) and opens its link, as a tap on it would.
+        void OpenStationLink(int count)
+        {
+            for (int i = 0; i < 50 && Phone.Printed.Count(l => l.Contains("lblSnPush")) < count; i++)
+                Phone.Wait();
+            Phone.Open(Phone.Printed.Last(l => l.Contains("lblSnPush")).Split(" -> ")[1]);
+        }
+
         // Jobs 57 and 58: at a station of the started hunt a notification links to it; opened, its points count in the awards and the list.
+        // With all stations found, the route's reset brings the awards and the list back to 0.
         [Fact]
         public void AStationFoundOnTheHuntCountsItsPoints()
         {
             OpenTile("Schnitzeljagd");
             Phone.Gps(48.2108, 14.2899);
             Tap("lblSnStart");
-            for (int i = 0; i < 50 && !Phone.Printed.Any(l => l.Contains("lblSnPush")); i++)
-                Phone.Wait();
-            Phone.Open(Phone.Printed.Last(l => l.Contains("lblSnPush")).Split(" -> ")[1]);
+            OpenStationLink(1);
             Assert.Contains("Station 1 der Dorfrallye", Screen());
             Tap("[icon f0c9]");
             Tap("Auszeichnungen");
@@ -405,6 +412,19 @@ namespace Program.Tests
             Tap("[icon f0c9]");
             Tap("Schnitzeljagd");
             Assert.Contains("10/30", Screen());
+            Phone.Gps(48.2112, 14.2911);
+            OpenStationLink(2);
+            Tap("[icon f0c9]");
+            Tap("Schnitzeljagd");
+            Tap("Dorfrallye");
+            Tap("[icon f0e2]");
+            Tap("[icon f0c9]");
+            Tap("Auszeichnungen");
+            var items = Phone.Screen();
+            Assert.Equal("0 lblPunkte", items[items.FindIndex(i => i.Text == "lblPunkteGesammelt") + 1].Text);
+            Tap("[icon f0c9]");
+            Tap("Schnitzeljagd");
+            Assert.Contains(Phone.Screen(), i => i.Text == "0/30");
             Tap("lblSnStop");
         }
 

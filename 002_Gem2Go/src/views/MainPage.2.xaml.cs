@@ -2046,6 +2046,7 @@ namespace Gem2Go.views
 								break;
 
 							case Gem2GoFunktion.spappgetschnitzeljadg:
+							case Gem2GoFunktion.SchnitzeljagdReset:
 							case Gem2GoFunktion.DetailSchnitzeljagd:
 							case Gem2GoFunktion.DetailSchnitzeljagdQR:
 							case Gem2GoFunktion.DetailSchnitzeljagdAward:

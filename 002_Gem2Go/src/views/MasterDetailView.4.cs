@@ -983,9 +983,7 @@ namespace Gem2Go.views
                 {
                     tgr.Tapped += (s, e) =>
                     {
-                        // Unlike the command parameter built above, this event carries no
-                        // SourceItemData.
-                        OnSwitchContent(null, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.SchnitzeljagdReset });
+                        OnSwitchContent(null, new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = Gem2GoHttpConnection.Gem2GoFunktion.SchnitzeljagdReset, SourceItemData = (itemBase)data.actionData });
                     };
                 } else if (data.actionType == ActionType.NotAvaliableNo)
                 { 

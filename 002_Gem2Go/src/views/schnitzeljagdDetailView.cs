@@ -136,7 +136,7 @@ namespace Gem2Go.views
         protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
         {
 
-            if( data.Funktion == Gem2GoHttpConnection.Gem2GoFunktion.GetSchnitzeljagdDetail )
+            if( data.Funktion == Gem2GoHttpConnection.Gem2GoFunktion.SchnitzeljagdReset )
             {
                 // setze letzten versuch auf server und lösche alle von user/zu detail auf
                 string username = SqlDatabase.getSetting<string>(0, userSetting.SettingType.GemCloudTeilnehmerName);

@@ -8,8 +8,18 @@ namespace Device
 {
     static class WebCalls
     {
-        static int inFlight;
-        public static int InFlight => Volatile.Read(ref inFlight);
+        static readonly object gate = new object();
+        static int inFlight, generation;
+
+        // the count belongs to one start of the app: a call of an earlier start that ends after a new one began is not counted down
+        public static int InFlight
+        {
+            get
+            {
+                lock (gate)
+                    return generation == Xamarin.Forms.Platform.Android.UiThread.Generation ? inFlight : 0;
+            }
+        }
 
         static WebCalls()
         {
@@ -21,10 +31,18 @@ namespace Device
                         // calls of an app started earlier in this process are not waited for
                         if (Xamarin.Forms.Platform.Android.UiThread.Origin != Xamarin.Forms.Platform.Android.UiThread.Generation)
                             return;
-                        if (e.Key == "System.Net.Http.HttpRequestOut.Start")
-                            Interlocked.Increment(ref inFlight);
-                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
-                            Interlocked.Decrement(ref inFlight);
+                        lock (gate)
+                        {
+                            if (generation != Xamarin.Forms.Platform.Android.UiThread.Generation)
+                            {
+                                generation = Xamarin.Forms.Platform.Android.UiThread.Generation;
+                                inFlight = 0;
+                            }
+                            if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                                inFlight++;
+                            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                                inFlight--;
+                        }
                     }), (name, a, b) => true);
             }));
         }

@@ -364,9 +364,6 @@ namespace Program.Tests
                 ScrollTo("lblPromotionCode/lblReferralCode: ANNA-7");
                 Assert.True(Phone.Type("(lblBonusEinladungsCode)", "KARL-3"));
                 Tap("lblBonusEinloesen");
-                // The redemption runs on a worker task, which may start after the phone has settled.
-                for (int i = 0; i < 20 && !Screen().Contains(answer); i++)
-                    Phone.Wait();
                 Assert.Contains(answer, Screen());
             }
         }

@@ -71,8 +71,10 @@ namespace Gem2Go
             set { sheet.HeightRequest = value; }
         }
 
+        private int openings;
+
         /// <summary>
-        /// Opens the sheet; with autoHide it closes itself again after five seconds.
+        /// Opens the sheet; with autoHide it closes itself again after five seconds, unless it was opened again since.
         /// </summary>
         public void OpenSheet(bool autoHide)
         {
@@ -81,11 +83,12 @@ namespace Gem2Go
             IsVisible = true;
             InputTransparent = false;
             sheet.TranslationY = 0;
+            int opening = ++openings;
             if (autoHide)
             {
                 Device.StartTimer(TimeSpan.FromSeconds(5), () =>
                 {
-                    if (!InputTransparent)
+                    if (!InputTransparent && opening == openings)
                         CloseSheet();
                     return false;
                 });

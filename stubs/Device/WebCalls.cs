@@ -8,18 +8,8 @@ namespace Device
 {
     static class WebCalls
     {
-        static readonly object gate = new object();
-        static int inFlight, generation;
-
-        // the count belongs to one start of the app: a call of an earlier start that ends after a new one began is not counted down
-        public static int InFlight
-        {
-            get
-            {
-                lock (gate)
-                    return generation == Xamarin.Forms.Platform.Android.UiThread.Generation ? inFlight : 0;
-            }
-        }
+        static int inFlight;
+        public static int InFlight => Volatile.Read(ref inFlight);
 
         static WebCalls()
         {
@@ -31,25 +21,16 @@ namespace Device
                         // calls of an app started earlier in this process are not waited for
                         if (Xamarin.Forms.Platform.Android.UiThread.Origin != Xamarin.Forms.Platform.Android.UiThread.Generation)
                             return;
-                        lock (gate)
-                        {
-                            if (generation != Xamarin.Forms.Platform.Android.UiThread.Generation)
-                            {
-                                generation = Xamarin.Forms.Platform.Android.UiThread.Generation;
-                                inFlight = 0;
-                            }
-                            if (e.Key == "System.Net.Http.HttpRequestOut.Start")
-                                inFlight++;
-                            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
-                                inFlight--;
-                        }
+                        if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                            Interlocked.Increment(ref inFlight);
+                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                            Interlocked.Decrement(ref inFlight);
                     }), (name, a, b) => true);
             }));
         }
 
-        public static void Watch()
-        {
-        }
+        // Each start of the app begins with no call in flight: a call of an earlier start that ends later is not counted down.
+        public static void Watch() => Interlocked.Exchange(ref inFlight, 0);
     }
 
     // Hands each value to an action (what the diagnostic events are read with).

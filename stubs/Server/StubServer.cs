@@ -245,8 +245,8 @@ namespace Server
         // A write is stored in the table that server.json names for it ("writes": {"setAnfrage": "AnfrageListe"}),
         // or in a table of its own name, and shows in later reads ("renames" gives a sent name the field name the
         // reads use; "adds" the fields the server sets on a stored write, such as an accepted status; "keys" names
-        // the fields, comma-separated, by which a write updates an older record; "deletes" names the parameter by
-        // which it removes that record instead, and is refused when there is none). Writes
+        // the fields, comma-separated, by which a write updates an older record; "deletes" names the parameter and
+        // value ("delete=True") by which it removes that record instead, and is refused when there is none). Writes
         // that server.json marks as "checks" ({"login": "users"}) answer only with a record of that table that
         // their parameters select (or with their "adds", filled from it), else null. "refusals" gives what a refused
         // write answers instead ("status": the HTTP status, "answer": the body); "requires" ({"setkioskplayer":
@@ -285,7 +285,8 @@ namespace Server
             }
             var keys = config["keys"]?[name]?.ToString().Split(',');
             var old = keys == null ? null : table?.Children<JObject>().FirstOrDefault(r => keys.All(k => record[k] != null && string.Equals(Field(r, k)?.Value.ToString(), record[k]?.ToString(), StringComparison.OrdinalIgnoreCase)));
-            var deleting = bool.TryParse(parameters[config["deletes"]?[name]?.ToString() ?? ""], out var delete) && delete;
+            var delete = (config["deletes"]?[name]?.ToString() ?? "=").Split('=');
+            var deleting = string.Equals(parameters[delete[0]], delete[1], StringComparison.OrdinalIgnoreCase);
             var required = config["requires"]?[name]?.ToString().Split(' ') ?? new string[0];
             if ((deleting && old == null) || required.Any(r => r.Contains('.') && !Holds(r, record)) || (config["unique"]?[name] != null && Holds(tableName + "." + config["unique"][name], record)))
                 return refused;

@@ -382,7 +382,8 @@ namespace Program.Tests
             Assert.Contains("lblBonusPunkte 50 (120 lblPunkteGesammelt)", Screen());
         }
 
-        // Job 66: a signed-in user stars a partner company; a note says it is a favourite.
+        // Job 66: a signed-in user stars a partner company; a note says it is a favourite. Starred off, it is
+        // no favourite, also after signing out and in.
         [Fact]
         public void APartnerCompanyIsStarred()
         {
@@ -393,6 +394,24 @@ namespace Program.Tests
             Tap("[icon f005]");
             Assert.Contains("lblBonusFavoritCouponUnternehmen", Screen());
             Assert.Contains("\"onr\":\"1\"", ServerTable("bonusweltuserfavoriten?sessionid=s-anna"));
+            Tap("btnOk");
+            Tap("[icon f005]");
+            Assert.Contains("lblBonusFavoritCouponUnternehmenEntfernt", Screen());
+            Assert.Equal("[]", ServerTable("bonusweltuserfavoriten?sessionid=s-anna"));
+            Tap("btnOk");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            ScrollTo("BTN_LOGOUT");
+            Tap("BTN_LOGOUT");
+            Tap("LBLJA");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            SignIn("anna", "Muster123");
+            Tap("[icon f0c9]");
+            Tap("Partnerbetriebe");
+            Tap("Bäckerei Kornblume");
+            Tap("[icon f005]");
+            Assert.DoesNotContain("Entfernt", Screen());
         }
 
         // Job 66: signed out, a star is refused and no favourite note shows.

@@ -186,14 +186,17 @@ namespace Program.Tests
             Assert.Equal(2, gem2go.data.SqlDatabase.getSetting<int>(0, gem2go.data.sql.userSetting.SettingType.UserSettingOnrCustomKiosk, 0));
         }
 
-        // Job 74: the municipal-card world reads an NFC tag held to the phone and shows its text.
+        // Job 74: the municipal-card world reads an NFC tag held to the phone and shows its text, once also after a tap on the NFC icon.
         [Fact]
         public void GemeindekarteShowsTheTextOfAnNfcTag()
         {
             OpenTile("Gemeindekarte");
             Assert.Contains("NFC aktiv", Screen());
+            Tap("f8dd");
             Assert.Equal("", Phone.Execute("nfc \"Tür Bauhof offen\""));
             Assert.Contains("Tür Bauhof offen", Screen());
+            Tap("btnOk");
+            Assert.DoesNotContain("Tür Bauhof offen", Screen());
         }
 
         // Job 59: a beacon in range opens the content it links to.

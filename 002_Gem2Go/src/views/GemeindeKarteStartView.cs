@@ -480,9 +480,9 @@ namespace Gem2Go.views
 				// and starts a further loop.
 				Utils.SafeFireAndForget(Task.Run(async () =>
 				{
-					// Setting IsNfcScanning to true never unsubscribes, so forcing isNfcListening
-					// to false here makes the first pass subscribe and start listening fresh.
-					isNfcListening = false;
+					// Setting IsNfcScanning to false first detaches the handlers of an earlier start
+					// and stops its listening, so the first pass subscribes once and starts fresh.
+					IsNfcScanning = false;
 					IsNfcScanning = true;
 
 					try

@@ -65,20 +65,23 @@ namespace Program.Tests
             Assert.Equal("[icon f14a]", rows[rows.FindIndex(i => i.Text == "Aktuelles") + 1].Text);
         }
 
-        // Job 13: a street picked in the street search shows in the push settings, and its push reaches the server.
+        // Job 13: a street picked in the street search shows in the push settings with its house numbers, and its push reaches the server with the chosen number.
         [Fact]
         public void AStreetPickedInTheSearchShowsAndIsSent()
         {
             OpenMenuTile("[icon f39b]");
             Tap("lblPushVerwalten");
             Tap("lblStrasseWaehlen");
-            Assert.True(Phone.Type("searchInList", "Mühl"));
-            Tap("Mühlbachweg (Restmüll)");
-            var screen = Screen();
-            Assert.Contains("nachrichtendienstStrasse", screen);
-            Assert.Contains("Mühlbachweg (Restmüll)", screen);
+            Assert.True(Phone.Type("searchInList", "Haupt"));
+            Tap("Hauptplatz (Restmüll, Altpapier)");
+            Assert.Contains("nachrichtendienstStrasse", Screen());
+            // the house-number picker stands right after the street's name; opened, it lists the numbers
+            int picker = Phone.Screen().FindIndex(i => i.Text == "Hauptplatz (Restmüll, Altpapier)") + 2;
+            Tap(picker.ToString());
+            Assert.Equal(new[] { "1", "3" }, Phone.Screen().Skip(picker).Take(2).Select(i => i.Text));
+            Tap((picker + 2).ToString());
             Phone.Switch();
-            Assert.Contains("Mühlbachweg", ServerTable("setpush"));
+            Assert.Contains("\"HnrId\":\"1013\",\"TypoOnr\":\"\",\"StrassenName\":\"Hauptplatz\",\"Hausnummer\":\"3\"", ServerTable("setpush").Replace("\\", ""));
         }
 
         // Job 30: the reminder switch of an event's date sets a reminder the day before (at the hour of now); it reaches the server with the push tags.

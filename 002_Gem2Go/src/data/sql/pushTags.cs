@@ -74,7 +74,7 @@ namespace gem2go.data.sql
 
     public class pushStrassenHnr : itemBase
     {
-        public string Bezeichnung { get; set; }
+        public string Bezeichnung { get { return Bez; } set { Bez = value; } }
     }
 
     public class pushTags

@@ -27,7 +27,7 @@ namespace Program.Tests
         public void SearchFindsNewsAndOpensIt()
         {
             OpenSearch();
-            Assert.True(Phone.Type("searchInList", "Spielplatz"));
+            Assert.True(Phone.Type("searchInList", "Neuer Spielplatz"));
             Assert.DoesNotContain("Adventmarkt am Hauptplatz", Screen());
             Tap("Neuer Spielplatz im Ortszentrum");
             Assert.Contains("Der Spielplatz beim Gemeindeamt ist ab sofort geöffnet.", Screen());

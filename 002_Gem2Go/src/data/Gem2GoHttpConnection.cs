@@ -173,7 +173,7 @@ namespace gem2go.data
 
         async Task<string> get(string funktion, IEnumerable<KeyValuePair<string, string>> args)
         {
-            string url = root + "/" + funktion + "?" + string.Join("&", args.Select(a => a.Key + "=" + Uri.EscapeDataString(a.Value ?? "")));
+            string url = root + "/" + funktion + "?" + string.Join("&", args.Select(a => a.Key + "=" + a.Value));
             bool useCache = (HttpRequest.EnableCaching || HttpRequest.EnableOfflineMode || ForceCaching) && FileInfo.NativeFile != null;
             string cacheFile = useCache ? "json_" + Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(url.Substring(root.Length)))) : null;
             string json = HttpRequest.EnableOfflineMode ? null : await send(url, null);

@@ -264,6 +264,8 @@ namespace Server
         // time of the write, "$field" in a text that field of the record ("$onr" the stored record's onr).
         // "clears" ({"resetschnitzeljagd": {"table": "setschnitzeljagdgeraetepoi", "field": "poionr", "of": "GetRouteData", "by": "deviceid"}})
         // removes the asker's stored records of "table" whose "field" is the onr of a part of the records of "of" that the write selects.
+        // "copies" ({"registeruser": {"getbenutzer": {"sessionid": "$response", ...}}}) stores besides in each named table a record
+        // of those fields, filled from the stored record as "adds" are; "answers" gives what a stored write answers in place of its record.
         JToken Write(string name, System.Collections.Specialized.NameValueCollection parameters, ref int status)
         {
             var refusal = config["refusals"]?[name];
@@ -334,7 +336,9 @@ namespace Server
                 }
             else
                 table.Add(record);
-            return old ?? record;
+            foreach (var copy in (config["copies"]?[name] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+                (Table(copy.Name) ?? (tables[copy.Name] = new JArray())).Add(new JObject(((JObject)copy.Value).Properties().Select(p => new JProperty(p.Name, Fill(p.Value, record)))));
+            return config["answers"]?[name] ?? old ?? record;
         }
 
         // "table.field,field" holds when a record of the table has each named field equal to the write's (non-empty) value of it.

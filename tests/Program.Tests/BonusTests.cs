@@ -274,7 +274,8 @@ namespace Program.Tests
             Assert.Contains("Einzelfahrt", screen);
         }
 
-        // Job 61: a new user registers (a bad e-mail is refused first) and then signs in.
+        // Job 61: a new user registers (a bad e-mail is refused first) and then signs in; the bonus world asks her to join,
+        // and once joined, signed out and in again, she is a member with 0 points.
         [Fact]
         public void ANewUserRegistersAndSignsIn()
         {
@@ -292,6 +293,23 @@ namespace Program.Tests
             Tap("Mein Konto");
             ScrollTo("BTN_LOGOUT");
             Assert.DoesNotContain("BTN_LOGIN", Screen());
+            Tap("[icon f0c9]");
+            Tap("Zur Bonuswelt");
+            Assert.Contains("lblBonusHierMitmachen", Screen());
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            Tap("[icon f0c8]");
+            Tap("frmBonusAcceptAndParticipate");
+            Assert.Contains("LBLBONUSMITMACHENSUCCESS", Screen());
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            ScrollTo("BTN_LOGOUT");
+            Tap("BTN_LOGOUT");
+            Tap("LBLJA");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            SignIn("lena", "Lena1234");
+            Assert.Contains("0 lblBonusCoinsGesammelt", Screen());
         }
 
         // Job 61: "forgot password" sends the user name with the control number and says where the password went.

@@ -45,6 +45,28 @@ namespace Program.Tests
             Tap("BTN_LOGIN");
         }
 
+        // Signs out on the account page and signs in again.
+        void SignOutAndIn(string user, string password)
+        {
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            ScrollTo("BTN_LOGOUT");
+            Tap("BTN_LOGOUT");
+            Tap("LBLJA");
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            SignIn(user, password);
+        }
+
+        // Ticks the terms on the account page and joins the bonus programme.
+        void Join()
+        {
+            Tap("[icon f0c9]");
+            Tap("Mein Konto");
+            Tap("[icon f0c8]");
+            Tap("frmBonusAcceptAndParticipate");
+        }
+
         // Fills the new-user form of the open account page and sends it.
         void Register(string user, string email)
         {
@@ -296,19 +318,9 @@ namespace Program.Tests
             Tap("[icon f0c9]");
             Tap("Zur Bonuswelt");
             Assert.Contains("lblBonusHierMitmachen", Screen());
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            Tap("[icon f0c8]");
-            Tap("frmBonusAcceptAndParticipate");
+            Join();
             Assert.Contains("LBLBONUSMITMACHENSUCCESS", Screen());
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            ScrollTo("BTN_LOGOUT");
-            Tap("BTN_LOGOUT");
-            Tap("LBLJA");
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            SignIn("lena", "Lena1234");
+            SignOutAndIn("lena", "Lena1234");
             Assert.Contains("0 lblBonusCoinsGesammelt", Screen());
         }
 
@@ -348,19 +360,9 @@ namespace Program.Tests
         public void AUserJoinsWithTheTermsTicked()
         {
             LogIn("karl", "Talweg9");
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            Tap("[icon f0c8]");
-            Tap("frmBonusAcceptAndParticipate");
+            Join();
             Assert.Contains("LBLBONUSMITMACHENSUCCESS", Screen());
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            ScrollTo("BTN_LOGOUT");
-            Tap("BTN_LOGOUT");
-            Tap("LBLJA");
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            SignIn("karl", "Talweg9");
+            SignOutAndIn("karl", "Talweg9");
             Tap("[icon f0c9]");
             Tap("Zur Bonuswelt");
             Assert.DoesNotContain("lblBonusHierMitmachen", Screen());
@@ -417,14 +419,7 @@ namespace Program.Tests
             Assert.Contains("lblBonusFavoritCouponUnternehmenEntfernt", Screen());
             Assert.Equal("[]", ServerTable("bonusweltuserfavoriten?sessionid=s-anna"));
             Tap("btnOk");
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            ScrollTo("BTN_LOGOUT");
-            Tap("BTN_LOGOUT");
-            Tap("LBLJA");
-            Tap("[icon f0c9]");
-            Tap("Mein Konto");
-            SignIn("anna", "Muster123");
+            SignOutAndIn("anna", "Muster123");
             Tap("[icon f0c9]");
             Tap("Partnerbetriebe");
             Tap("Bäckerei Kornblume");

@@ -247,7 +247,7 @@ namespace FensaRen.Droid
 
             // A trailing "\r\n(number - title)" block is split off: "Text\r\n(12 - News)" gives
             // title "News" and message "Text\r\n(12)".
-            if (msg.LastIndexOf("\r\n(") >= 0)
+            if (msg != null && msg.LastIndexOf("\r\n(") >= 0)
             {
                 string nummer = "";
                 string test = msg.Substring(msg.LastIndexOf("\r\n("));

@@ -80,6 +80,7 @@ namespace FensaRen.Droid
         LocationManager locationManager;
         GpsLocation location;
         int GpsListenerCnt;
+        bool gpsLoopRunning;
         static BeaconScanner beaconScanner;
         public static string logFilePath;
 
@@ -101,9 +102,8 @@ namespace FensaRen.Droid
 
             if(mode == StreamMode.write) {
                 meta.MaxAge = maxAge;
-                // OpenWrite does not truncate, so writing less than the old length leaves old
-                // bytes at the end.
-                meta.FileStream = File.OpenWrite(meta.FileName);
+                // Create truncates an existing file, so no old bytes remain at the end.
+                meta.FileStream = File.Create(meta.FileName);
             }
 
             return meta;
@@ -331,12 +331,11 @@ namespace FensaRen.Droid
                                     }
 
                                     if(columnIndex >= 0) {
-                                        // The id is read from column 0, not from columnIndex, and
-                                        // only the part after the last colon is kept, so
-                                        // "image:42" and "42" both give 42; a value that is not a
-                                        // number throws.
-                                        string[] id_array = cursor.GetString(0).Split(':');
-                                        id = int.Parse(id_array[id_array.Length - 1]);
+                                        // The id is read from columnIndex, and only the part
+                                        // after the last colon is kept, so "image:42" and "42"
+                                        // both give 42; a value that is not a number gives 0.
+                                        string[] id_array = cursor.GetString(columnIndex).Split(':');
+                                        int.TryParse(id_array[id_array.Length - 1], out id);
                                     }
                                 }
                             }
@@ -611,10 +610,12 @@ namespace FensaRen.Droid
 
             AddGpsListener = () => {
                 GpsListenerCnt++;
-                if(GpsListenerCnt == 1) {
+                if(!gpsLoopRunning && GpsListenerCnt > 0) {
                     if(CheckPermission(new AppPermission[] { AppPermission.Location })) {
-                        // Only the first listener starts the polling loop; the loop ends when the
-                        // count falls back to zero, and further adds only raise the count.
+                        // Only a listener added while no loop runs starts the polling loop; the
+                        // loop ends when the count falls back to zero, and further adds only raise
+                        // the count.
+                        gpsLoopRunning = true;
                         Task.Factory.StartNew(async () => {
                             var pendingIntent = PendingIntent.GetActivity(this, 0, new Intent(), PendingIntentFlags.UpdateCurrent);
                             while(GpsListenerCnt != 0) {
@@ -653,6 +654,8 @@ namespace FensaRen.Droid
 
                                 await Task.Delay(TimeSpan.FromSeconds(5));
                             }
+                            locationManager.RemoveUpdates(pendingIntent);
+                            gpsLoopRunning = false;
                         });
                     }
                 }
@@ -857,7 +860,7 @@ namespace FensaRen.Droid
                         Toast.MakeText(this.ApplicationContext, AppResourceTexts.statusContactSaveOk, ToastLength.Short).Show();
                     }
                     catch(System.Exception ex) {
-                        Toast.MakeText(this.ApplicationContext, string.Format(AppResourceTexts.statusContactSaveOk, ex.Message), ToastLength.Long).Show();
+                        Toast.MakeText(this.ApplicationContext, string.Format(AppResourceTexts.statusContactSaveErr, ex.Message), ToastLength.Long).Show();
                     }
                 }
             };

@@ -407,6 +407,7 @@ namespace Gem2Go
                 }
             }
             cts = new CancellationTokenSource();
+            var token = cts.Token;
             if (Device.RuntimePlatform == "iOS")
             {
                 EnableDisableLocationBackground(true);
@@ -438,7 +439,7 @@ namespace Gem2Go
                 {
                     // This check sits outside the try block, so the OperationCanceledException
                     // ends the loop instead of being logged and retried.
-                    cts.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
 
                     Logger.Log("Running Schnitzeljagd Process");
                     try
@@ -564,10 +565,10 @@ namespace Gem2Go
 
                     // Errors in one pass are logged and the loop tries again after this
                     // five-second wait.
-                    await Task.Delay(TimeSpan.FromSeconds(5));
+                    await Task.Delay(TimeSpan.FromSeconds(5), token);
                     Logger.Log("Finished Schnitzeljagd Process");
                 }
-            }, cts.Token);
+            }, token);
         }
         public static void subscribeForSchnitzeljagd(schnitzeljagdListView SchnitzeljagdListView)
         {

@@ -388,7 +388,7 @@ namespace Gem2Go
                             // check the server for a new image:
                             if (testImage == false)
                             {
-                                if (imageFromCacheLoaded == true && PreLoadImage == true)
+                                if (img.imageFromCacheLoaded == true && img.PreLoadImage == true)
                                 {
                                     if (enableLogging)
                                         Log.Invoke("Image already loaded and in preload procedure");
@@ -461,11 +461,14 @@ namespace Gem2Go
 
                                 // The file name is recorded even when the request failed, so it is
                                 // not retried until an exception path removes it.
-                                imagesTested.Add(fileName);
+                                lock (imagesTested)
+                                {
+                                    imagesTested.Add(fileName);
+                                }
                             }
                             // If no cached copy was shown yet, the control is refreshed from
                             // whatever is on disk now.
-                            if (imageFromCacheLoaded != true)
+                            if (img.imageFromCacheLoaded != true)
                             {
                                 currentImageUpToDate = false;
                             }
@@ -477,7 +480,7 @@ namespace Gem2Go
                             }
 
                             // update the control:
-                            if (currentImageUpToDate == false && PreLoadImage == false)
+                            if (currentImageUpToDate == false && img.PreLoadImage == false)
                             {
                                 try
                                 {

@@ -583,7 +583,8 @@ namespace Gem2Go
 				AbsoluteLayout.SetLayoutBounds(imgBotBarSwitchLang, new Rectangle(0.5, 0.5, -1, -1));
 				AbsoluteLayout.SetLayoutFlags(imgBotBarSwitchLang, AbsoluteLayoutFlags.PositionProportional);
 				imgBotBarSwitchLang.AltText = AppResourceTexts.sprlangchange;
-				alNotificationSprache.Children.Add(imgBotBarSwitchLang);
+				if (!alNotificationSprache.Children.Contains(imgBotBarSwitchLang))
+					alNotificationSprache.Children.Add(imgBotBarSwitchLang);
 				AbsoluteLayout.SetLayoutBounds(alNotificationSprache, new Rectangle(0.75, 0, imgBotBarSwitchLang.WidthRequest, 1));
 				AbsoluteLayout.SetLayoutFlags(alNotificationSprache, AbsoluteLayoutFlags.HeightProportional | AbsoluteLayoutFlags.XProportional);
 			}
@@ -608,7 +609,7 @@ namespace Gem2Go
 
             if (alImageContainerBot != null) {
                 alImageContainerBot.Padding = new Thickness(LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft), 0, 0, 0);
-                AbsoluteLayout.SetLayoutBounds(alImageContainerBot, new Rectangle(0, 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.BotTopButtonContainer), 1));
+                AbsoluteLayout.SetLayoutBounds(alImageContainerBot, new Rectangle(0, 0, LayoutSettings.getLayoutWidth(IsGem2GoMobileApp ? LayoutSettings.LayoutWidth.BotButtonBonusWorldContainer : LayoutSettings.LayoutWidth.BotTopButtonContainer), 1));
                 AbsoluteLayout.SetLayoutFlags(alImageContainerBot, AbsoluteLayoutFlags.HeightProportional);
             }
 
@@ -620,13 +621,13 @@ namespace Gem2Go
 
 			if (alBotBarMapHome != null)
 			{
-				AbsoluteLayout.SetLayoutBounds(alBotBarMapHome, new Rectangle(Gem2GoHttpConnection.IfVersionId < 300 || Device.RuntimePlatform == Device.WPF || (App.KioskGnr > 0 && App.ApplicationRunAs != App.AppRunAs.FensaRen && App.ApplicationRunAs != App.AppRunAs.FensaRenShell) ? 0.33 : 0.25, 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.BotTopButtonContainer), 1));
+				AbsoluteLayout.SetLayoutBounds(alBotBarMapHome, new Rectangle(IsGem2GoMobileApp ? (Device.RuntimePlatform == Device.iOS ? 0.3 : 0.28) : (Gem2GoHttpConnection.IfVersionId < 300 || Device.RuntimePlatform == Device.WPF || (App.KioskGnr > 0 && App.ApplicationRunAs != App.AppRunAs.FensaRen && App.ApplicationRunAs != App.AppRunAs.FensaRenShell) ? 0.33 : 0.25), 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.BotTopButtonContainer), 1));
 				AbsoluteLayout.SetLayoutFlags(alBotBarMapHome, AbsoluteLayoutFlags.HeightProportional | AbsoluteLayoutFlags.XProportional);
 			}
 
 			if (alBotBarSearchNotifications != null)
 			{
-				AbsoluteLayout.SetLayoutBounds(alBotBarSearchNotifications, new Rectangle(Gem2GoHttpConnection.IfVersionId < 300 || Device.RuntimePlatform == Device.WPF || (App.KioskGnr > 0 && App.ApplicationRunAs != App.AppRunAs.FensaRen && App.ApplicationRunAs != App.AppRunAs.FensaRenShell) ? 0.66 : 0.5, 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.BotTopButtonContainer), 1));
+				AbsoluteLayout.SetLayoutBounds(alBotBarSearchNotifications, new Rectangle(IsGem2GoMobileApp ? (Device.RuntimePlatform == Device.iOS ? 0.52 : 0.5) : (Gem2GoHttpConnection.IfVersionId < 300 || Device.RuntimePlatform == Device.WPF || (App.KioskGnr > 0 && App.ApplicationRunAs != App.AppRunAs.FensaRen && App.ApplicationRunAs != App.AppRunAs.FensaRenShell) ? 0.66 : 0.5), 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.BotTopButtonContainer), 1));
 				AbsoluteLayout.SetLayoutFlags(alBotBarSearchNotifications, AbsoluteLayoutFlags.HeightProportional | AbsoluteLayoutFlags.XProportional);
 			}
 

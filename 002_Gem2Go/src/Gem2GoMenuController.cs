@@ -1076,7 +1076,7 @@ namespace Gem2Go
 				imgBarriereSmall.fIcon.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorNavBarInaktiv"));
 				imgBarriereSmall.fIcon.CustomFont = TextLabel.FontStyle.FontAwesomeSolid;
 				imgBarriereSmall.fIcon.CustomFontSize = (int)(LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.ListItem) / 4);
-				imgBarriereSmall.AltText = AppResourceTexts.sprback;
+				imgBarriereSmall.AltText = AppResourceTexts.lblBarriereFreiheitMode;
 				imgBarriereSmall.fIcon.HorizontalTextAlignment = TextAlignment.Center;
 				imgBarriereSmall.fIcon.VerticalTextAlignment = TextAlignment.Center;
 

@@ -166,7 +166,12 @@ namespace Gem2Go
                 }
                 else if (targetType == typeof(ImageSource))
                 {
-                    return ImageSource.FromUri(new Uri(getResizedImageUrl((string)value, PreferedWidth, PreferedHeight)));
+                    Uri uri;
+                    if (Uri.TryCreate(getResizedImageUrl((string)value, PreferedWidth, PreferedHeight), UriKind.Absolute, out uri))
+                    {
+                        return ImageSource.FromUri(uri);
+                    }
+                    return null;
                 }
             }
 

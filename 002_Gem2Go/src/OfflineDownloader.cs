@@ -42,6 +42,7 @@ namespace Gem2Go
             if (connection != null && connection.Gnr == mainConnection.Gnr && connection.SprachId == mainConnection.SprachId && slMain != null) return slMain;
             // A new community or language stops any state of the old run before the view and
             // connection are replaced.
+            if (ctsMapDownload != null) ctsMapDownload.Cancel();
             Stop();
             connection = mainConnection;
 
@@ -362,6 +363,8 @@ namespace Gem2Go
 
             isRunning = true;
             progress = 0;
+            // The run keeps its own token source, so a later start cannot keep this loop going.
+            var cts = ctsMapDownload;
 
             // The queues are drained in a fixed order: tiles, then search entries, then tiles,
             // then photos. That order decides what is cached first when the user stops early.
@@ -422,14 +425,14 @@ namespace Gem2Go
                 }
 
                 // Total work units used as the progress denominator. Example: 40 tiles, 10 search
-                // entries, 3 tiles and 7 photos give 40 + 10 + 3 + 7 = 60.
-                Int32 bound = tilesQueue.Count + searchItemsQueue.Count + dataListQueue.Count + dataFotoQueue.Count;
+                // entries, 3 tiles weighted 5 each and 7 photos give 40 + 10 + 15 + 7 = 72.
+                Int32 bound = tilesQueue.Count + searchItemsQueue.Count + dataListQueue.Count * 5 + dataFotoQueue.Count;
                 Int32 curr = 0;
                 // The loop never ends on its own. Once every queue is empty it keeps reporting 1
                 // and waits until ctsMapDownload is cancelled, by the stop icon, by UpdateProgress
                 // or by a new start.
                 var popupShown = false;
-                while (!ctsMapDownload.IsCancellationRequested)
+                while (!cts.IsCancellationRequested)
                 {
                     if (tilesQueue != null && tilesQueue.Any())
                     {
@@ -438,7 +441,7 @@ namespace Gem2Go
                         // the tile's indices.
                         App.SaveImage(baseMapUrl.Replace("{z}", tile.z + "").Replace("{x}", tile.x + "").Replace("{y}", tile.y + ""));
                         // Post-increment, so progress uses the count before this step. The first
-                        // tile reports 0/60, and the last single step reports 59/60, never 1.
+                        // tile reports 0/72, and the last single step reports 71/72, never 1.
                         progress = (float)curr++ / (float)bound;
 
                     }
@@ -452,7 +455,7 @@ namespace Gem2Go
                     {
                         DownloadListData(dataListQueue.Pop());
                         // Each tile advances the count by 5 instead of 1, because it can expand
-                        // into many recursive requests. It still counts only once in the total.
+                        // into many recursive requests. It counts 5 in the total as well.
                         curr = curr + 5;
                         progress = (float)curr / (float)bound;
 
@@ -479,10 +482,20 @@ namespace Gem2Go
                     }
                     Logger.Log("Download running");
                 }
-                // Reached only after cancellation, so a stopped run also ends with progress 1.
-                progress = 1f;
+                // Reached only after cancellation, so a stopped run also ends with progress 1; a run
+                // that a later start replaced leaves the progress to the new run.
+                if (cts == ctsMapDownload) progress = 1f;
                 Logger.Log("Download finished!!");
-            }, ctsMapDownload.Token);
+            }, ctsMapDownload.Token).Unwrap().ContinueWith(t =>
+            {
+                // A failed run is logged and ended like a stopped one.
+                if (t.IsFaulted)
+                {
+                    Logger.Log("Download error: " + t.Exception.ToString());
+                    cts.Cancel();
+                    if (cts == ctsMapDownload) Device.BeginInvokeOnMainThread(() => this.Stop());
+                }
+            });
             
         }
 
@@ -598,18 +611,17 @@ namespace Gem2Go
                         }
 
                         // Person Detail
-                        if (gremiumitems[0].showmitglieder) fpersonitems.AddRange(connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gremiummitgliederliste.ToString(), new KeyValuePair<string, string>("detailonr", gremiumitems[0].onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremiumitems[0].mitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", menuItem.onrGnrAsInt.ToString())).Result);
-                        if (gremiumitems[0].showmitgliederErsatz) fpersonitems.AddRange(connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gremiummitgliederliste.ToString(), new KeyValuePair<string, string>("detailonr", gremiumitems[0].onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremiumitems[0].ersatzmitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", menuItem.onrGnrAsInt.ToString())).Result);
-                        if (gremiumitems[0].showmitgliederBerater) fpersonitems.AddRange(connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gremiummitgliederliste.ToString(), new KeyValuePair<string, string>("detailonr", gremiumitems[0].onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremiumitems[0].beratendemitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", menuItem.onrGnrAsInt.ToString())).Result);
+                        if (gremiumitems[0].showmitglieder) fpersonitems.AddRange(connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gremiummitgliederliste.ToString(), new KeyValuePair<string, string>("detailonr", gremiumitems[0].onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremiumitems[0].mitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", menuItem.onrGnrAsInt.ToString())).Result ?? new List<jsonFuehrungsPersonListItem>());
+                        if (gremiumitems[0].showmitgliederErsatz) fpersonitems.AddRange(connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gremiummitgliederliste.ToString(), new KeyValuePair<string, string>("detailonr", gremiumitems[0].onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremiumitems[0].ersatzmitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", menuItem.onrGnrAsInt.ToString())).Result ?? new List<jsonFuehrungsPersonListItem>());
+                        if (gremiumitems[0].showmitgliederBerater) fpersonitems.AddRange(connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gremiummitgliederliste.ToString(), new KeyValuePair<string, string>("detailonr", gremiumitems[0].onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremiumitems[0].beratendemitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", menuItem.onrGnrAsInt.ToString())).Result ?? new List<jsonFuehrungsPersonListItem>());
 
                         foreach (var fpersonitem in fpersonitems)
                         {
                             LoadImage(fpersonitem.foto);
                             var personMenuItem = new menuItem();
                             personMenuItem.KachelFunktion = Gem2GoHttpConnection.Gem2GoFunktion.personenansprechpartnerdetail;
-                            // The person detail is keyed by the member's onrgnr value, and onr
-                            // holds the member's own number.
-                            personMenuItem.DetailOnr = fpersonitem.onrGnrAsInt;
+                            // The person detail and onr are keyed by the member's own number.
+                            personMenuItem.DetailOnr = fpersonitem.onrAsInt;
                             personMenuItem.onr = fpersonitem.onrAsInt.ToString();
                             personMenuItem.onrgnr = fpersonitem.onrGnrAsInt.ToString();
                             DownloadListData(personMenuItem);
@@ -662,7 +674,7 @@ namespace Gem2Go
                     filter = new List<KeyValuePair<string, string>>();
                     filter.Add(new KeyValuePair<string, string>("detailonr", menuItem.DetailOnr.ToString()));
                     filter.Add(new KeyValuePair<string, string>("onrgnr", menuItem.onrGnrAsInt.ToString()));
-                    foreach (var item in connection.getDataList<jsonZeitungListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result)
+                    foreach (var item in connection.getDataList<jsonZeitungListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result ?? new List<jsonZeitungListItem>())
                     {
                         LoadImage(item.foto);
                         try
@@ -700,7 +712,7 @@ namespace Gem2Go
                 if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.suche_karte_umkreis)
                 {
                     var filterResult = connection.getDataList<jsonMuellkalenderStrassen>(menuItem.KachelFunktion.ToString(), null).Result;
-                    var distancetyp = filterResult.FirstOrDefault().hnrs.FirstOrDefault().muellkalendertypoonrs;
+                    var distancetyp = filterResult?.FirstOrDefault()?.hnrs?.FirstOrDefault()?.muellkalendertypoonrs;
                     // The type ids of the first street's first house number become a
                     // comma-separated filter. Null gives an empty value.
                     dataList = connection.getDataList<jsonDataList>(Gem2GoHttpConnection.Gem2GoFunktion.eventskalendermehrtaeger.ToString(), new[] { new KeyValuePair<string, string>("kachelgid", menuItem.KachelGid.ToString()), new KeyValuePair<string, string>("typeids", (distancetyp != null ? string.Join(",", distancetyp) : "")) }).Result;
@@ -805,7 +817,7 @@ namespace Gem2Go
                     if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.poisortiertnachkategorie || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.routessortiertnachkategorie)
                     {
                         var poikats = connection.getDataList<jsonPoiKatListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result;
-                        foreach (var rItem in poikats)
+                        foreach (var rItem in poikats ?? new List<jsonPoiKatListItem>())
                         {
                             LoadImage(rItem.icon);
                             var rMenuItem = new menuItem();
@@ -824,7 +836,7 @@ namespace Gem2Go
                     else if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.listfromkatslideshow || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.listfromkatslideshowpoi || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.listfromkatslideshowroute)
                     {
                         var rkats = connection.getDataList<jsonThemaKatListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result;
-                        foreach (var rItem in rkats)
+                        foreach (var rItem in rkats ?? new List<jsonThemaKatListItem>())
                         {
                             LoadImage(rItem.icon);
                             var rMenuItem = new menuItem();
@@ -845,7 +857,7 @@ namespace Gem2Go
                     else if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.routemapslideshowall || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.routemapslideshow || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.routemapslideshowpoi || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.routemapslideshowroute)
                     {
                         var rkats = connection.getDataList<jsonThemaKatListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result;
-                        foreach (var rItem in rkats)
+                        foreach (var rItem in rkats ?? new List<jsonThemaKatListItem>())
                         {
                             LoadImage(rItem.icon);
 
@@ -898,7 +910,7 @@ namespace Gem2Go
                     else if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.poikatfromkatslideshow)
                     {
                         var poikats = connection.getDataList<jsonPoiKatListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result;
-                        foreach (var rItem in poikats)
+                        foreach (var rItem in poikats ?? new List<jsonPoiKatListItem>())
                         {
                             LoadImage(rItem.icon);
                             if (rItem.pois != null && rItem.pois.Any())
@@ -920,7 +932,7 @@ namespace Gem2Go
                     else if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.routekatfromkatslideshow)
                     {
                         var routekats = connection.getDataList<jsonRoutesKatListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result;
-                        foreach (var rItem in routekats)
+                        foreach (var rItem in routekats ?? new List<jsonRoutesKatListItem>())
                         {
                             LoadImage(rItem.icon);
                             if (rItem.routes != null && rItem.routes.Any())
@@ -942,7 +954,7 @@ namespace Gem2Go
                     }
                     else if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.newslist || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.rsslist)
                     {
-                        foreach (var item in connection.getDataList<jsonNewsListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result)
+                        foreach (var item in connection.getDataList<jsonNewsListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result ?? new List<jsonNewsListItem>())
                         {
                             LoadImage(item.foto);
                             menuItem nMenuItem = new menuItem();
@@ -979,7 +991,7 @@ namespace Gem2Go
                     }
                     else if (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.fuehrungspersonlist)
                     {
-                        foreach (var item in connection.getDataList<jsonFuehrungsPersonListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result)
+                        foreach (var item in connection.getDataList<jsonFuehrungsPersonListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result ?? new List<jsonFuehrungsPersonListItem>())
                         {
                             // Only the first person's photo is loaded.
                             if (item.person != null && item.person.Any()) LoadImage(item.person[0].foto);
@@ -996,7 +1008,7 @@ namespace Gem2Go
                     {
                         if (connection.PlayerOnr > 0 && (menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.vordergrundbildersliderlist || menuItem.KachelFunktion == Gem2GoHttpConnection.Gem2GoFunktion.amtstafelinzigerhinweis))
                         {
-                            foreach (var item in connection.getDataList<jsonAmtstafelListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result)
+                            foreach (var item in connection.getDataList<jsonAmtstafelListItem>(menuItem.KachelFunktion.ToString(), filter.ToArray()).Result ?? new List<jsonAmtstafelListItem>())
                             {
                                 // Cell height in pixels, from the column width. Example: width
                                 // 400, not kiosk landscape, density 2 gives (400 / 2 - 2) * 2 =

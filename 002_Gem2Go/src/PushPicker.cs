@@ -155,18 +155,22 @@ namespace Gem2Go
             set
             {
                 ObservableCollection<int> selectedIndex = new ObservableCollection<int>();
-                // Only the type of the first item is checked; value must hold at least three
-                // ListBoxEntry items, and each Value must unbox to int.
-                if (value != null && value[0].GetType() == typeof(ListBoxHelper.ListBoxEntry))
+                // Only the type of the first item is checked; value must hold three ListBoxEntry
+                // items, and each Value must unbox to int.
+                if (value != null && value.Count == 3 && value[0].GetType() == typeof(ListBoxHelper.ListBoxEntry))
                 {
-                    // A Value with no match gives FirstOrDefault null and IndexOf -1, so an
-                    // unknown value turns into index -1.
+                    // A Value with no match gives FirstOrDefault null and IndexOf -1; any -1
+                    // clears the selection below.
                     selectedIndex.Add(Vorlauf.IndexOf(Vorlauf.FirstOrDefault(f => (int)((ListBoxHelper.ListBoxEntry)f).Value == (int)((ListBoxHelper.ListBoxEntry)value[0]).Value)));
                     selectedIndex.Add(Hours.IndexOf(Hours.FirstOrDefault(f => (int)((ListBoxHelper.ListBoxEntry)f).Value == (int)((ListBoxHelper.ListBoxEntry)value[1]).Value)));
                     selectedIndex.Add(Minutes.IndexOf(Minutes.FirstOrDefault(f => (int)((ListBoxHelper.ListBoxEntry)f).Value == (int)((ListBoxHelper.ListBoxEntry)value[2]).Value)));
+                    if (selectedIndex.Contains(-1))
+                    {
+                        selectedIndex.Clear();
+                    }
                 }
-                // A null or non-entry value leaves this collection empty, and SetLabel then leaves
-                // the label text as it was.
+                // A null, short or non-entry value, or one not in the columns, leaves this
+                // collection empty, and SetLabel then leaves the label text as it was.
                 this.picker.SelectedIndex = selectedIndex;
                 SetLabel();
             }

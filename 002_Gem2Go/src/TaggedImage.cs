@@ -13,15 +13,21 @@ namespace Gem2Go
             returnType: typeof(string),
             declaringType: typeof(TaggedImage),
             defaultValue: null,
-            defaultBindingMode: BindingMode.OneWay);
+            defaultBindingMode: BindingMode.OneWay,
+            propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                AutomationProperties.SetIsInAccessibleTree(bindable, newValue != null);
+                AutomationProperties.SetName(bindable, (string)newValue);
+            });
         public object Tag { get; set; }
         public string AltText
         {
             get => (string)GetValue(AltTextProperty);
-            // The setter only updates the accessibility tree and name; it never calls SetValue, so
-            // the getter keeps returning the default null.
+            // The setter stores the value and updates the accessibility tree and name; bindings
+            // update them through the property-changed callback.
             set
             {
+                SetValue(AltTextProperty, value);
                 if (value == null)
                 {
                     AutomationProperties.SetIsInAccessibleTree(this, false);

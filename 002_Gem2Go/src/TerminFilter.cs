@@ -262,12 +262,14 @@ namespace Gem2Go
             /// </summary>
             protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
             {
+                SizeRequest result = base.OnMeasure(widthConstraint, heightConstraint);
                 if (!_self)
                 {
                     _measured = true;
+                    _measuredSize = result.Request;
                 }
                
-                return base.OnMeasure(widthConstraint, heightConstraint);
+                return result;
             }
 
             protected override void OnSizeAllocated(double width, double height)
@@ -290,9 +292,9 @@ namespace Gem2Go
                     }
 
                     // Button has no padding of its own in this code, so the padding is added onto
-                    // the allocated size.
-                    WidthRequest = width + paddingWidth;
-                    HeightRequest = height + paddingHeight;
+                    // the measured size.
+                    WidthRequest = _measuredSize.Width + paddingWidth;
+                    HeightRequest = _measuredSize.Height + paddingHeight;
                 }
                 else
                 {
@@ -302,6 +304,7 @@ namespace Gem2Go
 
             bool _measured = false;
             bool _self = false;
+            Size _measuredSize;
 
             /// <summary>
             /// A button for the filter view

@@ -46,17 +46,16 @@ namespace Gem2Go
         public string _newValue;
 
         /// <summary>
-        /// These properties are instance fields rather than static, so each label creates its own
-        /// BindableProperty.
+        /// These properties are static fields, so all labels share one BindableProperty each.
         /// </summary>
-        public readonly BindableProperty LinesProperty = BindableProperty.Create(
+        public static readonly BindableProperty LinesProperty = BindableProperty.Create(
             propertyName: "Lines",
             returnType: typeof(int),
             declaringType: typeof(TextLabel),
             defaultValue: 1,
             defaultBindingMode: BindingMode.TwoWay);
 
-        public readonly BindableProperty SelectableProperty = BindableProperty.Create(
+        public static readonly BindableProperty SelectableProperty = BindableProperty.Create(
             propertyName: "Selectable",
             returnType: typeof(bool),
             declaringType: typeof(TextLabel),

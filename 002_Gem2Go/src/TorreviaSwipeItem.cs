@@ -7,10 +7,15 @@ namespace Gem2Go
         public bool Execute;
 
         /// <summary>
-        /// The field is declared but never assigned; the CommandParameter property does not use it.
+        /// Backs the CommandParameter property.
         /// </summary>
-        public static readonly BindableProperty CommandParameterProperty;
+        public static readonly BindableProperty CommandParameterProperty =
+            BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(TorreviaSwipeItem), null);
 
-        public object CommandParameter { get; set; }
+        public object CommandParameter
+        {
+            get { return GetValue(CommandParameterProperty); }
+            set { SetValue(CommandParameterProperty, value); }
+        }
     }
 }

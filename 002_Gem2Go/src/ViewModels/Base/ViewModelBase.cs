@@ -66,8 +66,7 @@ public abstract class ViewModelBase : BaseViewModel, IContentViewModel
 
     protected virtual void OnSwitchGemeinde(int gnr, GemeindeSwitchMode switchMode, Action afterPrepare = null, App.AppStartParameter appStartParameter = null, bool reload = false, bool isRedirect = false)
     {
-        // The isRedirect argument is not forwarded; subscribers always receive false.
-        GemeindeSwitch?.Invoke(gnr, switchMode, afterPrepare, appStartParameter, reload, false);
+        GemeindeSwitch?.Invoke(gnr, switchMode, afterPrepare, appStartParameter, reload, isRedirect);
     }
 
     protected void ShowMainPageBusyIndicator(bool busy)

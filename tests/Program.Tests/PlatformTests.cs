@@ -33,6 +33,9 @@ namespace Program.Tests
             Assert.Contains("Haushaltskarte Berger", screen);
             Assert.Contains("Recyclinghof Musterdorf", screen);
             Assert.Contains("(28 Plätze frei)", screen);
+            // the opening hours of a site with days left out in the data
+            TapFirst("[icon f05a]");
+            Assert.Contains("Montag: 08:00-12:00", Screen());
         }
 
         // Job 73: after sign-in the products can be searched; deliveries and the profile come from the API.

@@ -27,7 +27,7 @@ namespace Gem2Go.ViewModels
     public sealed partial class DashboardViewModel : ViewModelBase, IDashboardViewModel, IContentViewModel
     {
         private readonly ITalberexStartViewModel _talberexStartViewModel;
-        private readonly CancellationTokenSource _cts = new CancellationTokenSource();
+        private CancellationTokenSource _cts = new CancellationTokenSource();
         private int _refreshCountDown;
         private int _shortcutSize;
         private int _qrSize;
@@ -92,13 +92,13 @@ namespace Gem2Go.ViewModels
 
             var sb = new StringBuilder();
 
-            times.Sonntag.ForEach(item => sb.AppendLine($"Sonntag: {item}"));
-            times.Montag.ForEach(item => sb.AppendLine($"Montag: {item}"));
-            times.Dienstag.ForEach(item => sb.AppendLine($"Dienstag: {item}"));
-            times.Mittwoch.ForEach(item => sb.AppendLine($"Mittwoch: {item}"));
-            times.Donnerstag.ForEach(item => sb.AppendLine($"Donnerstag: {item}"));
-            times.Freitag.ForEach(item => sb.AppendLine($"Freitag: {item}"));
-            times.Samstag.ForEach(item => sb.AppendLine($"Samstag: {item}"));
+            times.Sonntag?.ForEach(item => sb.AppendLine($"Sonntag: {item}"));
+            times.Montag?.ForEach(item => sb.AppendLine($"Montag: {item}"));
+            times.Dienstag?.ForEach(item => sb.AppendLine($"Dienstag: {item}"));
+            times.Mittwoch?.ForEach(item => sb.AppendLine($"Mittwoch: {item}"));
+            times.Donnerstag?.ForEach(item => sb.AppendLine($"Donnerstag: {item}"));
+            times.Freitag?.ForEach(item => sb.AppendLine($"Freitag: {item}"));
+            times.Samstag?.ForEach(item => sb.AppendLine($"Samstag: {item}"));
 
             return sb.ToString();
         }
@@ -147,6 +147,12 @@ namespace Gem2Go.ViewModels
             try
             {
                 await base.OnViewAppeared();
+                if (_cts.IsCancellationRequested)
+                {
+                    _cts.Dispose();
+                    _cts = new CancellationTokenSource();
+                }
+
                 // The token is read before the task starts, so the loop and Task.Run both watch
                 // the same source that OnViewDisappeared cancels.
                 var ct = _cts.Token;

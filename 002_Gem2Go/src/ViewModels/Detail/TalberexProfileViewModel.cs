@@ -112,9 +112,9 @@ namespace Gem2Go.ViewModels.Detail
                                                      .ToArray();
                     }
                     
-                    // Credits is added to and never cleared, so each time the view appears the
-                    // credits are appended again.
-                    Credits.AddRange(CustomerData.Credit);
+                    // Credits is replaced, so each time the view appears the list holds only the
+                    // latest credits.
+                    Credits.ReplaceRange(CustomerData.Credit);
                 }
             }
             catch (Exception e)

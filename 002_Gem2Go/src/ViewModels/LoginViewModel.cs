@@ -42,6 +42,7 @@ namespace Gem2Go.ViewModels
         string _rfIdCardId;
         bool _isRfIdCardIdVisible;
         bool _isMobile;
+        bool _isMobileCardId;
         bool _isPCard;
         Gem2GoHttpConnection _instanceHttpConnection;
         #endregion
@@ -204,6 +205,7 @@ namespace Gem2Go.ViewModels
                 SetProperty(ref _rfIdCardId, value);
                 // _isMobile is set just before this assignment by the scan handler and reset right
                 // after, so it only affects that one scan.
+                _isMobileCardId = _isMobile;
                 IsClientIdVisible = _isMobile ? false : true;
                 IsRfIdCardIdVisible = true;
             }
@@ -405,7 +407,7 @@ namespace Gem2Go.ViewModels
 
                 bool isMobile = false ;
                 bool isPCard = false;
-                if (rfId!=null && (rfId.EndsWith(TalberexAccessApi.MobileQrCode))) {
+                if (rfId!=null && (rfId.EndsWith(TalberexAccessApi.MobileQrCode) || (string.IsNullOrEmpty(PCardRfId) && _isMobileCardId))) {
                     // Keeps the part before the first '-'.
                     rfId = rfId.Split('-').FirstOrDefault();
                     isMobile = true;

@@ -193,14 +193,14 @@ namespace Gem2Go.ViewModels
                 if (pCardLoginViewVisibility)
                     this.LoginViewModel.IsPCardVisible = pCardLoginViewVisibility;
 
-                // A reload stops NFC scanning before rerunning the whole start sequence on a
-                // separate task, so the new login model is created fresh.
+                // A reload stops NFC scanning before rerunning the whole start sequence, so the
+                // new login model is created fresh.
                 talberexLoginView.ReloadPage += (object s) =>
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         StopNfcScanning();
-                        Task.Factory.StartNew(() => { OnViewAppeared(); });
+                        _ = OnViewAppeared();
                         return;
                     });
                 };

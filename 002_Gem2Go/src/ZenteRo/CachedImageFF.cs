@@ -218,7 +218,7 @@ namespace Gem2Go
                     {
                         if (Scale <= MIN_SCALE)
                             GestureRecognizers.Remove(pan);
-                        else
+                        else if (!GestureRecognizers.Contains(pan))
                             GestureRecognizers.Add(pan);
                     }
 

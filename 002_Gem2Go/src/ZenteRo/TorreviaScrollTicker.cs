@@ -15,6 +15,7 @@ namespace Gem2Go
         /// </summary>
         public bool AllowRight = true;
         public bool scrollTaskRunning = false;
+        private int scrollGeneration = 0;
         /// <summary>
         /// Moves 0.5 units every 10 ms or so, recursing on the main thread until StopScroll clears
         /// scrollTaskRunning. With width 300, one pass takes 600 steps, roughly 6 s plus the
@@ -22,6 +23,7 @@ namespace Gem2Go
         /// </summary>
         public void MenuAnimation(double x, double width, double totalWidth)
         {
+            int gen = scrollGeneration;
             try
             {
                 if (scrollTaskRunning && this != null)
@@ -37,6 +39,7 @@ namespace Gem2Go
                                 await Task.Delay(1000);
                             }
                             await Task.Delay(10);
+                            if (gen != scrollGeneration) return;
                             // Compared against the truncated width, so the end counts as reached
                             // within half a step.
                             if (x + 0.5 >= (int)width)
@@ -46,6 +49,7 @@ namespace Gem2Go
                                     // Pauses 2 s at the far end before the return pass. The return
                                     // pass uses width 0, so x > width selects the backward branch.
                                     await Task.Delay(2000);
+                                    if (gen != scrollGeneration) return;
                                     MenuAnimation(totalWidth, 0, totalWidth);
                                 }
                                 else
@@ -65,6 +69,7 @@ namespace Gem2Go
                         {
                             await ScrollToAsync(x, 0, false);
                             await Task.Delay(10);
+                            if (gen != scrollGeneration) return;
                             if (x - 0.5 > 0)
                             {
                                 MenuAnimation(x - 0.5, 0, totalWidth);
@@ -73,6 +78,7 @@ namespace Gem2Go
                             {
                                 // Pauses 2 s at the start, then begins a new forward pass.
                                 await Task.Delay(2000);
+                                if (gen != scrollGeneration) return;
                                 MenuAnimation(0, totalWidth, totalWidth);
                             }
                         });
@@ -99,6 +105,7 @@ namespace Gem2Go
         {
             Task task = new Task(async () =>
             {
+                scrollGeneration++;
                 scrollTaskRunning = true;
 
                 // Widths are negative until layout has run. This waits up to 10 × 500 ms for
@@ -114,7 +121,7 @@ namespace Gem2Go
                     {
                         // Adds a viewport's width of blank space, so the last character can scroll
                         // fully out of view before the jump back.
-                        lblScroll.WidthRequest = lblScroll.Width + Width;
+                        Device.BeginInvokeOnMainThread(() => lblScroll.WidthRequest = lblScroll.Width + Width);
                         MenuAnimation(0, (int)lblScroll.Width, (int)lblScroll.Width);
                     }
                     else

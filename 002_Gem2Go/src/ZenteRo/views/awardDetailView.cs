@@ -23,6 +23,8 @@ namespace Gem2Go.views
         Grid fotoContainer;
 
         Stack<AbsoluteLayout> popUps = new Stack<AbsoluteLayout>();
+        HashSet<awardItem> queuedAwards = new HashSet<awardItem>();
+        AbsoluteLayout currentPopUp;
 
 		public awardDetailView()
         {
@@ -387,7 +389,8 @@ namespace Gem2Go.views
 
                                             // The border owner st is handed to the popup, so
                                             // closing the popup also removes the highlight.
-                                            this.popUps.Push(this.CreatePopupPanel(AppResourceTexts.lblGewonnen, jil.bez, string.Empty, st, jil));
+                                            if (this.queuedAwards.Add(jil))
+                                                this.popUps.Push(this.CreatePopupPanel(AppResourceTexts.lblGewonnen, jil.bez, string.Empty, st, jil));
 
 
                                         }
@@ -486,6 +489,8 @@ namespace Gem2Go.views
 
                                 slPunkteForschritt.Children.Add(pbPunkte);
 
+                                this.ShowNextPopUp();
+
 
 
                             }
@@ -528,7 +533,8 @@ namespace Gem2Go.views
                                         {
                                             // No highlight target is passed because these awards
                                             // are not on screen.
-                                            this.popUps.Push(this.CreatePopupPanel(AppResourceTexts.lblGewonnen, jil.bez, string.Empty, null, jil));
+                                            if (this.queuedAwards.Add(jil))
+                                                this.popUps.Push(this.CreatePopupPanel(AppResourceTexts.lblGewonnen, jil.bez, string.Empty, null, jil));
                                         }
                                     }
                                 }
@@ -537,10 +543,7 @@ namespace Gem2Go.views
 
                         // Only one popup is shown at a time. The others stay on the stack and are
                         // shown one by one as each popup closes, last pushed first.
-                        if (this.popUps != null && this.popUps.Count > 0)
-                        {
-                            this.alRootLayout.Children.Add(this.popUps.Pop());
-                        }
+                        this.ShowNextPopUp();
 
                     });
 
@@ -592,6 +595,15 @@ namespace Gem2Go.views
 
         }
 
+
+        private void ShowNextPopUp()
+        {
+            if ((this.currentPopUp == null || !this.currentPopUp.IsVisible || this.currentPopUp.Parent == null) && this.popUps.Count > 0)
+            {
+                this.currentPopUp = this.popUps.Pop();
+                this.alRootLayout.Children.Add(this.currentPopUp);
+            }
+        }
 
         /// <summary>
         /// Builds a modal overlay with a half-transparent backdrop over the whole layout and a
@@ -654,10 +666,7 @@ namespace Gem2Go.views
 
 
                         // Closing one popup shows the next queued one.
-                        if (this.popUps != null && this.popUps.Count > 0)
-                        {
-                            this.alRootLayout.Children.Add(this.popUps.Pop());
-                        }
+                        this.ShowNextPopUp();
 
 
 
@@ -814,10 +823,7 @@ namespace Gem2Go.views
 
                         
 
-                        if (this.popUps != null && this.popUps.Count > 0)
-                        {
-                            this.alRootLayout.Children.Add(this.popUps.Pop());
-                        }
+                        this.ShowNextPopUp();
 
 
                         this.DoSwitchContent(sender, ev);

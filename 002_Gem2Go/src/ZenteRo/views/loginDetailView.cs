@@ -223,7 +223,7 @@ namespace Gem2Go.views
             StackLayout stackLayoutOverall = new StackLayout();
 
 
-            // This is the container that the tap handler checks.
+            // This is the container that wraps the form grid.
             slChangeUserDataContent = new StackLayout
             {
                 Spacing = 0,
@@ -283,14 +283,14 @@ namespace Gem2Go.views
             gridHeader.SetBinding(Grid.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorBackgroundOdd"));
 
             var tapGestureRecognizer = new TapGestureRecognizer();
-            // The tap handler checks slChangeUserDataContent.IsVisible, then sets the chevron, the
+            // The tap handler checks gUserData.IsVisible, then sets the chevron, the
             // gUserData visibility and AppExpander.Instance.IsExpanded. When the form is shown,
             // the handler sets IsExpanded to false, and when the form is hidden, it sets
             // IsExpanded to true.
             tapGestureRecognizer.Tapped += (s, e) =>
             {
 
-                if (slChangeUserDataContent.IsVisible)
+                if (gUserData.IsVisible)
                 {
                     AppExpander.Instance.IsExpanded = true;
                     imgFontExpander.Text = FontAwesome.FAChevronDown;

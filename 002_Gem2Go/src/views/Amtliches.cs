@@ -51,7 +51,7 @@ namespace Gem2Go.views
     /// </summary>
     public class amtstafelDetailView : MasterDetailView
     {
-        private List<amtstafelItem> itemData;
+        private List<amtstafelItem> itemData = new List<amtstafelItem>();
         private string searchText = "";
         private FlexLayout fotoContainer;
 
@@ -102,6 +102,7 @@ namespace Gem2Go.views
                 {
                     string amtstafelText = "";
                     List<ListBoxEntry> filterList = new List<ListBoxEntry>();
+                    itemData.Clear();
                     foreach (jsonAmtstafelListItem amtstafel in jsonAmtstafelListe)
                     {
                         // Only notices with a photo become tiles, because each tile is nothing but

@@ -292,7 +292,9 @@ namespace Gem2Go.views
                             };
                             // selFilterValBranchen is a field, so a reload of this same view
                             // applies the previous category selection again.
-                            comboGSBranchenFilter.SelectedIndices = selFilterValBranchen;
+                            comboGSBranchenFilter.SelectedIndices = selFilterValBranchen?
+                                .Select(v => katFilter.FindIndex(k => (int)k.Value == v))
+                                .Where(i => i >= 0).ToList();
 
                             //... wenn kein GS-Filter und kein Umkreisfilter, dann liste einmalig laden...
                             if (selFilterValBranchen == null && comboGsFilter == null && filterUmkreisSlider == null)

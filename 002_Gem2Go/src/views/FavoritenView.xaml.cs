@@ -1057,7 +1057,7 @@ namespace Gem2Go.views
 							// counts as the home municipality. In Gem2Go, the municipalities that
 							// list it among their nachbarn are added as favourites before it, so
 							// the home ends up first.
-							var userHomeGmd = gemeinden.Where(w => w.Blnr != 11).Where(lst => !lst.nachbarn.Any()).OrderBy(lst => gpsTools.Distance2Postition(gpsLocation.lat, gpsLocation.lng, lst.Latitude, lst.Longitude)).Select(lst => new SearchListItem{Gnr = lst.Gnr}).Take(1).FirstOrDefault();
+							var userHomeGmd = gemeinden.Where(w => w.Blnr != 11).Where(lst => lst.nachbarn == null || !lst.nachbarn.Any()).OrderBy(lst => gpsTools.Distance2Postition(gpsLocation.lat, gpsLocation.lng, lst.Latitude, lst.Longitude)).Select(lst => new SearchListItem{Gnr = lst.Gnr}).Take(1).FirstOrDefault();
 							if (userHomeGmd != null)
 							{
 								var shells = App.ApplicationRunAs == App.AppRunAs.Gem2Go ? gemeinden.Where(x => x.nachbarn != null && x.Blnr != 11 && x.nachbarn.Contains(userHomeGmd.Gnr)) : null;
@@ -1217,7 +1217,7 @@ namespace Gem2Go.views
 					if (errors < 3) {
 						Task.Delay(1000).ContinueWith((t) =>
 						{
-							LoadListData (fireOnContentLoaded, isPush);
+							Device.BeginInvokeOnMainThread(() => LoadListData (fireOnContentLoaded, isPush));
 						});
 					} else {
 						Device.BeginInvokeOnMainThread(() => {

@@ -51,9 +51,12 @@ namespace Gem2Go.views
                             ili.Meldungstext = item[0].meldungstext;
                             li.Add(ili);
                         }
-                        // A response with zero offices would throw here. If the list is non-empty,
+                        // A response with zero offices leaves SourceItem as it was. If the list is non-empty,
                         // SourceItem becomes the first office, so the check below passes.
-                        data.SourceItem = li[0];
+                        if (li.Count > 0)
+                        {
+                            data.SourceItem = li[0];
+                        }
                     }
                 }
 

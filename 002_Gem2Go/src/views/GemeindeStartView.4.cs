@@ -399,7 +399,6 @@ namespace Gem2Go.views
                     var scrollView = new ScrollView { Orientation = ScrollOrientation.Horizontal, VerticalOptions = LayoutOptions.CenterAndExpand };
 
                     slMainLastUsed.Padding = 0;
-                    slMainLastUsed.Children.Add(scrollView);
 
                     var slFavInner = new StackLayout()
                     {

@@ -227,6 +227,7 @@ namespace Gem2Go.views
                 }
 
                 Tools.areIdleTimer = new AutoResetEvent(false);
+                AutoResetEvent loopIdleTimer = Tools.areIdleTimer;
                 taskIdleTimer = Task.Factory.StartNew(() =>
                 {
                     // Setting 0 means no custom kiosk; kiosk then stays as it was and the
@@ -257,7 +258,7 @@ namespace Gem2Go.views
                     // Cleared here because ResetIdleTimeout sets it to stop the previous loop; the
                     // guard also reads it to detect a finished loop.
                     Tools.KioskEndTask = false;
-                    while (!App.appIsSleeping && !Tools.KioskEndTask)
+                    while (!App.appIsSleeping && !Tools.KioskEndTask && Tools.areIdleTimer == loopIdleTimer)
                     {
                         if (kiosk == null)
                         {
@@ -465,13 +466,14 @@ namespace Gem2Go.views
                         {
                             // At most one second per pass; a Set from ResetIdleTimeout cuts the
                             // wait short so the loop can see KioskEndTask.
-                            Tools.areIdleTimer.WaitOne(1000);
-                            Tools.areIdleTimer.Reset();
+                            loopIdleTimer.WaitOne(1000);
+                            loopIdleTimer.Reset();
                         }
                     }
 
-                    // Tells the guard that this loop has ended.
-                    Tools.KioskEndTask = true;
+                    // Tells the guard that this loop has ended, unless a newer loop has replaced it.
+                    if (Tools.areIdleTimer == null || Tools.areIdleTimer == loopIdleTimer)
+                        Tools.KioskEndTask = true;
                 });                
             }
         }

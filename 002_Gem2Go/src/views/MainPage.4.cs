@@ -114,7 +114,9 @@ namespace Gem2Go.views
                 && vc.ContentType != MainPageViewContainer.ViewContentType.Menu
                 && vc.ContentType != MainPageViewContainer.ViewContentType.Settings)
             {
-                if (vc.ContentType != MainPageViewContainer.ViewContentType.Content)
+                if (vc.ContentType == MainPageViewContainer.ViewContentType.Foto)
+                    ((Grid)mainLayout.Content).Children.Remove(vc);
+                else if (vc.ContentType != MainPageViewContainer.ViewContentType.Content)
                     mainContainer.Children.Remove(vc);
                 else
                 {

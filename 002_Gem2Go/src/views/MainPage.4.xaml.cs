@@ -56,10 +56,12 @@ namespace Gem2Go.views
           }
         })));
             }
-            // The offline download of the previous municipality is stopped before the new one
-            // loads. The stop is only logged outside kiosk mode.
+            // The offline download of the previous municipality is cancelled and stopped before the
+            // new one loads. The stop is only logged outside kiosk mode.
             if (!isPrepared && App.offlineDownloader != null && App.offlineDownloader.isRunning)
             {
+                if (App.offlineDownloader.ctsMapDownload != null)
+                    App.offlineDownloader.ctsMapDownload.Cancel();
                 App.offlineDownloader.Stop();
                 if (App.KioskGnr == 0)
                     Device.BeginInvokeOnMainThread((Action)(() => App.LogEvent("offlineDownloadControl", new Dictionary<string, string>()
@@ -259,19 +261,19 @@ namespace Gem2Go.views
                                                                           where (!x.TypoReihungList.Where(y => y.AltersgruppenMin == authAlter).Select(z => new
                                                                           {
                                                                               isValidAltersgruppe = z.isValidAltersgruppe(authAlter),
-                                                                              isValidGenderType = z.isValidGenderType(authAlter)
+                                                                              isValidGenderType = z.isValidGenderType(authTyp)
                                                                           }).Any(w => w.isValidGenderType && !w.isValidAltersgruppe) || x.TypoReihungList.Where(y => y.AltersgruppenMin == authAlter && y.Geschlecht == authTyp).Select(z => new
                                                                           {
                                                                               isValidAltersgruppe = z.isValidAltersgruppe(authAlter),
-                                                                              isValidGenderType = z.isValidGenderType(authAlter)
+                                                                              isValidGenderType = z.isValidGenderType(authTyp)
                                                                           }).All(w => w.isValidGenderType && w.isValidAltersgruppe)) && (x.IsGoto == 0 || Tools.eWorlds == Tools.Worlds.Bonus) && (x.HideInOtherWorlds == null || !(x.HideInOtherWorlds == true) || Tools.eWorlds == Tools.Worlds.Bonus && x.ShowInBonusWorld == 1 || Tools.eWorlds == Tools.Worlds.Talberex && x.ShowInTalberexWorld == 1 || Tools.eWorlds == Tools.Worlds.Gemeindekarte && x.ShowInGemeindekartenWorld == 1)
                                                                           orderby x.Reihung
                                                                           select x;
                         foreach (menuGroup menugroup in orderedEnumerable)
                         {
                             // FirstOrDefault may return null when no entry matches both age and
-                            // gender, and then reading Reihung would throw.
-                            int gruppenReihung = menugroup.TypoReihungList.FirstOrDefault(x => x.AltersgruppenMin == authAlter && x.isValidGenderType(authAlter) && x.isValidAltersgruppe(authAlter)).Reihung;
+                            // gender, and then the group's own Reihung is used.
+                            int gruppenReihung = menugroup.TypoReihungList.FirstOrDefault(x => x.AltersgruppenMin == authAlter && x.isValidGenderType(authTyp) && x.isValidAltersgruppe(authAlter))?.Reihung ?? menugroup.Reihung;
                             (from x in gemeindeKachelItem
                              where (x.LockForAltersgruppen == 1 && x.IsValidForAuthData(authAlter, authTyp) || x.LockForAltersgruppen == 0) && menugroup.KachelIds.Contains(x.KachelId) && (x.HideInOtherWorlds == null || !(x.HideInOtherWorlds == true) || Tools.eWorlds == Tools.Worlds.Bonus && x.ShowInBonusWorld != 0 || Tools.eWorlds == Tools.Worlds.Talberex && x.ShowInTalberexWorld == 1 || Tools.eWorlds == Tools.Worlds.Gemeindekarte && x.ShowInGemeindekartenWorld == 1) && ((x.KachelFunktion != Gem2GoHttpConnection.Gem2GoFunktion.Goto || Tools.eWorlds == Tools.Worlds.Bonus) && x.KachelFunktion != Gem2GoHttpConnection.Gem2GoFunktion.WindyCam && x.KachelFunktion != Gem2GoHttpConnection.Gem2GoFunktion.AdvertisingCube && x.KachelFunktion != Gem2GoHttpConnection.Gem2GoFunktion.Login && x.KachelFunktion != Gem2GoHttpConnection.Gem2GoFunktion.Logout && x.KachelFunktion != Gem2GoHttpConnection.Gem2GoFunktion.PaymentTransactions)
                              select x).ForEach((Action<menuItem>)(x => x.GruppeReihung = gruppenReihung));

@@ -54,9 +54,14 @@ namespace Gem2Go.views
 			}
 
 			// A notice with no text and no extra content means the sheet should close. With no
-			// sheet yet, it falls through and builds an empty notice.
-			if (string.IsNullOrEmpty(sheetItem.Meldung) && sheetItem.Content == null && IsBottomInfoSheetAvailable)
+			// sheet yet, there is nothing to close and it returns.
+			if (string.IsNullOrEmpty(sheetItem.Meldung) && sheetItem.Content == null)
 			{
+				if (!IsBottomInfoSheetAvailable)
+				{
+					return;
+				}
+
 				bottomInfoSheet.CloseSheet();
 				EnableVoiceOver();
 				return;

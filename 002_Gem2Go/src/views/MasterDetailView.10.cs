@@ -455,7 +455,7 @@ namespace Gem2Go.views
 				// Within each line of five, every item sits two grid units after the previous one,
 				// so the spacer definitions stay between photos; rownr and colnr are 1-based,
 				// hence the minus one.
-				grid.Children.Add(itemRow, rownr - 1, 2 * (colnr - 1));
+				grid.Children.Add(itemRow, 2 * (colnr - 1), rownr - 1);
 				// With two lines, the first line's items span both photo rows.
 				if (anzrow == 2 && rownr == 1)
 				{

@@ -176,7 +176,7 @@ namespace Gem2Go.views
 						pushTime = new DateTime(2000, 1, 1, pushTime.Hour, pushTime.Minute, 0, DateTimeKind.Local);
 						// Day difference is push date minus the local calendar date of the action,
 						// so a reminder before the event gives a negative count.
-						pushTime = pushTime.AddDays(pushTag.PushDate.Date.Subtract(new DateTime(pushTag.ObjektAktionsDatum.ToLocalTime().Year, pushTag.ObjektAktionsDatum.ToLocalTime().Month, pushTag.ObjektAktionsDatum.ToLocalTime().Day)).Days);
+						pushTime = pushTime.AddDays(pushTag.PushDate.ToLocalTime().Date.Subtract(new DateTime(pushTag.ObjektAktionsDatum.ToLocalTime().Year, pushTag.ObjektAktionsDatum.ToLocalTime().Month, pushTag.ObjektAktionsDatum.ToLocalTime().Day)).Days);
 					}
 					setPushTime(pushTime);
 					pushTimeSet = true;
@@ -303,7 +303,7 @@ namespace Gem2Go.views
 					{
 						pushTime = pushTag.PushDate.ToLocalTime();
 						pushTime = new DateTime(2000, 1, 1, pushTime.Hour, pushTime.Minute, 0, DateTimeKind.Local);
-						pushTime = pushTime.AddDays(pushTag.PushDate.Date.Subtract(new DateTime(pushTag.ObjektAktionsDatum.ToLocalTime().Year, pushTag.ObjektAktionsDatum.ToLocalTime().Month, pushTag.ObjektAktionsDatum.ToLocalTime().Day)).Days);
+						pushTime = pushTime.AddDays(pushTag.PushDate.ToLocalTime().Date.Subtract(new DateTime(pushTag.ObjektAktionsDatum.ToLocalTime().Year, pushTag.ObjektAktionsDatum.ToLocalTime().Month, pushTag.ObjektAktionsDatum.ToLocalTime().Day)).Days);
 					}
 					setPushTime(pushTime);
 					pushTimeSet = true;

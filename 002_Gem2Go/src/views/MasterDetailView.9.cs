@@ -316,7 +316,7 @@ namespace Gem2Go.views
 				gridHeader.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBonusWeltMainColor)));
 
 				// On iOS the HTML is set here only when the section starts expanded; a collapsed
-				// iOS section gets no content from this method.
+				// iOS section gets its content when it is first opened.
 				if(Device.RuntimePlatform == Device.iOS)
 				{
 					wvr.HtmlBodyContent = htmlText;
@@ -348,6 +348,16 @@ namespace Gem2Go.views
 					lblHeader.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorDetailText)));
 					imgFontExpander.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorDetailText)));
 					gridHeader.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(nameof(ThemeColor.ColorBackgroundOdd)));
+				}
+			};
+
+			bool iosHtmlSet = isExpanded;
+			expander.Tapped += (s, e) =>
+			{
+				if (!iosHtmlSet && expander.IsExpanded && Device.RuntimePlatform == Device.iOS)
+				{
+					wvr.HtmlBodyContent = htmlText;
+					iosHtmlSet = true;
 				}
 			};
 

@@ -306,7 +306,7 @@ namespace Gem2Go.views
 
             // The handler captures the key values passed to this call; the fields assigned above
             // are overwritten by the next call.
-            swPush.OnSwitchStatusChanged += (s, e) => Sw_OnSwitchStatusChanged(s, e, funktionTypId, this.typoOnr, this.hnrId, this.strassenName, this.hausnummer);
+            swPush.OnSwitchStatusChanged += (s, e) => Sw_OnSwitchStatusChanged(s, e, funktionTypId, typoOnr, hnrId, strassenName, hausnummer);
 
             TextLabel action = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelDetailAction);
             action.LineBreakMode = LineBreakMode.NoWrap;

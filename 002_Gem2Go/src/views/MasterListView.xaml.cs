@@ -12,11 +12,9 @@ namespace Gem2Go.views
     {
         protected virtual object setlvTemplate()
         {
-            // The row parity is computed once, when the template is created, not per item, so
-            // every row built from this template shares the same even/odd background. If Parent is
-            // not a ViewCell the cast throws; a null BindingContext gives IndexOf -1, and -1 % 2
-            // is -1, so the row counts as odd.
-            bool even = (Items.IndexOf((itemBase)((ViewCell)this.Parent)?.BindingContext) % 2) == 0;
+            // The row parity is taken from each item when a row's binding context is set, so
+            // rows alternate between even and odd backgrounds. This value is only the initial one.
+            bool even = true;
             return new DataTemplate(() =>
             {
                 // Bonuswelt coupon, stamp-pass and company lists use half the left content
@@ -35,6 +33,11 @@ namespace Gem2Go.views
                 // The colour is bound through ThemeColor rather than set once, so a theme change
                 // recolours existing rows.
                 itemRow.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(even ? "ColorBackgroundEven" : "ColorBackgroundOdd"));
+                itemRow.BindingContextChanged += (sender, ev) =>
+                {
+                    bool rowEven = (Items.IndexOf(itemRow.BindingContext as itemBase) % 2) == 0;
+                    itemRow.SetBinding(VisualElement.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(rowEven ? "ColorBackgroundEven" : "ColorBackgroundOdd"));
+                };
                 //--
                 itemRow.ColumnDefinitions = new ColumnDefinitionCollection {
                     new ColumnDefinition {
@@ -197,7 +200,7 @@ namespace Gem2Go.views
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             VerticalOptions = LayoutOptions.FillAndExpand,
                         };
-                        shimmerBox.SetBinding(BoxView.BackgroundColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(even ? "ColorBackgroundEven" : "ColorBackgroundOdd"));
+                        shimmerBox.SetBinding(BoxView.BackgroundColorProperty, new Binding(nameof(VisualElement.BackgroundColor), source: itemRow));
                         // The shimmer shows a box in the row's background colour, so while loading
                         // it blends with the row parity chosen above.
                         shimmer.CustomView = new Grid()
@@ -216,7 +219,7 @@ namespace Gem2Go.views
                             }
                         };
                         shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.WaveColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorWhite"));
-                        shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.ColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>(even ? "ColorBackgroundEven" : "ColorBackgroundOdd"));
+                        shimmer.SetBinding(Syncfusion.XForms.Shimmer.SfShimmer.ColorProperty, new Binding(nameof(VisualElement.BackgroundColor), source: itemRow));
                         shimmer.WidthRequest = cachedImageFF.WidthRequest;
                         shimmer.HeightRequest = cachedImageFF.HeightRequest;
 

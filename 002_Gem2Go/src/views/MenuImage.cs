@@ -32,6 +32,7 @@ namespace Gem2Go.views
 
             var img = new CachedImageFF()
             {
+                Source = (ImageSource)svgConverter.Convert(url, typeof(ImageSource), null, null)
             };
             var imageSize = (int)LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.MenuImage);
             // The icon takes 71% of the tile, truncated to whole units: a 56-wide tile gives a

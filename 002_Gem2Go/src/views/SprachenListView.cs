@@ -185,6 +185,8 @@ namespace Gem2Go.views
                     // outer task, so nothing here awaits the database and network work.
                     Task.Factory.StartNew(async () =>
                     {
+                        try
+                        {
                         // Flags the municipality list for a refresh on mobile, so it is reloaded
                         // in the new language.
                         gem2go.data.SqlDatabase.setSetting<bool>(0, userSetting.SettingType.MobileUpdateGemeindeList, true);
@@ -239,6 +241,14 @@ namespace Gem2Go.views
                         {
                             UpdateFavs(Favorites, null);
                         });
+                        }
+                        }
+                        catch (Exception)
+                        {
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                busyLoader.setLoading(false);
+                            });
                         }
 
                       

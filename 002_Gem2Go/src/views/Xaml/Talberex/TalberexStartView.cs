@@ -52,8 +52,16 @@ namespace Gem2Go.views.Xaml.Talberex
                     if(Tools.instanceConfig.Gnr == 1967 || Tools.instanceConfig.Gnr == 3070)
                     {
                         // The card list is awaited synchronously, so LoadData blocks until the
-                        // request finishes or throws.
-                        var res_pcardList = System.Threading.Tasks.Task.Factory.StartNew(() => instanceHttpConnection.getDataList<gem2go.data.json.jsonPcardListItem>(Gem2GoHttpConnection.Gem2GoFunktion.PCARDLIST.ToString(), null).Result).Result;
+                        // request finishes; a failed request is logged and leaves the entry hidden.
+                        List<gem2go.data.json.jsonPcardListItem> res_pcardList = null;
+                        try
+                        {
+                            res_pcardList = System.Threading.Tasks.Task.Factory.StartNew(() => instanceHttpConnection.getDataList<gem2go.data.json.jsonPcardListItem>(Gem2GoHttpConnection.Gem2GoFunktion.PCARDLIST.ToString(), null).Result).Result;
+                        }
+                        catch (System.Exception ex)
+                        {
+                            Log.Invoke("[TalberexStartView] PCard list could not be loaded: " + ex.Message);
+                        }
                         if (res_pcardList?.Count > 0)
                         {
                             pcardItem usedCard = new pcardItem();

@@ -1314,6 +1314,10 @@ namespace Gem2Go.views
             {
                 slFiles.Children.Clear();
                 slFiles.IsVisible = false;
+                if (fotoFiles != null)
+                {
+                    fotoFiles.Clear();
+                }
             }
 
             if (map != null && map.markerData != null)

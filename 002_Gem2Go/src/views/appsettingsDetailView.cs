@@ -441,7 +441,7 @@ namespace Gem2Go.views
                                 //Passwort erfassen
                                 App.GetPasswordDialog(AppResourceTexts.dlgTitleNote, "Geben Sie das Passwort ein", DeviceExtensions.OnPlatform<App.MessageBoxButtons>(App.MessageBoxButtons.Yes | App.MessageBoxButtons.No, App.MessageBoxButtons.Yes | App.MessageBoxButtons.No, App.MessageBoxButtons.Cancel | App.MessageBoxButtons.Ok), (s, e) =>
                                 {
-                                    if (e.ButtonClicked == App.MessageBoxButtons.Ok)
+                                    if (e.ButtonClicked == App.MessageBoxButtons.Ok || e.ButtonClicked == App.MessageBoxButtons.Yes)
                                     {
                                         if (e.Text == "KIOSK_PASSWORD_PLACEHOLDER")
                                         {

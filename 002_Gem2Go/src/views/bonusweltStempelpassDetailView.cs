@@ -139,8 +139,6 @@ namespace Gem2Go.views
                         }
                     }
 
-                    bonusStempelpass.Distance = String.Format(AppResourceTexts.lblDistance + " ~{0:F1}km", 1);
-                    
                     // These fall back to the first branch in the list when there was no GPS fix or
                     // no branch had a usable distance. The list is known to be non-empty from the
                     // check above.
@@ -158,18 +156,21 @@ namespace Gem2Go.views
                     // below is built from the first of them.
                     bonusStempelpass.gslist = bonusStempelpass.gslist.Where(gs => gs.Kontaktdaten).ToList();
 
-                    var filialeParamter = new List<KeyValuePair<string, string>>();
-                    filialeParamter.Add(new KeyValuePair<string, string>("detailonr", bonusStempelpass.gslist.FirstOrDefault().onrAsInt.ToString()));
-                    filialeParamter.Add(new KeyValuePair<string, string>("onrgnr", bonusStempelpass.gslist.FirstOrDefault().onrGnrAsInt.ToString()));
-                    filialeParamter.Add(new KeyValuePair<string, string>("isBonus", "true"));
-                    var filialeTask = connection.getDataList<jsonGelbeSeiteListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gettabeleitfilialen.ToString(), filialeParamter.ToArray());
-
-                    var filialen = filialeTask.Result;
-
-                    // The filtered list is kept when the branch request returns null or nothing.
-                    if (filialen != null && filialen.Any())
+                    if (bonusStempelpass.gslist.Any())
                     {
-                        bonusStempelpass.gslist = filialen;
+                        var filialeParamter = new List<KeyValuePair<string, string>>();
+                        filialeParamter.Add(new KeyValuePair<string, string>("detailonr", bonusStempelpass.gslist.FirstOrDefault().onrAsInt.ToString()));
+                        filialeParamter.Add(new KeyValuePair<string, string>("onrgnr", bonusStempelpass.gslist.FirstOrDefault().onrGnrAsInt.ToString()));
+                        filialeParamter.Add(new KeyValuePair<string, string>("isBonus", "true"));
+                        var filialeTask = connection.getDataList<jsonGelbeSeiteListItem>(Gem2GoHttpConnection.Gem2GoFunktion.gettabeleitfilialen.ToString(), filialeParamter.ToArray());
+
+                        var filialen = filialeTask.Result;
+
+                        // The filtered list is kept when the branch request returns null or nothing.
+                        if (filialen != null && filialen.Any())
+                        {
+                            bonusStempelpass.gslist = filialen;
+                        }
                     }
                 }
 

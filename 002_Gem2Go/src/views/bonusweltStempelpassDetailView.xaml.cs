@@ -24,16 +24,24 @@ namespace Gem2Go.views
         private async Task CashStempelpass(Gem2GoHttpConnection connection)
         {
             this.biv.setLoading(true);
-            // The started task is not observed; an exception thrown by the request is not surfaced
-            // to the caller.
+            // The started task is not observed; a request that throws ends in the error message
+            // below, as a failed one does.
             Task.Factory.StartNew(async () =>
             {
-                jsonStatusResponse statusResponse =
-                    await connection.setCashStempelpass(
-                        itemData.onrAsInt,
-                        itemData.onrGnrAsInt,
-                        userAgent
-                    );
+                jsonStatusResponse statusResponse = null;
+                try
+                {
+                    statusResponse =
+                        await connection.setCashStempelpass(
+                            itemData.onrAsInt,
+                            itemData.onrGnrAsInt,
+                            userAgent
+                        );
+                }
+                catch (Exception)
+                {
+                    statusResponse = null;
+                }
 
                 // Everything after the request touches views, so it has to run on the UI thread.
                 Device.BeginInvokeOnMainThread(() =>

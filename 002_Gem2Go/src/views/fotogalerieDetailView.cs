@@ -337,6 +337,8 @@ namespace Gem2Go.views
 		{
 			// Lowest visible point measured in the same units as the container, offset by where
 			// the grid starts.
+			if (fotoContainer == null)
+				return;
 			int bottom = (int)(e.ScrollY + fotoContainer.Bounds.Top + LayoutSettings.appContainerHeight);
 			int size = (int)((LayoutSettings.appContainerWidth / 2 - 2) * LayoutSettings.appDisplayDensity);
 

@@ -397,6 +397,11 @@ namespace Gem2Go.views
 
                 #region ComboBox_Filter
 
+                // Button visibility from the last filter run, used when the buttons are built
+                // after the filter has already run.
+                Boolean newsMehrVisible = false;
+                Boolean vaMehrVisible = false;
+
                 // Local handler so it can capture NewsList, VeranstaltungList, connection and
                 // slVeranstaltungen from this load; it is attached only when the filter combo is
                 // built on the main thread below, so it never runs before these lists have been
@@ -441,6 +446,7 @@ namespace Gem2Go.views
                         // Set even when nothing matches, so a later build of slMehrNews does not
                         // show the button for the unfiltered count.
                         newsAreFiltered = true;
+                        newsMehrVisible = (newsList != null && newsList.Count > 5);
                         if (newsList != null && newsList.Count != 0)
                         {
                             foreach (jsonNewsListItem item in newsList.Take(5))
@@ -474,6 +480,7 @@ namespace Gem2Go.views
                         // Marks the events as filtered so the initial visibility of slMehrVA
                         // ignores the unfiltered total.
                         vaAreFiltered = true;
+                        vaMehrVisible = (vaList != null && vaList.Count > 5);
                         if (vaList != null && vaList.Count != 0)
                         {
                             foreach (jsonVeranstaltungListItem item in vaList.Take(5))
@@ -994,7 +1001,7 @@ namespace Gem2Go.views
                             slMehrNews.Children.Add(btnMehr);
                             // When the filter has already run, its result decides the button;
                             // otherwise it shows only when more than five news items exist.
-                            slMehrNews.IsVisible = ((NewsList != null) && (NewsList.Count > 5) && !newsAreFiltered);
+                            slMehrNews.IsVisible = newsAreFiltered ? newsMehrVisible : ((NewsList != null) && (NewsList.Count > 5));
 
                             // Added here so that slMehrNews exists before a later filter change
                             // sets its visibility.
@@ -1020,9 +1027,9 @@ namespace Gem2Go.views
                             };
 
                             slMehrVA.Children.Add(btnMehrVA);
-                            // Same rule as for the news button: shown only for more than five
-                            // events, and only if the filter has not yet run.
-                            slMehrVA.IsVisible = ((VeranstaltungList != null) && (VeranstaltungList.Count > 5) && !vaAreFiltered);
+                            // Same rule as for the news button: the filter result decides when
+                            // it has run, otherwise shown only for more than five events.
+                            slMehrVA.IsVisible = vaAreFiltered ? vaMehrVisible : ((VeranstaltungList != null) && (VeranstaltungList.Count > 5));
 
                             addContainer(ContainerType.Content, slVeranstaltungen, null, slMehrVA);
                         }

@@ -80,7 +80,7 @@ namespace Gem2Go.views
                     List<jsonFuehrungsPersonListItem> mitgliederlist = connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.listFuehrungsgremienpersoenlichkeiten.ToString(), new KeyValuePair<string, string>("detailonr", ((jsonDataItem)gremium[0]).onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremium[0].mitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", data.DetailOnrGnr.ToString())).Result;
                     ObservableCollection<itemBase> mitgliederSqlList = new ObservableCollection<itemBase>();
                     // Entries without a linked person are skipped.
-                    foreach (jsonFuehrungsPersonListItem jsonperson in mitgliederlist)
+                    foreach (jsonFuehrungsPersonListItem jsonperson in mitgliederlist ?? new List<jsonFuehrungsPersonListItem>())
                     {
                         fuehrungspersonItem fuehrungsPerson = new fuehrungspersonItem();
                         fuehrungsPerson.loadFromJson(connection.Gnr, true, jsonperson);
@@ -105,7 +105,7 @@ namespace Gem2Go.views
                 {
                     List<jsonFuehrungsPersonListItem> mitgliederlist = connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.listFuehrungsgremienpersoenlichkeiten.ToString(), new KeyValuePair<string, string>("detailonr", ((jsonDataItem)gremium[0]).onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremium[0].ersatzmitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", data.DetailOnrGnr.ToString())).Result;
                     ObservableCollection<itemBase> ersatzmitgliederSqlList = new ObservableCollection<itemBase>();
-                    foreach (jsonFuehrungsPersonListItem jsonperson in mitgliederlist)
+                    foreach (jsonFuehrungsPersonListItem jsonperson in mitgliederlist ?? new List<jsonFuehrungsPersonListItem>())
                     {
                         fuehrungspersonItem fuehrungsPerson = new fuehrungspersonItem();
                         fuehrungsPerson.loadFromJson(connection.Gnr, true, jsonperson);
@@ -127,7 +127,7 @@ namespace Gem2Go.views
                 {
                     List<jsonFuehrungsPersonListItem> mitgliederlist = connection.getDataList<jsonFuehrungsPersonListItem>(Gem2GoHttpConnection.Gem2GoFunktion.listFuehrungsgremienpersoenlichkeiten.ToString(), new KeyValuePair<string, string>("detailonr", ((jsonDataItem)gremium[0]).onrAsInt.ToString()), new KeyValuePair<string, string>("typ", gremium[0].beratendemitgliedertypid.ToString()), new KeyValuePair<string, string>("onrgnr", data.DetailOnrGnr.ToString())).Result;
                     ObservableCollection<itemBase> beratendeMitgliederSqlList = new ObservableCollection<itemBase>();
-                    foreach (jsonFuehrungsPersonListItem jsonperson in mitgliederlist)
+                    foreach (jsonFuehrungsPersonListItem jsonperson in mitgliederlist ?? new List<jsonFuehrungsPersonListItem>())
                     {
                         fuehrungspersonItem fuehrungsPerson = new fuehrungspersonItem();
                         fuehrungsPerson.loadFromJson(connection.Gnr, true, jsonperson);

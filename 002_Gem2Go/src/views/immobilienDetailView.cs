@@ -87,9 +87,9 @@ namespace Gem2Go.views
                         lli.loadTypen(immos_detail[0]);
                         immos_liste.Add(lli);
                     }
-                    // Throws if the first response holds no listings, because the list is then
-                    // empty.
-                    data.SourceItem = immos_liste[0];
+                    // If the first response holds no listings, SourceItem is left as it was.
+                    if (immos_liste.Count > 0)
+                        data.SourceItem = immos_liste[0];
                 }
             }
 

@@ -370,8 +370,9 @@ namespace Gem2Go.views
                         }
 
                         // Initial fill for the combos that have no attached handler run. If the
-                        // municipality handler already filled Items, this may add the same items a
-                        // second time.
+                        // municipality handler already filled Items, they are cleared first so
+                        // each item appears once.
+                        this.Items.Clear();
                         foreach (inseratItem item in this.inserate.Where(i => FilterList(i)))
                         {
                             this.Items.Add(item);

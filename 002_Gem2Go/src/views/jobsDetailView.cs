@@ -48,7 +48,8 @@ namespace Gem2Go.views
                             item.loadTypen(detailItems[0]);
                             items.Add(item);
                         }
-                        data.SourceItem = items[0];
+                        if (items.Count > 0)
+                            data.SourceItem = items[0];
                     }
                 }
             }

@@ -50,12 +50,12 @@ namespace Gem2Go.views
 			//Save new focused User Setting
 			if (pushPicker != null && pushPicker.picker.IsOpen)
 				return base.OnBackButtonPressed();
-			if (connection != null && InitShowFilter && slFilter != null && slFilter.IsVisible)
+			if (connection != null && InitShowFilter && slFilter != null && slFilter.IsVisible && comboBoxStrassen?.SelectedItem != null && comboBoxHnr?.SelectedItem != null)
 			{
 				// This is cleared before the dialog opens, so the question is asked only once per
 				// page.
 				InitShowFilter = false;
-				// Both combos must have a selection here; with a null SelectedItem this throws.
+				// Both combos have a selection here, as checked above.
 				var selStrOnr = (int)comboBoxStrassen.SelectedItem.Value;
 				var selHnrOnr = (int)comboBoxHnr.SelectedItem.Value;
 				var SavedItem = new pushStrassenSaveItem
@@ -111,7 +111,7 @@ namespace Gem2Go.views
 						List<int> gnrs = null;
 						if (kalenderlist.Any(a => a.kalenderitems != null && a.kalenderitems.Any()))
 						{
-							gnrs = kalenderlist.SelectMany(x => x.kalenderitems.Select(s => s.onrGnrAsInt)).Distinct().ToList();
+							gnrs = kalenderlist.Where(x => x.kalenderitems != null).SelectMany(x => x.kalenderitems.Select(s => s.onrGnrAsInt)).Distinct().ToList();
 						}
 						else
 						{
@@ -168,6 +168,7 @@ namespace Gem2Go.views
 							this.comboKalFilter.SelectionChanged += (o, e) =>
 							{
 								var selGnrs = this.comboKalFilter.SelectedItems;
+								pt = null;
 
 								// Only the first selected municipality is remembered. A null
 								// selection stores 0.
@@ -179,7 +180,7 @@ namespace Gem2Go.views
 									hasSubtitle = false;
 									// When selGnrs is null, nothing is filtered and every group is
 									// shown.
-									foreach (var klvs in kalenderlist.Where(w => w.kalenderitems.Any(a => selGnrs == null || selGnrs.Any(x => x == a.onrGnrAsInt))))
+									foreach (var klvs in kalenderlist.Where(w => w.kalenderitems != null && w.kalenderitems.Any(a => selGnrs == null || selGnrs.Any(x => x == a.onrGnrAsInt))))
 									{
 										if (kalenderTypText==null && !string.IsNullOrEmpty(klvs.typtext))
 										{

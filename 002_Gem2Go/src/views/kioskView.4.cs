@@ -857,9 +857,9 @@ namespace Gem2Go.views
                         this.line.tgr = new TapGestureRecognizer();
                         this.line.tgr.Tapped += (object sender, EventArgs e) =>
                         {
-                            // The check reads the Datei of the timeline item, but the file data
-                            // sent comes from itemToShow. Both need to hold for the PDF to open.
-                            if (!string.IsNullOrEmpty(this.line.currentTimelineItem.Datei) && !string.IsNullOrEmpty(this.line.currentTimelineItem.DateiExtension) && this.line.currentTimelineItem.DateiExtension.EndsWith(".pdf", StringComparison.CurrentCultureIgnoreCase))
+                            // The check reads the Datei of itemToShow, and the file data
+                            // sent comes from itemToShow as well.
+                            if (!string.IsNullOrEmpty(this.itemToShow.Datei) && !string.IsNullOrEmpty(this.itemToShow.DateiExtension) && this.itemToShow.DateiExtension.EndsWith(".pdf", StringComparison.CurrentCultureIgnoreCase))
                             {
                                 KioskLoadEventArgs value = new KioskLoadEventArgs { 
                                                     TypeOfAction = (this.itemToShow.DateiExtension.EndsWith(".pdf") ? MasterDetailView.ActionType.File : MasterDetailView.ActionType.Message),

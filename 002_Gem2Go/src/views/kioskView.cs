@@ -32,6 +32,7 @@ namespace Gem2Go.views
         public List<KioskLine> lines = new List<KioskLine>();
         jsonKioskTimeline currentTimeline = null;
         public bool initialize = false;
+        private volatile bool loading = false;
         jsonKiosk kiosk;
         public kioskView(gem2go.data.Gem2GoHttpConnection instanceHttpConnection, jsonKioskPlaylist CurrentPlayList, jsonKiosk kiosk)
         {
@@ -227,6 +228,10 @@ namespace Gem2Go.views
 
             Logger.Log("Time Overlay: " + kiosk?.nextOverlayTimeout.ToString());
 
+            // While a load is still running, the pane timers wait for it to finish.
+            if (loading)
+                return;
+
             foreach (var item in lines)
             {
                 Logger.Log("Time: " + item.nextTimer.ToString());
@@ -373,8 +378,11 @@ namespace Gem2Go.views
         {
             // This runs on a worker task. Every view change is made through
             // Device.BeginInvokeOnMainThread.
+            loading = true;
             Task.Factory.StartNew(() =>
             {
+                try
+                {
                 if (currentTimeline == null)
                 {
                     // The first timeline whose isInTime is true is used. If none is in time,
@@ -397,10 +405,10 @@ namespace Gem2Go.views
                     NextTimelineItem(lines);
                 }
 
-                // When every pane has stopped, the next in-time timeline after the current one is
-                // taken. The search does not wrap to the start of the list, and when nothing
+                // When every pane with a timeline has stopped, the next in-time timeline after the
+                // current one is taken. The search does not wrap to the start of the list, and when nothing
                 // follows, the same reset as above applies.
-                if (lines.All(a => a.eStatus == KioskLine.Status.Stopped))
+                if (lines.All(a => a.eStatus == KioskLine.Status.Stopped || a.eStatus == KioskLine.Status.NoTimeline) && lines.Any(a => a.eStatus == KioskLine.Status.Stopped))
                 {
                     jsonKioskTimeline tempTimeline = null;
                     foreach (var item in kioskTimelines.Skip(kioskTimelines.IndexOf(currentTimeline) + 1))
@@ -446,6 +454,11 @@ namespace Gem2Go.views
 
                 // This is also set after an initial load, which lets IdleTimer start ticking.
                 initialize = true;
+                }
+                finally
+                {
+                    loading = false;
+                }
             });
 
         }

@@ -68,12 +68,15 @@ namespace Gem2Go.views
                             // gReferral is passed as the sender so that a successful redemption
                             // hides the entry area.
                             await TryRedeemPromotionIds(true, true, true, gReferral);
-                            busyLoader.setLoading(false);
+                            Device.BeginInvokeOnMainThread(() => busyLoader.setLoading(false));
                         }
                         catch (Exception)
                         {
-                            ShowMessageInfoSheet(AppResourceTexts.dlgErrCouldNotLoadData, true, LoadBottomInfoSheetEventArgs.Status.Red);
-                            busyLoader.setLoading(false);
+                            Device.BeginInvokeOnMainThread(() =>
+                            {
+                                ShowMessageInfoSheet(AppResourceTexts.dlgErrCouldNotLoadData, true, LoadBottomInfoSheetEventArgs.Status.Red);
+                                busyLoader.setLoading(false);
+                            });
                         }
                     });
                 }
@@ -129,13 +132,13 @@ namespace Gem2Go.views
             // column gap.
             lblCopy.Padding = new Thickness(0, 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight) / 2d, 0);
             TapGestureRecognizer tapCopyCode = new TapGestureRecognizer();
-            tapCopyCode.Tapped += (s, e) =>
+            tapCopyCode.Tapped += async (s, e) =>
             {
                 if (benutzerDaten == null)
                 {
                     // User data is fetched lazily on the first tap and then reused until a
                     // redemption clears it.
-                    benutzerDaten = httpConnection.getDataList<jsonBenutzer>("getbenutzer").Result;
+                    benutzerDaten = await httpConnection.getDataList<jsonBenutzer>("getbenutzer");
                 }
                 // An empty or failed fetch makes the tap do nothing.
                 if (benutzerDaten != null && benutzerDaten.Any())
@@ -157,11 +160,11 @@ namespace Gem2Go.views
             lblShare.CustomFontSize = lblYourCode.CustomFontSize;
             lblShare.Padding = new Thickness(0, 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight) / 2d, 0);
             TapGestureRecognizer tapShareCode = new TapGestureRecognizer();
-            tapShareCode.Tapped += (s, e) =>
+            tapShareCode.Tapped += async (s, e) =>
             {
                 if (benutzerDaten == null)
                 {
-                    benutzerDaten = httpConnection.getDataList<jsonBenutzer>("getbenutzer").Result;
+                    benutzerDaten = await httpConnection.getDataList<jsonBenutzer>("getbenutzer");
                 }
                 if (benutzerDaten != null && benutzerDaten.Any())
                 {

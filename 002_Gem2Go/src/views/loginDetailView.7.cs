@@ -301,7 +301,7 @@ namespace Gem2Go.views
                             this.userAgent);
 
                         // A status of -1, -2 or -3 maps to a specific error. An empty list throws
-                        // at data[0] and falls into the catch, which only hides the loader.
+                        // at data[0] and falls into the catch, which hides the loader and shows the error.
                         if (data == null)
                         {
                             busyLoader.setLoading(false);
@@ -337,9 +337,11 @@ namespace Gem2Go.views
                             return;
                         }
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        gem2go.data.Logger.Log(e.ToString());
                         busyLoader.setLoading(false);
+                        ShowMessageInfoSheet(AppResourceTexts.errRegisterError, true, LoadBottomInfoSheetEventArgs.Status.Red);
                     }
 
                     entryUserName.Placeholder = AppResourceTexts.frmUserName;

@@ -721,7 +721,7 @@ namespace Gem2Go.views
                     {
                         // A Task can be started only once. RunTask guards against a second Start
                         // on the polling task built in buildGpsOverlay.
-                        if (!this.RunTask)
+                        if (!this.RunTask && this.T != null)
                         {
                             this.RunTask = true;
                             this.T.Start();
@@ -1807,9 +1807,9 @@ namespace Gem2Go.views
                         this.actionImage.TranslationX = 0;
                     }
 
-                    // Without the camera action, the position action must stay hidden, matching
-                    // the constructor setup.
-                    if (!this.hasWikiAction && this.actionImage != null)
+                    // In search mode without the camera action, the position action must stay
+                    // hidden, matching the constructor setup.
+                    if (!this.hasWikiAction && this.actionImage != null && this.actionPosition != null)
                     {
                         this.actionImage.IsVisible = false;
                     }

@@ -106,6 +106,9 @@ namespace Gem2Go.views
 								// in place.
 								if (Uri.IsWellFormedUriString(ev.Url, UriKind.Absolute))
 								{
+									// The campaign page itself loads in place.
+									if (new Uri(ev.Url) == new Uri(itemData.ExternalLink)) return;
+
 									// Links on the campaign host open as an internal HTML detail
 									// screen, other absolute links go to the external web action.
 									if (new Uri(ev.Url).Host == new Uri(itemData.ExternalLink).Host)
@@ -116,9 +119,8 @@ namespace Gem2Go.views
 									{
 										OnSwitchContent(this, new ActionLoadEventArgs { TypeOfAction = ActionType.Web, ActionValue = ev.Url });
 									}
-									// Every absolute URL is cancelled, including the first load of
-									// the campaign page, so navigation is always passed on to the
-									// screen switch.
+									// Every other absolute URL is cancelled, so navigation is
+									// passed on to the screen switch.
 									ev.Cancel = true;
 								}
 							};

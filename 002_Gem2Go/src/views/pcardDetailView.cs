@@ -138,10 +138,13 @@ namespace Gem2Go.views
                                                      {
                                                          base_this.ShowTransaction(base_this.transaction,false);
                                                          base_this.SwitchButtons(false);
-                                                         if (base_this.btnCancelTranscation != null)
-                                                             base_this.btnCancelTranscation.IsVisible = false;
-                                                         if (base_this.btnStopTranscation != null)
-                                                             base_this.btnStopTranscation.IsVisible = false;
+                                                         Device.BeginInvokeOnMainThread(() =>
+                                                         {
+                                                             if (base_this.btnCancelTranscation != null)
+                                                                 base_this.btnCancelTranscation.IsVisible = false;
+                                                             if (base_this.btnStopTranscation != null)
+                                                                 base_this.btnStopTranscation.IsVisible = false;
+                                                         });
 
                                                          App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.lblTransaktionBeendet, App.MessageBoxButtons.Ok);
 

@@ -71,7 +71,7 @@ namespace Gem2Go.views
                 // With no single point loaded, the map shows the category list under the same
                 // municipality and topic filters as the list. Points with NaN coordinates or an
                 // empty bez are dropped, and at most 25 pins are produced, in list order.
-                ret.Pins = poiKat.pois.Where<poiItem>(pi => (!double.IsNaN(pi.Latitude) 
+                ret.Pins = (poiKat.pois ?? new List<poiItem>()).Where<poiItem>(pi => (!double.IsNaN(pi.Latitude) 
                                                              && !double.IsNaN(pi.Longitude) 
                                                              && !string.IsNullOrEmpty(pi.bez)
                                                              && (selFilterVal == null || selFilterVal.Any(a => a == pi.onrGnrAsInt)) 
@@ -232,7 +232,7 @@ namespace Gem2Go.views
                     dts.EvenTemplate = getPoiItemTemplateItem(true);
                     dts.OddTemplate = getPoiItemTemplateItem(false);
                     lvPois.ItemTemplate = dts;
-                    var pois = poiKat.pois.AsEnumerable<poiItem>();
+                    var pois = poiKat.pois != null ? poiKat.pois.AsEnumerable<poiItem>() : Enumerable.Empty<poiItem>();
                     lvPois.ItemsSource = new ObservableCollection<itemBase>(pois);
                     if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS)
                     {

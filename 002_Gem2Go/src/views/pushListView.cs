@@ -590,7 +590,7 @@ namespace Gem2Go.views
                         bool isExpanded = false;
                         // The house-number picker is built only when the saved street was found,
                         // leaving exactly one result list.
-                        if (SavedItem != null && StrassenList != null && StrassenList.Count == 1)
+                        if (SavedItem != null && StrassenList != null && StrassenList.Count == 1 && comboStrassenSource.Count > 0)
                         {
                             string entryHeader = "";
                             if (StrassenList.FirstOrDefault().strassen != null)

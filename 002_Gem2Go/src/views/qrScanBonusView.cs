@@ -437,7 +437,7 @@ namespace Gem2Go.views
 
         /// <summary>
         /// Decodes quoted-printable text: "=XX" becomes a byte, "=\r\n" is a soft line break and is
-        /// dropped, and every other character is kept as its low byte. Example: "M=C3=BCller" gives
+        /// dropped, and every other character is kept as its bytes in charSet. Example: "M=C3=BCller" gives
         /// the bytes 4D C3 BC 6C 6C 65 72, which decode as "Müller" in UTF-8.
         /// </summary>
         public static string DecodeQuotedPrintable(string input, string charSet)
@@ -446,9 +446,9 @@ namespace Gem2Go.views
             List<byte> bytes = new List<byte>();
             while (i < input.Length)
             {
-                // Reads input[i+1] and input[i+2] without a length check, so an '=' near the end
-                // of the string throws IndexOutOfRangeException.
-                if (input[i] == '=' && input[i + 1] == '\r' && input[i + 2] == '\n')
+                // An '=' at the end of the string, alone or followed by "\r", is treated as a soft
+                // line break.
+                if (input[i] == '=' && (i + 1 >= input.Length || input[i + 1] == '\r' && (i + 2 >= input.Length || input[i + 2] == '\n')))
                     i += 3;
                 else if (input[i] == '=')
                 {
@@ -460,9 +460,8 @@ namespace Gem2Go.views
                 }
                 else
                 {
-                    // The cast keeps only the low 8 bits, so characters above U+00FF are mangled
-                    // rather than passed through.
-                    bytes.Add((byte)input[i]);
+                    // Unencoded characters are added as their bytes in the target charset.
+                    bytes.AddRange((String.IsNullOrEmpty(charSet) ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(charSet)).GetBytes(input[i].ToString()));
                     i += 1;
                 }
             }

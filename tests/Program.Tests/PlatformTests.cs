@@ -137,6 +137,12 @@ namespace Program.Tests
             Tap("btnYes");
             Tap("btnYes");
             Assert.Contains("contact saved: Anna Berger", Phone.Printed);
+            Tap("f0c9");
+            Tap("QR-Scanner");
+            Assert.Equal("", Phone.Execute("scan " + QrImage("BEGIN:VCARD\nVERSION:3.0\nN:Müller;Jörg;;;\nEND:VCARD")));
+            Tap("btnYes");
+            Tap("btnYes");
+            Assert.Contains("contact saved: Jörg Müller", Phone.Printed);
         }
 
         // Job 75: a scanned event goes to the calendar, a scanned web address to the browser.

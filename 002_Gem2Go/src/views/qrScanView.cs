@@ -261,7 +261,7 @@ namespace Gem2Go.views
 
         /// <summary>
         /// Decodes quoted-printable text: "=XX" becomes one byte, "=\r\n" is removed, and every
-        /// other char is kept as a single byte. For example, "M=C3=BCller" gives the bytes 4D C3 BC
+        /// other char is kept as its bytes in charSet. For example, "M=C3=BCller" gives the bytes 4D C3 BC
         /// 6C 6C 65 72, which decode as UTF-8 to "Müller".
         /// </summary>
         public static string DecodeQuotedPrintable(string input, string charSet)
@@ -273,9 +273,9 @@ namespace Gem2Go.views
             while (i < input.Length)
             {
 
-                // Reads i+1 and i+2 without a bounds check, so a '=' within the last two
-                // characters throws.
-                if ((input[i] == '=') && (input[i + 1] == '\r') && (input[i + 2] == '\n'))
+                // A '=' within the last two characters is treated as a trailing soft line
+                // break.
+                if ((input[i] == '=') && ((i + 2 >= input.Length) || ((input[i + 1] == '\r') && (input[i + 2] == '\n'))))
                 {
                     // Soft line break; ignore
                     i += 3;
@@ -291,9 +291,8 @@ namespace Gem2Go.views
                 }
                 else
                 {
-                    // Plain ASCII char
-                    output.Add((byte)input[i]);
-                    // Chars above 0xFF are truncated to their low byte by the cast.
+                    // Plain char, added as its bytes in the target charset
+                    output.AddRange((String.IsNullOrEmpty(charSet) ? Encoding.UTF8 : Encoding.GetEncoding(charSet)).GetBytes(input[i].ToString()));
                     i += 1;
                 }
             }

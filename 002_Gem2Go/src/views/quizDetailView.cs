@@ -193,15 +193,16 @@ namespace Gem2Go.views
                     // on screen.
                     entries = new List<EntryRender>();
                     checkboxes = new List<PushSwitch>();
+                    List<string> allAnswers = new List<string>();
 
                     foreach (quizAntwortItem antwort in frageItem.Antworten)
                     {
                         string antworttext = "";
                         antworttext = antwort.Antwort;
 
-                        // The list is rebuilt for each answer item, so after the loop it holds
-                        // only the blanks of the last item, which the check on "Weiter" compares
-                        // against all entries by index.
+                        // The list is rebuilt for each answer item for that item's layout; the
+                        // blanks of all items are collected in allAnswers, which becomes answers
+                        // after the loop, so the check on "Weiter" compares all entries by index.
                         answers = new List<string>();
                         //Write down the strings between "@{" and "}"
                         System.Text.RegularExpressions.Regex expression = new System.Text.RegularExpressions.Regex("@{(.*?)}",
@@ -218,6 +219,7 @@ namespace Gem2Go.views
                             // ["x","yz"] and text "A @{} B @{}".
                             antworttext = antworttext.Remove(matches[i].Groups[1].Index, matches[i].Groups[1].Length);
                         }
+                        allAnswers.AddRange(answers);
 
                         if (frageItem.Typ != quizTypContent)
                         {
@@ -428,6 +430,7 @@ namespace Gem2Go.views
                             }
                         }
                     }
+                    answers = allAnswers;
                 }
                 slFragen.ForceLayout();
             });

@@ -359,14 +359,15 @@ namespace Gem2Go.views
                         if (itemData.Elevations != null && itemData.Elevations.Count > 0)
                         {
                             // Sums the distances between consecutive polygon points in meters.
-                            // Points with NaN coordinates are skipped as start points.
+                            // Points with NaN coordinates are skipped.
                             double meters = 0;
                             int i = 1;
-                            foreach (gem2go.data.gpsLocation g in itemData.polygon.Where(w => !(double.IsNaN(w.Latitude) || double.IsNaN(w.Longitude))))
+                            var validPoints = itemData.polygon.Where(w => !(double.IsNaN(w.Latitude) || double.IsNaN(w.Longitude))).ToList();
+                            foreach (gem2go.data.gpsLocation g in validPoints)
                             {
-                                if (i < itemData.polygon.Count)
+                                if (i < validPoints.Count)
                                 {
-                                    double m = gem2go.data.gpsTools.Distance2Postition(g.Latitude, g.Longitude, itemData.polygon[i].Latitude, itemData.polygon[i].Longitude) * 1000;
+                                    double m = gem2go.data.gpsTools.Distance2Postition(g.Latitude, g.Longitude, validPoints[i].Latitude, validPoints[i].Longitude) * 1000;
                                     meters += m;
                                 }
                                 i++;

@@ -23,8 +23,8 @@ namespace Gem2Go.views
         /// </summary>
         private int totalPoints = 0;
         /// <summary>
-        /// Points the user has collected; loadListData and UpdateSchnitzeljadgPoints only add to
-        /// it, so a second load on the same instance counts the first load's points again.
+        /// Points the user has collected; loadListData counts it again from zero on each load, and
+        /// UpdateSchnitzeljadgPoints adds only points not yet counted.
         /// </summary>
         private int userPointsTotal = 0;
         /// <summary>
@@ -217,6 +217,7 @@ namespace Gem2Go.views
                     // Cleared before refilling so a repeated load does not leave duplicate routes
                     // in the list.
                     Items.Clear();
+                    userPointsTotal = 0;
                     //
                     // alle routen hinzufügen und punkteanzahl summieren , gleichzeitig
                     // punkte map addieren und die onr der schnitzeljagt liste merken
@@ -427,14 +428,14 @@ namespace Gem2Go.views
                 {
                     // Sets the points instead of adding them, so the route text stays right when
                     // the same point is reported twice.
+                    int addedPoints = poiItem.punkte - poiItem.userpunkte;
                     poiItem.userpunkte = poiItem.punkte;
                     schnitzeljagd.punkteBez = schnitzeljagd.punkte > 0
                             ? schnitzeljagd.pois.Sum(s => s.userpunkte).ToString() + "/" + schnitzeljagd.punkte.ToString() + " " + (schnitzeljagd.punkte != 1 ? AppResourceTexts.lblPunkte : AppResourceTexts.lblPunkt)
                             : "";
-                    // This adds without checking whether the point was already counted, and it
-                    // adds again for each route that contains the point, so the grand total can
-                    // grow beyond the real sum.
-                    userPointsTotal += poiItem.punkte;
+                    // Only the points not yet counted for this route are added, matching how
+                    // loadListData sums the user points per route.
+                    userPointsTotal += addedPoints;
                     setPunkteLabel(userPointsTotal, totalPoints);
                 }
             }

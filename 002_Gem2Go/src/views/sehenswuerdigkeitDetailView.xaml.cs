@@ -67,7 +67,7 @@ namespace Gem2Go.views {
                 StackLayout slVeranstaltungen = new StackLayout();
                 if (items[0].showkalendar == true) {
                     calenderList = connection.getDataList<jsonKalenderListItem>(Gem2GoHttpConnection.Gem2GoFunktion.kalenderListKtOrt.ToString(), new KeyValuePair<string, string>("detailonr", itemData.onrAsInt.ToString()), new KeyValuePair<string, string>("onrgnr", itemData.onrGnrAsInt.ToString())).Result;
-                    if (calenderList.Count > 0) {
+                    if (calenderList != null && calenderList.Count > 0) {
                         Label lblHeader = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelDetailHeaderBlock);
                         lblHeader.Text = AppResourceTexts.lblKalenderTermine;
                         calenderItems = new List<kalenderItem>();
@@ -99,7 +99,7 @@ namespace Gem2Go.views {
                 }
                 if (items[0].showva == true) {
                     veranstaltungList = connection.getDataList<jsonVeranstaltungListItem>(Gem2GoHttpConnection.Gem2GoFunktion.vaListKtOrt.ToString(), new KeyValuePair<string, string>("detailonr", itemData.onrAsInt.ToString()), new KeyValuePair<string, string>("onrgnr", itemData.onrGnrAsInt.ToString())).Result;
-                    if (veranstaltungList.Count > 0) {
+                    if (veranstaltungList != null && veranstaltungList.Count > 0) {
                         Label lblHeader = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelDetailHeaderBlock);
                         lblHeader.Text = AppResourceTexts.lblVeranstaltungsTermine;
                         veranstaltungItems = new List<veranstaltungItem>();

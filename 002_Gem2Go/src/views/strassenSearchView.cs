@@ -39,6 +39,7 @@ namespace Gem2Go.views
             {
                 // The query runs on a worker thread, so waiting on Result blocks only that worker;
                 // every UI change inside goes back through the main thread.
+                string searchText = entrySearch.Text;
                 Task.Factory.StartNew(() =>
                 {
                     Device.BeginInvokeOnMainThread(() =>
@@ -46,10 +47,10 @@ namespace Gem2Go.views
                         busyView.setLoading(true);
                     });
 
-                    // The search text is read when the worker runs, not when the key was pressed,
-                    // and each keystroke of two or more characters starts its own request.
-                    StrassenItem = conn.getDataList<jsonPushStrassen>(Gem2GoHttpConnection.Gem2GoFunktion.setPushStrassen.ToString(),
-                                                                      new KeyValuePair<string, string>("search", entrySearch.Text)).Result;
+                    // The search text is read when the key was pressed, and each keystroke of two
+                    // or more characters starts its own request.
+                    var result = conn.getDataList<jsonPushStrassen>(Gem2GoHttpConnection.Gem2GoFunktion.setPushStrassen.ToString(),
+                                                                      new KeyValuePair<string, string>("search", searchText)).Result;
 
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -57,10 +58,13 @@ namespace Gem2Go.views
                         // the list unchanged.
                         lblStrassenPushHeader.IsVisible = false;
 
-                        // Only an answer with exactly one entry fills the list from that entry's
-                        // streets; null, empty or longer answers leave the current list in place.
-                        if (StrassenItem != null && StrassenItem.Count == 1)
+                        // Only an answer for the text still in the field with exactly one entry fills
+                        // the list from that entry's streets; other answers leave the current list in place.
+                        if (searchText == entrySearch.Text && result != null && result.Count == 1)
+                        {
+                            StrassenItem = result;
                             lvStrassen.ItemsSource = new ObservableCollection<jsonDataItem>(StrassenItem[0].strassen.ToList());
+                        }
 
                         busyView.setLoading(false);
                     });

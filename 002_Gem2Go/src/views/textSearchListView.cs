@@ -302,10 +302,10 @@ namespace Gem2Go.views
                                         new KeyValuePair<string, string>("kachelids", String.Join(",",lFilters.Where(x => x.FilterAktiv == true).Select(x => x.FilterId))),
                                         new KeyValuePair<string, string>("world", ((int)Tools.eWorlds).ToString())
                                     };
-                                // Blocks this worker thread on the request. Any failure ends up in
-                                // the catch below, which only logs it. The loading indicator then
-                                // stays visible, and the counter stays at int.MaxValue until the
-                                // next edit.
+                                // Blocks this worker thread on the request. A failed request
+                                // gives null and any other failure ends up in the catch below;
+                                // both hide the loading indicator and set the counter back to
+                                // idle unless an edit has restarted the pause.
                                 searchResult = connection.getDataList<gem2go.data.json.jsonSuche>("suche", parameters).Result;
 
                                 // The entry may have changed while the request ran. In that case
@@ -314,6 +314,10 @@ namespace Gem2Go.views
                                 if (search != entrySearch.Text.Trim())
                                 {
                                     textChangedTimeout = 8;
+                                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
+                                        alLoading.IsVisible = false;
+                                        loading.IsRunning = false;
+                                    });
                                     return;
                                 }
 
@@ -342,10 +346,29 @@ namespace Gem2Go.views
                                         loading.IsRunning = false;
                                     });
                                 }
+                                else
+                                {
+                                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
+                                        if (textChangedTimeout == int.MaxValue)
+                                        {
+                                            textChangedTimeout = 0;
+                                        }
+                                        alLoading.IsVisible = false;
+                                        loading.IsRunning = false;
+                                    });
+                                }
                             }
                             catch (Exception e)
                             {
                                 gem2go.data.Logger.Log(e.ToString());
+                                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => {
+                                    if (textChangedTimeout == int.MaxValue)
+                                    {
+                                        textChangedTimeout = 0;
+                                    }
+                                    alLoading.IsVisible = false;
+                                    loading.IsRunning = false;
+                                });
                             }
                         }));
                         taskSearch.Start();

@@ -126,7 +126,7 @@ namespace Gem2Go.views
                     {
                         // -1 means no town was stored before. Such a value never matches an entry,
                         // so selection falls back to the first entry.
-                        lastUsedGnr = SqlDatabase.getSetting(connection.Gnr, SettingType.MyGemeinden_LaskUsedGnr,-1);
+                        lastUsedGnr = SqlDatabase.getSetting(App.ApplicationRunAs == App.AppRunAs.TVBRalsaZa ? 0 : connection.Gnr, SettingType.MyGemeinden_LaskUsedGnr,-1);
                         gmdFilter = new List<ListBoxHelper.ListBoxEntry>();
                         // Entry 0 "no choice" always leads the list, so the fallback selection
                         // below lands on it.
@@ -201,8 +201,8 @@ namespace Gem2Go.views
                         int.TryParse(authConfigAlter.Split(new char[] { ';' })[0], out alterTyp);
                     }
 
-                    // The age buttons use userages without a null check, while only usertyps is
-                    // checked above.
+                    // The age buttons are built only when userages is delivered.
+                    if (auth[0].userages != null)
                     foreach (var a in auth[0].userages)
                     {
                         filterButtonsAlterTyp.Add(new TerminFilter.FilterButton(a.bez, a.typid));
@@ -513,14 +513,14 @@ namespace Gem2Go.views
 
                         // Missing choices fall back to the last button. In TVBRalsaZa that is "no
                         // choice" (0); in other editions it is the last delivered type or age. An
-                        // empty list would leave the button null and throw on .Value.
+                        // empty list leaves the button null, and -1 with an empty text is stored.
                         if (btnGastTyp == null)
                         {
                             btnGastTyp = filterGastTyp.ItemsSource.LastOrDefault();
                         }
 
-                        int selectedSustyp = (int)btnGastTyp.Value;
-                        string sustypString = btnGastTyp.Text;
+                        int selectedSustyp = btnGastTyp != null ? (int)btnGastTyp.Value : -1;
+                        string sustypString = btnGastTyp != null ? btnGastTyp.Text : "";
     
 
                         if (btnGeschlechtTyp == null)
@@ -536,8 +536,8 @@ namespace Gem2Go.views
                             btnAlterTyp = filterAlterTyp.ItemsSource.LastOrDefault();
                         }
 
-                        selectedAlterTyp = (int)btnAlterTyp.Value;
-                        alterTypString = btnAlterTyp.Text;
+                        selectedAlterTyp = btnAlterTyp != null ? (int)btnAlterTyp.Value : -1;
+                        alterTypString = btnAlterTyp != null ? btnAlterTyp.Text : "";
 
                         Boolean gemeindeChange = false;
                         if (gmdFilter != null)
@@ -551,8 +551,7 @@ namespace Gem2Go.views
                             {
                                 gemeindeChange = true;
                             }
-                            // Written under the TVBRalsaZa/Gnr key but read above always under
-                            // connection.Gnr. The two only agree outside TVBRalsaZa.
+                            // Written under the same TVBRalsaZa/Gnr key as the read above.
                             SqlDatabase.setSetting(App.ApplicationRunAs == App.AppRunAs.TVBRalsaZa ? 0 : connection.Gnr, SettingType.MyGemeinden_LaskUsedGnr, manucalySelectGnr);
                         }
 

@@ -72,8 +72,8 @@ namespace Gem2Go.views
                     {
                         VeranstaltungDatum firstDate = itemData.Dates.FirstOrDefault();
                         StringBuilder sbDate = new StringBuilder();
-                        // With no dates the header date text stays empty. The single-date branch
-                        // below still reads Dates[0].
+                        // With no dates the header date text stays empty, and the push line
+                        // below is left out.
                         if (firstDate != null)
                         {
                             if (itemData.Dates.Count > 1)
@@ -170,7 +170,7 @@ namespace Gem2Go.views
                                 itemData.Dates.ToArray()
                                 );
                         }
-                        else
+                        else if (firstDate != null)
                         {
                             VeranstaltungDatum firstDate23 = itemData.Dates[0];
                             // Stored dates are UTC, so they are converted to local time and must
@@ -467,7 +467,7 @@ namespace Gem2Go.views
                                         itemData.Dates[itemData.Dates.Count - 1].dtBis.ToString("dd.MM.yyyy"), itemData.Title,
                                     itemData.Dates.ToArray()
                                     );
-                            } else
+                            } else if (firstDate != null)
                             {
                                 VeranstaltungDatum firstDate23 = itemData.Dates[0];
                                 pushTag = pushTags.Where(x => (x.Onr == itemData.onrAsInt && x.OnrGnr == itemData.onrGnrAsInt && (x.ObjektAktionsDatum.ToLocalTime() == firstDate23.dtVon))).FirstOrDefault();

@@ -80,7 +80,7 @@ namespace Gem2Go.views
                             // The municipality filter is only worth showing when the events come
                             // from more than one municipality, judged either by onrGnr or by
                             // vagnr.
-                            if ((FavoritenView.gemeinden != null && filterList != null && filterList.Count() > 1) || (filterListVaGnr != null && filterListVaGnr.Count() > 1))
+                            if (FavoritenView.gemeinden != null && ((filterList != null && filterList.Count() > 1) || (filterListVaGnr != null && filterListVaGnr.Count() > 1)))
                             {
                                 var gemeinden = FavoritenView.gemeinden.Where(w => filterList != null && filterList.Any(a=>a.Key.onrGnrAsInt.Equals(w.Gnr)) || (filterListVaGnr != null && filterListVaGnr.Any(a=>a.Key.vagnr.Equals(w.Gnr)))).OrderBy(o => o.Name).ToList();
                                 if (gemeinden != null && gemeinden.Any())
@@ -371,7 +371,7 @@ namespace Gem2Go.views
             // start date that is today or later.
             return veranstaltunglist.Where(w => 
                                                     (selFilterVal == null || selFilterVal.Any(a=>a==w.onrGnrAsInt) || selFilterVal.Any(a=>a==w.vagnr)) 
-                                                    && (selFilterValObj == null ||
+                                                    && (selFilterValObj == null || !selFilterValObj.Any() ||
                                                         (selFilterValObj.Any(a=>a==0) && ((w.interessen == null || !w.interessen.Any()))) ||
                                                         w.interessen != null && w.interessen.Any(a=>selFilterValObj.Any(x=>x==a))
                                                        )

@@ -269,7 +269,7 @@ namespace Gem2Go.views
 									};
 								// Restores the previous category selection, which is null on first
 								// load.
-								comboVAKategorieFilter.SelectedIndices = selFilterValObj;
+								comboVAKategorieFilter.SelectedIndices = selFilterValObj?.Select(id => katFilter.FindIndex(k => (int)k.Value == id)).Where(i => i >= 0).ToList();
 								}
 
 							if(filterUmkreisSlider != null)

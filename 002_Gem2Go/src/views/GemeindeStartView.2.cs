@@ -270,9 +270,8 @@ namespace Gem2Go.views
                         }
                     }
                 };
-                // Title and TypIcon bind to the item's BindingContext, while Image binds with
-                // isvcCarousel as the explicit source, so the image URL does not come from the
-                // item.
+                // Title, TypIcon and Image bind to the item's BindingContext; isvcCarousel is the
+                // converter that resizes the item's image URL.
                 lblTitle.SetBinding(Label.TextProperty, new Binding("Title"));
                 imgStart.SetBinding(CachedImageFF.CacheUrlSource, new Binding("Image", BindingMode.OneWay, isvcCarousel, null));
 

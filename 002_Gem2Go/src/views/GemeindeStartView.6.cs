@@ -222,8 +222,8 @@ namespace Gem2Go.views
             };
 
             lblTitle.SetBinding(Label.TextProperty, "Title");
-            // The image source binds to isvcCarousel as its source object rather than to the
-            // item's context, using that object's Image property.
+            // The image source binds to the item's Image property, with isvcCarousel as the
+            // converter that resizes its URL.
             imgStart.SetBinding(CachedImageFF.CacheUrlSource, "Image", BindingMode.OneWay, isvcCarousel);
             var frameMain = new PancakeView.PancakeView()
             {

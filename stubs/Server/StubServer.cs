@@ -260,7 +260,7 @@ namespace Server
         // name of a field of the write) up to the record's limit, or without "add" sets a field that reached its limit
         // back to 0, else refuses ("full" names a field that says whether the limit is reached); with "by" and "values"
         // it sets the field to the value of the write's parameter "by" in "values" (setjoinbonusprogram: the app sets
-        // its flag "join" to leave the programme, loginDetailView.4). A value "$now" in "adds" is the
+        // its flag "join" to leave the programme, loginDetailView.CancelBonusWelt.cs). A value "$now" in "adds" is the
         // time of the write, "$field" in a text that field of the record ("$onr" the stored record's onr).
         // "clears" ({"resetschnitzeljagd": {"table": "setschnitzeljagdgeraetepoi", "field": "poionr", "of": "GetRouteData", "by": "deviceid"}})
         // removes the asker's stored records of "table" whose "field" is the onr of a part of the records of "of" that the write selects.

@@ -97,7 +97,7 @@ namespace Program.Tests
             Tap("frmSend");
         }
 
-        // Job 61: a user of the data signs in; the account page then offers the user's data and the log-out.
+        // A user of the data signs in; the account page then offers the user's data and the log-out.
         [Fact]
         public void AUserOfTheDataSignsInAndOut()
         {
@@ -114,7 +114,7 @@ namespace Program.Tests
             ScrollTo("BTN_LOGIN");
         }
 
-        // Job 61: a wrong password is refused and the form stays.
+        // A wrong password is refused and the form stays.
         [Fact]
         public void AWrongPasswordIsRefused()
         {
@@ -123,7 +123,7 @@ namespace Program.Tests
             Assert.Contains("FRMLOGGEDINERROR", screen);
         }
 
-        // Job 57: the treasure hunt lists its route with the points still to win.
+        // The treasure hunt lists its route with the points still to win.
         [Fact]
         public void TheTreasureHuntListsItsRoute()
         {
@@ -133,7 +133,7 @@ namespace Program.Tests
             Assert.Contains("0/30", screen);
         }
 
-        // Job 58: the awards page shows the route's awards; one worth no points is won at once.
+        // The awards page shows the route's awards; one worth no points is won at once.
         [Fact]
         public void TheAwardsShowWhatIsWon()
         {
@@ -144,7 +144,7 @@ namespace Program.Tests
             Assert.Contains("Dorfentdecker", screen);
         }
 
-        // Job 62: the town hall registration shows the municipality's intro and its form.
+        // The town hall registration shows the municipality's intro and its form.
         [Fact]
         public void TheTownHallRegistrationShowsItsForm()
         {
@@ -153,7 +153,7 @@ namespace Program.Tests
             ScrollTo("(lblKundennummer)");
         }
 
-        // Job 63: choosing age and gender leads back to the home screen.
+        // Choosing age and gender leads back to the home screen.
         [Fact]
         public void AProfileByAgeAndGenderIsChosen()
         {
@@ -166,7 +166,7 @@ namespace Program.Tests
             Assert.Contains("[icon f0c9]", screen);
         }
 
-        // Job 64: the bonus coupons of the partners are listed; a coupon opens its detail with the points it needs.
+        // The bonus coupons of the partners are listed; a coupon opens its detail with the points it needs.
         [Fact]
         public void TheBonusCouponsAreListedAndOpen()
         {
@@ -178,7 +178,7 @@ namespace Program.Tests
             Assert.Contains("[web] Ab 20 € Einkauf.", screen);
         }
 
-        // Job 65: without a session the wallet shows nobody's receipts.
+        // Without a session the wallet shows nobody's receipts.
         [Fact]
         public void TheWalletIsEmptyWithoutSignIn()
         {
@@ -187,7 +187,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Einkauf 12.12.2026", screen);
         }
 
-        // Job 65: signed in, the wallet lists the user's receipts.
+        // Signed in, the wallet lists the user's receipts.
         [Fact]
         public void TheWalletListsTheReceiptsWhenSignedIn()
         {
@@ -197,7 +197,7 @@ namespace Program.Tests
             Assert.Contains("Einkauf 12.12.2026", Screen());
         }
 
-        // Job 66: the partner companies are listed.
+        // The partner companies are listed.
         [Fact]
         public void ThePartnerCompaniesAreListed()
         {
@@ -205,7 +205,7 @@ namespace Program.Tests
             Assert.Contains("Bäckerei Kornblume", Screen());
         }
 
-        // Job 67: in the bonus world a stamp card opens with its text and its stamps.
+        // In the bonus world a stamp card opens with its text and its stamps.
         [Fact]
         public void AStampCardOpens()
         {
@@ -220,7 +220,7 @@ namespace Program.Tests
         int CollectedStamps() => Phone.Screen().Count(i => i.Text == "[icon f5bf]" && i.Element is Xamarin.Forms.Label l
             && l.TextColor == Gem2Go.ThemeColor.Instance.ColorBonusWeltMainDetailTextColor && l.Parent is Xamarin.Forms.Frame);
 
-        // Job 61: the signed-in user opens the own data, changes the phone number and saves it.
+        // The signed-in user opens the own data, changes the phone number and saves it.
         [Fact]
         public void TheUserEditsTheOwnData()
         {
@@ -236,7 +236,7 @@ namespace Program.Tests
             Assert.Contains("BENUTZERDATEN WURDEN ERFOLGREICH GEÄNDERT", Screen());
         }
 
-        // Job 57: tapping the route opens its description.
+        // Tapping the route opens its description.
         [Fact]
         public void TheTreasureHuntRouteOpens()
         {
@@ -245,7 +245,7 @@ namespace Program.Tests
             Assert.Contains("Finde alle Stationen rund um den Hauptplatz.", Screen());
         }
 
-        // Job 66: tapping a partner company opens its page with its own news, not the municipality's.
+        // Tapping a partner company opens its page with its own news, not the municipality's.
         [Fact]
         public void APartnerCompanyOpens()
         {
@@ -257,7 +257,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Neuer Spielplatz im Ortszentrum", screen);
         }
 
-        // Job 67: in the bonus world a signed-in member scans a stamp's QR code and collects it.
+        // In the bonus world a signed-in member scans a stamp's QR code and collects it.
         [Fact]
         public void AStampIsCollected()
         {
@@ -276,7 +276,7 @@ namespace Program.Tests
             Assert.Equal(4, CollectedStamps());
         }
 
-        // Job 68: the bonus info lists its questions.
+        // The bonus info lists its questions.
         [Fact]
         public void TheBonusInfoListsItsQuestions()
         {
@@ -284,7 +284,7 @@ namespace Program.Tests
             Assert.Contains("Wie sammle ich Bonuspunkte?", Screen());
         }
 
-        // Job 69: the signed-in user's passenger card shows the passenger and the ride categories.
+        // The signed-in user's passenger card shows the passenger and the ride categories.
         [Fact]
         public void ThePassengerCardShowsItsCategories()
         {
@@ -296,7 +296,7 @@ namespace Program.Tests
             Assert.Contains("Einzelfahrt", screen);
         }
 
-        // Job 61: a new user registers (a bad e-mail is refused first) and then signs in; the bonus world asks her to join,
+        // A new user registers (a bad e-mail is refused first) and then signs in; the bonus world asks her to join,
         // and once joined, signed out and in again, she is a member with 0 points.
         [Fact]
         public void ANewUserRegistersAndSignsIn()
@@ -324,7 +324,7 @@ namespace Program.Tests
             Assert.Contains("0 lblBonusCoinsGesammelt", Screen());
         }
 
-        // Job 61: "forgot password" sends the user name with the control number and says where the password went.
+        // "forgot password" sends the user name with the control number and says where the password went.
         [Fact]
         public void AForgottenPasswordIsSent()
         {
@@ -333,7 +333,7 @@ namespace Program.Tests
             Assert.Contains("EIN NEUES PASSWORT WURDE AN ANNA@EXAMPLE.ORG GESENDET", Screen());
         }
 
-        // Job 61: a user registered on the phone can ask for a new password.
+        // A user registered on the phone can ask for a new password.
         [Fact]
         public void ARegisteredUserGetsANewPassword()
         {
@@ -345,7 +345,7 @@ namespace Program.Tests
             Assert.Contains("EIN NEUES PASSWORT WURDE AN LENA@EXAMPLE.ORG GESENDET", Screen());
         }
 
-        // Job 61: a user name that is taken is refused.
+        // A user name that is taken is refused.
         [Fact]
         public void ATakenUserNameIsRefused()
         {
@@ -354,7 +354,7 @@ namespace Program.Tests
             Assert.Contains("ERRUSEREXISTS", Screen());
         }
 
-        // Job 61: a signed-in user who has not joined ticks the terms and joins the programme; signed out and in
+        // A signed-in user who has not joined ticks the terms and joins the programme; signed out and in
         // again, the user is a member whom the bonus world no longer asks to join.
         [Fact]
         public void AUserJoinsWithTheTermsTicked()
@@ -368,7 +368,7 @@ namespace Program.Tests
             Assert.DoesNotContain("lblBonusHierMitmachen", Screen());
         }
 
-        // Job 61: in the bonus world a member sees the own promotion code and redeems a friend's code, which is then taken.
+        // In the bonus world a member sees the own promotion code and redeems a friend's code, which is then taken.
         [Fact]
         public void AMemberSeesThePromotionAndRedeemsACode()
         {
@@ -388,7 +388,7 @@ namespace Program.Tests
             }
         }
 
-        // Jobs 64 and 65: in the bonus world a member's points show in the status bar and the coupon detail.
+        // In the bonus world a member's points show in the status bar and the coupon detail.
         [Fact]
         public void AMembersPointsShow()
         {
@@ -402,7 +402,7 @@ namespace Program.Tests
             Assert.Contains("lblBonusPunkte 50 (120 lblPunkteGesammelt)", Screen());
         }
 
-        // Job 66: a signed-in user stars a partner company; a note says it is a favourite. Starred off, it is
+        // A signed-in user stars a partner company; a note says it is a favourite. Starred off, it is
         // no favourite, also after signing out and in.
         [Fact]
         public void APartnerCompanyIsStarred()
@@ -427,7 +427,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Entfernt", Screen());
         }
 
-        // Job 66: signed out, a star is refused and no favourite note shows.
+        // Signed out, a star is refused and no favourite note shows.
         [Fact]
         public void ASignedOutStarIsRefused()
         {
@@ -437,7 +437,7 @@ namespace Program.Tests
             Assert.DoesNotContain("lblBonusFavoritCouponUnternehmen", Screen());
         }
 
-        // Job 68: a member's till receipt is credited once: it shows in the wallet and its euros are added as points.
+        // A member's till receipt is credited once: it shows in the wallet and its euros are added as points.
         [Fact]
         public void ATillReceiptIsCreditedOnce()
         {
@@ -458,7 +458,7 @@ namespace Program.Tests
             Assert.Contains("132 lblBonusCoinsGesammelt", screen);
         }
 
-        // Job 69: a ride started on the passenger card shows today as its start.
+        // A ride started on the passenger card shows today as its start.
         [Fact]
         public void ARideShowsItsStart()
         {
@@ -470,7 +470,7 @@ namespace Program.Tests
             Assert.Contains(System.DateTime.Now.ToString("dd.MM.yyyy"), Screen());
         }
 
-        // Job 73: signing out of Talberex with "yes" leads back to the card registration.
+        // Signing out of Talberex with "yes" leads back to the card registration.
         [Fact]
         public void TalberexSignsOut()
         {
@@ -486,7 +486,7 @@ namespace Program.Tests
             Assert.Contains("Manuelle Eingabe", Screen());
         }
 
-        // Job 57: the treasure hunt's "?" shows its help, and a point of the route opens its page.
+        // The treasure hunt's "?" shows its help, and a point of the route opens its page.
         [Fact]
         public void TheTreasureHuntHelpAndAPointOpen()
         {
@@ -508,7 +508,7 @@ namespace Program.Tests
             Phone.Open(Phone.Printed.Last(l => l.Contains("lblSnPush")).Split(" -> ")[1]);
         }
 
-        // Jobs 57 and 58: at a station of the started hunt a notification links to it; opened, its points count in the awards and the list.
+        // At a station of the started hunt a notification links to it; opened, its points count in the awards and the list.
         // With all stations found, the route's reset brings the awards and the list back to 0.
         [Fact]
         public void AStationFoundOnTheHuntCountsItsPoints()
@@ -540,7 +540,7 @@ namespace Program.Tests
             Tap("lblSnStop");
         }
 
-        // Job 58: an award opens with its text.
+        // An award opens with its text.
         [Fact]
         public void AnAwardOpens()
         {
@@ -550,7 +550,7 @@ namespace Program.Tests
             Assert.Contains("Erste Station gefunden.", Screen());
         }
 
-        // Job 59: with the beacon scanner on, coming back to the app offers the beacon list; "yes" opens it.
+        // With the beacon scanner on, coming back to the app offers the beacon list; "yes" opens it.
         [Fact]
         public void TheResumePromptOpensTheBeaconList()
         {
@@ -563,7 +563,7 @@ namespace Program.Tests
             Tap("lblSnStop");
         }
 
-        // Job 66: a partner company's coupon and stamp card open, its bell the push settings.
+        // A partner company's coupon and stamp card open, its bell the push settings.
         [Fact]
         public void APartnerCompanysCouponStampCardAndBellOpen()
         {
@@ -579,7 +579,7 @@ namespace Program.Tests
             Assert.Contains("lblPushVerwaltenHeader", Screen());
         }
 
-        // Job 67: redeeming a full stamp card reaches the server.
+        // Redeeming a full stamp card reaches the server.
         [Fact]
         public void AFullStampCardIsRedeemed()
         {

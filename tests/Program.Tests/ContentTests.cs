@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Jobs 21, 22, 27-31, 52, 53: the municipality's content, opened from the side menu after choosing Musterdorf.
+    // The municipality's content, opened from the side menu after choosing Musterdorf.
     public class ContentTests : PhoneTest
     {
         string OpenTile(string tile)
@@ -22,7 +22,6 @@ namespace Program.Tests
             Tap("Suche");
         }
 
-        // Job 21
         [Fact]
         public void SearchFindsNewsAndOpensIt()
         {
@@ -36,7 +35,7 @@ namespace Program.Tests
             Phone.Back();
         }
 
-        // Job 21: a hit whose link is a campaign web address opens the page inside the app.
+        // A hit whose link is a campaign web address opens the page inside the app.
         [Fact]
         public void SearchHitWithAWebLinkOpensThePage()
         {
@@ -48,7 +47,6 @@ namespace Program.Tests
             Phone.Back();
         }
 
-        // Job 22
         [Fact]
         public void MapShowsThePlacesAroundMyPosition()
         {
@@ -60,7 +58,7 @@ namespace Program.Tests
             Assert.Contains("[pin] Recyclinghof", screen);
         }
 
-        // Job 22: a pin without a link stays on the map when tapped.
+        // A pin without a link stays on the map when tapped.
         [Fact]
         public void APinWithoutALinkKeepsTheMap()
         {
@@ -71,7 +69,7 @@ namespace Program.Tests
             Assert.Contains("[pin] Gemeindeamt", Screen());
         }
 
-        // Job 27: the imprint tile shows the municipality's imprint, the settings' "about" the app's own.
+        // The imprint tile shows the municipality's imprint, the settings' "about" the app's own.
         [Fact]
         public void ImprintAndAboutAreShown()
         {
@@ -82,7 +80,6 @@ namespace Program.Tests
             Assert.Contains("[web] txtImpressum", Screen());
         }
 
-        // Job 28
         [Fact]
         public void FaqImageCreditsAndPrivacyTextAreShown()
         {
@@ -98,7 +95,7 @@ namespace Program.Tests
             Assert.Contains("Datenschutz: Die Marktgemeinde Musterdorf verarbeitet", Screen());
         }
 
-        // Job 28: the privacy page of a favourite that has no privacy text opens empty.
+        // The privacy page of a favourite that has no privacy text opens empty.
         [Fact]
         public void PrivacyPageOfAMunicipalityWithoutTextOpens()
         {
@@ -114,7 +111,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Beispielstadt", screen);
         }
 
-        // Job 29: a row shows when the article was published; the article shows its text.
+        // A row shows when the article was published; the article shows its text.
         [Fact]
         public void NewsArticleShowsItsText()
         {
@@ -123,7 +120,7 @@ namespace Program.Tests
             Assert.Contains("Anrainer räumen Gehsteige zwischen 6 und 22 Uhr.", Screen());
         }
 
-        // Jobs 29, 54: a shared article is a link to the server's page, which opens the article in the app again.
+        // A shared article is a link to the server's page, which opens the article in the app again.
         [Fact]
         public void ASharedArticleLinkOpensTheArticle()
         {
@@ -139,7 +136,6 @@ namespace Program.Tests
             Assert.Contains("Anrainer räumen Gehsteige zwischen 6 und 22 Uhr.", Screen());
         }
 
-        // Job 30
         [Fact]
         public void EventOpensItsDetail()
         {
@@ -148,7 +144,6 @@ namespace Program.Tests
             Assert.Contains("Punsch, Kekse und Musik.", Screen());
         }
 
-        // Job 31
         [Fact]
         public void WasteCalendarShowsTheNextPickup()
         {
@@ -159,7 +154,7 @@ namespace Program.Tests
             Assert.Contains("Tonnen bis 6 Uhr bereitstellen.", screen);
         }
 
-        // Jobs 30, 31: the calendar icon of an event and of a waste pickup saves the date in the phone's calendar.
+        // The calendar icon of an event and of a waste pickup saves the date in the phone's calendar.
         [Fact]
         public void EventAndPickupAreSavedInTheCalendar()
         {
@@ -177,7 +172,7 @@ namespace Program.Tests
             Assert.Contains("calendar saved: Restmüll, 08.01.2027", Phone.Printed);
         }
 
-        // Job 52: on the phone a list screen and its detail show the title and text of records from the server.
+        // On the phone a list screen and its detail show the title and text of records from the server.
         [Fact]
         public void GlossaryListAndDetailFromTheDeepLink()
         {
@@ -190,7 +185,6 @@ namespace Program.Tests
             Assert.Contains("Betrieb der Gemeinde für Straßen und Grünflächen.", Screen());
         }
 
-        // Job 53
         [Fact]
         public void WebPageTileShowsTheMunicipalitysPage() => Assert.Contains("[web] https://musterdorf.example", OpenTile("Webseite"));
 
@@ -219,7 +213,7 @@ namespace Program.Tests
         }
     
 
-        // Job 31: the waste calendar's street choice offers the streets.
+        // The waste calendar's street choice offers the streets.
         [Fact]
         public void WasteCalendarOffersTheStreetChoice()
         {

@@ -24,7 +24,7 @@ namespace Program.Tests
             Tap("Registrieren");
         }
 
-        // Job 72: the recycling-centre world signs in with the card number and shows the card and the capacity.
+        // The recycling-centre world signs in with the card number and shows the card and the capacity.
         [Fact]
         public void TalberexSignInShowsCardAndCapacity()
         {
@@ -38,7 +38,7 @@ namespace Program.Tests
             Assert.Contains("Montag: 08:00-12:00", Screen());
         }
 
-        // Job 73: after sign-in the products can be searched; deliveries and the profile come from the API.
+        // After sign-in the products can be searched; deliveries and the profile come from the API.
         [Fact]
         public void TalberexProductsTransactionsAndProfile()
         {
@@ -63,7 +63,7 @@ namespace Program.Tests
             Assert.Contains("Hauptplatz 1", Screen());
         }
 
-        // Job 72: a card held to the phone fills in its tag's serial number; with the customer number it signs in.
+        // A card held to the phone fills in its tag's serial number; with the customer number it signs in.
         [Fact]
         public void TalberexSignsInWithTheTagOfACard()
         {
@@ -104,7 +104,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Manuelle Eingabe", screen);
         }
 
-        // Job 70: the gift-card balance comes from the balance host.
+        // The gift-card balance comes from the balance host.
         [Fact]
         public void GiftCardShowsTheBalance()
         {
@@ -128,7 +128,7 @@ namespace Program.Tests
             Assert.DoesNotContain("€", screen);
         }
 
-        // Jobs 24 and 75: a scanned vCard is saved as a contact on the phone.
+        // A scanned vCard is saved as a contact on the phone.
         [Fact]
         public void ScannedBusinessCardIsSavedAsContact()
         {
@@ -145,7 +145,7 @@ namespace Program.Tests
             Assert.Contains("contact saved: Jörg Müller", Phone.Printed);
         }
 
-        // Job 75: a scanned event goes to the calendar, a scanned web address to the browser.
+        // A scanned event goes to the calendar, a scanned web address to the browser.
         [Fact]
         public void ScannedEventAndLinkUseCalendarAndBrowser()
         {
@@ -159,7 +159,7 @@ namespace Program.Tests
             Assert.Contains("browser: https://musterdorf.example/abfall", Phone.Printed);
         }
 
-        // Job 75: the municipal office's phone number and e-mail address open the dialer and the mail app.
+        // The municipal office's phone number and e-mail address open the dialer and the mail app.
         [Fact]
         public void OfficeContactOpensDialerAndMail()
         {
@@ -170,7 +170,7 @@ namespace Program.Tests
             Assert.Contains("mail: gemeinde@musterdorf.example", Phone.Printed);
         }
 
-        // Job 19: a kiosk link registers the player; after the idle time the playlist's line shows, and a tap on it opens the exit tile.
+        // A kiosk link registers the player; after the idle time the playlist's line shows, and a tap on it opens the exit tile.
         [Fact]
         public void KioskShowsItsPlaylistWhenIdleAndATapOpensTheExitTile()
         {
@@ -183,7 +183,7 @@ namespace Program.Tests
             Assert.Contains("Winterdienst: Bitte Gehsteige räumen", Screen());
         }
 
-        // Job 19: a second kiosk player gets a number of its own, under which its heartbeat goes out.
+        // A second kiosk player gets a number of its own, under which its heartbeat goes out.
         [Fact]
         public void ASecondKioskPlayerGetsItsOwnNumber()
         {
@@ -195,7 +195,7 @@ namespace Program.Tests
             Assert.Equal(2, gem2go.data.SqlDatabase.getSetting<int>(0, gem2go.data.sql.userSetting.SettingType.UserSettingOnrCustomKiosk, 0));
         }
 
-        // Job 74: the municipal-card world reads an NFC tag held to the phone and shows its text, once also after a tap on the NFC icon.
+        // The municipal-card world reads an NFC tag held to the phone and shows its text, once also after a tap on the NFC icon.
         [Fact]
         public void GemeindekarteShowsTheTextOfAnNfcTag()
         {
@@ -208,7 +208,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Tür Bauhof offen", Screen());
         }
 
-        // Job 59: a beacon in range opens the content it links to.
+        // A beacon in range opens the content it links to.
         [Fact]
         public void BeaconInRangeOpensItsLink()
         {
@@ -218,7 +218,7 @@ namespace Program.Tests
             Assert.Contains("Neuer Spielplatz im Ortszentrum", Screen());
         }
 
-        // Job 23: the AR view shows the map's pins as markers; a picked one opens its content.
+        // The AR view shows the map's pins as markers; a picked one opens its content.
         [Fact]
         public void ArViewOpensThePickedPin()
         {
@@ -229,7 +229,7 @@ namespace Program.Tests
             Assert.Contains("Gemeindeamt Musterdorf", Screen());
         }
 
-        // Job 23: a marker without a link does nothing; the AR view stays.
+        // A marker without a link does nothing; the AR view stays.
         [Fact]
         public void ArMarkerWithoutALinkKeepsTheView()
         {
@@ -240,7 +240,7 @@ namespace Program.Tests
             Assert.Contains("[marker] Gemeindeamt", Screen());
         }
 
-        // Job 60: the contest entry is sent and thanked for.
+        // The contest entry is sent and thanked for.
         [Fact]
         public void UnicornContestEntryIsSent()
         {
@@ -251,7 +251,7 @@ namespace Program.Tests
             Assert.Contains("Danke für deine Teilnahme", Screen());
         }
 
-        // Job 25: the accessibility statement comes from the server.
+        // The accessibility statement comes from the server.
         [Fact]
         public void AccessibilityStatementIsShown()
         {
@@ -279,7 +279,7 @@ namespace Program.Tests
         }
     
 
-        // Job 75: dark mode chosen in the app settings is applied at the next start.
+        // Dark mode chosen in the app settings is applied at the next start.
         [Fact]
         public void DarkModeIsKeptAcrossARestart()
         {

@@ -12,7 +12,7 @@ namespace Program.Tests
             Tap(title);
         }
 
-        // Job 14: after "yes" the standard push tags reach the server once the app has been in the background.
+        // After "yes" the standard push tags reach the server once the app has been in the background.
         [Fact]
         public void OptInSendsStandardPushesAfterSwitchingBack()
         {
@@ -35,7 +35,7 @@ namespace Program.Tests
             Assert.DoesNotContain("00000000-0000-4000-8000-000000000001", ServerTable("setpush"));
         }
 
-        // Job 13: the settings' "manage pushes" lists the topics; a topic switched on reaches the server with the push tags.
+        // The settings' "manage pushes" lists the topics; a topic switched on reaches the server with the push tags.
         [Fact]
         public void ATopicSwitchedOnInThePushSettingsIsSent()
         {
@@ -52,7 +52,7 @@ namespace Program.Tests
             Assert.DoesNotContain("00000000-0000-4000-8000-000000000005", stored);
         }
 
-        // Job 13: a topic switched on shows as on when the push settings open again.
+        // A topic switched on shows as on when the push settings open again.
         [Fact]
         public void ATopicSwitchedOnStaysOnWhenReopened()
         {
@@ -65,7 +65,7 @@ namespace Program.Tests
             Assert.Equal("[icon f14a]", rows[rows.FindIndex(i => i.Text == "Aktuelles") + 1].Text);
         }
 
-        // Job 13: a street picked in the street search shows in the push settings with its house numbers, and its push reaches the server with the chosen number.
+        // A street picked in the street search shows in the push settings with its house numbers, and its push reaches the server with the chosen number.
         [Fact]
         public void AStreetPickedInTheSearchShowsAndIsSent()
         {
@@ -84,7 +84,7 @@ namespace Program.Tests
             Assert.Contains("\"HnrId\":\"1013\",\"TypoOnr\":\"\",\"StrassenName\":\"Hauptplatz\",\"Hausnummer\":\"3\"", ServerTable("setpush").Replace("\\", ""));
         }
 
-        // Job 30: the reminder switch of an event's date sets a reminder the day before (at the hour of now); it reaches the server with the push tags.
+        // The reminder switch of an event's date sets a reminder the day before (at the hour of now); it reaches the server with the push tags.
         [Fact]
         public void AnEventDateReminderIsSent()
         {
@@ -97,7 +97,7 @@ namespace Program.Tests
             Assert.Contains("Adventmarkt am Hauptplatz", ServerTable("setpush"));
         }
 
-        // Job 16: the messages tile lists every message by its name.
+        // The messages tile lists every message by its name.
         [Fact]
         public void MessagesAreListedByName()
         {
@@ -105,7 +105,7 @@ namespace Program.Tests
             Assert.Contains("Christbaumsammlung", Screen());
         }
 
-        // Job 16: a message tapped in the list is marked read.
+        // A message tapped in the list is marked read.
         [Fact]
         public void MessageCentreMarksAMessageRead()
         {
@@ -115,7 +115,7 @@ namespace Program.Tests
         }
     
 
-        // Job 14: after "yes" the tile leads on to the push settings.
+        // After "yes" the tile leads on to the push settings.
         [Fact]
         public void OptInLeadsOnToThePushSettings()
         {
@@ -124,7 +124,7 @@ namespace Program.Tests
             Assert.Contains("lblPushVerwaltenHeader", Screen());
         }
 
-        // Job 16: the message centre's push bar opens the push settings; a notification opens with its text.
+        // The message centre's push bar opens the push settings; a notification opens with its text.
         [Fact]
         public void MessageCentrePushBarAndANotificationOpen()
         {

@@ -13,7 +13,7 @@ namespace Program.Tests
             Phone.Open("gem2go12de://home?gnr=12345&category=" + funktion);
         }
 
-        // Job 55: a request with photo and location is sent and then shows in the list of own requests.
+        // A request with photo and location is sent and then shows in the list of own requests.
         [Fact]
         public void SubmittedRequestShowsInOwnRequests()
         {
@@ -41,7 +41,7 @@ namespace Program.Tests
             Assert.Contains("\"latitude\":\"48.21\"", ServerTable("AnfrageView"));
         }
 
-        // Job 54: the actions of a detail reach the phone's dialer, mail, contacts and share.
+        // The actions of a detail reach the phone's dialer, mail, contacts and share.
         [Fact]
         public void DetailActionsReachThePhone()
         {
@@ -57,7 +57,7 @@ namespace Program.Tests
             Assert.Contains(Phone.Printed, l => l.StartsWith("share ") && l.EndsWith(" " + ServerUrl + "/app/GemeindeInfos/1/12345/1"));
         }
 
-        // Job 47: an issue of the newspaper opens as its file, a PDF in the app's viewer.
+        // An issue of the newspaper opens as its file, a PDF in the app's viewer.
         [Fact]
         public void NewspaperIssueOpensItsFile()
         {
@@ -67,7 +67,7 @@ namespace Program.Tests
             Assert.Contains("PDF 1 / 1", Screen());
         }
 
-        // Job 47: a press release shows its text.
+        // A press release shows its text.
         [Fact]
         public void PressReleaseShowsItsText()
         {
@@ -76,7 +76,7 @@ namespace Program.Tests
             Assert.Contains("Freitag nachmittags", Screen());
         }
 
-        // Job 48: a job offer shows its teaser and opens its web page.
+        // A job offer shows its teaser and opens its web page.
         [Fact]
         public void JobOfferOpensItsWebPage()
         {
@@ -87,7 +87,7 @@ namespace Program.Tests
             Assert.Contains(Phone.Printed, l => l.Contains("https://musterdorf.example/jobs/1"));
         }
 
-        // Job 48: the lost and found lists the offices of its first category.
+        // The lost and found lists the offices of its first category.
         [Fact]
         public void LostAndFoundListsItsOffices()
         {
@@ -95,7 +95,7 @@ namespace Program.Tests
             Assert.Contains("Fundbüro Gemeindeamt Musterdorf", Screen());
         }
 
-        // Job 56: "yes" reports the missing traffic info to the server once; a second report is refused.
+        // "yes" reports the missing traffic info to the server once; a second report is refused.
         [Fact]
         public void TrafficInfoIsReportedOnce()
         {
@@ -108,7 +108,7 @@ namespace Program.Tests
             Assert.Contains("dlgSucNotPossible", Screen());
         }
 
-        // Job 49: an election shows its results per list.
+        // An election shows its results per list.
         [Fact]
         public void ElectionShowsItsResults()
         {
@@ -119,7 +119,7 @@ namespace Program.Tests
             Assert.Contains("700 (56,5)", screen);
         }
 
-        // Job 49: an election lists its polling districts by name; a district opens its own result.
+        // An election lists its polling districts by name; a district opens its own result.
         [Fact]
         public void ADistrictOpensItsResult()
         {
@@ -130,7 +130,7 @@ namespace Program.Tests
             Assert.Contains("320 (54,2)", Screen());
         }
 
-        // Job 50: a vote is sent to the server, then the results show it counted (3 of 4 votes with the stored ones).
+        // A vote is sent to the server, then the results show it counted (3 of 4 votes with the stored ones).
         [Fact]
         public void VoteIsStoredThenResultsShow()
         {
@@ -160,7 +160,7 @@ namespace Program.Tests
             Assert.Contains("80%", Screen());
         }
 
-        // Job 51: the municipality's info card and the weather forecast come from the server.
+        // The municipality's info card and the weather forecast come from the server.
         [Fact]
         public void MunicipalityInfoShowsAddress()
         {
@@ -179,7 +179,7 @@ namespace Program.Tests
             Assert.DoesNotContain("km/h km/h", screen);
         }
 
-        // Job 16: the message centre lists the municipality's messages.
+        // The message centre lists the municipality's messages.
         [Fact]
         public void MessageCentreListsMessages()
         {
@@ -187,7 +187,7 @@ namespace Program.Tests
             Assert.Contains("Die Sitzung beginnt am 18.12.2026 um 19 Uhr.", Screen());
         }
 
-        // Job 11: a chosen font size is kept across a restart.
+        // A chosen font size is kept across a restart.
         [Fact]
         public void FontSizeIsKeptAcrossRestart()
         {
@@ -199,7 +199,7 @@ namespace Program.Tests
             Assert.Contains("lblFontBig", again.ScreenText());
         }
 
-        // Job 20: with the offline mode on, the next start says so.
+        // With the offline mode on, the next start says so.
         [Fact]
         public void OfflineModeIsAnnouncedAtNextStart()
         {
@@ -212,7 +212,7 @@ namespace Program.Tests
             gem2go.data.HttpRequest.EnableOfflineMode = false;
         }
 
-        // Job 62: the town-hall registration is sent with the birth date chosen in the phone's date dialog.
+        // The town-hall registration is sent with the birth date chosen in the phone's date dialog.
         [Fact]
         public void TownHallRegistrationIsSentWithTheBirthDate()
         {
@@ -238,7 +238,7 @@ namespace Program.Tests
             Assert.Contains("\"gebdatum\":\"1980-05-17\"", ServerTable("registerhpc"));
         }
 
-        // Job 20: a list downloaded for offline use and its detail show from the cache when the server is gone.
+        // A list downloaded for offline use and its detail show from the cache when the server is gone.
         [Fact]
         public void DownloadedListShowsOfflineWithoutServer()
         {
@@ -280,7 +280,7 @@ namespace Program.Tests
         }
     
 
-        // Job 11: after a font-size change the busy indicator goes again.
+        // After a font-size change the busy indicator goes again.
         [Fact]
         public void TheBusyIndicatorGoesAfterAFontSizeChange()
         {

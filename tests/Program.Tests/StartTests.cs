@@ -9,7 +9,7 @@ namespace Program.Tests
 {
     public class StartTests : PhoneTest
     {
-        // Job 1: MainActivity.OnCreate loads the app; with no favourite yet the first screen offers to add one.
+        // MainActivity.OnCreate loads the app; with no favourite yet the first screen offers to add one.
         [Fact]
         public void FirstStartShowsTheChoiceOfMunicipality()
         {
@@ -17,7 +17,7 @@ namespace Program.Tests
             Assert.Contains("gemeindeHinzufuegen", Screen());
         }
 
-        // Job 2: the municipality list comes from the server.
+        // The municipality list comes from the server.
         [Fact]
         public void AddingAFavouriteListsTheMunicipalitiesOfTheServer()
         {
@@ -29,7 +29,7 @@ namespace Program.Tests
             Assert.Contains("Beispielstadt", screen);
         }
 
-        // Jobs 2, 4, 5: choosing a municipality loads it and shows its home screen, the favourites no longer.
+        // Choosing a municipality loads it and shows its home screen, the favourites no longer.
         [Fact]
         public void ChoosingAMunicipalityShowsItsHomeScreen()
         {
@@ -40,7 +40,7 @@ namespace Program.Tests
             Assert.DoesNotContain("gemeindeHinzufuegen", screen);
         }
 
-        // Job 2: a favourite with the app shows the pro badge and not the lite one.
+        // A favourite with the app shows the pro badge and not the lite one.
         [Fact]
         public void AFavouriteShowsOnlyItsOwnBadge()
         {
@@ -51,7 +51,7 @@ namespace Program.Tests
             Assert.DoesNotContain("liteSign.png", screen);
         }
 
-        // Job 3 (keep): a chosen municipality is still a favourite on the next start.
+        // A chosen municipality is still a favourite on the next start.
         [Fact]
         public void AChosenMunicipalityStaysAFavourite()
         {
@@ -62,7 +62,7 @@ namespace Program.Tests
             Assert.Contains("Willkommen in Musterdorf", again.ScreenText());
         }
 
-        // Job 3 (remove): swiping a favourite away and confirming removes it, also for the next start.
+        // Swiping a favourite away and confirming removes it, also for the next start.
         [Fact]
         public void ASwipedAwayFavouriteIsRemoved()
         {
@@ -75,7 +75,7 @@ namespace Program.Tests
             Assert.DoesNotContain(StartPhone().Screen(), i => i.Text == "Musterdorf");
         }
 
-        // Job 5: the home screen shows the most-used tiles by name; a tile opens its list.
+        // The home screen shows the most-used tiles by name; a tile opens its list.
         [Fact]
         public void AHomeScreenTileOpensItsList()
         {
@@ -84,7 +84,7 @@ namespace Program.Tests
             Assert.Contains("Adventmarkt am Hauptplatz", Screen());
         }
 
-        // Job 8: a tile of the bonus world's funktion reloads the municipality in the bonus world.
+        // A tile of the bonus world's funktion reloads the municipality in the bonus world.
         [Fact]
         public void ABonusWorldTileSwitchesTheWorld()
         {
@@ -94,7 +94,7 @@ namespace Program.Tests
             Assert.Contains("lblBonusHierAnmelden", Screen());
         }
 
-        // Job 8: after the world switch the favourites stay below the world; back leads to them, and a link still opens its content.
+        // After the world switch the favourites stay below the world; back leads to them, and a link still opens its content.
         [Fact]
         public void AfterAWorldSwitchBackAndLinksWork()
         {
@@ -107,7 +107,7 @@ namespace Program.Tests
             Assert.Contains("Meldezettel", Screen());
         }
 
-        // Job 8: a world's menu holds its own tiles; its tile back leads to the municipality's tiles again.
+        // A world's menu holds its own tiles; its tile back leads to the municipality's tiles again.
         [Fact]
         public void AWorldShowsItsOwnTilesAndATileLeadsBack()
         {
@@ -121,7 +121,7 @@ namespace Program.Tests
             Assert.Contains("Glossar", Screen());
         }
 
-        // Jobs 4, 8: a scanned link into another municipality keeps the favourites below; a later link opens.
+        // A scanned link into another municipality keeps the favourites below; a later link opens.
         [Fact]
         public void AScannedLinkToAnotherMunicipalityKeepsLaterLinksWorking()
         {
@@ -134,7 +134,7 @@ namespace Program.Tests
             Assert.Contains("Adventmarkt am Hauptplatz", Screen());
         }
 
-        // Job 4: another municipality shows its own title and tiles, and a tile opens.
+        // Another municipality shows its own title and tiles, and a tile opens.
         [Fact]
         public void AnotherMunicipalityShowsItsOwnTiles()
         {
@@ -147,7 +147,7 @@ namespace Program.Tests
             Assert.Contains("Rathausplatz 3", Screen());
         }
 
-        // Job 6: the bar's menu icon opens the side menu; a tile opens its list, a row its detail.
+        // The bar's menu icon opens the side menu; a tile opens its list, a row its detail.
         [Fact]
         public void AMenuTileOpensItsListAndARowItsDetail()
         {
@@ -160,7 +160,7 @@ namespace Program.Tests
             Assert.Contains("Betrieb der Gemeinde für Straßen und Grünflächen.", Screen());
         }
 
-        // Job 6: while a tile's list loads, the busy indicator shows over the page; it goes when the list is there.
+        // While a tile's list loads, the busy indicator shows over the page; it goes when the list is there.
         [Fact]
         public void TheBusyIndicatorShowsWhileAListLoads()
         {
@@ -192,7 +192,7 @@ namespace Program.Tests
             Assert.DoesNotContain("lblWait", screen);
         }
 
-        // Job 7: back steps from the detail to its list, the home icon returns to the home screen.
+        // Back steps from the detail to its list, the home icon returns to the home screen.
         [Fact]
         public void BackAndHomeLeadBack()
         {
@@ -208,7 +208,7 @@ namespace Program.Tests
             Assert.DoesNotContain("Meldezettel", screen);
         }
 
-        // Job 26: the settings' "rate" opens the app's page in the store.
+        // The settings' "rate" opens the app's page in the store.
         [Fact]
         public void RatingOpensTheStore()
         {
@@ -219,7 +219,7 @@ namespace Program.Tests
             Assert.Contains("view: market://details?id=fensaren.droid", Phone.Printed);
         }
 
-        // Jobs 9, 10: the settings page offers the languages; Italian reloads the municipality in Italian.
+        // The settings page offers the languages; Italian reloads the municipality in Italian.
         [Fact]
         public void ChangingTheLanguageReloadsTheMunicipality()
         {
@@ -242,7 +242,7 @@ namespace Program.Tests
             Assert.Contains("Benvenuti a Musterdorf", again.ScreenText());
         }
 
-        // Job 17: an external link opens the municipality and the content it names.
+        // An external link opens the municipality and the content it names.
         [Fact]
         public void AnExternalLinkOpensTheGlossary()
         {
@@ -253,7 +253,7 @@ namespace Program.Tests
             Assert.Contains("Meldezettel", screen);
         }
 
-        // Job 18: a search hit carries a gem2go link inside the app; tapping it opens the linked article.
+        // A search hit carries a gem2go link inside the app; tapping it opens the linked article.
         [Fact]
         public void ASearchHitOpensItsLinkedContent()
         {
@@ -265,7 +265,7 @@ namespace Program.Tests
             Assert.Contains("Der Spielplatz beim Gemeindeamt ist ab sofort geöffnet.", Screen());
         }
 
-        // Job 15: a push is shown as a notification; its link opens the content.
+        // A push is shown as a notification; its link opens the content.
         [Fact]
         public void APushIsNotifiedAndItsLinkOpensTheContent()
         {
@@ -276,7 +276,7 @@ namespace Program.Tests
             Assert.Contains("Meldezettel", Screen());
         }
 
-        // Job 17: a second link while the first one's content shows opens its own content.
+        // A second link while the first one's content shows opens its own content.
         [Fact]
         public void ASecondLinkOpensItsContentToo()
         {
@@ -298,7 +298,7 @@ namespace Program.Tests
         }
     
 
-        // Job 10: the settings' QR entry opens the scanner.
+        // The settings' QR entry opens the scanner.
         [Fact]
         public void TheSettingsQrEntryOpensTheScanner()
         {
@@ -310,7 +310,7 @@ namespace Program.Tests
             Assert.Contains("browser: https://musterdorf.example/abfall", Phone.Printed);
         }
 
-        // Job 17: a list-campaign link without gnr opens its content in the last favourite.
+        // A list-campaign link without gnr opens its content in the last favourite.
         [Fact]
         public void AListCampaignLinkWithoutGnrOpensInTheLastFavourite()
         {
@@ -319,7 +319,7 @@ namespace Program.Tests
             Assert.Contains("Meldezettel", Screen());
         }
 
-        // Job 26: after enough starts the rating overlay shows on the way back; "later" keeps it away.
+        // After enough starts the rating overlay shows on the way back; "later" keeps it away.
         [Fact]
         public void TheRatingOverlayShowsOnceAndLaterKeepsItAway()
         {

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Jobs 32-46: the town-hall and tourism tiles, each opened by its deep link after choosing Musterdorf.
+    // The town-hall and tourism tiles, each opened by its deep link after choosing Musterdorf.
     public class TownHallTests : PhoneTest
     {
         string OpenTile(string funktion)
@@ -26,7 +26,7 @@ namespace Program.Tests
             Tap("btnOk");
         }
 
-        // Job 32: each notice with the day it was posted.
+        // Each notice with the day it was posted.
         [Fact]
         public void NoticeBoardListsTheNotices()
         {
@@ -35,11 +35,9 @@ namespace Program.Tests
             Assert.Contains("lblAmtstafelAushangVom 09.12.2026", screen);
         }
 
-        // Job 33
         [Fact]
         public void CommitteeDatesAreListed() => Assert.Contains("Sitzung des Gemeinderates", OpenTile("ListKategorieGremien"));
 
-        // Job 34
         [Fact]
         public void CouncilCommitteesAndOfficialsAreListed()
         {
@@ -49,7 +47,7 @@ namespace Program.Tests
             Assert.Contains("Bürgermeisterin", Screen());
         }
 
-        // Job 34: the minutes show the day of their meeting.
+        // The minutes show the day of their meeting.
         [Fact]
         public void MinutesShowTheirDate()
         {
@@ -58,7 +56,6 @@ namespace Program.Tests
             Assert.Contains("lblDatum: 26.11.2026", Screen());
         }
 
-        // Job 35
         [Fact]
         public void PersonCardCallsAndMails()
         {
@@ -70,27 +67,21 @@ namespace Program.Tests
             Assert.Contains("mail: buergermeisterin@musterdorf.example", Phone.Printed);
         }
 
-        // Job 36
         [Fact]
         public void DepartmentsAreListed() => Assert.Contains("Bauamt", OpenTile("ListVeranstaltung"));
 
-        // Job 37
         [Fact]
         public void OfficeHoursAreShown() => Assert.Contains("Bürgerservice", OpenTile("Sprechzeiten"));
 
-        // Job 38
         [Fact]
         public void FeesAreListed() => Assert.Contains("Kanalbenützungsgebühr", OpenTile("ListGebuehren"));
 
-        // Job 39
         [Fact]
         public void RegulationsAreListed() => Assert.Contains("Hundehalteverordnung", OpenTile("ListVerordnungen"));
 
-        // Job 40
         [Fact]
         public void ProceduresAreListed() => Assert.Contains("Hauptwohnsitz anmelden", OpenTile("AmtswegeListeAll"));
 
-        // Job 41
         [Fact]
         public void EmergencyNumberIsCalled()
         {
@@ -100,23 +91,19 @@ namespace Program.Tests
             Assert.Contains("dialer: 122", Phone.Printed);
         }
 
-        // Job 42
         [Fact]
         public void DirectoryListsTheEntries() => Assert.Contains("Bäckerei Kornblume", OpenTile("GelbeSeiten"));
 
-        // Job 43
         [Fact]
         public void SightsAreListed() => Assert.Contains("Pfarrkirche St. Martin", OpenTile("ListSehenswuerdigkeiten"));
 
-        // Job 45
         [Fact]
         public void PhotoGalleriesAreListed() => Assert.Contains("Dorffest 2026", OpenTile("ListFotogalerie"));
 
-        // Job 46
         [Fact]
         public void FilesAreListed() => Assert.Contains("Abfuhrplan 2027", OpenTile("ListDateien"));
 
-        // Job 33: a committee date opens with its date and place.
+        // A committee date opens with its date and place.
         [Fact]
         public void CommitteeDateShowsItsDetails()
         {
@@ -125,7 +112,7 @@ namespace Program.Tests
             Assert.Contains("lblOrt: Sitzungssaal", Screen());
         }
 
-        // Job 36: a department and a municipal company open their pages.
+        // A department and a municipal company open their pages.
         [Fact]
         public void DepartmentAndCompanyShowTheirPages()
         {
@@ -137,7 +124,7 @@ namespace Program.Tests
             Assert.Contains("Trinkwasserversorgung", Screen());
         }
 
-        // Job 38: a subsidy opens its description.
+        // A subsidy opens its description.
         [Fact]
         public void SubsidyShowsItsDescription()
         {
@@ -146,7 +133,7 @@ namespace Program.Tests
             Assert.Contains("Zuschuss 300 Euro je Anlage", Screen());
         }
 
-        // Job 38: a fee without contact persons opens its detail.
+        // A fee without contact persons opens its detail.
         [Fact]
         public void FeeWithoutPersonsShowsItsText()
         {
@@ -155,7 +142,7 @@ namespace Program.Tests
             Assert.Contains("[web] 2,10 Euro je Kubikmeter", Screen());
         }
 
-        // Job 43: a POI and a route open from their categories.
+        // A POI and a route open from their categories.
         [Fact]
         public void PoiAndRouteOpenFromTheirCategories()
         {
@@ -169,7 +156,7 @@ namespace Program.Tests
             Assert.Contains("Leichte Wanderung am Bach", Screen());
         }
 
-        // Job 43: a theme category opens with its POIs, and a POI there opens its page.
+        // A theme category opens with its POIs, and a POI there opens its page.
         [Fact]
         public void ThemeCategoryOpensWithItsPois()
         {
@@ -179,7 +166,7 @@ namespace Program.Tests
             Assert.Contains("[web] Beim Gemeindeamt", Screen());
         }
 
-        // Job 44: a POI rating is stored by the server and shows with its date when the rating page is opened again; the form does not come back.
+        // A POI rating is stored by the server and shows with its date when the rating page is opened again; the form does not come back.
         [Fact]
         public void PoiRatingIsStoredAndShownAgain()
         {
@@ -194,7 +181,7 @@ namespace Program.Tests
             Assert.DoesNotContain("frmSend", screen);
         }
 
-        // Job 44: another phone sees the review; its own review, deleted, is gone and the form is back.
+        // Another phone sees the review; its own review, deleted, is gone and the form is back.
         [Fact]
         public void AReviewShowsOnAnotherPhoneAndADeletedOneIsGone()
         {
@@ -211,7 +198,7 @@ namespace Program.Tests
             Assert.Contains("frmSend", screen);
         }
 
-        // Jobs 28 and 45: a gallery photo opens full screen.
+        // A gallery photo opens full screen.
         [Fact]
         public void GalleryPhotoOpensFullScreen()
         {
@@ -221,7 +208,7 @@ namespace Program.Tests
             Assert.Contains("bilder/festzug.jpg", Screen());
         }
 
-        // Job 45: a video opens with its player and its text.
+        // A video opens with its player and its text.
         [Fact]
         public void AVideoOpensWithItsPlayer()
         {
@@ -242,7 +229,7 @@ namespace Program.Tests
         }
     
 
-        // Job 34: a committee member opens the person card.
+        // A committee member opens the person card.
         [Fact]
         public void ACommitteeMemberOpensThePersonCard()
         {
@@ -253,7 +240,7 @@ namespace Program.Tests
             Assert.Contains("[icon f095]", Screen());
         }
 
-        // Job 42: a club's news opens, "more" lists them; the home screen's news and dates tiles open their lists.
+        // A club's news opens, "more" lists them; the home screen's news and dates tiles open their lists.
         [Fact]
         public void AClubsNewsAndTheTeaserTilesOpen()
         {
@@ -276,7 +263,7 @@ namespace Program.Tests
             Assert.Contains("Neujahrskonzert", Screen());
         }
 
-        // Job 42: a club's news with a photo shows it and opens (the photo's TwoWay binding once aborted the app).
+        // A club's news with a photo shows it and opens (the photo's TwoWay binding once aborted the app).
         [Fact]
         public void AClubNewsWithAPhotoShowsItAndOpens()
         {
@@ -288,7 +275,7 @@ namespace Program.Tests
             Assert.Contains("Beim Dorffest spielt die Musikkapelle am Hauptplatz.", Screen());
         }
 
-        // Job 42: Gastronomie lists only restaurants; an entry shows its address, the club's push section only its own topic, each club news its text.
+        // Gastronomie lists only restaurants; an entry shows its address, the club's push section only its own topic, each club news its text.
         [Fact]
         public void DirectoryShowsRestaurantsAddressesTopicsAndClubNews()
         {

@@ -859,7 +859,7 @@ namespace Gem2Go.views
                 {
                     tgr.Tapped += async (s, e) =>
                     {
-                        // The company's favourite is stored for the signed-in user, as MasterDetailView.11 does.
+                        // The company's favourite is stored for the signed-in user, as OnActionButtonClicked (MasterDetailView.ActionButton.cs) does.
                         var stored = connection.setBonusFavorit(_loaderData.DetailOnr, _loaderData.DetailOnrGnr, !data.IsAktiv);
 
                         // The busy indicator is switched on before awaiting the result and off

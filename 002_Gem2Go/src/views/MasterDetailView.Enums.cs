@@ -68,7 +68,7 @@ namespace Gem2Go.views
         /// </summary>
         public enum ContainerType { Content, ContentToRight, Line, FullWidth, ListOnDetail, FormInput, ListRow, FullScreen, EmptySpacer };
         public delegate void SwitchBonusFlashDelegate(object sender, EventArgs e);
-#if false // decompiler closure of GetWebViewExpander (.9), unreferenced
+#if false // decompiler closure of GetWebViewExpander (MasterDetailView.NestedTypesAndHelpers.cs), unreferenced
         private sealed partial class aaw
         {
             /// <summary>

@@ -38,7 +38,7 @@ namespace Gem2Go.views
                             results
                                 .Select(x => (jsonHighlight)x)
                                 .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
-                                .Take((int)5)
+                                .Take(5)
                                 );
                         #endregion
                     }
@@ -61,7 +61,7 @@ namespace Gem2Go.views
                             results
                                 .Select(x => (jsonHighlight)x)
                                 .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
-                                .Take((int)5)
+                                .Take(5)
                                 );
                         if (count < tempHighlights.Count())
                         {
@@ -88,7 +88,7 @@ namespace Gem2Go.views
                                         .Where(w => !String.IsNullOrEmpty(w.datei))
                                         .Select(x => (jsonHighlight)x)
                                         .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
-                                        .Take((int)1)
+                                        .Take(1)
                                     );
                         #endregion
                     }
@@ -110,7 +110,7 @@ namespace Gem2Go.views
                             results
                                 .Select(x => (jsonHighlight)x)
                                 .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
-                                .Take((int)5)
+                                .Take(5)
                                 );
                         #endregion
                     }
@@ -137,7 +137,7 @@ namespace Gem2Go.views
                             .Where(w => w.datumbis == DateTime.MinValue || ((w.datumbis != DateTime.MinValue) && (w.datumbis > DateTime.UtcNow)))
                                .Select(x => (jsonHighlight)x)
                                .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
-                               .Take((int)5)
+                               .Take(5)
                                );
                         #endregion
                     }
@@ -165,7 +165,7 @@ namespace Gem2Go.views
                                 .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
                                 .OrderByDescending(o => o.isFavorit)
                                 .ThenByDescending(o => o.datum)
-                                .Take((int)10)
+                                .Take(10)
                             );
                         }
                         else
@@ -174,7 +174,7 @@ namespace Gem2Go.views
                                 .Select(x => (jsonHighlight)x)
                                 .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
                                 .OrderByDescending(o => o.datum)
-                                .Take((int)10)
+                                .Take(10)
                                 );
                         }
                         #endregion
@@ -203,7 +203,7 @@ namespace Gem2Go.views
                                 .Where(w => w.datum != System.DateTime.MinValue && (!String.IsNullOrEmpty(w.foto) || !String.IsNullOrEmpty(w.icon)))
                                 .OrderByDescending(o => o.isFavorit)
                                 .ThenByDescending(o => o.datum)
-                                .Take((int)10)
+                                .Take(10)
                             );
                         #endregion
                     }

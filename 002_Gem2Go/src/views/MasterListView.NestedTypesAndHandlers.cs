@@ -120,7 +120,7 @@ namespace Gem2Go.views
                                                         // colour and holds an int other than -1. The colour
                                                         // is the selection marker here, so a theme colour
                                                         // change alters the count.
-                                                        if (fButton.BackgroundColor == ThemeColor.Instance.ColorActionBar && fButton.Value != null && (fButton.Value.GetType() == typeof(int)) && (int)fButton.Value != (int)-1)
+                                                        if (fButton.BackgroundColor == ThemeColor.Instance.ColorActionBar && fButton.Value != null && (fButton.Value.GetType() == typeof(int)) && (int)fButton.Value != -1)
                                                         {
                                                             badgeCount++;
                                                         }

@@ -31,8 +31,8 @@ namespace Gem2Go.views
                 #region Normal
                 CachedImageFF imgStart = new CachedImageFF()
                 {
-                    HeightRequest = (double)isvcCarousel.PreferedHeight,
-                    WidthRequest = (double)isvcCarousel.PreferedWidth,
+                    HeightRequest = isvcCarousel.PreferedHeight,
+                    WidthRequest = isvcCarousel.PreferedWidth,
                     Aspect = Aspect.AspectFill,
                     VerticalOptions = LayoutOptions.Start,
                 };

@@ -185,7 +185,7 @@ namespace Gem2Go.views
                     // or half-set source.
                     startseitenBildCarousel.EnableAutoPlay = false;
                     startseitenBildCarousel.ItemsSource = new List<gem2go.data.sql.fotoinfoItem>();
-                    startseitenBildCarousel.ItemsSource = ((gem2go.data.sql.gemeindeKonfig)gmdConfig).StartseitenBilderList;
+                    startseitenBildCarousel.ItemsSource = gmdConfig.StartseitenBilderList;
                     startseitenBildCarousel.EnableAutoPlay = true;
                 }
             }

@@ -260,7 +260,7 @@ namespace Gem2Go.views
 
                             // The header image is requested at the size of the header row, so the
                             // loaded image matches its slot.
-                            isvc.PreferedHeight = (int)innerHeight0;
+                            isvc.PreferedHeight = innerHeight0;
                         }
 
                         if (isvcCarousel != null)

@@ -292,7 +292,7 @@ namespace Gem2Go.views
                 headerTitle = Tools.instanceConfig.HeaderTitle;
             }
 
-            if ((Gem2Go.Contracts.Views.INavBarController)TopBarController != null)
+            if (TopBarController != null)
             {
                 if (TopBarController is Gem2GoTopBarController)
                 {
@@ -307,12 +307,12 @@ namespace Gem2Go.views
                 }
             }
 
-            if ((Gem2Go.Contracts.Views.INavBarController)BotBarController != null && BotBarController is Gem2GoBotBarController)
+            if (BotBarController != null && BotBarController is Gem2GoBotBarController)
             {
                 ((Gem2GoBotBarController)BotBarController).SetBarButtons(allowSetBarButtons, isSettingsAktiv, isNotificationView, isMenuScrollable, isMenuView);
             }
 
-            if ((Gem2Go.Contracts.Views.IMenuController)MenuController != null && MenuController is Gem2GoMenuController)
+            if (MenuController != null && MenuController is Gem2GoMenuController)
             {
                 ((Gem2GoMenuController)MenuController).SetBarButtons(allowSetBarButtons, isMenuView);
             }
@@ -773,17 +773,17 @@ namespace Gem2Go.views
 
         public void SetBackButtonAccessibility(bool isVisible)
         {
-            if ((Gem2Go.Contracts.Views.INavBarController)TopBarController != null)
+            if (TopBarController != null)
             {
                 TopBarController.SetBackButtonAccessibility(isVisible);
             }
 
-            if ((Gem2Go.Contracts.Views.INavBarController)BotBarController != null)
+            if (BotBarController != null)
             {
                 BotBarController.SetBackButtonAccessibility(isVisible);
             }
 
-            if ((Gem2Go.Contracts.Views.IMenuController)MenuController != null)
+            if (MenuController != null)
             {
                 ((Gem2Go.Contracts.Views.INavBarController)MenuController).SetBackButtonAccessibility(isVisible);
             }

@@ -203,7 +203,7 @@ namespace Gem2Go.views
                 // new content will be loaded, content loaded event must be registered before the content is set - so event argumnets doesn't get lost!
                 if (Content is null && value is ViewContainer)
                 {
-                    ((ViewContainer)(value as ViewContainer)).ContentLoaded += MainViewViewContainer_ContentLoaded;
+                    (value as ViewContainer).ContentLoaded += MainViewViewContainer_ContentLoaded;
                 }
 
                 base.Content = value;

@@ -174,7 +174,7 @@ namespace Gem2Go.views
                                 // 4711 the key "notavailable_4711" stores 4711. The int.MinValue
                                 // default means nothing was stored, so a match only happens after
                                 // an earlier report. A missing connection also takes this branch.
-                                if (connection == null || (int)Xamarin.Essentials.Preferences.Get("notavailable_" + connection.Gnr.ToString(), int.MinValue) == connection.Gnr)
+                                if (connection == null || Xamarin.Essentials.Preferences.Get("notavailable_" + connection.Gnr.ToString(), int.MinValue) == connection.Gnr)
                                 {
                                     App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.dlgSucNotPossible,
                                             App.MessageBoxButtons.Ok, null);

@@ -145,7 +145,7 @@ namespace Gem2Go.views
                         ctlText.HtmlBodyContent = htmlText;
                         this.addContainer(ContainerType.FullWidth, ctlText);
                     }
-                    StackLayout slContactData = (StackLayout)this.addContactBlock(AppResourceTexts.contactAdress, new ContactBlockData() { Plz = this.itemData.Plz, Ort = this.itemData.Ort, Strasse = this.itemData.Strasse, Hausnummer = this.itemData.HNr, Telefon1 = this.itemData.Tel, EMail = this.itemData.Email });
+                    StackLayout slContactData = this.addContactBlock(AppResourceTexts.contactAdress, new ContactBlockData() { Plz = this.itemData.Plz, Ort = this.itemData.Ort, Strasse = this.itemData.Strasse, Hausnummer = this.itemData.HNr, Telefon1 = this.itemData.Tel, EMail = this.itemData.Email });
                     if (slContactData != null)
                     {
                         if (bContentAdded)

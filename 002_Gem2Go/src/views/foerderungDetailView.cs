@@ -100,13 +100,13 @@ namespace Gem2Go.views
 						// available space instead.
 						if (Device.RuntimePlatform == Device.iOS)
 						{
-							((WebViewRender)wv).NoWebViewResize = true;
-							((WebViewRender)wv).VerticalOptions = LayoutOptions.FillAndExpand;
-							((WebViewRender)wv).HorizontalOptions = LayoutOptions.FillAndExpand;
+							wv.NoWebViewResize = true;
+							wv.VerticalOptions = LayoutOptions.FillAndExpand;
+							wv.HorizontalOptions = LayoutOptions.FillAndExpand;
 						}
 						addContainer(ContainerType.FullWidth, wv);
 
-						((WebViewRender)wv).HtmlBodyContent = itemData.text;
+						wv.HtmlBodyContent = itemData.text;
 					}
 					#endregion
 

@@ -498,13 +498,13 @@ namespace Gem2Go.views
                     else if(line.funktion == Gem2GoHttpConnection.Gem2GoFunktion.kiosk5 || line.funktion == Gem2GoHttpConnection.Gem2GoFunktion.kiosk3 || line.funktion == Gem2GoHttpConnection.Gem2GoFunktion.kiosk0 || line.funktion == Gem2GoHttpConnection.Gem2GoFunktion.kiosk1)
                     {
                         CachedImageFF cImage = new CachedImageFF() { Aspect = Aspect.AspectFill};
-                        cImage.WidthRequest = ((AbsoluteLayout)al).Width;
-                        cImage.HeightRequest = ((AbsoluteLayout)al).Height * 0.66;
+                        cImage.WidthRequest = al.Width;
+                        cImage.HeightRequest = al.Height * 0.66;
                         // In portrait with layout type 7600, the image uses the full height
                         // instead of two thirds of it.
                         if(!LayoutSettings.isKioskLandscape && currentTimeline.layouttypid == 7600)
                         {
-                            cImage.HeightRequest = ((AbsoluteLayout)al).Height;
+                            cImage.HeightRequest = al.Height;
                         }
 
                         if (!string.IsNullOrEmpty(itemToShow.AltBez))
@@ -585,7 +585,7 @@ namespace Gem2Go.views
 
                         // Whenever al.Width is greater than zero this ratio is exactly 1, and then
                         // the font scaling below does not apply.
-                        double factor = (((AbsoluteLayout)al).Width) / (((AbsoluteLayout)al).Width > 0 ?((AbsoluteLayout)al).Width : LayoutSettings.appContainerWidthCurrent);
+                        double factor = (al.Width) / (al.Width > 0 ?al.Width : LayoutSettings.appContainerWidthCurrent);
                         if(factor < 0.5 && ((factor + .5) < 1))
                         {
 
@@ -957,7 +957,7 @@ namespace Gem2Go.views
                     // ever shows one view.
                     al.Children.Clear();
                     al.Children.Insert(0, line.curView);
-                    ((Layout)al).ForceLayout();
+                    al.ForceLayout();
                 }
 
             });

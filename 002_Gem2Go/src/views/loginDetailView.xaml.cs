@@ -162,7 +162,7 @@ namespace Gem2Go.views
             // built and changed there.
             Device.BeginInvokeOnMainThread(() =>
             {
-                StackLayout detail = new StackLayout { Spacing = 0, BackgroundColor = (Color)ThemeColor.Instance.ColorBackgroundOdd };
+                StackLayout detail = new StackLayout { Spacing = 0, BackgroundColor = ThemeColor.Instance.ColorBackgroundOdd };
                 detail.Padding = new Thickness(LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft),
                                                LayoutSettings.getLayoutHeight(LayoutSettings.LayoutHeight.DetailSpacingTop),
                                                LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight),

@@ -229,7 +229,7 @@ namespace Gem2Go.views
         private void SetTopStandardView(AppStartParameter param)
         {
             // ggf das gefäß der liste zurücksetzen
-            ((Layout<View>)this.menuGroupsView).Children.Clear();
+            this.menuGroupsView.Children.Clear();
 
             // anlgeben des "meist genutze" menüs
             menuGroupView newGemeindeGroupView = new menuGroupView(
@@ -241,7 +241,7 @@ namespace Gem2Go.views
                 );
 
             newGemeindeGroupView.OnMenuItemClicked += this.menuClicked;
-            ((Layout<View>)this.menuGroupsView).Children.Add(newGemeindeGroupView);
+            this.menuGroupsView.Children.Add(newGemeindeGroupView);
 
 
             // selecte unique menu items and groups, to allow sorted layout in the views

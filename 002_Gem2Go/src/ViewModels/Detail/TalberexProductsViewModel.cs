@@ -55,7 +55,7 @@ namespace Gem2Go.ViewModels.Detail
             // Matching ignores case because both the query and each name are lowered with the
             // invariant culture. Products with a null or blank name never match a non-empty query.
             query = query.ToLowerInvariant();
-            var result = ((IEnumerable<Product>)_allProducts).Where(p => p.Name != null
+            var result = _allProducts.Where(p => p.Name != null
                                                                          && !string.IsNullOrWhiteSpace(p.Name)
                                                                          && (p.Name.ToLowerInvariant().StartsWith(query) || p.Name.ToLowerInvariant().Contains(query)))
                                                              .OrderBy(o => o.Name);

@@ -6,12 +6,10 @@ namespace Gem2Go
     public class MenuItem: ContentView
     {
         /// <summary>
-        /// image and text are not used, and the local layout is never attached, so the item has no
-        /// content.
+        /// image and text are not used, so the item has no content.
         /// </summary>
         public MenuItem(CachedImageFF image, TextLabel text)
         {
-            AbsoluteLayout al = new AbsoluteLayout();
 
         }
 

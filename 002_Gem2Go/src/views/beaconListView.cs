@@ -151,8 +151,7 @@ namespace Gem2Go.views
                 }
                 else
                 {
-                    ViewCell viewCell = new ViewCell { View = grid1 };
-                    return viewCell;
+                    return new ViewCell { View = grid1 };
                 }
 
 

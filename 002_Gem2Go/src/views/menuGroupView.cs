@@ -127,8 +127,7 @@ namespace Gem2Go.views
         {
             // Each child is cast to menuItemView, which holds only while AddMenuItem is the sole
             // way tiles enter the grid.
-            var ret = menuItems.Children.Select(mi => ((menuItemView)mi).MenuGuid).ToList();
-            return ret;
+            return menuItems.Children.Select(mi => ((menuItemView)mi).MenuGuid).ToList();
         }
 
         public class menuItemView : ContentView

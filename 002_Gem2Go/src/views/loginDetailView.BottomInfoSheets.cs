@@ -201,7 +201,7 @@ namespace Gem2Go.views
                         // reading them after logout sees this state, not the old user.
                         httpConnection.SessionId = null;
                         httpConnection.UserOnr = int.MinValue;
-                        httpConnection.BonusStatusTypId = 3901;
+                        httpConnection.BonusStatusTypId = Gem2GoHttpConnection.BonusWeltUserStatuses.someone;
                         httpConnection.IsValidToEditBonussystem = false;
 
                         // Bonus data tied to neighbouring towns of this Gnr is cleared too, so the

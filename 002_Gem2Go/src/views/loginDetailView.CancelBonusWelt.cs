@@ -124,7 +124,7 @@ namespace Gem2Go.views
                             // The same status value is written to the local login row and then
                             // mirrored into httpConnection, so the stored user and the live
                             // connection agree before the reload.
-                            user.BonusStatusTypId = 3901;
+                            user.BonusStatusTypId = Gem2GoHttpConnection.BonusWeltUserStatuses.someone;
                             SqlDatabase.userLoginAdd(user);
                             httpConnection.BonusStatusTypId = user.BonusStatusTypId;
                             // Raising the switch is marshalled to the main thread because this
@@ -374,7 +374,7 @@ namespace Gem2Go.views
                     // int.MinValue marks the user number as unset, matching the value passed
                     // elsewhere when no id applies.
                     httpConnection.UserOnr = int.MinValue;
-                    httpConnection.BonusStatusTypId = 3901;
+                    httpConnection.BonusStatusTypId = Gem2GoHttpConnection.BonusWeltUserStatuses.someone;
                     httpConnection.IsValidToEditBonussystem = false;
                     // The cached bonus neighbour data for this Gemeinde is cleared as well, so no
                     // bonus state from the old login survives the reload.
@@ -426,7 +426,7 @@ namespace Gem2Go.views
                         var user = SqlDatabase.userLoginGet(httpConnection.Gnr);
                         if (user != null)
                         {
-                            user.BonusStatusTypId = 3901;
+                            user.BonusStatusTypId = Gem2GoHttpConnection.BonusWeltUserStatuses.someone;
                             SqlDatabase.userLoginAdd(user);
                             httpConnection.BonusStatusTypId = user.BonusStatusTypId;
                             Device.BeginInvokeOnMainThread(() =>

@@ -90,7 +90,7 @@ namespace Gem2Go
         public event TappedHandler Clicked;
 
 
-        void bgc(object s, EventArgs e)
+        void BtnViewTapped(object s, EventArgs e)
         {
             //https://forums.xamarin.com/discussion/117543/tapgesturerecognizer-occasionally-points-to-wrong-sender-causing-crash-on-ios
             if (btn.IsEnabled)

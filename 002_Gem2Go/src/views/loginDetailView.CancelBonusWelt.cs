@@ -358,7 +358,7 @@ namespace Gem2Go.views
         /// Logs out on a background task, then removes the stored login for this Gnr and resets the
         /// session fields on httpConnection before reloading.
         /// </summary>
-        private void dvd(object s, EventArgs e)
+        private void LogoutYesTapped(object s, EventArgs e)
         {
             Task.Factory.StartNew(async () =>
             {
@@ -405,7 +405,7 @@ namespace Gem2Go.views
         /// Switches back without a message; OnSwitchContent must be subscribed, since it is called
         /// without a null check.
         /// </summary>
-        private void dvg(object s, EventArgs e)
+        private void LogoutNoTapped(object s, EventArgs e)
         {
             OnSwitchContent(this, new LoadBottomInfoSheetEventArgs());
         }
@@ -414,7 +414,7 @@ namespace Gem2Go.views
         /// Performs the same leave-programme flow as the "Yes" button in the confirmation sheet,
         /// but reports errors with an explicit red sheet.
         /// </summary>
-        private void dvh(object s, EventArgs e)
+        private void CancelBonusWeltYesTapped(object s, EventArgs e)
         {
             Task.Factory.StartNew(async () =>
             {
@@ -460,10 +460,10 @@ namespace Gem2Go.views
         }
 
         /// <summary>
-        /// Switches back without a message. As with dvg, OnSwitchContent must already be
+        /// Switches back without a message. As with LogoutNoTapped, OnSwitchContent must already be
         /// subscribed.
         /// </summary>
-        private void dvk(object s, EventArgs e)
+        private void CancelBonusWeltNoTapped(object s, EventArgs e)
         {
             OnSwitchContent(this, new LoadBottomInfoSheetEventArgs());
         }

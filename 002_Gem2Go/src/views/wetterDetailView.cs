@@ -323,7 +323,7 @@ namespace Gem2Go.views
         /// It must run on the main thread. It needs items to be non-null, and throws if
         /// loadDetailData has never run. The group counter restarts at zero on each call.
         /// </summary>
-        private void hss()
+        private void ShowItems()
         {
             LoadStartElements(null, AppResourceTexts.lblWetter, null, true, false, false, true, null);
 

@@ -40,7 +40,6 @@ namespace Gem2Go.views
         }
         protected override void loadDetailData(Gem2GoHttpConnection connection, DetailLoadingData data)
         {
-            pcardDetailView base_this = this;
             // Blocks on the request until the list arrives. This method runs synchronously and
             // hands all view building to the main thread below.
             var pcardlist = connection.getDataList<jsonPcardListItem>(data.Funktion.ToString(),
@@ -52,25 +51,25 @@ namespace Gem2Go.views
             {
                 Device.BeginInvokeOnMainThread(new Action(() =>
                  {
-                     base_this.itemData = new pcardItem();
-                     base_this.itemData.loadFromJson(connection.Gnr, false, pcardlist[0]);
-                     base_this.LoadStartElements(base_this.itemData.Image, header, null, !hasActionBarItems());
-                     base_this.addActionsGrid(false);
-                     switch (base_this.itemData.eUser)
+                     this.itemData = new pcardItem();
+                     this.itemData.loadFromJson(connection.Gnr, false, pcardlist[0]);
+                     this.LoadStartElements(this.itemData.Image, header, null, !hasActionBarItems());
+                     this.addActionsGrid(false);
+                     switch (this.itemData.eUser)
                      {
                          case pcardItem.PCardUser.Organisation:
                              {
                                  WebViewRender webViewRender = new WebViewRender(true,false,true);
-                                 webViewRender.HtmlBodyContent = base_this.itemData.Text;
-                                 base_this.addContainer(ContainerType.FullWidth, webViewRender);
-                                 base_this.ShowAbmelden(connection);
-                                 base_this.alLogout.IsVisible = true;
+                                 webViewRender.HtmlBodyContent = this.itemData.Text;
+                                 this.addContainer(ContainerType.FullWidth, webViewRender);
+                                 this.ShowAbmelden(connection);
+                                 this.alLogout.IsVisible = true;
                              }
                              break;
                          case pcardItem.PCardUser.Gemeinde:
                              {
-                                 base_this.GenerateUser(base_this.itemData);
-                                 base_this.addContainer(ContainerType.Content, base_this.GenerateQR("gem2go://detailview?category=pcard&gnr=" + base_this.itemData.Gnr + "&onr=" + base_this.itemData.onrAsInt));
+                                 this.GenerateUser(this.itemData);
+                                 this.addContainer(ContainerType.Content, this.GenerateQR("gem2go://detailview?category=pcard&gnr=" + this.itemData.Gnr + "&onr=" + this.itemData.onrAsInt));
                              }
                              break;
                          case pcardItem.PCardUser.Fahrgast:
@@ -78,55 +77,55 @@ namespace Gem2Go.views
                                  // The locally stored running transaction takes precedence. Only
                                  // if none is stored is the first transaction from the server
                                  // taken and cached, so later reloads find it locally.
-                                 base_this.transaction = SqlDatabase.transaktionGet(connection.Gnr, base_this.itemData.onrAsInt);
-                                 if(base_this.transaction==null && base_this.itemData.Transaktion != null && base_this.itemData.Transaktion.Any())
+                                 this.transaction = SqlDatabase.transaktionGet(connection.Gnr, this.itemData.onrAsInt);
+                                 if(this.transaction==null && this.itemData.Transaktion != null && this.itemData.Transaktion.Any())
                                  {
-                                     base_this.transaction = base_this.itemData.Transaktion.FirstOrDefault();
-                                     SqlDatabase.transaktionAdd(base_this.transaction);
+                                     this.transaction = this.itemData.Transaktion.FirstOrDefault();
+                                     SqlDatabase.transaktionAdd(this.transaction);
                                  }
-                                 if(base_this.itemData.Fahrgast != null && base_this.itemData.Fahrgast.Any())
+                                 if(this.itemData.Fahrgast != null && this.itemData.Fahrgast.Any())
                                  {
-                                     var driver = base_this.itemData.Fahrgast.FirstOrDefault();
-                                     base_this.GenerateUser(driver);
+                                     var driver = this.itemData.Fahrgast.FirstOrDefault();
+                                     this.GenerateUser(driver);
                                  }
                                  StackLayout mainbuttonslayout = new StackLayout();
-                                 base_this.gridTransactionen = new Grid() { ColumnDefinitions = { new ColumnDefinition() { Width = new GridLength(0, GridUnitType.Auto) }, new ColumnDefinition() }, ColumnSpacing = 15 };
+                                 this.gridTransactionen = new Grid() { ColumnDefinitions = { new ColumnDefinition() { Width = new GridLength(0, GridUnitType.Auto) }, new ColumnDefinition() }, ColumnSpacing = 15 };
 
-                                 if (base_this.transaction != null)
-                                     base_this.ShowTransaction(base_this.transaction);
+                                 if (this.transaction != null)
+                                     this.ShowTransaction(this.transaction);
 
                                  // The transaction grid is visible only while a transaction
                                  // exists.
-                                 base_this.gridTransactionen.IsVisible = base_this.transaction != null;
-                                 mainbuttonslayout.Children.Add(base_this.gridTransactionen);
+                                 this.gridTransactionen.IsVisible = this.transaction != null;
+                                 mainbuttonslayout.Children.Add(this.gridTransactionen);
 
-                                 base_this.getPraemien(AppResourceTexts.lblSelectdKategorie, base_this.itemData.Praemien);
-                                 base_this.btnStartTranscation = LayoutSettings.getLayoutButton();
-                                 base_this.btnStartTranscation.Text = AppResourceTexts.lblTransStart;
+                                 this.getPraemien(AppResourceTexts.lblSelectdKategorie, this.itemData.Praemien);
+                                 this.btnStartTranscation = LayoutSettings.getLayoutButton();
+                                 this.btnStartTranscation.Text = AppResourceTexts.lblTransStart;
 
-                                 base_this.btnStartTranscation.Clicked += async (object sender, EventArgs e) =>
+                                 this.btnStartTranscation.Clicked += async (object sender, EventArgs e) =>
                                  {
                                      // A start needs both a selected category and a session.
                                      // Otherwise the user is asked to pick a category.
-                                     if (base_this.selPraemie != null && !string.IsNullOrEmpty(connection.SessionId))
+                                     if (this.selPraemie != null && !string.IsNullOrEmpty(connection.SessionId))
                                      {
                                          try
                                          {
-                                             base_this.busyLoader.setLoading(true);
+                                             this.busyLoader.setLoading(true);
                                              // Passenger number 0 is sent when no scanned
                                              // passenger is present.
-                                             var transactionNo = await connection.setStartTransaktion(base_this.itemData.Fahrgast != null && base_this.itemData.Fahrgast.Any() ? base_this.itemData.Fahrgast[0].onrAsInt : 0, (int)this.selPraemie.onrAsInt, this.selPraemie.Betrag);
+                                             var transactionNo = await connection.setStartTransaktion(this.itemData.Fahrgast != null && this.itemData.Fahrgast.Any() ? this.itemData.Fahrgast[0].onrAsInt : 0, (int)this.selPraemie.onrAsInt, this.selPraemie.Betrag);
                                              if (transactionNo != null)
                                              {
-                                                 base_this.transaction = new transaktionen
+                                                 this.transaction = new transaktionen
                                                  {
                                                      Transaktionsnummer = transactionNo,
-                                                     UserOnr = base_this.itemData.onrAsInt,
+                                                     UserOnr = this.itemData.onrAsInt,
                                                      Gnr = connection.Gnr,
                                                      Praemie = (int)this.selPraemie.onrAsInt,
                                                      PraemieBez = this.selPraemie.Bezeichnung,
                                                      Transaktionstarted = DateTime.Now,
-                                                     FahrgastOnr = base_this.itemData.Fahrgast != null && base_this.itemData.Fahrgast.Any() ? base_this.itemData.Fahrgast[0].onrAsInt : 0
+                                                     FahrgastOnr = this.itemData.Fahrgast != null && this.itemData.Fahrgast.Any() ? this.itemData.Fahrgast[0].onrAsInt : 0
                                                  };
                                                  // A category with immediate booking is finished as
                                                  // soon as it starts. It is not stored locally, stop
@@ -136,14 +135,14 @@ namespace Gem2Go.views
                                                  {
                                                      Device.BeginInvokeOnMainThread(() =>
                                                      {
-                                                         base_this.ShowTransaction(base_this.transaction,false);
-                                                         base_this.SwitchButtons(false);
+                                                         this.ShowTransaction(this.transaction,false);
+                                                         this.SwitchButtons(false);
                                                          Device.BeginInvokeOnMainThread(() =>
                                                          {
-                                                             if (base_this.btnCancelTranscation != null)
-                                                                 base_this.btnCancelTranscation.IsVisible = false;
-                                                             if (base_this.btnStopTranscation != null)
-                                                                 base_this.btnStopTranscation.IsVisible = false;
+                                                             if (this.btnCancelTranscation != null)
+                                                                 this.btnCancelTranscation.IsVisible = false;
+                                                             if (this.btnStopTranscation != null)
+                                                                 this.btnStopTranscation.IsVisible = false;
                                                          });
 
                                                          App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.lblTransaktionBeendet, App.MessageBoxButtons.Ok);
@@ -155,9 +154,9 @@ namespace Gem2Go.views
                                                      // A running ride is stored locally so that reopening
                                                      // the page restores it and the stop and cancel
                                                      // buttons.
-                                                     SqlDatabase.transaktionAdd(base_this.transaction);
-                                                     base_this.ShowTransaction(base_this.transaction);
-                                                     base_this.SwitchButtons(false);
+                                                     SqlDatabase.transaktionAdd(this.transaction);
+                                                     this.ShowTransaction(this.transaction);
+                                                     this.SwitchButtons(false);
                                                  }
                                             }
                                              else
@@ -181,7 +180,7 @@ namespace Gem2Go.views
                                          }
                                          finally
                                          {
-                                             base_this.busyLoader.setLoading(false);
+                                             this.busyLoader.setLoading(false);
                                          }
                                      }
                                      else
@@ -192,37 +191,37 @@ namespace Gem2Go.views
                                          });
                                      }
                                  };
-                                 mainbuttonslayout.Children.Add(base_this.btnStartTranscation);
+                                 mainbuttonslayout.Children.Add(this.btnStartTranscation);
 
-                                 base_this.btnStopTranscation = LayoutSettings.getLayoutButton();
-                                 base_this.btnStopTranscation.IsVisible = false;
-                                 base_this.btnStopTranscation.Text = AppResourceTexts.lblTransStop;
-                                 base_this.btnStopTranscation.Clicked += async (object sender, EventArgs e) =>
+                                 this.btnStopTranscation = LayoutSettings.getLayoutButton();
+                                 this.btnStopTranscation.IsVisible = false;
+                                 this.btnStopTranscation.Text = AppResourceTexts.lblTransStop;
+                                 this.btnStopTranscation.Clicked += async (object sender, EventArgs e) =>
                                  {
                                      try
                                      {
-                                         base_this.busyLoader.setLoading(true);
-                                         if (base_this.transaction != null && !string.IsNullOrEmpty(connection.SessionId))
+                                         this.busyLoader.setLoading(true);
+                                         if (this.transaction != null && !string.IsNullOrEmpty(connection.SessionId))
                                          {
-                                             var value = await connection.setStopTransaktion(base_this.transaction.Transaktionsnummer, false);
+                                             var value = await connection.setStopTransaktion(this.transaction.Transaktionsnummer, false);
                                              // A negative result counts as failure. The local
                                              // record is deleted only on success, so a failed stop
                                              // keeps the ride restorable.
                                              if (value >= 0)
                                              {
-                                                 SqlDatabase.transaktionDel(base_this.transaction.Gnr, base_this.transaction.UserOnr);
+                                                 SqlDatabase.transaktionDel(this.transaction.Gnr, this.transaction.UserOnr);
                                                  // Coming from the scanner returns to it. Otherwise
                                                  // the page reloads with no source item, which loads
                                                  // the signed-in holder's own card.
                                                  if (hasScanView)
                                                  {
-                                                     base_this.OnGoBack(new EventArgs());
+                                                     this.OnGoBack(new EventArgs());
                                                  }
                                                  else
                                                  {
-                                                     base_this._loaderData.PageReload = true;
-                                                     base_this._loaderData.SourceItem = null;
-                                                     base_this.LoadDetailData(connection, base_this._loaderData);
+                                                     this._loaderData.PageReload = true;
+                                                     this._loaderData.SourceItem = null;
+                                                     this.LoadDetailData(connection, this._loaderData);
                                                  }
                                              }
                                              else
@@ -243,36 +242,36 @@ namespace Gem2Go.views
                                      }
                                      finally
                                      {
-                                         base_this.busyLoader.setLoading(false);
+                                         this.busyLoader.setLoading(false);
                                      }
                                  };
-                                 mainbuttonslayout.Children.Add(base_this.btnStopTranscation);
+                                 mainbuttonslayout.Children.Add(this.btnStopTranscation);
 
-                                 base_this.btnCancelTranscation = LayoutSettings.getLayoutButton();
-                                 base_this.btnCancelTranscation.Text = AppResourceTexts.lblTransCancel;
-                                 base_this.btnCancelTranscation.IsVisible = false;
-                                 base_this.btnCancelTranscation.Clicked += async (object sender, EventArgs e) =>
+                                 this.btnCancelTranscation = LayoutSettings.getLayoutButton();
+                                 this.btnCancelTranscation.Text = AppResourceTexts.lblTransCancel;
+                                 this.btnCancelTranscation.IsVisible = false;
+                                 this.btnCancelTranscation.Clicked += async (object sender, EventArgs e) =>
                                  {
                                      try
                                      {
-                                         base_this.busyLoader.setLoading(true);
-                                         if (base_this.transaction != null && !string.IsNullOrEmpty(connection.SessionId))
+                                         this.busyLoader.setLoading(true);
+                                         if (this.transaction != null && !string.IsNullOrEmpty(connection.SessionId))
                                          {
                                              // Same as stop, but the second argument marks the
                                              // transaction as cancelled.
-                                             var value = await connection.setStopTransaktion(base_this.transaction.Transaktionsnummer, true);
+                                             var value = await connection.setStopTransaktion(this.transaction.Transaktionsnummer, true);
                                              if (value >= 0)
                                              {
-                                                 SqlDatabase.transaktionDel(base_this.transaction.Gnr, base_this.transaction.UserOnr);
+                                                 SqlDatabase.transaktionDel(this.transaction.Gnr, this.transaction.UserOnr);
                                                  if (hasScanView)
                                                  {
-                                                     base_this.OnGoBack(new EventArgs());
+                                                     this.OnGoBack(new EventArgs());
                                                  }
                                                  else
                                                  {
-                                                     base_this._loaderData.PageReload = true;
-                                                     base_this._loaderData.SourceItem = null;
-                                                     base_this.LoadDetailData(connection, base_this._loaderData);
+                                                     this._loaderData.PageReload = true;
+                                                     this._loaderData.SourceItem = null;
+                                                     this.LoadDetailData(connection, this._loaderData);
                                                  }
                                              }
                                              else
@@ -293,18 +292,18 @@ namespace Gem2Go.views
                                      }
                                      finally
                                      {
-                                         base_this.busyLoader.setLoading(false);
+                                         this.busyLoader.setLoading(false);
                                      }
                                  };
-                                 mainbuttonslayout.Children.Add(base_this.btnCancelTranscation);
+                                 mainbuttonslayout.Children.Add(this.btnCancelTranscation);
 
                                  var tapGestureRecognizerQr = new TapGestureRecognizer();
                                  tapGestureRecognizerQr.Tapped += (s, e) =>
                                  {
-                                     base_this.StartQRScanner();
+                                     this.StartQRScanner();
                                  };
 
-                                 base_this.alQr = new AbsoluteLayout();
+                                 this.alQr = new AbsoluteLayout();
                                  CircledImage ciQr = new CircledImage();
                                  LayoutSettings.setLayoutImage(ciQr, LayoutSettings.LayoutImage.ListImage);
                                  // Circle diameter is 30 % of the container width, e.g. 400 gives
@@ -314,14 +313,14 @@ namespace Gem2Go.views
                                  ciQr.SetBinding(CircledImage.FillColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorActionBar"));
                                  AbsoluteLayout.SetLayoutBounds(ciQr, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
                                  AbsoluteLayout.SetLayoutFlags(ciQr, AbsoluteLayoutFlags.PositionProportional);
-                                 base_this.alQr.Children.Add(ciQr);
+                                 this.alQr.Children.Add(ciQr);
 
                                  FontAwesomeIconTextLabel qricon = LayoutSettings.getFontAwesomeIconsLabel(LayoutSettings.IconTextLabelLayout.IconTextLabelFontAwesomeLightBigAction);
                                  qricon.SetBinding(Label.TextColorProperty, ThemeColor.Instance.GetBinding<ThemeColor>("ColorActionBarText"));
                                  qricon.Text = FontAwesome.FACamera;
                                  AbsoluteLayout.SetLayoutBounds(qricon, new Rectangle(0.5, 0.25, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
                                  AbsoluteLayout.SetLayoutFlags(qricon, AbsoluteLayoutFlags.PositionProportional);
-                                 base_this.alQr.Children.Add(qricon);
+                                 this.alQr.Children.Add(qricon);
 
                                  TextLabel qrlabel = LayoutSettings.getLayoutLabel(LayoutSettings.LabelLayout.LabelQrCodeScanner);
                                  qrlabel.Text = AppResourceTexts.lblScanQrCode;
@@ -330,32 +329,32 @@ namespace Gem2Go.views
 
                                  AbsoluteLayout.SetLayoutBounds(qrlabel, new Rectangle(0.5, 0.75, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize));
                                  AbsoluteLayout.SetLayoutFlags(qrlabel, AbsoluteLayoutFlags.PositionProportional);
-                                 base_this.alQr.Children.Add(qrlabel);
+                                 this.alQr.Children.Add(qrlabel);
 
-                                 base_this.alQr.GestureRecognizers.Add(tapGestureRecognizerQr);
+                                 this.alQr.GestureRecognizers.Add(tapGestureRecognizerQr);
                                  // The scanner tile is offered only when no ride is running and no
                                  // scanned passenger is loaded.
-                                 base_this.alQr.IsVisible = base_this.transaction == null && base_this.itemData.Fahrgast==null;
-                                 mainbuttonslayout.Children.Add(base_this.alQr);
+                                 this.alQr.IsVisible = this.transaction == null && this.itemData.Fahrgast==null;
+                                 mainbuttonslayout.Children.Add(this.alQr);
 
-                                 base_this.addContainer(ContainerType.Content, mainbuttonslayout, true, true);
-                                 base_this.ShowAbmelden(connection);
+                                 this.addContainer(ContainerType.Content, mainbuttonslayout, true, true);
+                                 this.ShowAbmelden(connection);
                                  // Logout uses the same rule as the scanner tile, so a driver
                                  // cannot sign out in the middle of a ride or while a passenger is
                                  // shown.
-                                 base_this.alLogout.IsVisible = base_this.transaction == null && base_this.itemData.Fahrgast==null;
-                                 if (base_this.transaction != null)
+                                 this.alLogout.IsVisible = this.transaction == null && this.itemData.Fahrgast==null;
+                                 if (this.transaction != null)
                                  {
-                                     base_this.SwitchButtons(false);
+                                     this.SwitchButtons(false);
                                  }
-                                 else if (base_this.itemData.Fahrgast == null || (base_this.itemData.Fahrgast.Any() && base_this.itemData.Fahrgast[0].Abgelaufen))
+                                 else if (this.itemData.Fahrgast == null || (this.itemData.Fahrgast.Any() && this.itemData.Fahrgast[0].Abgelaufen))
                                  {
-                                     if (base_this.lvPraemien != null)
-                                         base_this.lvPraemien.IsVisible = false;
-                                     if (base_this.lblListHeader != null)
-                                         base_this.lblListHeader.IsVisible = false;
-                                     if (base_this.btnStartTranscation != null)
-                                         base_this.btnStartTranscation.IsVisible = false;
+                                     if (this.lvPraemien != null)
+                                         this.lvPraemien.IsVisible = false;
+                                     if (this.lblListHeader != null)
+                                         this.lblListHeader.IsVisible = false;
+                                     if (this.btnStartTranscation != null)
+                                         this.btnStartTranscation.IsVisible = false;
                                  }
                              }
                              break;
@@ -369,7 +368,7 @@ namespace Gem2Go.views
                 // connection.
                 if (string.IsNullOrEmpty(connection.SessionId))
                 {
-                    base_this.ShowLogin(connection);
+                    this.ShowLogin(connection);
                 }
                 else
                     throw new Exception("No Connection");

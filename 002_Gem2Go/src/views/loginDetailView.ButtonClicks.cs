@@ -131,7 +131,7 @@ namespace Gem2Go.views
                     SqlDatabase.userLoginDel(httpConnection.Gnr);
                     httpConnection.SessionId = null;
                     httpConnection.UserOnr = int.MinValue;
-                    httpConnection.BonusStatusTypId = 0;
+                    httpConnection.BonusStatusTypId = Gem2GoHttpConnection.BonusweltUserStatusTyp.nichtAngemeldet;
                     httpConnection.IsValidToEditBonussystem = false;
                     Tools.ClearBonusNeighborsGemeinde(httpConnection.Gnr);
                     ShowMessageInfoSheet(AppResourceTexts.frmLoggedInError, true, LoadBottomInfoSheetEventArgs.Status.Red);
@@ -201,10 +201,10 @@ namespace Gem2Go.views
             string userName; string controlText;
 
             bool hasFormError = false;
-            if (((Xamarin.Forms.VisualElement)this.gPwdForgottenUser).IsVisible)
+            if (this.gPwdForgottenUser.IsVisible)
             {
                 hasFormError |= this.isInputInvalid(this.entryUserName, "\\w+", out userName);
-                if (!hasFormError && ((Xamarin.Forms.VisualElement)this.gPwdForgottenUser).IsVisible)
+                if (!hasFormError && this.gPwdForgottenUser.IsVisible)
                 {
                     hasFormError |= this.isInputInvalid(this.entryControlPwdForgotten, "\\w+", out controlText);
                     // The control number must match the label text exactly. On a mismatch, a new
@@ -370,7 +370,7 @@ namespace Gem2Go.views
         {
             // The terms are loaded only once, when the join section first becomes visible and the
             // web view is still empty.
-            if (ev.PropertyName == Xamarin.Forms.VisualElement.IsVisibleProperty.PropertyName && ((Xamarin.Forms.VisualElement)this.slJoinBonusProgram).IsVisible && wvrJoinBonusProgram != null && string.IsNullOrEmpty(wvrJoinBonusProgram.HtmlBodyContent))
+            if (ev.PropertyName == Xamarin.Forms.VisualElement.IsVisibleProperty.PropertyName && this.slJoinBonusProgram.IsVisible && wvrJoinBonusProgram != null && string.IsNullOrEmpty(wvrJoinBonusProgram.HtmlBodyContent))
             {
                 if (this.teilnahmebedinungtext != null && this.teilnahmebedinungtext.Count == 1)
                 {

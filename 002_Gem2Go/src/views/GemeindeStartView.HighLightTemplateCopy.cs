@@ -9,7 +9,7 @@ namespace Gem2Go.views
 {
     public partial class GemeindeStartView : ViewContainer, IGemeindeStartView
     {
-        object czs()
+        object CreateHighLightItem()
         {
             var itemRow = new Grid
             {
@@ -254,7 +254,7 @@ namespace Gem2Go.views
 
             return itemRow;
         }
-        void czt(object? sender, EventArgs ev)
+        void HighLightItemTapped(object? sender, EventArgs ev)
         {
             DoSwitchContent(sender, ev);
         }

@@ -483,7 +483,7 @@ namespace Gem2Go.views
 
 				AbsoluteLayout
 					layout = new AbsoluteLayout ();
-				AbsoluteLayout.SetLayoutBounds (image, new Rectangle ((double)0, 0.5,  -1, -1));
+				AbsoluteLayout.SetLayoutBounds (image, new Rectangle (0, 0.5,  -1, -1));
 				AbsoluteLayout.SetLayoutFlags (image, AbsoluteLayoutFlags.PositionProportional);
 
 				layout.Children.Add (shimmer);

@@ -77,7 +77,7 @@ namespace Gem2Go.views
                 };
 
                 TaggedImage img = new TaggedImage();
-                LayoutSettings.setLayoutImage((Image)img, LayoutSettings.LayoutImage.ListImage);
+                LayoutSettings.setLayoutImage(img, LayoutSettings.LayoutImage.ListImage);
 
                 img.SetBinding(Image.SourceProperty, "Image");
 

@@ -137,7 +137,7 @@ namespace Gem2Go.views
                         gpsLocation = App.GetGpsLocation(false);
                     }
                 }
-                poiKat = (poiKat)(data.SourceItem as poiKat);
+                poiKat = data.SourceItem as poiKat;
                 List<ListBoxHelper.ListBoxEntry> gmdFilter = null;
                 List<ListBoxHelper.ListBoxEntry> themenFilter = null;
                 if (poiKat.pois != null && poiKat.pois.Count > 0)

@@ -445,8 +445,8 @@ namespace Gem2Go.views {
                     Padding = new Thickness(LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingLeft) / 2, 0, LayoutSettings.getLayoutWidth(LayoutSettings.LayoutWidth.ContentSpacingRight) / 2, 0)
                 };
                 var img = new CachedImageFF();
-                img.HeightRequest = (double)isvc.PreferedHeight;
-                img.WidthRequest = (double)isvc.PreferedWidth;
+                img.HeightRequest = isvc.PreferedHeight;
+                img.WidthRequest = isvc.PreferedWidth;
                 img.Aspect = Aspect.AspectFill;
                 // The image is kept out of the accessibility tree. The text labels carry the
                 // meaning of the tile.

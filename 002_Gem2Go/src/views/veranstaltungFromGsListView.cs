@@ -119,7 +119,7 @@ namespace Gem2Go.views
                             interessenFilter = new List<ListBoxHelper.ListBoxEntry>();
                             if (interessen.Any(a=>a.isStandard) )
                             {
-                                interessenFilter.Add(new ListBoxHelper.ListBoxEntry(){ Value = (int)0, Text = interessen.FirstOrDefault(f=>f.isStandard).bez});
+                                interessenFilter.Add(new ListBoxHelper.ListBoxEntry(){ Value = 0, Text = interessen.FirstOrDefault(f=>f.isStandard).bez});
                                 // The standard entry is always preselected when it exists.
                                 selFilterValObj.Add(i);
                                 i++;

@@ -132,7 +132,6 @@ namespace Android.Locations
 
         readonly Dictionary<string, Location> lastKnown = new Dictionary<string, Location>();
         readonly List<(string provider, ILocationListener listener)> listeners = new List<(string, ILocationListener)>();
-        readonly List<(string provider, PendingIntent intent)> intents = new List<(string, PendingIntent)>();
 
         public bool IsProviderEnabled(string provider) => provider == GpsProvider || provider == PassiveProvider;
 
@@ -148,14 +147,8 @@ namespace Android.Locations
                 listeners.Add((provider, listener));
         }
 
-        // A request for the same intent replaces the earlier one, as on Android
         public void RequestLocationUpdates(string provider, long minTime, float minDistance, PendingIntent intent)
         {
-            lock (intents)
-            {
-                intents.RemoveAll(i => i.intent == intent);
-                intents.Add((provider, intent));
-            }
         }
 
         public void RemoveUpdates(ILocationListener listener)
@@ -166,8 +159,6 @@ namespace Android.Locations
 
         public void RemoveUpdates(PendingIntent intent)
         {
-            lock (intents)
-                intents.RemoveAll(i => i.intent == intent);
         }
 
         // A fix from the phone's position source: it becomes the last known location and goes to the listeners

@@ -58,6 +58,7 @@ namespace Gem2Go.views
                             tgr.Tapped += (object sender1, EventArgs e1) => { OnSwitchContent(sender1, (EventArgs)tgr.CommandParameter); };
                             break;
                         case ActionBarItem.ActionBarItemTarget.Help:
+                            tgr.CommandParameter = new LoadContentEventArgs() { Target = LoadContentEventArgs.SwitchTarget.GenericView, TargetFunktion = Gem2GoFunktion.SchnitzeljagdReset, SourceItemData = (itemBase)data.actionData };
                             tgr.Tapped += (object sender1, EventArgs e1) =>
                             {
                                 // The dialog is shown on the UI thread because the tap can come

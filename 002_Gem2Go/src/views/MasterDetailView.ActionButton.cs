@@ -186,12 +186,15 @@ namespace Gem2Go.views
                                     {
                                         // The flag is written only when the server call reports
                                         // success. A failed call leaves the user free to try
-                                        // again, but the confirmation dialog below still appears.
+                                        // again, and shows the error instead of the confirmation.
                                         Xamarin.Essentials.Preferences.Set("notavailable_" + connection.Gnr.ToString(), connection.Gnr);
-                                    }
 
-                                    App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.dlgSucNotAvailable,
-                                           App.MessageBoxButtons.Ok, null);
+                                        App.GetMessageBoxDialog(AppResourceTexts.dlgTitleNote, AppResourceTexts.dlgSucNotAvailable,
+                                               App.MessageBoxButtons.Ok, null);
+                                    }
+                                    else
+                                        App.GetMessageBoxDialog(AppResourceTexts.dlgTitleError, AppResourceTexts.errorNoConnection,
+                                               App.MessageBoxButtons.Ok, null);
                                 }
 
                                 // This event is logged on every tap, whether or not the report was

@@ -112,7 +112,8 @@ namespace Program.Tests
             Assert.Contains("lblOrt: Sitzungssaal", Screen());
         }
 
-        // A department and a municipal company open their pages.
+        // A department and a municipal company open their pages; a company's opening times show once, after its
+        // text or (display type 4200) before it.
         [Fact]
         public void DepartmentAndCompanyShowTheirPages()
         {
@@ -122,6 +123,20 @@ namespace Program.Tests
             Phone.Open("gem2go12de://home?gnr=12345&category=ListStellenangeboteUnternehmen");
             Tap("Wasserwerk Musterdorf");
             Assert.Contains("Trinkwasserversorgung", Screen());
+            Assert.Equal(1, ViewsShowing("[web] Mo-Fr 7-12 Uhr"));
+            Phone.Back();
+            Tap("Bauhof Musterdorf");
+            Assert.Equal(1, ViewsShowing("[web] Mo-Do 7-15 Uhr"));
+        }
+
+        // How many views show the text, from here to the end of the page.
+        int ViewsShowing(string text)
+        {
+            var views = new System.Collections.Generic.HashSet<object>();
+            do
+                views.UnionWith(Phone.Screen().FindAll(i => i.Text == text).ConvertAll(i => (object)i.Element));
+            while (Phone.Scroll(false));
+            return views.Count;
         }
 
         // A subsidy opens its description.

@@ -221,24 +221,8 @@ namespace Gem2Go.views
                                  adressContainer,
                                  true, true);
                         }
-                        // AddOeffnungszeiten already renders Zeiten when it is set, and the block
-                        // below adds Zeiten a second time.
+                        // AddOeffnungszeiten renders Zeiten too, when it is set.
                         this.AddOeffnungszeiten();
-                        if (!String.IsNullOrEmpty(this.itemData.Zeiten))
-                        {
-                            var webView = new WebViewRender(true, false, true);
-                            webView.HtmlBodyContent = this.itemData.Zeiten;
-
-                            if (hadWidhContent)
-                                this.addContainer(
-                                              MasterDetailView.ContainerType.Line,
-                                               LayoutSettings.getLayoutLine());
-                            hadWidhContent = true;
-
-                            this.addContainer(
-                                MasterDetailView.ContainerType.FullWidth,
-                                webView);
-                        }
                     }
 
                     //HTML-Text
@@ -278,20 +262,6 @@ namespace Gem2Go.views
                     if (this.itemData.Darstellungkontakttypid != 4200)
                     {
                         this.AddOeffnungszeiten();
-                        if (!String.IsNullOrEmpty(this.itemData.Zeiten))
-                        {
-                            var webView = new WebViewRender(true, false, true);
-                            webView.HtmlBodyContent = this.itemData.Zeiten;
-                            if (hadWidhContent)
-                                this.addContainer(
-                                              MasterDetailView.ContainerType.Line,
-                                               LayoutSettings.getLayoutLine());
-                            hadWidhContent = true;
-
-                            this.addContainer(
-                                MasterDetailView.ContainerType.FullWidth,
-                                webView);
-                        }
                     }
                     if (adressContainer != null && this.itemData.Darstellungkontakttypid != 4200)
                     {

@@ -74,6 +74,7 @@ namespace Gem2Go.views
                             new jsonTextListItem()
                             {   GnrAnzeigen = textItem.GnrAnzeigen,
                                 Headline = textItem.Headline,
+                                text     = textItem.Text,
                                 Info     = textItem.Info,
                                 Info1    = textItem.Info1,
                                 Info2    = textItem.Info2,

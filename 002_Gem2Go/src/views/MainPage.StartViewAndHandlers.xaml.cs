@@ -591,7 +591,7 @@ namespace Gem2Go.views
                 });
             }
 
-            this.reloadGmdConfig(FavoritenView.GemeindeSwitchMode.LoadGemeindeWithoutWelcome, reload);
+            this.reloadGmdConfig(switchMode, reload, afterPrepare);
         }
     }
 }

@@ -478,7 +478,7 @@ namespace Gem2Go.views
             overlayKioskLinker = null;
         }
 
-        void reloadGmdConfig(FavoritenView.GemeindeSwitchMode mode, bool forceNewList = false)
+        void reloadGmdConfig(FavoritenView.GemeindeSwitchMode mode, bool forceNewList = false, Action afterPrepare = null)
         {
             // Cleared so the municipality switch builds a new connection, which the callback then
             // passes to LoadData.
@@ -495,6 +495,7 @@ namespace Gem2Go.views
                 }
                 busyIndicator.setLoading(false);
                 busyIndicator.UpdateTextLabel();
+                afterPrepare?.Invoke();
             }, null, ForceNewList: forceNewList);
         }
 

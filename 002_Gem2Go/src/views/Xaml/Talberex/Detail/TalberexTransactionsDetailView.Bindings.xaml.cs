@@ -24,14 +24,14 @@ namespace Gem2Go.views.Xaml.Talberex.Detail
                 .Bind(
                     EntryRender.TextProperty,
                     EntryRender.TextChangedEventName,
-                    static (ITalberexTransactionsViewModel? vm) => vm?.DateFrom,
-                    static (ITalberexTransactionsViewModel? vm, DateTime value) => { if (vm != null) vm.DateFrom = value; }
+                    static (ITalberexTransactionsViewModel? vm) => (string?)null,
+                    static (ITalberexTransactionsViewModel? vm, string value) => vm?.PerformSearchCommand.Execute(value)
                 )
                 .Bind(
                     EntryRender.TextProperty,
                     EntryRender.TextChangedEventName,
-                    static (ITalberexTransactionsViewModel? vm) => vm?.DateUntil,
-                    static (ITalberexTransactionsViewModel? vm, DateTime value) => { if (vm != null) vm.DateUntil = value; }
+                    static (ITalberexTransactionsViewModel? vm) => (string?)null,
+                    static (ITalberexTransactionsViewModel? vm, string value) => vm?.PerformSearchCommand.Execute(value)
                 )
                 .ReturnCommand(
                     static (ITalberexTransactionsViewModel? vm) => vm?.PerformSearchCommand

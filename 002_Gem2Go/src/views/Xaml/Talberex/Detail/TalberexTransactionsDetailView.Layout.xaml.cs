@@ -9,6 +9,7 @@ namespace Gem2Go.views.Xaml.Talberex.Detail
     public partial class TalberexTransactionsDetailView : MasterDetailView
     {
         private EntryRender SearchBar;
+        private CollectionView ListView;
         /// <summary>
         /// Builds the layout in code: four auto-height rows holding the period pickers, the search
         /// entry, the search button and the bookings list. The entry runs PerformSearchCommand on
@@ -133,6 +134,7 @@ namespace Gem2Go.views.Xaml.Talberex.Detail
                 Margin = new Thickness(5, 0, 5, 0),
                 EmptyView = "Keine Buchungen für diesen Zeitraum"
             };
+            ListView = transactionsView;
             Grid.SetRow(transactionsView, 3);
             transactionsView.SetBinding(ItemsView.ItemsSourceProperty, "Transactions");
             transactionsView.RemainingItemsThreshold = 3;

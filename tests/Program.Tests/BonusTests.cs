@@ -112,6 +112,7 @@ namespace Program.Tests
             Tap("[icon f0c9]");
             Tap("Mein Konto");
             ScrollTo("BTN_LOGIN");
+            Assert.DoesNotContain("BTN_LOGOUT", Screen());
         }
 
         // A wrong password is refused and the form stays.

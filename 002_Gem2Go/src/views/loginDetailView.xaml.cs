@@ -269,13 +269,6 @@ namespace Gem2Go.views
                 btnNewUser.Clicked += btnForgotPassword_Click;
                 btnGrid.Children.Add(btnNewUser, 1, 0);
 
-                btnLogout = LayoutSettings.getLayoutButton(LayoutSettings.ButtonLayout.ButtonFormAusfuehren, "BTN_LOGOUT");
-                btnGrid.Children.Add(btnLogout, 0, 0);
-                
-                // The logout button sits in the same cell as the login button and spans all three
-                // columns.
-                Grid.SetColumnSpan(btnLogout, 3);
-
                 slJoinBonusProgram = new StackLayout();
                 slJoinBonusProgram.Padding = new Thickness(5, 10);
                 slSwitchJoinBonusProgram.HorizontalOptions = LayoutOptions.Center;

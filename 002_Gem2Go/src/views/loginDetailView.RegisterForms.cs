@@ -490,15 +490,15 @@ namespace Gem2Go.views
                     wvrJoinBonusProgram = new WebViewRender(false, false, true) { AllowLinkKlick = true };
                     wvrJoinBonusProgram.SetBinding(View.BackgroundColorProperty, ThemeColor.Instance.GetBinding("ColorBackgroundEven"));
                     // Link taps in the consent text do not navigate inside the view. They open the
-                    // card download page, whose path carries app version, platform and idiom.
+                    // card download page on the instance's domain, whose path carries app version,
+                    // platform and idiom.
                     // .Result waits for the launcher synchronously on this thread.
                     wvrJoinBonusProgram.OnNavigateTo += (sender, navArgs) =>
                     {
                         string assemblyVersion = Tools.GetAssemblyVersion();
-                        string url = "hsnbonusworld/MobileApp/Downloadkarten.php?download=" + assemblyVersion + "/" + Device.RuntimePlatform + "/" + Device.Idiom;
-                        // If the launcher cannot open the address, a toast shows the
-                        // instance-based link instead. Tools.RemovePwFromUrl is applied before the
-                        // link is shown.
+                        string url = Tools.instanceRootDomain + "SOLVOFENBonusWorld/MobileApp/Downloadkarten.php?download=" + assemblyVersion + "/" + Device.RuntimePlatform + "/" + Device.Idiom;
+                        // If the launcher cannot open the address, a toast shows it as a link
+                        // instead. Tools.RemovePwFromUrl is applied before the link is shown.
                         if (!Launcher.CanOpenAsync(url).Result || !Launcher.TryOpenAsync(url).Result)
                         {
                             string downloadInfoMessage = AppResourceTexts.lblBonusDownloadWebbrowser;
